@@ -1,0 +1,25 @@
+namespace APIClass
+{
+	using System.Collections.Generic;
+	public class Player_Arena_Ranking_List {
+		public Dictionary<string, Arena_List_Data> arena_list_data  {get; set;}
+		public class Arena_List_Data {
+			public Nickname nickname  {get; set;}
+			public int team_power  {get; set;}
+			public Leader_Unit leader_unit  {get; set;}
+			public string rank  {get; set;}
+		}
+
+		public class Leader_Unit {
+			public string unit_id  {get; set;}
+			public int quality_lv  {get; set;}
+		}
+
+		public class Nickname {
+			public bool is_default  {get; set;}
+			public string str  {get; set;}
+			public string sn_id  {get; set;}
+		}
+
+	}
+}

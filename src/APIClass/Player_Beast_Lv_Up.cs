@@ -1,0 +1,6 @@
+namespace APIClass
+{
+	public class Player_Beast_Lv_Up {
+		public int power_after  {get; set;}
+	}
+}

@@ -1,0 +1,12 @@
+namespace APIClass {
+	public class Event_Pvp_Mission_Claim_All {
+		public class Reward_List {
+			public int reward_type;
+			public string reward_id;
+			public int quantity;
+			public int reward_lv;
+		}
+
+		public Event_Pvp_Mission_Claim_All.Reward_List[] receive_list;
+	}
+}

@@ -1,0 +1,5 @@
+namespace APIClass {
+	public class Event_Turntable_Lottery {
+		public int[] lottery_list;
+	}
+}

@@ -1,0 +1,5 @@
+namespace APIClass {
+	public class Friend_Receiveap_All {
+		public string[] success_uid_list;
+	}
+}

@@ -1,0 +1,6 @@
+namespace APIClass
+{
+	public class Player_Ranking_Realtime_Challengetarget {
+		public int drop_count  {get; set;}
+	}
+}

@@ -1,0 +1,39 @@
+using UnityEngine;
+using Spine;
+using Spine.Unity;
+
+public class Game_3_CharacterControl : MonoBehaviour
+{
+	public SkeletonGraphic m_Skeleton;
+	
+	private Bone bone;
+
+	[SpineBone(dataField: "skeletonAnimation")]
+	public string boneName = "hand_Ik";
+
+	private float xMin = 2f;
+	private float xMax = 10f;
+
+	public void SetBone()
+	{
+		bone = m_Skeleton.Skeleton.FindBone(boneName);
+	}
+
+	void Update()
+	{
+		if (bone == null)
+		{
+			return;
+		}
+
+		// Get Mouse or Touch position in screen space
+		Vector2 mousePosition = Input.mousePosition;
+
+		// Convert the position from screen space to world space
+		Vector2 targetWorldPos = Camera.main.ScreenToWorldPoint(mousePosition);
+
+		// Change the bone position
+		float xccc = Mathf.Clamp(targetWorldPos.x, xMin, xMax);
+		bone.SetLocalPosition(new Vector2(xccc, targetWorldPos.y));
+	}
+}

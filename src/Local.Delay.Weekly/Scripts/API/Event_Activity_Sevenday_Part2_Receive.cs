@@ -1,0 +1,35 @@
+using Newtonsoft.Json;
+namespace APIClass
+{
+    public class Event_Activity_Sevenday_Part2_Receive
+    {
+        public  Event_Activity_Sevenday_Part2_Receive.Receive_List[] receive_list
+        {
+            get;
+            set;
+        }
+        public  class Receive_List
+        {
+            public  int reward_type
+            {
+                get;
+                set;
+            }
+            public  string reward_id
+            {
+                get;
+                set;
+            }
+            public  int quantity
+            {
+                get;
+                set;
+            }
+            public  int reward_lv
+            {
+                get;
+                set;
+            }
+        }
+    }
+}

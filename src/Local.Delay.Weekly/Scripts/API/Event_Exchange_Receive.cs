@@ -1,0 +1,31 @@
+using Newtonsoft.Json;
+namespace APIClass
+{
+    public class Event_Exchange_Receive
+    {
+        public  class Receive_List
+        {
+            public  int reward_type
+            {
+                get;
+                set;
+            }
+            public  string reward_id
+            {
+                get;
+                set;
+            }
+            public  int quantity
+            {
+                get;
+                set;
+            }
+        }
+
+        public  Event_Exchange_Receive.Receive_List[] receive_list
+        {
+            get;
+            set;
+        }
+    }
+}

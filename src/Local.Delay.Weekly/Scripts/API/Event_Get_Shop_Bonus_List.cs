@@ -1,0 +1,112 @@
+using System.Collections.Generic;
+using Newtonsoft.Json;
+namespace APIClass
+{
+    public class Event_Get_Shop_Bonus_List
+    {
+        public  class Shop_Bonus_Data
+        {
+            public  class Activity_Reward_List
+            {
+                public  class Reward_List
+                {
+                    public  int reward_type
+                    {
+                        get;
+                        set;
+                    }
+                    public  string reward_id
+                    {
+                        get;
+                        set;
+                    }
+                    public  int quantity
+                    {
+                        get;
+                        set;
+                    }
+                    public  int reward_lv
+                    {
+                        get;
+                        set;
+                    }
+                    public  bool reward_sp
+                    {
+                        get;
+                        set;
+                    }
+                }
+                public  int limited_count
+                {
+                    get;
+                    set;
+                }
+                public  int buy_count
+                {
+                    get;
+                    set;
+                }
+                public  string name
+                {
+                    get;
+                    set;
+                }
+                public  int amount
+                {
+                    get;
+                    set;
+                }
+                public  Event_Get_Shop_Bonus_List.Shop_Bonus_Data.Activity_Reward_List.Reward_List[] reward_list
+                {
+                    get;
+                    set;
+                }
+            }
+            public  int activity_end_at
+            {
+                get;
+                set;
+            }
+            public  string activity_img_url
+            {
+                get;
+                set;
+            }
+            public  string help
+            {
+                get;
+                set;
+            }
+            public  string title
+            {
+                get;
+                set;
+            }
+            public  int movetype
+            {
+                get;
+                set;
+            }
+            public  string movevalue
+            {
+                get;
+                set;
+            }
+            public  int bonus_quantity
+            {
+                get;
+                set;
+            }
+            public  Dictionary<string, Event_Get_Shop_Bonus_List.Shop_Bonus_Data.Activity_Reward_List> activity_reward_list
+            {
+                get;
+                set;
+            }
+        }
+        public  Event_Get_Shop_Bonus_List.Shop_Bonus_Data bonus_activity_data
+        {
+            get;
+            set;
+        }
+    }
+}

@@ -1,0 +1,38 @@
+using Newtonsoft.Json;
+namespace APIClass
+{
+    public class Event_Get_Sign_In_Reward
+    {
+        public  class Receive_List
+        {
+            public  int reward_type
+            {
+                get;
+                set;
+            }
+
+            public  string reward_id
+            {
+                get;
+                set;
+            }
+            public  int quantity
+            {
+                get;
+                set;
+            }
+
+            public  int reward_lv
+            {
+                get;
+                set;
+            }
+
+        }
+        public  Event_Get_Sign_In_Reward.Receive_List receive_list
+        {
+            get;
+            set;
+        }
+    }
+}

@@ -1,0 +1,4 @@
+using System; using System.Collections.Generic; namespace APIClass { public class System_Corps_War_City_List { public int stage; public bool is_read_war_report; public int corps_war_apply_status; public System.Collections.Generic.Dictionary<string, CorpsCity_Data> corps_city_list; public class CorpsCity_Data { public string corps_icon; public string corps_name; public string corps_level; public int total_power; public int corps_total_member; public int corps_apply_count; public int offensive_corps_count; public int button_status; public Nickname nickname; public int exclusive_reward_type; public string exclusive_reward_id; public int exclusive_reward_qty; }
+public Test_Data test_data; public class Test_Data { public string server_datatime; public long server_ts; public bool is_change; public int change_value; public int position; }
+}
+}

@@ -1,0 +1,37 @@
+using UnityEngine;
+using UnityEngine.UI;
+using ElneRo;
+
+public class EventPvpEntry_OneSlot : MonoBehaviour
+{
+    public Transform infoTransform;
+    public RawImage charRawImage;
+    public Transform charTransform;
+    
+    public Transform backgrounTransform;
+    public Image seasonRankImage;
+    public Image backgroundImage;
+    public Text seasonRankText;
+
+    public Text nameText;
+
+    public Text scoreTitleText;
+    public Text scoreText;
+
+    public void SetInfo(string name, string rank, string rankClass, string score, string unitID)
+    {
+        charRawImage.color = new Color(1, 1, 1, 0);
+        nameText.text = name;
+        seasonRankText.text = rankClass;
+        scoreTitleText.text = string.Empty;
+        scoreText.text = score;
+
+        seasonRankImage.sprite = SpriteManager.Instance.LoadSprite("event_pvp_class_icon_" + rank);
+
+        // キャラ画像
+        AssetBundleManager.Instance.LoadCharacter(unitID, charRawImage, () =>
+        {
+            charRawImage.SetNativeSize();
+        });
+    }
+}
