@@ -1,5 +1,4 @@
 using ElneRo;
-using ElneRo.UI;
 using System.Collections.Generic;
 using UnityEngine;
 using UnityEngine.Events;

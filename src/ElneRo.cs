@@ -316,7 +316,7 @@ namespace ElneRo
             this.m_Manifest = bundleManifestLoader.Load(manifestPath);
             IPathInfoParser pathInfoParser = new AutoMappingPathInfoParser(this.m_Manifest);
             RijndaelCryptograph decryptor = new RijndaelCryptograph(128, Encoding.ASCII.GetBytes(key), Encoding.ASCII.GetBytes(iv));
-            Uri uri = new Uri(CONST.CDN_DOWNLOAD_PATH + string.Format("AssetBundles/{0}/{1}", GetPlatform(), this.m_Version));
+            Uri uri = new Uri(CONST.CDN_DOWNLOAD_PATH + string.Format("AssetBundles/{0}/{1}", GetPlatform(), version));
             ILoaderBuilder loaderBuilder = new CustomBundleLoaderBuilder(uri, false, decryptor);
             IBundleManager bundleManager = new BundleManager(this.m_Manifest, loaderBuilder);
             resources = new BundleResources(pathInfoParser, bundleManager);

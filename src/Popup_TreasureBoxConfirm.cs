@@ -12,7 +12,6 @@ using System.Collections.Generic;
 using ElneRo;
 
 using ENUM;
-using I2.Loc;
 using UnityEngine.UI.Extensions;
 
 

@@ -6,7 +6,6 @@ using ElneRo;
 using ENUM;
 using APIClass;
 using CLASS;
-using I2.Loc;
 
 public class SelectedFriend_OneSlot : MonoBehaviour, IReset {
 	public Text nameText;

@@ -343,7 +343,7 @@ public class SkillManager : MonoBehaviourSingleton<SkillManager>
             {
                 Skill_Data skillData = m_SkillList[ai][i];
 
-                if (ConditionManager.Instance.CheckCondition(ai, m_SkillList[ai][i].skill_effect_id[0], skillData.skill_condition, skillData.skill_status_id, skillData.skill_value))
+                if (ConditionManager.Instance.CheckCondition(ai, m_SkillList[ai][i].skill_effect_id[0], skillData.skill_condition, skillData.skill_status_id, skillData.skill_value, Type.Main))
                 {
                     if (!ai.IsPlayer)
                     {

@@ -1,4 +1,3 @@
-using SolreZa;
 using ElneRo;
 using System.Collections;
 using UnityEngine;

@@ -1,6 +1,5 @@
 using CodeStage.AntiCheat.ObscuredTypes;
 using DG.Tweening;
-using SolreZa;
 using ElneRo;
 using System.Collections;
 using System.Collections.Generic;

@@ -40,7 +40,7 @@ public class EffectManager : MonoBehaviourSingleton<EffectManager>
         }
     }
 
-    public Effect CastSpineEffect(string id, BasicAI fromAI, BasicAI targetAI, string animationName, string boneName, int type, string skillID, UnityAction action = null)
+    public Effect CastSpineEffect(string id, BasicAI fromAI, BasicAI targetAI, string animationName, string boneName = null, int type = 0, string skillID = null, UnityAction action = null)
     {
         GameObject effectObj = GenerateObj(id);
 
@@ -449,7 +449,7 @@ public class EffectManager : MonoBehaviourSingleton<EffectManager>
 
     }
 
-    public Effect CastParticleEffect(string id, BasicAI fromAI, BasicAI targetAI, string boneName, bool isLoop, UnityAction hitAction = null, UnityAction action = null)
+    public Effect CastParticleEffect(string id, BasicAI fromAI, BasicAI targetAI, string boneName = null, bool isLoop = false, UnityAction hitAction = null, UnityAction action = null)
     {
         GameObject effectObj = GenerateObj(id);
 
@@ -631,7 +631,7 @@ public class EffectManager : MonoBehaviourSingleton<EffectManager>
         return tempEffect;
     }
 
-    public Effect CastParticleEffectWithPos(string id, BasicAI fromAI, Vector3 targetPos, bool isLoop, UnityAction hitAction = null, UnityAction action = null)
+    public Effect CastParticleEffectWithPos(string id, BasicAI fromAI, Vector3 targetPos, bool isLoop = false, UnityAction hitAction = null, UnityAction action = null)
     {
         GameObject effectObj = GenerateObj(id);
 

@@ -42,6 +42,7 @@ public sealed partial class GameAPI : ElneRo.MonoBehaviourSingleton<GameAPI>
 	{
 		if (ElneRo.Utility.StringCheck (pack.apiText)) {
 			ElneRo.MonoBehaviourSingleton<MasterDataManager>.Instance.SplitData (pack.apiText);
+			mMaster_Data_Char = ElneRo.MonoBehaviourSingleton<ElneRo.ApiGenerator>.Instance.JSONPopulate<APIClass.Master_Data_Char> (pack.apiText, typeof(APIClass.Master_Data_Char)) as APIClass.Master_Data_Char;
 		}
 	}
 	
@@ -62,6 +63,7 @@ public sealed partial class GameAPI : ElneRo.MonoBehaviourSingleton<GameAPI>
 	{
 		if (ElneRo.Utility.StringCheck (pack.apiText)) {
 			ElneRo.MonoBehaviourSingleton<MasterDataManager>.Instance.SplitData (pack.apiText);
+			mMaster_Data_Daily = ElneRo.MonoBehaviourSingleton<ElneRo.ApiGenerator>.Instance.JSONPopulate<APIClass.Master_Data_Daily> (pack.apiText, typeof(APIClass.Master_Data_Daily)) as APIClass.Master_Data_Daily;
 		}
 	}
 	
@@ -82,6 +84,7 @@ public sealed partial class GameAPI : ElneRo.MonoBehaviourSingleton<GameAPI>
 	{
 		if (ElneRo.Utility.StringCheck (pack.apiText)) {
 			ElneRo.MonoBehaviourSingleton<MasterDataManager>.Instance.SplitData (pack.apiText);
+			mMaster_Data_Idle = ElneRo.MonoBehaviourSingleton<ElneRo.ApiGenerator>.Instance.JSONPopulate<APIClass.Master_Data_Idle> (pack.apiText, typeof(APIClass.Master_Data_Idle)) as APIClass.Master_Data_Idle;
 		}
 	}
 	
@@ -102,6 +105,7 @@ public sealed partial class GameAPI : ElneRo.MonoBehaviourSingleton<GameAPI>
 	{
 		if (ElneRo.Utility.StringCheck (pack.apiText)) {
 			ElneRo.MonoBehaviourSingleton<MasterDataManager>.Instance.SplitData (pack.apiText);
+			mMaster_Data_Month = ElneRo.MonoBehaviourSingleton<ElneRo.ApiGenerator>.Instance.JSONPopulate<APIClass.Master_Data_Month> (pack.apiText, typeof(APIClass.Master_Data_Month)) as APIClass.Master_Data_Month;
 		}
 	}
 	
@@ -122,6 +126,7 @@ public sealed partial class GameAPI : ElneRo.MonoBehaviourSingleton<GameAPI>
 	{
 		if (ElneRo.Utility.StringCheck (pack.apiText)) {
 			ElneRo.MonoBehaviourSingleton<MasterDataManager>.Instance.SplitData (pack.apiText);
+			mMaster_Data_Seldom = ElneRo.MonoBehaviourSingleton<ElneRo.ApiGenerator>.Instance.JSONPopulate<APIClass.Master_Data_Seldom> (pack.apiText, typeof(APIClass.Master_Data_Seldom)) as APIClass.Master_Data_Seldom;
 		}
 	}
 	
@@ -142,6 +147,7 @@ public sealed partial class GameAPI : ElneRo.MonoBehaviourSingleton<GameAPI>
 	{
 		if (ElneRo.Utility.StringCheck (pack.apiText)) {
 			ElneRo.MonoBehaviourSingleton<MasterDataManager>.Instance.SplitData (pack.apiText);
+			mMaster_Data_Sometimes = ElneRo.MonoBehaviourSingleton<ElneRo.ApiGenerator>.Instance.JSONPopulate<APIClass.Master_Data_Sometimes> (pack.apiText, typeof(APIClass.Master_Data_Sometimes)) as APIClass.Master_Data_Sometimes;
 		}
 	}
 	
@@ -152,7 +158,7 @@ public sealed partial class GameAPI : ElneRo.MonoBehaviourSingleton<GameAPI>
 	
 	//----------------------------------------------
 	
-	public void Master_Version_V2 (GameAPI.OnCallback callback, bool lockButton = true, object userData = null)
+	public void Master_Version_V2 (GameAPI.OnCallback callback = null, bool lockButton = true, object userData = null)
 	{
 		GameAPI.ListenPack pack = this.createListenPack (OnMaster_Version_V2, callback, userData);
 		this.HttpRequestToServer (ACTION_MASTER_VERSION_V2, null, GameAPI.RequestType.GET, pack, lockButton);

@@ -1,9 +1,8 @@
 using UnityEngine;
 using UnityEngine.UI;
 using ElneRo;
-using FirebaseInstance;
-using ENUM = ElneRo.ENUM;
-using CONST = ElneRo.CONST;
+using ENUM;
+using static CONST;
 
 public class Popup_UniversalExchange : GamePanel
 {

@@ -2,7 +2,6 @@ using System.Collections.Generic;
 using UnityEngine;
 using ElneRo;
 using UnityEngine.UI;
-using SkillE;
 
 public class Popup_UniversalFragment : GamePanel
 {

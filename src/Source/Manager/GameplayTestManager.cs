@@ -1,7 +1,7 @@
 using System.Collections;
 using System.Collections.Generic;
 using UnityEngine;
-using APIClass = ElneRo.ApiGeneratorResponse;
+using APIClass;
 
 /// <summary>
 /// 戰鬥數值測試用管理器

@@ -11,7 +11,7 @@ public sealed partial class GameAPI : MonoBehaviourSingleton<GameAPI>
     /// <param name="callback">OnCallback</param>
     /// <param name="lockButton">point of butten ' true ' of lock</param>
     /// <param name="userData">Object of UserData</param>
-    public void Player_Me(OnCallback callback, bool lockButton = true, object userData = null)
+    public void Player_Me(OnCallback callback = null, bool lockButton = true, object userData = null)
     {
         ListenPack pack = createListenPack(new OnReceive(OnPlayer_Me), callback, userData);
         HttpRequestToServer(ACTION_PLAYER_ME, null, RequestType.GET, pack, lockButton);

@@ -1,5 +1,3 @@
-using BestHTTP.JSON;
-using CallbackDefs;
 using DG.Tweening;
 using MasterClass;
 using ElneRo;

@@ -1,4 +1,3 @@
-using BestHTTP.JSON;
 using DG.Tweening;
 using DG.Tweening.Core;
 using MasterClass;

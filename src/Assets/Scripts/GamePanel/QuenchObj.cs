@@ -4,10 +4,8 @@ using ElneRo;
 using UnityEngine.UI;
 using MasterClass;
 using System.Collections.Generic;
-using DarkTonic.MasterAudio;
 using DG.Tweening;
 using Spine.Unity;
-using ActionCode;
 
 public class QuenchObj : MonoBehaviour, IReset {
     public Item_OneSlot mSoulItem;

@@ -73,6 +73,8 @@ public class Popup_ChoiceServer : GamePanel
 
     private void SetLastLoginServerInfo()
     {
+        lastServer.SetActive(MonoBehaviourSingleton<GameAPI>.Instance.GetServer_List().server_last_login != null);
+        if (!lastServer.activeSelf) return;
         var _serverKey = string.Empty;
         foreach (var key in MonoBehaviourSingleton<GameAPI>.Instance.GetServer_List().server_last_login.Keys)
         {

@@ -3,7 +3,6 @@ using System.Collections;
 using System.Collections.Generic;
 using System.Runtime.Serialization.Formatters.Binary;
 using ElneRo;
-using SimpleJSON;
 
 public sealed partial class GameAPI : MonoBehaviourSingleton<GameAPI>
 {
@@ -40,7 +39,7 @@ public sealed partial class GameAPI : MonoBehaviourSingleton<GameAPI>
 	/// <param name="callback">Callback.</param>
 	/// <param name="lockButton">If set to <c>true</c> lock button.</param>
 	/// <param name="userData">User data.</param>
-	public void System_Error_Report(string condition, string stack_trace, OnCallback callback, bool lockButton = true, object userData = null)
+	public void System_Error_Report(string condition, string stack_trace, OnCallback callback = null, bool lockButton = true, object userData = null)
 	{
 		ListenPack lp = createListenPack(null, callback, userData);
 		Dictionary<string, object> dict = new Dictionary<string, object>();
@@ -415,7 +414,7 @@ public sealed partial class GameAPI : MonoBehaviourSingleton<GameAPI>
     /// <param name="callback">Callback.</param>
     /// <param name="lockButton">If set to <c>true</c> lock button.</param>
     /// <param name="userData">User data.</param>
-    public void System_Spot_Set(string[] spot_list, OnCallback callback, bool lockButton = true, object userData = null)
+    public void System_Spot_Set(string[] spot_list, OnCallback callback = null, bool lockButton = true, object userData = null)
 	{
 		ListenPack lp = createListenPack(null, callback, userData);
 		Dictionary<string, object> dict = new Dictionary<string, object>();

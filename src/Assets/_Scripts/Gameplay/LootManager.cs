@@ -4,7 +4,7 @@ using UnityEngine;
 using UnityEngine.UI;
 using ElneRo;
 using System.Linq;
-using static APIClass;
+using APIClass;
 
 public class LootManager : MonoBehaviourSingleton<LootManager>
 {
@@ -190,7 +190,7 @@ public class LootManager : MonoBehaviourSingleton<LootManager>
         }
     }
 
-    public void CheckLoot(Vector2 targetPos, bool isLast)
+    public void CheckLoot(Vector2 targetPos, bool isLast = false)
     {
         if (isLast)
         {

@@ -60,7 +60,7 @@ public class MasterDataManager : MonoBehaviourSingleton<MasterDataManager>
                 foreach (var key in value.Keys)
                 {
                     m_KeyList.Add(NAME + key);
-                    GameManager.Instance.SaveFile(JsonConvert.SerializeObject(value[key]), NAME + key + ".txt");
+                    GameManager.Instance.SaveFile(JsonConvert.SerializeObject(value[key]), key + ".txt");
                 }
             }
         }

@@ -7,7 +7,7 @@ using UnityEngine.UI;
 using System;
 using MasterClass;
 using System.Linq;
-using APIClass.Gacha_List;
+using static APIClass.Gacha_List; using Reward_List = APIClass.Gacha_List.Reward_List;
 using ENUM;
 using System.Text;
 using Newtonsoft.Json.Linq;

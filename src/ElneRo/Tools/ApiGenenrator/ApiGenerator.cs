@@ -1,6 +1,5 @@
 using System;
 using System.Collections.Generic;
-using Facebook.MiniJSON;
 using UnityEngine;
 using ElneRo;
 
@@ -667,7 +666,7 @@ public sealed partial class GameAPI : ElneRo.MonoBehaviourSingleton<GameAPI> {
 	/// <param name='callback'>Callback.</param>
 	/// <param name='lockButton'>Lock button.</param>
 	/// <param name='userData'>User data.</param>
-	public void Friend_Disable_New(System.Int32 type, OnCallback callback, bool lockButton = true, object userData = null)
+	public void Friend_Disable_New(System.Int32 type, OnCallback callback = null, bool lockButton = true, object userData = null)
 	{
 		ListenPack pack = createListenPack(null, callback, userData);
 		Dictionary<string, object> parameterTable = new Dictionary<string, object>();

@@ -6,7 +6,6 @@ using APIClass;
 using MasterClass;
 using ENUM;
 using CLASS;
-using TweenCallBack;
 using Spine.Unity;
 
 public class EventStage_Main : GamePanel

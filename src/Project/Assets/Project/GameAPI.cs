@@ -1,7 +1,6 @@
 using System.Collections.Generic;
 using System.Security.Cryptography;
 using APIClass;
-using ELEMENTS_INFO;
 using ElneRo;
 using UnityEngine;
 
@@ -118,7 +117,7 @@ public sealed partial class GameAPI : MonoBehaviourSingleton<GameAPI>
 	
 	// C:System\corps\story_unit_story_check_point.php
 	// 啟動武將故事
-	public void Story_Unit_Story_Check_Point(string stage_id,string story_id,OnCallback callback,bool lockButton=true,object userData=null)
+	public void Story_Unit_Story_Check_Point(string stage_id,string story_id,OnCallback callback=null,bool lockButton=true,object userData=null)
 	{
 		// Add Some Dictionary...
 		OnCallback cb=callback; //新增callback

@@ -4,7 +4,6 @@ using UnityEngine;
 using UnityEngine.UI;
 
 using ElneRo;
-using ElneRo.ServerAPI;
 
 // 角色BTN
 public class Member_Bot : GamePanel

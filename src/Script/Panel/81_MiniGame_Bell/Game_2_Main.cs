@@ -9,7 +9,6 @@ using Spine.Unity;
 
 using DG.Tweening;
 using DG.Tweening.Core;
-using DG.Tweening.Plugins.Options;
 
 // 華麗戰鎚
 public class Game_2_Main : GamePanel, IMiniGame {

@@ -1,7 +1,5 @@
 using APIClass;
-using Fourinone.Hash;
 using ElneRo;
-using LANBELIX;
 using System.Collections.Generic;
 using UnityEngine;
 

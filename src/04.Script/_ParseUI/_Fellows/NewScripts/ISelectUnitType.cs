@@ -1,5 +1,4 @@
 using ElneRo;
-using ParseStruct;
 using UnityEngine;
 
 public class ISelectUnitType

@@ -179,7 +179,7 @@ public class PanelManager : MonoBehaviourSingleton<PanelManager>
     {
         m_IsExitPop = value;
     }
-    public T GetPanelScript<T>(ENUM.GamePanelType type, ENUM.PanelType targetType)
+    public T GetPanelScript<T>(ENUM.GamePanelType type, ENUM.PanelType targetType = ENUM.PanelType.Main)
     {
         try
         {

@@ -1,6 +1,5 @@
 using DG.Tweening;
 using ENUM;
-using NPNetwork;
 using System.Collections.Generic;
 using UnityEngine;
 using UnityEngine.UI;

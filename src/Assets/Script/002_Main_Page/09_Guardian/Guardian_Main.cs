@@ -6,7 +6,6 @@ using UnityEngine.UI;
 using DG.Tweening;
 using MasterClass;
 using ElneRo;
-using ElneRo.Manager;
 using Spine.Unity;
 using APIClass;
 

@@ -7,7 +7,6 @@ using ElneRo;
 using ENUM;
 using CLASS;
 using MasterClass;
-using FILED_NAME;
 
 public class Popup_EquipDowngradeConfirm : GamePanel
 {

@@ -7,7 +7,6 @@ using ElneRo;
 using ENUM;
 using CLASS;
 using MasterClass;
-using FILED_NAME;
 
 /// <summary>
 /// class of equip quality up show

@@ -1,5 +1,4 @@
 using APIClass;
-using AssetsEnum;
 using CLASS;
 using ENUM;
 using ElneRo;

@@ -1,5 +1,4 @@
 using APIClass;
-using AssetsEnum;
 using ENUM;
 using ElneRo;
 using UnityEngine;

@@ -1,16 +1,10 @@
-using Coffee.UIExtensions;
 using DG.Tweening;
 using UnityEngine;
-using NPAPI;
-using NPAPI.RaidBattle;
 using APIClass;
 using ElneRo;
-using ElneRo.Managers;using UnityEngine.UI;
+using UnityEngine.UI;
 using UnityEngine.EventSystems;
-using FBAuth;
 using UnityEngine.Rendering;
-using Fr01;
-using kernel;
 
 
   

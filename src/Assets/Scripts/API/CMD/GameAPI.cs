@@ -2,33 +2,6 @@ using System.Collections.Generic;
 
 public sealed partial class GameAPI
 {
-	private APIClass.Event_Firstv2_Transaction_Receive mEvent_Firstv2_Transaction_Receive;
-	private APIClass.Event_Get_Activity_Draw_List mEvent_Get_Activity_Draw_List;
-	private APIClass.Event_Get_Activity_Flowercard_Sequence mEvent_Get_Activity_Flowercard_Sequence;
-	private APIClass.Event_Get_Activity_List mEvent_Get_Activity_List;
-	private APIClass.Event_Get_Activity_Lv_List mEvent_Get_Activity_Lv_List;
-	private APIClass.Event_Get_Activity_Ranking_List mEvent_Get_Activity_Ranking_List;
-	private APIClass.Event_Get_Activity_Return_List mEvent_Get_Activity_Return_List;
-	private APIClass.Event_Get_Activity_Sevenday_List mEvent_Get_Activity_Sevenday_List;
-	private APIClass.Event_Get_Activity_Sevenday_Part2_List mEvent_Get_Activity_Sevenday_Part2_List;
-	private APIClass.Event_Get_Activity_Vip_Lv_List mEvent_Get_Activity_Vip_Lv_List;
-	private APIClass.Event_Get_Ap_List mEvent_Get_Ap_List;
-	private APIClass.Event_Get_Continuous_Trade_List mEvent_Get_Continuous_Trade_List;
-	private APIClass.Event_Get_Cost_Reward_List mEvent_Get_Cost_Reward_List;
-	private APIClass.Event_Get_Dau_Reward_List mEvent_Get_Dau_Reward_List;
-	private APIClass.Event_Get_Exchange_List mEvent_Get_Exchange_List;
-	private APIClass.Event_Get_Grand_Total_Comsume_Reward_List mEvent_Get_Grand_Total_Comsume_Reward_List;
-	private APIClass.Event_Get_Grand_Total_Cost_Reward_List mEvent_Get_Grand_Total_Cost_Reward_List;
-	private APIClass.Event_Get_Iap_List mEvent_Get_Iap_List;
-	private APIClass.Event_Get_Push_At mEvent_Get_Push_At;
-	private APIClass.Event_Get_Shop_Bonus_List mEvent_Get_Shop_Bonus_List;
-	private APIClass.Event_Get_Shop_Sale_List mEvent_Get_Shop_Sale_List;
-	private APIClass.Event_Get_Sign_In_Form mEvent_Get_Sign_In_Form;
-	private APIClass.Event_Get_Sign_In_Reward mEvent_Get_Sign_In_Reward;
-	private APIClass.Event_Get_Turntable_Data mEvent_Get_Turntable_Data;
-	private APIClass.Event_Get_Turntable_List mEvent_Get_Turntable_List;
-	private APIClass.Event_Get_Unit_Mission_List mEvent_Get_Unit_Mission_List;
-	private APIClass.Event_Grand_Total_Comsume_Receive mEvent_Grand_Total_Comsume_Receive;
 
 	public void Event_Firstv2_Transaction_Receive(System.String activity_id, System.String aid, GameAPI.OnCallback callback, System.Boolean lockButton = true, System.Object userData = null)
 	{

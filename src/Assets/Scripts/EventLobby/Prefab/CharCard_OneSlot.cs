@@ -1,14 +1,11 @@
 using ElneRo;
-using Ionic.Zlib;
 using UnityEngine;
 using UnityEngine.SceneManagement;
-using DarkTonic.MasterAudio;
 using DG.Tweening;
 using UnityEngine.Events;
 using UnityEngine.Networking;
 using System.Linq;
 using UnityEngine.UI;
-using SRF;
 using ENUM;
 
 public class CharCard_OneSlot : MonoBehaviour, IReset

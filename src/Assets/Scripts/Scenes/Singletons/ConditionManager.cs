@@ -93,7 +93,7 @@ public class ConditionManager : MonoBehaviourSingleton<ConditionManager>
         var type = (SkillManager.SkillCastType)condition;
         var effectData = m_EffectData[effect_id];
 
-        if(targetType == SkillManager.Type.Cast)
+        if(targetType == SkillManager.Type.Main)
         {
             switch (effectData.cost_type)
             {

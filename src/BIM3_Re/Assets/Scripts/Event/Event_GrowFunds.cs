@@ -2,8 +2,6 @@ using UnityEngine;
 using UnityEngine.UI;
 using System.Collections.Generic;
 
-using BestHTTP;
-using LitJson;
 
 using ElneRo;
 

@@ -1,5 +1,6 @@
 using DG.Tweening;
 using UnityEngine;
+using ElneRo;
 using UnityEngine.UI;
 
 public class HPBar : MonoBehaviour

@@ -1,6 +1,4 @@
-using CALLERIA;
 using UnityEngine;
-using LitJson;
 using DG.Tweening;
 using UnityEngine.UI;
 

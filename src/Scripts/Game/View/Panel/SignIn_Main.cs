@@ -4,7 +4,6 @@ using System.Text;
 using CLASS;
 using ENUM;
 using MasterClass;
-using CyriVo.Utility;
 using ElneRo;
 using Spine.Unity;
 using UnityEngine;

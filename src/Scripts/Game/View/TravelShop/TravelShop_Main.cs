@@ -7,7 +7,6 @@ using CLASS;
 using ENUM;
 using ElneRo;
 using MasterClass;
-using CyriVo.Utility;
 
 public class TravelShop_Main : GamePanel {
 

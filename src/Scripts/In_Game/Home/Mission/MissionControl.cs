@@ -2,7 +2,6 @@ using UnityEngine;
 using UnityEngine.UI;
 using UnityEngine.Events;
 using ElneRo;
-using IxbeRia;
 public class MissionControl
 {
     private MissionView view;

@@ -3,7 +3,6 @@ using UnityEngine;
 using UnityEngine.UI;
 using UnityEngine.Events;
 using ElneRo;
-using IxbeRia;
 using MasterClass;
 
 public class MissionObj : MonoBehaviour, IReset

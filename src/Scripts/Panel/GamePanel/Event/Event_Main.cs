@@ -7,7 +7,7 @@ using UnityEngine.UI;
 using DG.Tweening;
 using Newtonsoft.Json.Linq;
 using ElneRo;
-using static MasterClass;
+using MasterClass;
 
 public class Event_Main : GamePanel
 {

@@ -4,7 +4,7 @@ using UnityEngine;
 using UnityEngine.UI;
 using UnityEngine.Events;
 using MasterClass;
-using ElneRo = DravaTor.Unity;
+using ElneRo;
 
 public class Popup_ArenaChallengeReward : GamePanel
 {

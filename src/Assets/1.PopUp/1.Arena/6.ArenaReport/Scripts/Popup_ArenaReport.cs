@@ -2,7 +2,7 @@ using System.Collections.Generic;
 using UnityEngine;
 using UnityEngine.UI;
 using UnityEngine.Events;
-using ElneRo = DravaTor.Unity;
+using ElneRo;
 
 public class Popup_ArenaReport : GamePanel
 {

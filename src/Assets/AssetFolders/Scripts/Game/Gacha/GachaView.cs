@@ -1,4 +1,4 @@
-using APIClass.Gacha_List;
+using static APIClass.Gacha_List;
 using DG.Tweening;
 using ENUM;
 using ElneRo;

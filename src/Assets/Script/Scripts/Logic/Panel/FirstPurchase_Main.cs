@@ -9,7 +9,6 @@ using UnityEngine;
 using UnityEngine.UI;
 using System.Text;
 using System;
-using RequestClass;
 
 public class FirstPurchase_Main : GamePanel
 {

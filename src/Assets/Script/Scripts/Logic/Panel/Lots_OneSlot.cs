@@ -1,6 +1,5 @@
 using UnityEngine;
 using UnityEngine.UI;
-using NP;
 using APIClass;
 using ElneRo;
 using ENUM;

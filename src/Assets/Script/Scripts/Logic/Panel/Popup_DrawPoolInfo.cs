@@ -6,7 +6,6 @@ using UnityEngine.UI;
 using APIClass;
 using ENUM;
 using MasterClass;
-using NP;
 using CodeStage.AntiCheat.ObscuredTypes;
 using ElneRo;
 

@@ -4,7 +4,6 @@ using UnityEngine;
 using UnityEngine.Events;
 using UnityEngine.UI;
 using DG.Tweening;
-using NP;
 using APIClass;
 using ENUM;
 using CodeStage.AntiCheat.ObscuredTypes;

@@ -87,7 +87,7 @@ public class Egg_Slot : MonoBehaviour, IReset
             MonoBehaviourSingleton<PanelManager>.Instance.GetPanelScript<GachaShow_Main>(GamePanelType.GachaShow, PanelType.Main).SetUpdateUnit(true);
             isWhole = true;
             universalAmount_text.text = Utility.LoadString(MonoBehaviourSingleton<DataManager>.Instance.GetCharacterData(reward_id).frag_replace);
-            UnitIcon_obj.GetComponent<CharacterFrame>().SetInfo(reward_id, lv:1, break_limit: 1, unlock_position: 1);
+            UnitIcon_obj.GetComponent<CharacterFrame>().SetInfo(reward_id, lv:1, star_lv: 1, quality_lv: 1);
         }
 
         itemIcon_obj.SetActive(MonoBehaviourSingleton<DataManager>.Instance.GetRewardType(eggData.reward_type) == GACHA_REWARD_TYPE.Item && !isChange);

@@ -1,5 +1,4 @@
 using MasterClass;
-using GallaRo;
 using ElneRo;
 using System.Collections.Generic;
 using UnityEngine;

@@ -2,7 +2,6 @@ using System.Collections.Generic;
 using UnityEngine;
 using ElneRo;
 using CLASS;
-using SPINE_BRIDGE;
 using ENUM;
 using UnityEngine.Events;
 using UnityEngine.UI;

@@ -4,7 +4,6 @@ using DG.Tweening;
 using System;
 using System.Linq;
 using UnityEngine.UI;
-using NPShareClass;
 using ElneRo;
 using ENUM;
 using CLASS;

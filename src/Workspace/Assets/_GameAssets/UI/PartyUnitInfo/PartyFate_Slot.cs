@@ -1,7 +1,6 @@
 using System.Collections.Generic;
 using System.Linq;
 using UnityEngine;
-using NPShareClass;
 using ElneRo;
 using ENUM;
 using MasterClass;

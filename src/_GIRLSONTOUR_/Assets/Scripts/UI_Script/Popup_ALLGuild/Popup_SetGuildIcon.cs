@@ -5,8 +5,6 @@ using ElneRo;
 using DG.Tweening;
 using APIClass;
 using ENUM;
-using LitJson;
-using RapidJson;
 
 
 /// <summary>

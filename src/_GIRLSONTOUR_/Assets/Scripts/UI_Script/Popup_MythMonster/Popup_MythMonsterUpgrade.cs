@@ -9,7 +9,6 @@ using UnityEngine.UI;
 using MasterClass;
 using APIClass;
 using ENUM;
-using RapidJson;
 
 
 

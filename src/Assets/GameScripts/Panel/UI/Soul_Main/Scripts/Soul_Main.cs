@@ -6,7 +6,6 @@ using ElneRo;
 using ENUM;
 using MasterClass;
 using APIClass;
-using SimpleJSON;
 using DG.Tweening;
 public class Soul_Main : GamePanel
 {

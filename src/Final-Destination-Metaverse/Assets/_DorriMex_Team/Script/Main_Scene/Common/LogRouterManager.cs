@@ -1,7 +1,6 @@
 using cObject = UnityEngine.Object;
 
 using ElneRo;
-using Controller;
 
 /// <summary>
 /// Log Routr

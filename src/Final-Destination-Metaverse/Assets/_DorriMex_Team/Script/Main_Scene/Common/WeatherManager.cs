@@ -1,6 +1,5 @@
 using System.Collections.Generic;
 using System;
-using App;
 using ENUM;
 using UnityEngine;
 using ElneRo;

@@ -4,7 +4,6 @@ using UnityEngine.Events;
 using ElneRo;
 using ENUM;
 using MasterClass;
-using CyriVo.Utility;
 
 
 namespace CLASS

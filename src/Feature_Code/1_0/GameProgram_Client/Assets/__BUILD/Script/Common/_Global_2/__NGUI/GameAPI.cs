@@ -2,9 +2,7 @@ using System;
 using UnityEngine;
 using ElneRo;
 using System.Collections.Generic;
-using Network;
 using Newtonsoft.Json;
-using DownloadClass;
 using Facebook.Unity;
 
 public sealed partial class GameAPI : MonoBehaviourSingleton<GameAPI>
@@ -515,7 +513,7 @@ public sealed partial class GameAPI : MonoBehaviourSingleton<GameAPI>
 	}
 
 	////////////////////////////////////////////////////////////////////////////////////////////#Player_Vip_Status
-	public void Player_Vip_Status(OnCallback callback, bool lockButton = true, object userData = null)
+	public void Player_Vip_Status(OnCallback callback = null, bool lockButton = true, object userData = null)
 	{
 		ListenPack oTemp = createListenPack(OnPlayer_Vip_Status, callback, userData);
 		HttpRequestToServer(ACTION_PLAYER_VIP_STATUS, null, RequestType.GET, oTemp, lockButton);

@@ -1,0 +1,160 @@
+// The host's part, standing for the Unity player: lays the boot scene, runs frames and carries out the
+// typed commands that take the place of touches and a screen.
+using System;
+using System.Collections.Generic;
+using System.Globalization;
+using System.IO;
+using System.Linq;
+using System.Text;
+using System.Text.RegularExpressions;
+using UnityEngine;
+using UnityEngine.EventSystems;
+using UnityEngine.UI;
+
+namespace Player
+{
+    public class PlayerHost
+    {
+        // Game time run after each click or typed text, so that what it starts (a panel load, a request) is done.
+        public const float SettleSeconds = 2f;
+
+        static readonly string[] Canvases = { "Canvas", "MainCamera", "Canvas_Chat" };
+
+        // Lays the boot scene as the game's first scene holds it and starts it.
+        public void Boot(string dataPath)
+        {
+            EngineHost.Reset(dataPath);
+            new GameObject("Canvas").AddComponent<Canvas>();
+            GameObject camera = new GameObject("MainCamera");
+            camera.tag = "MainCamera";
+            camera.AddComponent<Camera>();
+            GameObject cameraCanvas = new GameObject("Canvas");
+            cameraCanvas.AddComponent<Canvas>();
+            cameraCanvas.transform.SetParent(camera.transform, false);
+            new GameObject("Canvas_Chat").AddComponent<Canvas>();
+            new GameObject("StartUp").AddComponent<StartUp>();
+            EngineHost.RunFor(SettleSeconds);
+        }
+
+        public void Wait(float seconds)
+        {
+            EngineHost.RunFor(seconds);
+        }
+
+        // The active UI under the canvases: a line for each object that shows a text or takes a touch.
+        public string Show()
+        {
+            StringBuilder sb = new StringBuilder();
+            foreach (GameObject root in EngineHost.GetRootObjects())
+            {
+                if (Array.IndexOf(Canvases, root.name) >= 0 && root.activeInHierarchy)
+                    Describe(root.transform, root.name, sb);
+            }
+            return sb.ToString();
+        }
+
+        static void Describe(Transform t, string path, StringBuilder sb)
+        {
+            List<string> parts = new List<string>();
+            GameObject go = t.gameObject;
+            InputField input = go.GetComponent<InputField>();
+            Text text = go.GetComponent<Text>();
+            Toggle toggle = go.GetComponent<Toggle>();
+            Button button = go.GetComponent<Button>();
+            if (input != null)
+                parts.Add("input \"" + input.text + "\"");
+            else if (text != null && !string.IsNullOrEmpty(text.text) && !(t.parent != null && t.parent.GetComponent<InputField>() != null))
+                parts.Add("\"" + Regex.Replace(text.text, "</?(color|b|i|size)(=[^>]*)?>", "").Replace("\n", "\\n") + "\"");
+            if (toggle != null)
+                parts.Add(toggle.isOn ? "toggle on" : "toggle off");
+            if (button != null)
+                parts.Add(button.interactable ? "button" : "button (off)");
+            else if (toggle == null && go.GetComponents<Component>().Any(c => c is IPointerClickHandler || c is IPointerDownHandler))
+                parts.Add("click");
+            if (parts.Count > 0)
+                sb.Append(path).Append("  ").Append(string.Join("  ", parts)).Append('\n');
+            for (int i = 0; i < t.childCount; i++)
+            {
+                Transform child = t.GetChild(i);
+                if (child.gameObject.activeSelf)
+                    Describe(child, path + "/" + child.name, sb);
+            }
+        }
+
+        // The active object at PATH ("Canvas/Title_Main(Clone)/m_StartButton"), or null.
+        public GameObject Find(string path)
+        {
+            string[] names = path.Split('/');
+            IEnumerable<Transform> level = EngineHost.GetRootObjects().Select(o => o.transform);
+            Transform found = null;
+            foreach (string name in names)
+            {
+                found = level.FirstOrDefault(c => c.name == name && c.gameObject.activeSelf);
+                if (found == null)
+                    return null;
+                level = Enumerable.Range(0, found.childCount).Select(found.GetChild);
+            }
+            return found != null && found.gameObject.activeInHierarchy ? found.gameObject : null;
+        }
+
+        public bool Click(string path)
+        {
+            GameObject go = Find(path);
+            bool taken = go != null && EngineHost.Click(go);
+            EngineHost.RunFor(SettleSeconds);
+            return taken;
+        }
+
+        // Fills an InputField as a player's typing does: the text changes, then editing ends.
+        public bool Type(string path, string text)
+        {
+            GameObject go = Find(path);
+            InputField input = go == null ? null : go.GetComponent<InputField>();
+            if (input == null)
+                return false;
+            input.text = text;
+            input.onEndEdit.Invoke(text);
+            EngineHost.RunFor(SettleSeconds);
+            return true;
+        }
+
+        // Carries out one command line; returns false on quit.
+        public bool Run(string line, TextWriter output)
+        {
+            line = line.Trim();
+            if (line.Length == 0 || line.StartsWith("#"))
+                return true;
+            int space = line.IndexOf(' ');
+            string command = space < 0 ? line : line.Substring(0, space);
+            string rest = space < 0 ? "" : line.Substring(space + 1).Trim();
+            switch (command)
+            {
+                case "show":
+                    output.Write(Show());
+                    break;
+                case "click":
+                    if (!Click(rest))
+                        output.WriteLine("nothing to click at " + rest);
+                    break;
+                case "type":
+                    int split = rest.IndexOf(' ');
+                    if (split < 0 || !Type(rest.Substring(0, split), rest.Substring(split + 1)))
+                        output.WriteLine("no input field at " + (split < 0 ? rest : rest.Substring(0, split)));
+                    break;
+                case "wait":
+                    float seconds;
+                    if (float.TryParse(rest, NumberStyles.Float, CultureInfo.InvariantCulture, out seconds))
+                        Wait(seconds);
+                    else
+                        output.WriteLine("wait SECONDS");
+                    break;
+                case "quit":
+                    return false;
+                default:
+                    output.WriteLine("commands: show, click PATH, type PATH TEXT, wait SECONDS, quit");
+                    break;
+            }
+            return true;
+        }
+    }
+}

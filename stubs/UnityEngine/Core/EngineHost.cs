@@ -1,0 +1,84 @@
+// Part of the stand-in of the Unity engine: the host's handle on it (the Player and the tests drive frames and touches through it).
+using System;
+using System.Collections.Generic;
+using System.IO;
+using System.Linq;
+using UnityEngine.EventSystems;
+
+namespace UnityEngine
+{
+    public static class EngineHost
+    {
+        public static float FrameTime { get; set; } = 1f / 30f;
+
+        public static string ResourcesPath { get; set; } = Path.Combine(AppContext.BaseDirectory, "Resources");
+
+        // What Debug.LogError/LogException printed since Reset.
+        public static List<string> Errors { get; } = new List<string>();
+
+        // Called with the scene's name when a scene load has cleared the old scene, so the host can lay the new one.
+        public static Action<string> LayScene { get; set; }
+
+        // Application.Quit was called.
+        public static bool QuitRequested { get { return Application.isQuitting; } }
+
+        public static void Reset(string dataPath)
+        {
+            Engine.Reset();
+            Resources.Reset();
+            SceneManagement.SceneManager.Reset();
+            Time.Reset();
+            Random.Reset();
+            Application.Reset(dataPath);
+            PlayerPrefs.Reset();
+            Errors.Clear();
+        }
+
+        public static void Frame() { Engine.Frame(); }
+
+        public static void RunFor(float seconds)
+        {
+            float end = Time.unscaledTime + seconds;
+            do
+            {
+                Frame();
+            }
+            while (Time.unscaledTime < end - 0.0001f);
+        }
+
+        public static GameObject[] GetRootObjects() { return Engine.Roots().ToArray(); }
+
+        public static bool Click(GameObject go)
+        {
+            if (go == null || !go.activeInHierarchy)
+                return false;
+            PointerEventData data = new PointerEventData(EventSystem.current)
+            {
+                pointerPress = go,
+                rawPointerPress = go,
+                pointerEnter = go,
+                eligibleForClick = true,
+                clickCount = 1,
+                clickTime = Time.unscaledTime,
+            };
+            bool taken = false;
+            taken |= Send<IPointerDownHandler>(go, h => h.OnPointerDown(data));
+            taken |= Send<IPointerUpHandler>(go, h => h.OnPointerUp(data));
+            taken |= Send<IPointerClickHandler>(go, h => h.OnPointerClick(data));
+            return taken;
+        }
+
+        static bool Send<T>(GameObject go, Action<T> action) where T : class
+        {
+            bool any = false;
+            foreach (Component c in go.m_Components.ToArray())
+            {
+                if (!(c is T handler) || c.m_Destroyed || !go.activeInHierarchy || (c is Behaviour b && !b.isActiveAndEnabled))
+                    continue;
+                any = true;
+                Engine.Call(c, () => action(handler));
+            }
+            return any;
+        }
+    }
+}

@@ -1,0 +1,310 @@
+// Part of the stand-in of the Unity engine: Resources (prefabs built from the class a path names and its view file, text files, blank art).
+using System;
+using System.Collections;
+using System.Collections.Generic;
+using System.IO;
+using System.Linq;
+using System.Reflection;
+
+namespace UnityEngine
+{
+    public static class Resources
+    {
+        static readonly Dictionary<string, Object> s_Cache = new Dictionary<string, Object>();
+        static Dictionary<string, Type> s_Classes;
+        static readonly string[] s_TextExtensions = { ".txt", ".json", ".bytes", ".csv", ".xml", ".html", ".htm", ".yaml", ".md" };
+        const int MaxDepth = 4;
+
+        internal static void Reset()
+        {
+            foreach (Object o in s_Cache.Values)
+            {
+                if (o is GameObject go)
+                    go.m_Destroyed = true;
+            }
+            s_Cache.Clear();
+            s_Classes = null;
+        }
+
+        public static Object Load(string path) { return Load(path, typeof(Object)); }
+
+        public static T Load<T>(string path) where T : Object { return Load(path, typeof(T)) as T; }
+
+        public static Object Load(string path, Type systemTypeInstance)
+        {
+            if (path == null)
+                return null;
+            path = path.Replace('\\', '/').Trim('/');
+            string key = path + "|" + systemTypeInstance.FullName;
+            if (s_Cache.TryGetValue(key, out Object cached) && !ReferenceEquals(cached, null) && !cached.m_Destroyed)
+                return cached;
+            Object result = LoadUncached(path, systemTypeInstance);
+            if (!ReferenceEquals(result, null))
+                s_Cache[key] = result;
+            return result;
+        }
+
+        public static ResourceRequest LoadAsync(string path) { return LoadAsync(path, typeof(Object)); }
+
+        public static ResourceRequest LoadAsync<T>(string path) where T : Object { return LoadAsync(path, typeof(T)); }
+
+        public static ResourceRequest LoadAsync(string path, Type type)
+        {
+            ResourceRequest request = new ResourceRequest();
+            Engine.AddOperation(request, () => request.m_Asset = Load(path, type));
+            return request;
+        }
+
+        public static T[] LoadAll<T>(string path) where T : Object
+        {
+            T one = Load<T>(path);
+            return one != null ? new[] { one } : new T[0];
+        }
+
+        public static AsyncOperation UnloadUnusedAssets()
+        {
+            AsyncOperation op = new AsyncOperation();
+            Engine.AddOperation(op, null);
+            return op;
+        }
+
+        static string LastPart(string path)
+        {
+            int slash = path.LastIndexOf('/');
+            return slash < 0 ? path : path.Substring(slash + 1);
+        }
+
+        static Object LoadUncached(string path, Type type)
+        {
+            string name = LastPart(path);
+            bool untyped = type == typeof(Object);
+            if (untyped || type == typeof(GameObject) || typeof(Component).IsAssignableFrom(type))
+            {
+                Type cls = FindClass(name);
+                if (cls == null && typeof(MonoBehaviour).IsAssignableFrom(type) && !type.IsAbstract)
+                    cls = type;
+                if (cls != null || !untyped)
+                {
+                    // one prefab per path, whatever type it is loaded as
+                    string key = path + "|" + typeof(GameObject).FullName;
+                    if (!s_Cache.TryGetValue(key, out Object built) || built.m_Destroyed)
+                        s_Cache[key] = built = BuildPrefab(path, cls);
+                    GameObject prefab = (GameObject)built;
+                    if (untyped || type == typeof(GameObject))
+                        return prefab;
+                    return prefab.GetComponent(type);
+                }
+            }
+            if (untyped || type == typeof(TextAsset))
+            {
+                string file = FindFile(path);
+                if (file != null)
+                    return new TextAsset(File.ReadAllBytes(file)) { name = name };
+                if (!untyped)
+                    return null;
+                return BuildPrefab(path, null);
+            }
+            return Placeholder(type, name);
+        }
+
+        // Blank art (or any other asset type that can be made empty), named after the path or field.
+        static Object Placeholder(Type type, string name)
+        {
+            Object asset;
+            if (type == typeof(Sprite))
+                asset = Sprite.Blank(name);
+            else if (type == typeof(Texture2D) || type == typeof(Texture))
+                asset = new Texture2D(4, 4);
+            else if (type == typeof(AudioClip))
+                asset = AudioClip.Create(name, 44100, 1, 44100, false);
+            else if (!type.IsAbstract && type.GetConstructor(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic, null, Type.EmptyTypes, null) != null)
+                asset = (Object)Activator.CreateInstance(type, true);
+            else
+                return null;
+            asset.name = name;
+            return asset;
+        }
+
+        static string FindFile(string path)
+        {
+            string root = EngineHost.ResourcesPath;
+            if (string.IsNullOrEmpty(root))
+                return null;
+            string basePath = Path.Combine(root, path.Replace('/', Path.DirectorySeparatorChar));
+            foreach (string ext in s_TextExtensions)
+            {
+                if (File.Exists(basePath + ext))
+                    return basePath + ext;
+            }
+            return File.Exists(basePath) ? basePath : null;
+        }
+
+        // A MonoBehaviour class of that name in any loaded assembly (the game's own first).
+        internal static Type FindClass(string name)
+        {
+            Type t = FindComponentClass(name);
+            return t != null && typeof(MonoBehaviour).IsAssignableFrom(t) ? t : null;
+        }
+
+        // A component class of that name or full name in any loaded assembly (the game's own first).
+        static Type FindComponentClass(string name)
+        {
+            if (s_Classes == null)
+            {
+                s_Classes = new Dictionary<string, Type>();
+                foreach (Assembly a in AppDomain.CurrentDomain.GetAssemblies())
+                {
+                    bool engine = a == typeof(Object).Assembly;
+                    foreach (Type t in ComponentClasses(a))
+                    {
+                        foreach (string key in new[] { t.Name, t.FullName ?? t.Name })
+                        {
+                            if (!s_Classes.ContainsKey(key) || (!engine && s_Classes[key].Assembly == typeof(Object).Assembly))
+                                s_Classes[key] = t;
+                        }
+                    }
+                }
+            }
+            if (s_Classes.TryGetValue(name, out Type found))
+                return found;
+            // an assembly loaded since the first look
+            foreach (Assembly a in AppDomain.CurrentDomain.GetAssemblies())
+            {
+                Type t = ComponentClasses(a).FirstOrDefault(x => x.Name == name || x.FullName == name);
+                if (t != null)
+                {
+                    s_Classes[name] = t;
+                    return t;
+                }
+            }
+            return null;
+        }
+
+        static IEnumerable<Type> ComponentClasses(Assembly a)
+        {
+            Type[] types;
+            try
+            {
+                types = a.GetTypes();
+            }
+            catch (ReflectionTypeLoadException e)
+            {
+                types = e.Types.Where(t => t != null).ToArray();
+            }
+            return types.Where(t => typeof(Component).IsAssignableFrom(t) && !t.IsAbstract && !t.IsGenericTypeDefinition);
+        }
+
+        // The prefab: an inactive asset object named like the path's last part, holding the class, its
+        // serialized engine-object fields filled with child objects named after the fields, then its view.
+        internal static GameObject BuildPrefab(string path, Type cls)
+        {
+            GameObject root = new GameObject(LastPart(path), true, true, false);
+            if (cls != null)
+                Fill(root.AddComponent(cls), 0);
+            ApplyView(root, path);
+            return root;
+        }
+
+        // The view beside the path (<path>.prefab.txt): one line per child, "child/path: Component1, Component2",
+        // making the children along the path (an empty path is the root) and adding the components not there;
+        // " !inactive" at the end leaves that object inactive; '#' comments and blank lines are skipped.
+        static void ApplyView(GameObject root, string path)
+        {
+            string file = string.IsNullOrEmpty(EngineHost.ResourcesPath) ? null : Path.Combine(EngineHost.ResourcesPath, path + ".prefab.txt");
+            if (file == null || !File.Exists(file))
+                return;
+            StringSplitOptions options = StringSplitOptions.RemoveEmptyEntries | StringSplitOptions.TrimEntries;
+            foreach (string raw in File.ReadAllLines(file))
+            {
+                string line = raw.Trim();
+                if (line.Length == 0 || line.StartsWith("#"))
+                    continue;
+                bool inactive = line.EndsWith(" !inactive");
+                if (inactive)
+                    line = line.Substring(0, line.Length - " !inactive".Length);
+                int colon = line.IndexOf(':');
+                Transform t = root.transform;
+                foreach (string part in (colon < 0 ? line : line.Substring(0, colon)).Split('/', options))
+                    t = t.Find(part) ?? NewChild(t, part);
+                foreach (string className in colon < 0 ? new string[0] : line.Substring(colon + 1).Split(',', options))
+                {
+                    Type type = FindComponentClass(className);
+                    if (type == null)
+                        Debug.LogError(file + ": no component class " + className);
+                    else if (t.gameObject.GetComponent(type) == null)
+                        Fill(t.gameObject.AddComponent(type), 1);
+                }
+                if (inactive)
+                    t.gameObject.m_ActiveSelf = false;
+            }
+        }
+
+        static void Fill(Component component, int depth)
+        {
+            foreach (FieldInfo f in Cloner.SerializedFields(component.GetType()))
+            {
+                Type ft = f.FieldType;
+                object value = f.GetValue(component);
+                if (ft == typeof(GameObject))
+                {
+                    if (value == null)
+                        f.SetValue(component, NewChild(component, f.Name).gameObject);
+                }
+                else if (typeof(Component).IsAssignableFrom(ft))
+                {
+                    if (value != null || ft.IsAbstract || depth >= MaxDepth)
+                        continue;
+                    Transform child = NewChild(component, f.Name);
+                    if (typeof(Transform).IsAssignableFrom(ft))
+                    {
+                        f.SetValue(component, child);
+                        continue;
+                    }
+                    Component c = child.gameObject.AddComponent(ft);
+                    f.SetValue(component, c);
+                    Fill(c, depth + 1);
+                }
+                else if (value == null && (ft == typeof(Sprite) || ft == typeof(Texture) || ft == typeof(Texture2D) || ft == typeof(AudioClip)))
+                {
+                    f.SetValue(component, Placeholder(ft, f.Name));
+                }
+                else if (value == null)
+                {
+                    f.SetValue(component, EmptyValue(ft, 0));
+                }
+            }
+        }
+
+        // What Unity's deserialisation leaves in an unset serialized field: "", an empty array/list, a new [Serializable] object.
+        static object EmptyValue(Type ft, int depth)
+        {
+            if (ft == typeof(string))
+                return "";
+            if (ft.IsArray)
+                return Array.CreateInstance(ft.GetElementType(), 0);
+            if (ft.IsGenericType && ft.GetGenericTypeDefinition() == typeof(List<>))
+                return Activator.CreateInstance(ft);
+            if (depth < MaxDepth && Cloner.IsSerializableClass(ft))
+            {
+                object o = Activator.CreateInstance(ft, true);
+                foreach (FieldInfo f in Cloner.SerializedFields(ft))
+                {
+                    if (f.GetValue(o) == null && !typeof(Object).IsAssignableFrom(f.FieldType))
+                        f.SetValue(o, EmptyValue(f.FieldType, depth + 1));
+                }
+                return o;
+            }
+            return null;
+        }
+
+        static Transform NewChild(Component owner, string name)
+        {
+            GameObject child = new GameObject(name, true, true, false);
+            Transform t = child.transform;
+            t.m_Parent = owner.transform;
+            owner.transform.m_Children.Add(t);
+            child.m_IsAsset = false;
+            return t;
+        }
+    }
+}

@@ -1,0 +1,17 @@
+// Part of the stand-in of the Unity engine: UnityEngine.EventSystems.UIBehaviour, the base of the UI components.
+namespace UnityEngine.EventSystems
+{
+    [RequireComponent(typeof(RectTransform))]
+    public abstract class UIBehaviour : MonoBehaviour
+    {
+        protected virtual void Awake() { }
+        protected virtual void OnEnable() { }
+        protected virtual void Start() { }
+        protected virtual void OnDisable() { }
+        protected virtual void OnDestroy() { }
+
+        public virtual bool IsActive() { return isActiveAndEnabled; }
+
+        public bool IsDestroyed() { return this == null; }
+    }
+}
