@@ -1,7 +1,9 @@
 // Boots the game as the Player does, against the game server stand-in started in-process on a free loopback port.
 using System;
 using System.IO;
+using System.Linq;
 using Player;
+using UnityEngine;
 using Xunit;
 
 [assembly: CollectionBehavior(DisableTestParallelization = true)]
@@ -22,15 +24,38 @@ namespace Game.Tests
             }
         }
 
-        // A new player's machine: empty data folder, the game pointed at serverUrl (the stand-in by default).
-        public static PlayerHost Start(string serverUrl = null)
+        // A player's machine: the game pointed at serverUrl (the stand-in by default), its files in dataPath
+        // (a new empty folder by default).
+        public static PlayerHost Start(string serverUrl = null, string dataPath = null)
         {
             Environment.SetEnvironmentVariable("GAME_SERVER_URL", serverUrl ?? ServerUrl);
+            PlayerHost host = new PlayerHost();
+            host.Boot(dataPath ?? NewDataPath());
+            return host;
+        }
+
+        public static string NewDataPath()
+        {
             string dataPath = Path.Combine(Path.GetTempPath(), "game-tests", Guid.NewGuid().ToString("N"));
             Directory.CreateDirectory(dataPath);
-            PlayerHost host = new PlayerHost();
-            host.Boot(dataPath);
-            return host;
+            return dataPath;
+        }
+
+        public static T Find<T>() where T : Component
+        {
+            return UnityEngine.Object.FindObjectsOfType<T>().FirstOrDefault(c => c.gameObject.activeInHierarchy);
+        }
+
+        // Starts the game from the title as a player does and waits for the lobby; returns its top bar.
+        public static GameLobby_Top EnterLobby(PlayerHost host)
+        {
+            Title_Main title = Find<Title_Main>();
+            Assert.NotNull(title);
+            Assert.True(EngineHost.Click(title.start_btn));
+            host.Wait(5f);
+            GameLobby_Top top = Find<GameLobby_Top>();
+            Assert.True(top != null, "no lobby; errors: " + string.Join("\n", EngineHost.Errors) + "\n" + host.Show());
+            return top;
         }
     }
 }

@@ -29,11 +29,6 @@ namespace Game.Tests
             get { return Environment.GetEnvironmentVariable(PlatformIdVariable); }
         }
 
-        static T Find<T>() where T : Component
-        {
-            return UnityEngine.Object.FindObjectsOfType<T>().FirstOrDefault(c => c.gameObject.activeInHierarchy);
-        }
-
         static GameObject PathOf(PlayerHost host, string objectName)
         {
             string line = host.Show().Split('\n').FirstOrDefault(l => l.Split("  ")[0].EndsWith("/" + objectName));
@@ -48,18 +43,6 @@ namespace Game.Tests
             host.Wait(PlayerHost.SettleSeconds);
         }
 
-        // Starts the game from the title and waits for the lobby; returns its top bar.
-        static GameLobby_Top StartAndReachLobby(PlayerHost host)
-        {
-            Title_Main title = Find<Title_Main>();
-            Assert.NotNull(title);
-            ClickObject(host, title.start_btn);
-            host.Wait(5f);
-            GameLobby_Top top = Find<GameLobby_Top>();
-            Assert.True(top != null, "no lobby; errors: " + string.Join("\n", EngineHost.Errors) + "\n" + host.Show());
-            return top;
-        }
-
         static void AssertLobbyShows(PlayerHost host, GameLobby_Top top, GameServer.Player player)
         {
             JObject user = player.UserData;
@@ -71,8 +54,8 @@ namespace Game.Tests
             Assert.Equal(quartz.ToString("N0"), top.diamond_Text.text);
             Assert.Contains(((int)user["ap"]).ToString("N0") + "</color> / " + ((int)user["ap_max"]).ToString("N0"), top.stamina_Text.text);
             Assert.Contains("\"" + nickname + "\"", host.Show());
-            Assert.NotNull(Find<GameLobby_Main>());
-            Assert.NotNull(Find<GameLobby_Bottom>());
+            Assert.NotNull(GameBoot.Find<GameLobby_Main>());
+            Assert.NotNull(GameBoot.Find<GameLobby_Bottom>());
         }
 
         [Fact]
@@ -82,7 +65,7 @@ namespace Game.Tests
             Assert.Contains("\"Aurora\"", host.Show());
             Assert.Null(GameServer.Players.Find("S1", PlatformId));
 
-            GameLobby_Top top = StartAndReachLobby(host);
+            GameLobby_Top top = GameBoot.EnterLobby(host);
 
             GameServer.Player player = GameServer.Players.Find("S1", PlatformId);
             Assert.NotNull(player);
@@ -103,7 +86,7 @@ namespace Game.Tests
             int players = GameServer.Players.All.Count();
 
             PlayerHost host = GameBoot.Start(url);
-            GameLobby_Top top = StartAndReachLobby(host);
+            GameLobby_Top top = GameBoot.EnterLobby(host);
 
             Assert.Equal(players, GameServer.Players.All.Count());
             AssertLobbyShows(host, top, player);
@@ -114,17 +97,17 @@ namespace Game.Tests
         public void TheChosenServerIsTheOneLoggedInto()
         {
             PlayerHost host = GameBoot.Start();
-            Title_Main title = Find<Title_Main>();
+            Title_Main title = GameBoot.Find<Title_Main>();
             ClickObject(host, title.server_btn);
 
-            Popup_ChoiceServer choice = Find<Popup_ChoiceServer>();
+            Popup_ChoiceServer choice = GameBoot.Find<Popup_ChoiceServer>();
             Assert.True(choice != null, "no server list:\n" + host.Show());
             Assert.Contains("\"Borealis\"", host.Show());
             ClickObject(host, PathOf(host, "S2"));
 
             Assert.Equal("S2", title.serverNum_Text.text);
             Assert.Equal("Borealis", title.serverName_Text.text);
-            GameLobby_Top top = StartAndReachLobby(host);
+            GameLobby_Top top = GameBoot.EnterLobby(host);
             Assert.Null(GameServer.Players.Find("S1", PlatformId));
             AssertLobbyShows(host, top, GameServer.Players.Find("S2", PlatformId));
         }
@@ -140,11 +123,11 @@ namespace Game.Tests
             PlayerHost host = GameBoot.Start("http://127.0.0.1:" + port + "/");
             host.Wait(2f);
 
-            Popup_CommonMessage message = Find<Popup_CommonMessage>();
+            Popup_CommonMessage message = GameBoot.Find<Popup_CommonMessage>();
             Assert.True(message != null, "no error message:\n" + host.Show());
             Assert.Contains("(" + GameAPI.ERROR_CODE_NETWORK_NOT_REACHABLE + ")", message.message_Text.text);
             Assert.True(message.left_Button.activeSelf && message.right_Button.activeSelf);
-            Assert.Null(Find<GameLobby_Top>());
+            Assert.Null(GameBoot.Find<GameLobby_Top>());
         }
     }
 }

@@ -6,7 +6,6 @@ using System.IO;
 using ENUM;
 using MasterClass;
 using Newtonsoft.Json.Linq;
-using Player;
 using UnityEngine;
 using Xunit;
 
@@ -35,7 +34,7 @@ namespace Game.Tests
         [Fact]
         public void AfterLoginTheTablesLoadAsTheScreensReadThem()
         {
-            string dataPath = NewDataPath();
+            string dataPath = GameBoot.NewDataPath();
             LoginToLobby(dataPath);
 
             foreach (MasterData table in Enum.GetValues(typeof(MasterData)))
@@ -61,7 +60,7 @@ namespace Game.Tests
         [Fact]
         public void AChangedMasterVersionMakesTheClientFetchTheTablesAgain()
         {
-            string dataPath = NewDataPath();
+            string dataPath = GameBoot.NewDataPath();
             LoginToLobby(dataPath);
             Assert.NotEqual(4321, MasterDataManager.Instance.GetMaster_Data<Dictionary<string, User_Level_Data>>(MasterData.user_level_data)["2"].exp);
 
@@ -78,37 +77,10 @@ namespace Game.Tests
             Assert.EndsWith("/ " + 4321.ToString("N0"), UnityEngine.Object.FindObjectOfType<GameLobby_Top>().exp_Text.text);
         }
 
-        // Boots the game on dataPath (kept between boots, as a phone keeps its files), logs in from the title
-        // and runs until the lobby is shown.
+        // Boots the game on dataPath (kept between boots, as a phone keeps its files) and logs in to the lobby.
         static void LoginToLobby(string dataPath)
         {
-            Environment.SetEnvironmentVariable("GAME_SERVER_URL", GameBoot.ServerUrl);
-            PlayerHost host = new PlayerHost();
-            host.Boot(dataPath);
-            Title_Main title = RunUntil(host, () => UnityEngine.Object.FindObjectOfType<Title_Main>());
-            RunUntil(host, () => title.start_btn.activeInHierarchy ? title : null);
-            Assert.True(EngineHost.Click(title.start_btn));
-            RunUntil(host, () => UnityEngine.Object.FindObjectOfType<GameLobby_Top>());
-        }
-
-        static T RunUntil<T>(PlayerHost host, Func<T> found) where T : class
-        {
-            for (int i = 0; i < 30; i++)
-            {
-                T result = found();
-                if (result != null)
-                    return result;
-                host.Wait(1f);
-            }
-            Assert.Fail("not reached: " + typeof(T).Name + "\n" + string.Join("\n", EngineHost.Errors));
-            return null;
-        }
-
-        static string NewDataPath()
-        {
-            string dataPath = Path.Combine(Path.GetTempPath(), "game-tests", Guid.NewGuid().ToString("N"));
-            Directory.CreateDirectory(dataPath);
-            return dataPath;
+            GameBoot.EnterLobby(GameBoot.Start(null, dataPath));
         }
 
         string TableFile(string table)

@@ -20,29 +20,13 @@ namespace Game.Tests
             get { return MonoBehaviourSingleton<GamePanelManager>.Instance; }
         }
 
-        static T Find<T>() where T : Component
-        {
-            return Object.FindObjectsOfType<T>().FirstOrDefault(c => c.gameObject.activeInHierarchy);
-        }
-
-        // Starts the game from the title and waits for the lobby.
-        static void EnterLobby(PlayerHost host)
-        {
-            Title_Main title = Find<Title_Main>();
-            Assert.NotNull(title);
-            EngineHost.Click(title.start_btn);
-            host.Wait(5f);
-            Assert.True(Shown.CurrentPanel != null && Shown.CurrentPanel.type == ENUM.GamePanelType.GameLobby,
-                "no lobby; errors: " + string.Join("\n", EngineHost.Errors) + "\n" + host.Show());
-        }
-
         [Fact]
         public void ShowPanelSwitchesPanelsAndShowPreviousPanelGoesBack()
         {
             PlayerHost host = GameBoot.Start();
-            Title_Main title = Find<Title_Main>();
-            EnterLobby(host);
-            GameLobby_Main lobby = Find<GameLobby_Main>();
+            Title_Main title = GameBoot.Find<Title_Main>();
+            GameBoot.EnterLobby(host);
+            GameLobby_Main lobby = GameBoot.Find<GameLobby_Main>();
             Assert.NotNull(lobby);
             Assert.False(title.gameObject.activeSelf);
 
@@ -68,12 +52,12 @@ namespace Game.Tests
         public void BackFromTheLobbyAsksBeforeLeavingTheGame()
         {
             PlayerHost host = GameBoot.Start();
-            EnterLobby(host);
+            GameBoot.EnterLobby(host);
 
             Panels.ShowPreviousPanel();
             host.Wait(1f);
 
-            Popup_CommonMessage message = Find<Popup_CommonMessage>();
+            Popup_CommonMessage message = GameBoot.Find<Popup_CommonMessage>();
             Assert.NotNull(message);
             Assert.True(Panels.IsExitPop);
             Assert.Equal(ENUM.PopPanelType.CommonMessage, Shown.CurrentPopPanelType);
@@ -93,12 +77,12 @@ namespace Game.Tests
         public void ToastMessageShowsOverThePanelAndClosesAfterItsDuration()
         {
             PlayerHost host = GameBoot.Start();
-            Title_Main title = Find<Title_Main>();
+            Title_Main title = GameBoot.Find<Title_Main>();
 
             Panels.ShowToastMessage("Saved", 1f);
             host.Wait(0.5f);
 
-            Popup_ToastMessage toast = Find<Popup_ToastMessage>();
+            Popup_ToastMessage toast = GameBoot.Find<Popup_ToastMessage>();
             Assert.NotNull(toast);
             Assert.Equal("Saved", toast.message_Text.text);
             Assert.Equal(ENUM.PopPanelType.ToastMessage, Shown.CurrentPopPanelType);
@@ -120,7 +104,7 @@ namespace Game.Tests
             Panels.ShowCommonMessage("Title", "Message", new UnityAction[] { () => clicked++ });
             host.Wait(1f);
 
-            Popup_CommonMessage message = Find<Popup_CommonMessage>();
+            Popup_CommonMessage message = GameBoot.Find<Popup_CommonMessage>();
             Assert.NotNull(message);
             Assert.Equal("Title", message.title_Text.text);
             Assert.Equal("Message", message.message_Text.text);
@@ -144,7 +128,7 @@ namespace Game.Tests
             Panels.ShowCommonMessage(Localization.GetString("016000012"), Localization.GetString("015000054"), MessageType.ExitGame);
             host.Wait(1f);
 
-            Popup_CommonMessage message = Find<Popup_CommonMessage>();
+            Popup_CommonMessage message = GameBoot.Find<Popup_CommonMessage>();
             Assert.NotNull(message);
             Assert.True(message.left_Button.activeSelf && message.right_Button.activeSelf);
             Assert.False(message.middle_Button.activeSelf);
@@ -164,8 +148,8 @@ namespace Game.Tests
             Panels.ShowCommonMessage("Title", "Message", MessageType.Confirm);
             host.Wait(1f);
 
-            Popup_ToastMessage toast = Find<Popup_ToastMessage>();
-            Popup_CommonMessage message = Find<Popup_CommonMessage>();
+            Popup_ToastMessage toast = GameBoot.Find<Popup_ToastMessage>();
+            Popup_CommonMessage message = GameBoot.Find<Popup_CommonMessage>();
             Assert.NotNull(toast);
             Assert.NotNull(message);
             Assert.Equal(ENUM.PopPanelType.CommonMessage, Shown.CurrentPopPanelType);
@@ -187,7 +171,7 @@ namespace Game.Tests
             Assert.False(message.gameObject.activeSelf);
             Assert.False(toast.gameObject.activeSelf);
             Assert.Equal(ENUM.PopPanelType.None, Shown.CurrentPopPanelType);
-            Assert.True(Find<Title_Main>() != null);
+            Assert.True(GameBoot.Find<Title_Main>() != null);
         }
     }
 }
