@@ -31,7 +31,7 @@ public class EventBossMission_OneSlot : MonoBehaviour, IReset
         m_Action = action;
 
         string name = string.Empty;
-        Event_Lobby_Icon_List iconData = MonoBehaviourSingleton<GameAPI>.Instance.GetEvent_Lobby_Icon_List();
+        APIClass.Event_Lobby_Icon_List iconData = MonoBehaviourSingleton<GameAPI>.Instance.GetEvent_Lobby_Icon_List();
         switch(masterData.name)
         {
             case "019000284":

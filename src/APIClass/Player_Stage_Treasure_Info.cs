@@ -4,6 +4,6 @@ namespace APIClass
 		public Player_Stage_Treasure_Info(){
 			treasure_data = new string[0];
 		}
-		public string[] treasure_data  {get; set;}
+		public string[] treasure_data;
 	}
 }

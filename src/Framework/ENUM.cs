@@ -225,6 +225,7 @@ namespace ENUM
     /// </summary>
     public enum MasterData
     {
+        stage_type_data,
         area_box_data,
         area_data,
         attributes_data,
@@ -418,6 +419,8 @@ namespace ENUM
         CornucopiaDamage = CharacterType.pet_fragment,
         Character = CharacterType.weapon,
         Equitment = CharacterType.pet_fragment,
+        EVOLUTION = CharacterType.weapon,
+        FAVORITE_ITEM = CharacterType.pet_fragment,
     }
 
     public enum ITEM_TYPE
@@ -653,6 +656,17 @@ namespace ENUM
     {
         Enchant,
         Upgrade,
+    }
+
+    /// <summary>
+    /// 裝備升級方式 (Equip_Upgrade)
+    /// </summary>
+    public enum LevelUpType
+    {
+        Normal,
+        OneKey,
+        StarUp,
+        QualityUp,
     }
 
     public enum PlayerType

@@ -53,6 +53,21 @@ public partial class GameManager : MonoBehaviourSingleton<GameManager>
     // 神獸每升一級 / 每升一品階, 屬性值增加基礎值的比例
     private const float MYTH_MONSTER_LV_RATE = 0.1f;
     private const float MYTH_MONSTER_QUALITY_RATE = 0.1f;
+    // 神獸升級經驗 = 基礎值 * 等級; 升品階公會幣 = 基礎值 * (品階 + 1)
+    private const float MYTH_MONSTER_EXP_BASE = 100f;
+    private const int MYTH_MONSTER_GUILD_GOLD_BASE = 1000;
+
+    private const string GAMEPLAY_SCENE = "Gameplay";
+
+    // 無盡深淵(每日關卡)最後進入時間
+    private const string DAILY_STAGE_TIMEKEY = "DAILY_STAGE_TIMEKEY_";
+
+    // 特殊獎勵特效的子物件名稱
+    private const string SPECIAL_REWARD_EFFECT = "special_reward";
+
+    // 點擊特效
+    [SerializeField]
+    private GameObject m_MouseEffect;
 
     public class PlayerExpLvData
     {
@@ -209,9 +224,9 @@ public partial class GameManager : MonoBehaviourSingleton<GameManager>
     /// <summary>
     /// 距離結束時間(時間戳記)還剩多久
     /// </summary>
-    public CLASS.TimeLeftInfo CheckTimeLeft(long endTimestamp, bool showSeconds = false)
+    public CLASS.TimeLeftInfo CheckTimeLeft(double endTimestamp, bool showSeconds = false)
     {
-        long seconds = endTimestamp - Utility.GetUtcTimestamp();
+        long seconds = (long)endTimestamp - Utility.GetUtcTimestamp();
         CLASS.TimeLeftInfo info = new CLASS.TimeLeftInfo();
         info.timeOut = seconds <= 0;
 
@@ -503,6 +518,399 @@ public partial class GameManager : MonoBehaviourSingleton<GameManager>
     public float GetAttributeValue(float baseValue, int lv, int qualityLv)
     {
         return baseValue * (1f + Mathf.Max(0, lv - 1) * MYTH_MONSTER_LV_RATE) * (1f + Mathf.Max(0, qualityLv) * MYTH_MONSTER_QUALITY_RATE);
+    }
+
+    /// <summary>
+    /// 神獸升到下一級所需的經驗值
+    /// </summary>
+    public float GetLvUpExpCost(int lv)
+    {
+        return MYTH_MONSTER_EXP_BASE * lv;
+    }
+
+    /// <summary>
+    /// 神獸升品階所需的升階道具(creature_quality)數量
+    /// </summary>
+    public int GetUpgradeItemCost(int qualityLv)
+    {
+        return qualityLv + 1;
+    }
+
+    /// <summary>
+    /// 神獸升品階所需的公會幣
+    /// </summary>
+    public int GetGuildGoldCost(int qualityLv)
+    {
+        return MYTH_MONSTER_GUILD_GOLD_BASE * (qualityLv + 1);
+    }
+    #endregion
+
+    #region Move
+    /// <summary>
+    /// 任務/活動的前往按鈕: 依移動模式(movetype)與移動目標(movevalue)前往; movevalue為網址時開啟網頁, movetype -1 不移動
+    /// </summary>
+    public void MoveByTypeAndValue(int moveType, string moveValue)
+    {
+        if (Utility.StringCheck(moveValue) && moveValue.StartsWith("http"))
+        {
+            Application.OpenURL(moveValue);
+            return;
+        }
+
+        ENUM.GamePanelType panelType;
+        switch ((ENUM.BUTTON_GOTO_TYPE)moveType)
+        {
+            case ENUM.BUTTON_GOTO_TYPE.BUY_AP:
+                MonoBehaviourSingleton<PanelManager>.Instance.ShowPopPanel(ENUM.PopPanelType.BuyAp);
+                break;
+            case ENUM.BUTTON_GOTO_TYPE.BUY_GOLD:
+                MonoBehaviourSingleton<PanelManager>.Instance.ShowPopPanel(ENUM.PopPanelType.BuyGold);
+                break;
+            case ENUM.BUTTON_GOTO_TYPE.MEMBER:
+                // movevalue: 面板名稱或編號 (ENUM.GamePanelType)
+                if (Enum.TryParse(moveValue, true, out panelType) && Enum.IsDefined(typeof(ENUM.GamePanelType), panelType))
+                {
+                    MoveToPanel(panelType, null);
+                }
+                break;
+            case ENUM.BUTTON_GOTO_TYPE.EVENT_STAGE:
+                // movevalue: 活動關卡類型 (EventStage_Main.SetInfo)
+                MoveToPanel(ENUM.GamePanelType.EventStage, () =>
+                {
+                    MonoBehaviourSingleton<PanelManager>.Instance.SetPanelInfo(ENUM.GamePanelType.EventStage, ENUM.PanelType.Main, moveValue);
+                });
+                break;
+        }
+    }
+
+    /// <summary>
+    /// 前往面板: 房間內先回到Menu場景
+    /// </summary>
+    private void MoveToPanel(ENUM.GamePanelType type, UnityAction action)
+    {
+        if (SceneManager.GetActiveScene().name == "Room")
+        {
+            SetSceneAction(action, type);
+            LoadScenes(MENU_SCENE);
+            return;
+        }
+        MonoBehaviourSingleton<GamePanelManager>.Instance.CloseAllPopup();
+        if (action != null)
+        {
+            action();
+        }
+        MonoBehaviourSingleton<PanelManager>.Instance.ShowPanel(type);
+    }
+    #endregion
+
+    #region Event
+    /// <summary>
+    /// 活動獎勵中的特殊獎勵(reward_sp)物件: 顯示或關閉其特效 (子物件 special_reward)
+    /// </summary>
+    public void CheckEventSpecialRewardObjEffectActive(List<GameObject> specialRewardObjList, bool isActive)
+    {
+        foreach (GameObject rewardObj in specialRewardObjList)
+        {
+            Transform effect = rewardObj.transform.Find(SPECIAL_REWARD_EFFECT);
+            if (effect != null)
+            {
+                effect.gameObject.SetActive(isActive);
+            }
+        }
+    }
+
+    public void InactiveEventSpecialRewardObjEffect(List<GameObject> specialRewardObjList)
+    {
+        CheckEventSpecialRewardObjEffectActive(specialRewardObjList, false);
+    }
+
+    /// <summary>
+    /// 新首儲活動顯示中(view_status)時彈出新首儲視窗
+    /// </summary>
+    public void CheckShowNewFirstPurchsePopup()
+    {
+        MonoBehaviourSingleton<GameAPI>.Instance.Event_Firstv2_Transaction((isSuccess, errorCode, userData) =>
+        {
+            APIClass.Event_Firstv2_Transaction data = MonoBehaviourSingleton<GameAPI>.Instance.GetEvent_Firstv2_Transaction();
+            if (isSuccess && data != null && data.view_status && !MonoBehaviourSingleton<PanelManager>.Instance.HasPopPanel(ENUM.PopPanelType.NewFirstPurchase))
+            {
+                MonoBehaviourSingleton<PanelManager>.Instance.ShowPopPanel(ENUM.PopPanelType.NewFirstPurchase);
+            }
+        });
+    }
+    #endregion
+
+    #region IAP
+    /// <summary>
+    /// 向商店(平台SDK)查詢商品資訊 (iOS先初始化內購), 完成後執行action; 商品資訊由API.GetProductInfo取得
+    /// </summary>
+    public void InitIAPInfo(string[] productIds, UnityAction action)
+    {
+        if (Application.platform == RuntimePlatform.IPhonePlayer && !API.IsIAPInitialized)
+        {
+            MonoBehaviourSingleton<API>.Instance.iOSIAPInit(productIds, (isSuccess, userData) => QueryProductInfo(productIds, action));
+            return;
+        }
+        QueryProductInfo(productIds, action);
+    }
+
+    private void QueryProductInfo(string[] productIds, UnityAction action)
+    {
+        MonoBehaviourSingleton<API>.Instance.QueryProductInfo(productIds, MonoBehaviourSingleton<GameAPI>.Instance.PUBLICKEY, (isSuccess, userData) =>
+        {
+            if (action != null)
+            {
+                action();
+            }
+        }, null);
+    }
+
+    /// <summary>
+    /// 購買: 伺服器建立訂單(buy_type 0 單次購買 / 2 活動儲值 / 3 活動任務), 商店(平台SDK)付款, 付款成功後伺服器確認訂單, 再執行action
+    /// </summary>
+    public void Purchase(int buyType, string activityId, string eventId, string id, string productId, UnityAction action)
+    {
+        MonoBehaviourSingleton<GameAPI>.Instance.Player_Create_Gameorder(buyType, activityId, eventId, id, (isSuccess, errorCode, userData) =>
+        {
+            if (!isSuccess)
+            {
+                return;
+            }
+            APIClass.Player_Create_Gameorder.Buy_Quartz_Order order = MonoBehaviourSingleton<GameAPI>.Instance.GetPlayer_Create_Gameorder().buy_quartz_order;
+            string orderProductId = Utility.StringCheck(order.product_id) ? order.product_id : productId;
+            MonoBehaviourSingleton<API>.Instance.Purchase(orderProductId, order.gameorder, order.server_number, MonoBehaviourSingleton<GameAPI>.Instance.PlatformID, MonoBehaviourSingleton<GameAPI>.Instance.PUBLICKEY, (isPaid, purchaseData) =>
+            {
+                if (!isPaid)
+                {
+                    return;
+                }
+                MonoBehaviourSingleton<GameAPI>.Instance.Player_Buy_Quartz_Result(order.gameorder, (isResultSuccess, resultErrorCode, resultData) =>
+                {
+                    if (isResultSuccess)
+                    {
+                        MonoBehaviourSingleton<GameAPI>.Instance.Player_Me();
+                        if (action != null)
+                        {
+                            action();
+                        }
+                    }
+                });
+            });
+        });
+    }
+    #endregion
+
+    #region Stage
+    /// <summary>
+    /// 是否為每日關卡 (區域類型 週一~週日)
+    /// </summary>
+    public bool IsDailyStage(ENUM.AreaType areaType)
+    {
+        return areaType >= ENUM.AreaType.Daily_Monday && areaType <= ENUM.AreaType.Daily_Sunday;
+    }
+
+    public bool IsDailyStage(string stageId)
+    {
+        Dictionary<string, MasterClass.Stage_Data> stageData = MonoBehaviourSingleton<MasterDataManager>.Instance.GetMaster_Data<Dictionary<string, MasterClass.Stage_Data>>(ENUM.MasterData.stage_data);
+        return stageData.ContainsKey(stageId) && IsDailyStage((ENUM.AreaType)stageData[stageId].type);
+    }
+
+    /// <summary>
+    /// 記錄最後一次進入每日關卡(無盡深淵)的時間
+    /// </summary>
+    public void SetLastTimeInDailyStage()
+    {
+        PlayerPrefs.SetString(DAILY_STAGE_TIMEKEY + CONST.Player_Uid, Utility.GetUtcTimestamp().ToString());
+        PlayerPrefs.Save();
+    }
+
+    /// <summary>
+    /// 無盡深淵的紅點: 已開放且今天還沒進入過
+    /// </summary>
+    public bool EndlessAbyssHouseHasRedPoint()
+    {
+        if (!UIAchieveActiveLv(ENUM.UI_ACTIVE_TYPE.Endless_Abyss))
+        {
+            return false;
+        }
+        long lastTime;
+        if (!long.TryParse(PlayerPrefs.GetString(DAILY_STAGE_TIMEKEY + CONST.Player_Uid, string.Empty), out lastTime))
+        {
+            return true;
+        }
+        return DateTimeOffset.FromUnixTimeSeconds(lastTime).LocalDateTime.Date != DateTime.Now.Date;
+    }
+
+    /// <summary>
+    /// 關卡的進入條件 (前置關卡通關, 玩家等級): 可進入回傳空字串, 否則回傳提示訊息
+    /// </summary>
+    public string OpenStageConfirm(string stageId)
+    {
+        MasterClass.Stage_Data stageData = MonoBehaviourSingleton<MasterDataManager>.Instance.GetMaster_Data<Dictionary<string, MasterClass.Stage_Data>>(ENUM.MasterData.stage_data)[stageId];
+        string message = string.Empty;
+        if (stageData.conditions == null)
+        {
+            return message;
+        }
+        foreach (string clearStageId in stageData.conditions.stage_clear)
+        {
+            if (!IsStageFinished(clearStageId))
+            {
+                message += Localization.GetString("010000070", Localization.GetString(MonoBehaviourSingleton<DataManager>.Instance.GetStageName(clearStageId)), Localization.GetString(MonoBehaviourSingleton<DataManager>.Instance.GetStageSubTitle(clearStageId))) + "\n";
+            }
+        }
+        if (MonoBehaviourSingleton<GameAPI>.Instance.GetPlayer_Me().user_data.level < stageData.conditions.user_lv)
+        {
+            message += Localization.GetString("016000141", stageData.conditions.user_lv) + "\n";
+        }
+        return message.TrimEnd('\n');
+    }
+
+    /// <summary>
+    /// 點擊關卡: 符合進入條件時開啟進入關卡視窗, 否則提示
+    /// </summary>
+    public void TryOpenStageConfirm(string stageId)
+    {
+        string message = OpenStageConfirm(stageId);
+        if (Utility.StringCheck(message))
+        {
+            MonoBehaviourSingleton<PanelManager>.Instance.ShowToastMessage(message, 1f);
+            return;
+        }
+        MonoBehaviourSingleton<PanelManager>.Instance.SetPopPanelInfo(ENUM.PopPanelType.EnterStageConfirm, stageId);
+        MonoBehaviourSingleton<PanelManager>.Instance.ShowPopPanel(ENUM.PopPanelType.EnterStageConfirm);
+    }
+
+    private bool IsStageFinished(string stageId)
+    {
+        if (IsEventStage(stageId))
+        {
+            foreach (APIClass.Player_Event_Stage.Stage_Data eventStageData in MonoBehaviourSingleton<GameAPI>.Instance.GetPlayer_Event_Stage().stage_data.Values)
+            {
+                if (eventStageData.stage.ContainsKey(stageId))
+                {
+                    return eventStageData.stage[stageId].is_finished;
+                }
+            }
+            return false;
+        }
+        APIClass.Player_Stage playerStage = MonoBehaviourSingleton<GameAPI>.Instance.GetPlayer_Stage();
+        if (playerStage == null || playerStage.stage_data == null)
+        {
+            return false;
+        }
+        foreach (APIClass.Player_Stage.Stage_Data areaStageData in playerStage.stage_data.Values)
+        {
+            if (areaStageData.stage != null && areaStageData.stage.ContainsKey(stageId))
+            {
+                return areaStageData.stage[stageId].is_finished;
+            }
+        }
+        return false;
+    }
+
+    /// <summary>
+    /// 掃蕩關卡count次, 成功後更新掃蕩次數與玩家資料, 再執行action
+    /// </summary>
+    public void Player_Stage_sweep(string stageId, int count, UnityAction action)
+    {
+        MonoBehaviourSingleton<GameAPI>.Instance.Player_Stage_Sweep(stageId, count, (isSuccess, errorCode, userData) =>
+        {
+            if (!isSuccess)
+            {
+                return;
+            }
+            APIClass.Player_Stage playerStage = MonoBehaviourSingleton<GameAPI>.Instance.GetPlayer_Stage();
+            if (playerStage != null && playerStage.stage_data != null)
+            {
+                foreach (APIClass.Player_Stage.Stage_Data areaStageData in playerStage.stage_data.Values)
+                {
+                    if (areaStageData.stage != null && areaStageData.stage.ContainsKey(stageId))
+                    {
+                        areaStageData.stage[stageId].sweep_count += count;
+                    }
+                }
+            }
+            MonoBehaviourSingleton<GameAPI>.Instance.Player_Me((isMeSuccess, meErrorCode, meData) =>
+            {
+                if (action != null)
+                {
+                    action();
+                }
+            });
+        });
+    }
+
+    /// <summary>
+    /// 進入關卡成功後: 記錄關卡並進入戰鬥, 戰鬥結束回到關卡頁面
+    /// </summary>
+    public void SetLastEnterStageInfoAndGotoBattle(string stageId)
+    {
+        MonoBehaviourSingleton<DataManager>.Instance.SetStageID(stageId);
+        MonoBehaviourSingleton<DataManager>.Instance.SetLastEnteredStageInfo(stageId, ENUM.StageType.Main);
+        if (IsEventStage(stageId))
+        {
+            string eventStageType = MonoBehaviourSingleton<DataManager>.Instance.LastEventStageType;
+            SetSceneAction(() =>
+            {
+                MonoBehaviourSingleton<PanelManager>.Instance.SetPanelInfo(ENUM.GamePanelType.EventStage, ENUM.PanelType.Main, eventStageType);
+            }, ENUM.GamePanelType.EventStage);
+        }
+        else
+        {
+            SetSceneAction(null, IsDailyStage(stageId) ? ENUM.GamePanelType.DailyStage : ENUM.GamePanelType.Stage);
+        }
+        LoadScenes(GAMEPLAY_SCENE);
+    }
+    #endregion
+
+    #region Party
+    /// <summary>
+    /// 公會變動後(加入/退出)重新取得角色戰力 (隊伍戰力由角色戰力加總)
+    /// </summary>
+    public void SetUsingPartyReCheckPower()
+    {
+        MonoBehaviourSingleton<GameAPI>.Instance.Player_Unit(null, false);
+    }
+    #endregion
+
+    #region Skill
+    /// <summary>
+    /// 技能說明的數值 (skill_desc_type: 0 基礎值a+每級b, 1 基礎值f+每級g, 2 基礎值c+每級e, 3 冷卻回合)
+    /// </summary>
+    public string SwitchSkillContentValue(int type, int effectId, int lv, string id)
+    {
+        MasterClass.Effect_Data effectData = MonoBehaviourSingleton<MasterDataManager>.Instance.GetMaster_Data<Dictionary<string, MasterClass.Effect_Data>>(ENUM.MasterData.effect_data)[effectId.ToString()];
+        float result = 0f;
+        switch (type)
+        {
+            case 0:
+                result = effectData.parameter_a + (lv - 1) * effectData.parameter_b;
+                break;
+            case 1:
+                result = effectData.parameter_f + (lv - 1) * effectData.parameter_g;
+                break;
+            case 2:
+                result = effectData.parameter_c + (lv - 1) * effectData.parameter_e;
+                break;
+            case 3:
+                result = effectData.skill_cd;
+                break;
+        }
+        return result.ToString();
+    }
+    #endregion
+
+    #region Mouse Effect
+    /// <summary>
+    /// 關閉點擊特效 (截圖前)
+    /// </summary>
+    public void DisableMouseEffect()
+    {
+        if (m_MouseEffect != null)
+        {
+            m_MouseEffect.SetActive(false);
+        }
     }
     #endregion
 }

@@ -158,6 +158,14 @@ public partial class GameplayManager : MonoBehaviourSingleton<GameplayManager>
         get { return MonoBehaviourSingleton<MasterDataManager>.Instance.GetMaster_Data<Dictionary<string, MasterClass.Stage_Data>>(ENUM.MasterData.stage_data)[StageID]; }
     }
 
+    /// <summary>
+    /// 進入的關卡類型的設定 (stage_type_data)
+    /// </summary>
+    public MasterClass.Stage_Type_Data StageTypeData
+    {
+        get { return MonoBehaviourSingleton<MasterDataManager>.Instance.GetMaster_Data<Dictionary<string, MasterClass.Stage_Type_Data>>(ENUM.MasterData.stage_type_data)[StageData.type.ToString()]; }
+    }
+
     public float Energy
     {
         get { return m_Energy; }

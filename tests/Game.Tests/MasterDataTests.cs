@@ -71,16 +71,23 @@ namespace Game.Tests
             items["10001"]["name"] = "Grand AP Potion";
             File.WriteAllText(TableFile("item_data"), items.ToString());
 
-            LoginToLobby(dataPath);
+            Player.PlayerHost host = LoginToLobby(dataPath);
             Assert.Equal(4321, MasterDataManager.Instance.GetMaster_Data<Dictionary<string, User_Level_Data>>(MasterData.user_level_data)["2"].exp);
             Assert.Equal("Grand AP Potion", MasterDataManager.Instance.GetMaster_Data<Dictionary<string, Item_Data>>(MasterData.item_data)["10001"].name);
             Assert.EndsWith("/ " + 4321.ToString("N0"), UnityEngine.Object.FindObjectOfType<GameLobby_Top>().exp_Text.text);
+
+            // the bag opened from the lobby names the player's items from the new table
+            Assert.True(EngineHost.Click(GameBoot.Find<GameLobby_Bottom>().box_btn));
+            host.Wait(2f);
+            Assert.Contains("/10001/nameText  \"Grand AP Potion\"", host.Show());
         }
 
         // Boots the game on dataPath (kept between boots, as a phone keeps its files) and logs in to the lobby.
-        static void LoginToLobby(string dataPath)
+        static Player.PlayerHost LoginToLobby(string dataPath)
         {
-            GameBoot.EnterLobby(GameBoot.Start(null, dataPath));
+            Player.PlayerHost host = GameBoot.Start(null, dataPath);
+            GameBoot.EnterLobby(host);
+            return host;
         }
 
         string TableFile(string table)

@@ -8,5 +8,27 @@ namespace Room
 	public class BaseUnit : MonoBehaviour
 	{
 		public Tile origin;
+
+		/// <summary>
+		/// 是否為新放入房間、尚未存到伺服器的物件
+		/// </summary>
+		protected bool m_IsNew;
+
+		private bool m_IsCharacter;
+
+		public bool IsNew
+		{
+			get { return m_IsNew; }
+		}
+
+		public bool IsCharacter
+		{
+			get { return m_IsCharacter; }
+		}
+
+		protected void SetType(bool isCharacter)
+		{
+			m_IsCharacter = isCharacter;
+		}
 	}
 }

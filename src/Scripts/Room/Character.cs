@@ -48,6 +48,8 @@ namespace Room
 
 		private bool m_IsReady;
 
+		private bool m_IsResourceReady;
+
 		private bool m_IsShowInteractive = false;
 
 		private bool m_HasSetInteractiveTimer;

@@ -207,7 +207,8 @@ namespace UnityEngine
 
         // The view beside the path (<path>.prefab.txt): one line per child, "child/path: Component1, Component2",
         // making the children along the path (an empty path is the root) and adding the components not there;
-        // " !inactive" at the end leaves that object inactive; '#' comments and blank lines are skipped.
+        // " !inactive" at the end leaves that object inactive; '#' comments and blank lines are skipped; a segment
+        // "field[i]" is element i of that array/List<> field (NewElement).
         static void ApplyView(GameObject root, string path)
         {
             string file = string.IsNullOrEmpty(EngineHost.ResourcesPath) ? null : Path.Combine(EngineHost.ResourcesPath, path + ".prefab.txt");
@@ -225,7 +226,7 @@ namespace UnityEngine
                 int colon = line.IndexOf(':');
                 Transform t = root.transform;
                 foreach (string part in (colon < 0 ? line : line.Substring(0, colon)).Split('/', options))
-                    t = t.Find(part) ?? NewChild(t, part);
+                    t = t.Find(part) ?? NewElement(t, part) ?? NewChild(t, part);
                 foreach (string className in colon < 0 ? new string[0] : line.Substring(colon + 1).Split(',', options))
                 {
                     Type type = FindComponentClass(className);
@@ -237,6 +238,43 @@ namespace UnityEngine
                 if (inactive)
                     t.gameObject.m_ActiveSelf = false;
             }
+        }
+
+        // A segment "field[i]" names element i of an array/List<> field of a component on the object above it: a new
+        // child of that name holding the element's type is put in that element (the array/list grown to hold it).
+        static Transform NewElement(Transform parent, string part)
+        {
+            int bracket = part.IndexOf('[');
+            if (bracket <= 0 || !part.EndsWith("]") || !int.TryParse(part.Substring(bracket + 1, part.Length - bracket - 2), out int index))
+                return null;
+            string name = part.Substring(0, bracket);
+            foreach (Component owner in parent.gameObject.GetComponents(typeof(Component)))
+            {
+                FieldInfo f = Cloner.SerializedFields(owner.GetType()).FirstOrDefault(x => x.Name == name);
+                Type ft = f?.FieldType;
+                Type et = ft == null ? null : ft.IsArray ? ft.GetElementType() : ft.IsGenericType && ft.GetGenericTypeDefinition() == typeof(List<>) ? ft.GetGenericArguments()[0] : null;
+                if (et == null || !(et == typeof(GameObject) || typeof(Component).IsAssignableFrom(et)))
+                    continue;
+                Transform child = NewChild(owner, part);
+                object element = child;
+                if (et == typeof(GameObject))
+                    element = child.gameObject;
+                else if (!typeof(Transform).IsAssignableFrom(et))
+                    Fill((Component)(element = child.gameObject.AddComponent(et)), 1);
+                IList list = (IList)f.GetValue(owner) ?? (IList)EmptyValue(ft, 0);
+                if (ft.IsArray && list.Count <= index)
+                {
+                    Array grown = Array.CreateInstance(et, index + 1);
+                    ((Array)list).CopyTo(grown, 0);
+                    list = grown;
+                }
+                while (list.Count <= index)
+                    list.Add(null);
+                list[index] = element;
+                f.SetValue(owner, list);
+                return child;
+            }
+            return null;
         }
 
         static void Fill(Component component, int depth)

@@ -1791,7 +1791,7 @@ public class DataManager : MonoBehaviourSingleton<DataManager>
         return m_UnitSoulDataDic[unitID];
     }
 
-    public bool CheckSameSoul(int unitID, string itemId, int space)
+    public bool CheckSameSoul(int unitID, string itemId, int space = 0)
     {
         APIClass.Player_Get_Soul_List.Soul_Data[] soulDataArray = GetUnitSoulData(Utility.LoadInt(unitID));
         foreach (APIClass.Player_Get_Soul_List.Soul_Data sData in soulDataArray)

@@ -678,7 +678,7 @@ namespace ElneRo
         /// </summary>
         /// <param name="eventType">Event type.</param>
         /// <param name="args">Arguments.</param>
-        public static void EventLog(string eventType, string[] args = null)
+        public static void EventLog(string eventType, params string[] args)
         {
             args = (args != null) ? args : new string[] { string.Empty };
             switch (Application.platform)

@@ -166,7 +166,7 @@ public class PartyUnitInfo_Main : GamePanel
 		isHaveUnit = MonoBehaviourSingleton<DataManager>.Instance.CheckHaveUnit(unitID);
 		if (isHaveUnit)
 		{
-			MonoBehaviourSingleton<GameAPI>.Instance.Player_Query_Fate(int.Parse(unitID), OnPlayer_Query_Fate, bImmediate: true);
+			MonoBehaviourSingleton<GameAPI>.Instance.Player_Query_Fate(int.Parse(unitID), OnPlayer_Query_Fate, lockButton: true);
 		}
 		else
 		{
@@ -347,7 +347,7 @@ public class PartyUnitInfo_Main : GamePanel
 		}
 		else if (btn == cv_btn)
 		{
-			talk.SetTalkInfo(unitID, isBoss: false);
+			talk.SetTalkInfo(unitID, false);
 		}
 		else if (btn == intimate_btn)
 		{
@@ -364,7 +364,7 @@ public class PartyUnitInfo_Main : GamePanel
 		}
 		else if (btn == unit_image.gameObject)
 		{
-			talk.SetTalkInfo(unitID, isBoss: false);
+			talk.SetTalkInfo(unitID, false);
 		}
 	}
 

@@ -83,8 +83,8 @@ public class Popup_EnterStageConfirm : GamePanel
 
         GameManager.Instance.SetTextureNull(true, leftCharacterRawImage, leftCharacterNameRawImage);
 
-        PoolManager.Instance.DespawnList<GameObject>(ITEM_OBJ_TAG, m_ItemObjList);
-        PoolManager.Instance.DespawnList<GameObject>(ITEM_LAYOUT_OBJ_TAG, m_ItemLayoutObjList);
+        PoolManager.Instance.DespawnList(ITEM_OBJ_TAG, m_ItemObjList);
+        PoolManager.Instance.DespawnList(ITEM_LAYOUT_OBJ_TAG, m_ItemLayoutObjList);
     }
 
     public override void Out(UnityAction action = null)

@@ -17,7 +17,7 @@ public class CharacterTalk : MonoBehaviour
 
 	private bool isHaveUnit;
 
-	public void SetTalkInfo(string uid, bool isLoop)
+	public void SetTalkInfo(string uid, bool isLoop = false)
 	{
 		MasterClass.Game_Settings_Table_Data master_Data = MonoBehaviourSingleton<MasterDataManager>.Instance.GetMaster_Data<MasterClass.Game_Settings_Table_Data>(ENUM.MasterData.game_settings_table_data);
 		maxFavoriteLv = master_Data.role_level_max;

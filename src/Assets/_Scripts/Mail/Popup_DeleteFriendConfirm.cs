@@ -65,7 +65,7 @@ public class Popup_DeleteFriendConfirm : GamePanel
                 {
                     PanelManager.Instance.ClosePopPanel(ENUM.PopPanelType.DeleteFriendConfirm);
                 }
-            },displayNetworkWaitPanel: true);
+            },lockButton: true);
         }
     }
 

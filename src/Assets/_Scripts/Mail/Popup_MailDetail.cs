@@ -129,7 +129,7 @@ public class Popup_MailDetail : GamePanel
 
                 base.In();
             }
-        },displayNetworkWaitPanel: true);
+        },lockButton: true);
     }
 
     private void Reset()
@@ -260,7 +260,7 @@ public class Popup_MailDetail : GamePanel
                 {
                     targetSlotObj.GetComponent<Mail_OneSlot>().RefreshMailUI();
                 }
-            },displayNetworkWaitPanel: true);
+            },lockButton: true);
         }
         else
         {

@@ -225,7 +225,7 @@ public class Stage_Bottom : GamePanel
     private bool HeavenAreaLocked()
     {
         bool lock2ndStage;
-        APIClass.Player_Stage playerStage = GameAPI.GetPlayer_Stage();
+        APIClass.Player_Stage playerStage = GameAPI.Instance.GetPlayer_Stage();
         lock2ndStage = !playerStage.stage_data.ContainsKey((2).ToString());
         if (!lock2ndStage && !ObscuredPrefs.HasKey(CONST.Player_Perfs_Key_Show_Stage_Bottom_Hint + CONST.Player_Uid))
         {

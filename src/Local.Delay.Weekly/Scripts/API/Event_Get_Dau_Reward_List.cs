@@ -8,6 +8,19 @@ namespace APIClass
         {
             public  class Activity_Reward_List
             {
+                // receiving_status: 1可領取 2未達成 3已領取 4可補領(花費鑽石)
+                public  enum ReceivingStatus
+                {
+                    CAN_RECEIVE = 1,
+                    CAN_NOT_RECEIVE = 2,
+                    RECEIVED = 3,
+                    CAN_RECLAIM = 4,
+                }
+                // vip_lv: 0不需VIP
+                public  enum VipRequired
+                {
+                    DEFAULT = 0,
+                }
                 public  class Reward_List
                 {
                     public  int reward_type

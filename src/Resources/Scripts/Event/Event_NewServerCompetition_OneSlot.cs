@@ -155,17 +155,17 @@ public class Event_NewServerCompetition_OneSlot : MonoBehaviour, IReset
             Item_OneSlot itemOneSlot = tempItem.GetComponentInChildren<Item_OneSlot>(true);
             if (_reward.reward_type == (int)ENUM.ItemOneSlotType.equip)
             {
-                if (MonoBehaviourSingleton<DataManager>.Instance.GetItemType((int)_reward.reward_id) == (int)CONST.RARITY_TYPE.Gold || MonoBehaviourSingleton<DataManager>.Instance.GetItemType((int)_reward.reward_id) == (int)CONST.RARITY_TYPE.Emerald)
+                if (MonoBehaviourSingleton<DataManager>.Instance.GetItemType(_reward.reward_id) == (int)CONST.RARITY_TYPE.Gold || MonoBehaviourSingleton<DataManager>.Instance.GetItemType(_reward.reward_id) == (int)CONST.RARITY_TYPE.Emerald)
                 //If Equip Type & item rarity is Gold Or Is Emerald
                 {
-                    itemOneSlot.SetInfo((int)_reward.reward_id, _reward.quantity, _reward.reward_lv, (ENUM.ItemOneSlotType)_reward.reward_type).EnableLongPressShowItemDetail();
+                    itemOneSlot.SetInfo(_reward.reward_id, _reward.quantity, _reward.reward_lv, (ENUM.ItemOneSlotType)_reward.reward_type).EnableLongPressShowItemDetail();
                 }
                 else
-                    itemOneSlot.SetInfo((int)_reward.reward_id, _reward.quantity, (ENUM.ItemOneSlotType)_reward.reward_type).EnableLongPressShowItemDetail();
+                    itemOneSlot.SetInfo(_reward.reward_id, _reward.quantity, (ENUM.ItemOneSlotType)_reward.reward_type).EnableLongPressShowItemDetail();
             }
             else
             {
-                itemOneSlot.SetInfo((int)_reward.reward_id, _reward.quantity, (ENUM.ItemOneSlotType)_reward.reward_type);
+                itemOneSlot.SetInfo(_reward.reward_id, _reward.quantity, (ENUM.ItemOneSlotType)_reward.reward_type);
             }
             tempItem.SetActive(true);
             if (_reward.reward_sp)

@@ -18,7 +18,7 @@ public class SweepReward_OneSlot : MonoBehaviour, IReset
     List<GameObject> itemList = new List<GameObject>();
 
     #region ◆UI
-    public void SetRewardInfo(int index, int _difficult, bool _isBonus)
+    public void SetRewardInfo(int index, int _difficult, bool _isBonus = false)
     {
         PoolManager.Instance.DespawnList(ITEM_TAG, itemList);
 

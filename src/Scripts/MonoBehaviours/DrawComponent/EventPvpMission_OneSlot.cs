@@ -80,8 +80,8 @@ public class EventPvpMission_OneSlot : MonoBehaviour, IReset
 
             if (reward.type == (int)ItemIconType.ITEM)
             {
-                 if (DataManager.Instance.GetItemType(reward.item_id) == (int)ItemInfoBase.ItemType.EVOLUTION ||
-                     DataManager.Instance.GetItemType(reward.item_id) == (int)ItemInfoBase.ItemType.FAVORITE_ITEM)
+                 if (DataManager.Instance.GetItemType(reward.item_id) == (int)ENUM.ItemType.EVOLUTION ||
+                     DataManager.Instance.GetItemType(reward.item_id) == (int)ENUM.ItemType.FAVORITE_ITEM)
                  {
                      itemData
                          .SetInfo(reward.item_id, reward.count, reward.lv, (ItemOneSlotType)reward.type)

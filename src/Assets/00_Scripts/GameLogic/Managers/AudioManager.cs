@@ -197,7 +197,7 @@ public class AudioManager : MonoBehaviourSingleton<AudioManager>
     }
 
 
-    public void PlayBGMSmooth(string id, bool isLoop, bool lowerVolume = false)
+    public void PlayBGMSmooth(string id, bool isLoop = true, bool lowerVolume = false)
     {
         AudioSource source = GetBGMAudioSource();
         if (source.isPlaying)

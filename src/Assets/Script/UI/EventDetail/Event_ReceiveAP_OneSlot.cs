@@ -1,4 +1,5 @@
 using APIClass;
+using CLASS;
 using ENUM;
 using ElneRo;
 using UnityEngine;

@@ -99,7 +99,7 @@ public class MissionView : MonoBehaviour
         //建立好container，装载item
         int tmpIndex = 0;
 
-        Dictionary<string, APIClass.Mission_List.Mission_Data> mDataDic = GameAPI.Instance.GetMission_List().refresh_type[_type].mission_data;
+        Dictionary<string, APIClass.Mission_List.Refresh_Type.Mission_Data> mDataDic = GameAPI.Instance.GetMission_List().refresh_type[_type].mission_data;
         foreach (string id in mDataDic.Keys)
         {
             CLASS.MissionInfo tempInfo = new CLASS.MissionInfo(id, _type);
@@ -129,7 +129,7 @@ public class MissionView : MonoBehaviour
         string _type;
         foreach (string key in rDic.Keys)
         {
-            Dictionary<string, APIClass.Mission_List.Mission_Data> mDic = rDic[key].mission_data;
+            Dictionary<string, APIClass.Mission_List.Refresh_Type.Mission_Data> mDic = rDic[key].mission_data;
             _type = key;
             foreach (string m_key in mDic.Keys)
             {

@@ -55,7 +55,7 @@ public class Gacha_OneSlot : MonoBehaviour, IReset
     {
         m_Type = type;
         m_Talent = talent;
-        item_obj.GetComponent<Item_OneSlot>().SetInfo(id, quantity, lv:lv, type:ItemOneSlotType.Item).EnableLongPressShowItemDetail();
+        item_obj.GetComponent<Item_OneSlot>().SetInfo(id, quantity, lv, ItemOneSlotType.Item).EnableLongPressShowItemDetail();
     }
 
     public void Reset()

@@ -87,7 +87,7 @@ public class TurntableReward_OneSlot : MonoBehaviour, IReset
         getSequence.Kill();
         geted_obj.transform.localScale = new Vector3(2, 2, 0);
         Utility.SetAlpha(geted_obj.transform, 0.0f);
-        ParticleSystem particle = MonoBehaviourSingleton<PanelManager>.Instance.GetPopPanelScript<Popup_GetTurntableList>(ENUM.PopPanelType.TurntableReward).GetParticle();
+        ParticleSystem particle = MonoBehaviourSingleton<PanelManager>.Instance.GetPopPanelScript<Popup_TurntableReward>(ENUM.PopPanelType.TurntableReward).GetParticle();
         particle.transform.SetParent(geted_obj.transform);
         particle.transform.localPosition = Vector3.zero;
         getSequence = DOTween.Sequence();

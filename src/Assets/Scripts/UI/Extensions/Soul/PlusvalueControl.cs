@@ -20,7 +20,7 @@ public class PlusvalueControl : MonoBehaviour, IReset
         arrow_Image.sprite = null;
     }
 
-    public void SetPlusValue(int type,float before,float after,bool isNew,bool compare)
+    public void SetPlusValue(int type,float before,float after,bool isNew,bool compare = false)
     {
         typeIcon_Image.sprite = MonoBehaviourSingleton<SpriteManager>.Instance.LoadSprite(CONST.FIGHTING_ICON_DEFAULT_NAME + type.ToString());
         beforeValue_Text.color = originColor;

@@ -514,7 +514,7 @@ public class Popup_StarUp : GamePanel
         Utility.GetComponent<Text>(power_obj, "Title_Text").text = Localization.GetString("036000033");
         Utility.GetComponent<Text>(power_obj, "Value_Text").text = MonoBehaviourSingleton<CharacterStatManager>.Instance.GetPower(unitID).ToString();
         Utility.GetComponent<Image>(power_obj, "TypeIcon_Image").sprite = SpriteManager.Instance.LoadSprite(CONST.FIGHTING_ICON_DEFAULT_NAME + 0);
-        if (DataManager.Instance.GetCharCareerType(unitID) == CharacterMaster.CareerType.warrior)
+        if (DataManager.Instance.GetCharCareerType(unitID) == ENUM.CharCareerType.Warrior)
         {
             SetState(StatType.p_atk, attack_obj, charData);
         }

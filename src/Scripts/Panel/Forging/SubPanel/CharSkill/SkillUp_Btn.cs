@@ -236,7 +236,7 @@ public class SkillUp_Btn : MonoBehaviour
             GameAPI.Instance.GetPlayer_Me().user_data.skill_point--;
             SetInfo(skill_index);
 
-            GameAPI.Instance.GetPlayer_Me().user_data.skill_point_countdown += (float)main.master_VipData[GameAPI.Instance.GetPlayer_Me().user_data.vip_level.ToString()].sp_cd_time;
+            GameAPI.Instance.GetPlayer_Me().user_data.skill_point_countdown += (int)main.master_VipData[GameAPI.Instance.GetPlayer_Me().user_data.vip_level.ToString()].sp_cd_time;
 
             //開始倒數計時, 若計時器原本就存在則會先將原本的計時器刪除
             Utility.ScheduleTimer(CONST.SPTIMEKEY, GameAPI.Instance.GetPlayer_Me().user_data.skill_point_countdown);

@@ -720,7 +720,7 @@ public class Room_Main : GamePanel
             return;
         }
         DownAnimation(characterObj, false);
-        m_SelectedCharacter = MonoBehaviourSingleton<AIManager>.Instance.Spawn(id, Camera.main.ScreenToWorldPoint(Input.mousePosition));
+        m_SelectedCharacter = MonoBehaviourSingleton<Room.AIManager>.Instance.Spawn(id, Camera.main.ScreenToWorldPoint(Input.mousePosition));
         m_SelectedCharacter.Unplaced();
         OnBeginDrag(isHold =>
         {
@@ -781,7 +781,7 @@ public class Room_Main : GamePanel
             });
             CheckReceivalAllState();
             MonoBehaviourSingleton<RoomManager>.Instance.RefreshFurnitureResource();
-            MonoBehaviourSingleton<AIManager>.Instance.RefreshCharacterResource();
+            MonoBehaviourSingleton<Room.AIManager>.Instance.RefreshCharacterResource();
         });
     }
     /// <summary>
@@ -886,7 +886,7 @@ public class Room_Main : GamePanel
             }
             UnityAction leaveAction = delegate ()
             {
-                MonoBehaviourSingleton<AIManager>.Instance.SaveCharacterPosition();
+                MonoBehaviourSingleton<Room.AIManager>.Instance.SaveCharacterPosition();
                 MonoBehaviourSingleton<GameManager>.Instance.LoadScenes("Menu");
             };
             MonoBehaviourSingleton<PanelManager>.Instance.ShowCommonMessage(Localization.GetString("016000012"), Localization.GetString("805020337"), new UnityAction[] { leaveAction, null});
@@ -904,7 +904,7 @@ public class Room_Main : GamePanel
         else if (obj == editCharacterButton)
         {
             ResetScreen();
-            MonoBehaviourSingleton<AIManager>.Instance.CacheCharacter();
+            MonoBehaviourSingleton<Room.AIManager>.Instance.CacheCharacter();
             MonoBehaviourSingleton<RoomManager>.Instance.CacheFurnitureDict();
             MonoBehaviourSingleton<RoomManager>.Instance.SetIsEditChar(true);
             MonoBehaviourSingleton<RoomManager>.Instance.DisableAllResource();
@@ -917,7 +917,7 @@ public class Room_Main : GamePanel
         else if (obj == editFurnitureButton)
         {
             ResetScreen();
-            MonoBehaviourSingleton<AIManager>.Instance.CacheCharacter();
+            MonoBehaviourSingleton<Room.AIManager>.Instance.CacheCharacter();
             MonoBehaviourSingleton<RoomManager>.Instance.CacheFurnitureDict();
             MonoBehaviourSingleton<RoomManager>.Instance.SetIsEditFurniture(true);
             MonoBehaviourSingleton<RoomManager>.Instance.DisableAllResource();
@@ -931,7 +931,7 @@ public class Room_Main : GamePanel
         {
             ResetScreen();
             MonoBehaviourSingleton<RoomManager>.Instance.SetIsInShop(true);
-            MonoBehaviourSingleton<AIManager>.Instance.CacheCharacter();
+            MonoBehaviourSingleton<Room.AIManager>.Instance.CacheCharacter();
             MonoBehaviourSingleton<RoomManager>.Instance.CacheFurnitureDict();
             MonoBehaviourSingleton<RoomManager>.Instance.DisableAllResource();
             touchColliderObj.SetActive(false);
@@ -990,7 +990,7 @@ public class Room_Main : GamePanel
                         itemInfo_Array[i] = new ItemInfo(reward_Lists[i].reward_id, (ItemOneSlotType)reward_Lists[i].reward_type, reward_Lists[i].quantity, reward_Lists[i].reward_lv);
                     }
                     MonoBehaviourSingleton<GameAPI>.Instance.GetHouse_Get_Me_House().house_data = oldHouseInfo;
-                    MonoBehaviourSingleton<AIManager>.Instance.RefreshCharacterResource();
+                    MonoBehaviourSingleton<Room.AIManager>.Instance.RefreshCharacterResource();
                     MonoBehaviourSingleton<RoomManager>.Instance.RefreshFurnitureResource();
                     CheckReceivalAllState();
                     MonoBehaviourSingleton<RoomManager>.Instance.ShowReward(allResource.gain_exp, itemInfo_Array, delegate ()
@@ -1021,7 +1021,7 @@ public class Room_Main : GamePanel
             {
                 DownAnimation(m_CurrentFocusedObj);
                 MonoBehaviourSingleton<RoomManager>.Instance.RefreshFurnitureResource();
-                MonoBehaviourSingleton<AIManager>.Instance.RefreshCharacterResource();
+                MonoBehaviourSingleton<Room.AIManager>.Instance.RefreshCharacterResource();
                 CheckReceivalAllState();
             });
         }
@@ -1328,7 +1328,7 @@ public class Room_Main : GamePanel
             if (isSuccess)
             {
                 MiniGameManager.ID = characterID;
-                MonoBehaviourSingleton<AIManager>.Instance.SaveCharacterPosition();
+                MonoBehaviourSingleton<Room.AIManager>.Instance.SaveCharacterPosition();
                 MonoBehaviourSingleton<EventManager>.Instance.PlayRoomEvent(string.Format("minigame_{0}_0{1}", characterID, randomStoryIndex), delegate ()
                 {
                     MonoBehaviourSingleton<GameManager>.Instance.LoadScenes("Game_" + randomStoryIndex);
@@ -1599,7 +1599,7 @@ public class Room_Main : GamePanel
             {
                 MonoBehaviourSingleton<TileManager>.Instance.ResetState(m_SelectedFurniture.tileType);
                 MonoBehaviourSingleton<TileManager>.Instance.Reset();
-                if (m_SelectedFurniture.IsBed && !MonoBehaviourSingleton<AIManager>.Instance.CanMoveBed())
+                if (m_SelectedFurniture.IsBed && !MonoBehaviourSingleton<Room.AIManager>.Instance.CanMoveBed())
                 {
                     MonoBehaviourSingleton<PanelManager>.Instance.ShowToastMessage(Localization.GetString("805020345"), 1f);
                     Undo(m_SelectedFurniture);
@@ -1635,17 +1635,17 @@ public class Room_Main : GamePanel
             List<Tile> area;
             if (!MonoBehaviourSingleton<RoomManager>.Instance.OnInvalid(m_SelectedCharacter, out area))
             {
-                if (MonoBehaviourSingleton<AIManager>.Instance.IsMaxCharacterAndBed())
+                if (MonoBehaviourSingleton<Room.AIManager>.Instance.IsMaxCharacterAndBed())
                 {
                     MonoBehaviourSingleton<PanelManager>.Instance.ShowToastMessage(Localization.GetString("805020321"), 1f);
-                    MonoBehaviourSingleton<AIManager>.Instance.RemoveCharacterSave(m_SelectedCharacter.ID);
-                    MonoBehaviourSingleton<AIManager>.Instance.Despawn(m_SelectedCharacter.ID);
+                    MonoBehaviourSingleton<Room.AIManager>.Instance.RemoveCharacterSave(m_SelectedCharacter.ID);
+                    MonoBehaviourSingleton<Room.AIManager>.Instance.Despawn(m_SelectedCharacter.ID);
                 }
-                else if (MonoBehaviourSingleton<AIManager>.Instance.IsMaxCharacter())
+                else if (MonoBehaviourSingleton<Room.AIManager>.Instance.IsMaxCharacter())
                 {
                     MonoBehaviourSingleton<PanelManager>.Instance.ShowToastMessage(Localization.GetString("805020320"), 1f);
-                    MonoBehaviourSingleton<AIManager>.Instance.RemoveCharacterSave(m_SelectedCharacter.ID);
-                    MonoBehaviourSingleton<AIManager>.Instance.Despawn(m_SelectedCharacter.ID);
+                    MonoBehaviourSingleton<Room.AIManager>.Instance.RemoveCharacterSave(m_SelectedCharacter.ID);
+                    MonoBehaviourSingleton<Room.AIManager>.Instance.Despawn(m_SelectedCharacter.ID);
                 }
                 else
                 {
@@ -1660,8 +1660,8 @@ public class Room_Main : GamePanel
             {
                 UnityAction deleteAction = delegate ()
                 {
-                    MonoBehaviourSingleton<AIManager>.Instance.Despawn(m_SelectedCharacter.ID);
-                    MonoBehaviourSingleton<AIManager>.Instance.RemoveCharacterSave(m_SelectedCharacter.ID);
+                    MonoBehaviourSingleton<Room.AIManager>.Instance.Despawn(m_SelectedCharacter.ID);
+                    MonoBehaviourSingleton<Room.AIManager>.Instance.RemoveCharacterSave(m_SelectedCharacter.ID);
                     m_SelectedCharacter = null;
                     MonoBehaviourSingleton<TileManager>.Instance.ResetState(TileType.Floor);
                     MonoBehaviourSingleton<TileManager>.Instance.Reset();

@@ -196,8 +196,8 @@ public class Popup_CommonObtain : GamePanel
 	/// </summary>
 	private void SetMasterData()
 	{
-		item_data = MasterDataManager.Instance.GetMaster_Data<Dictionary<string, MasterClass.Item_Data>>(_masterData: ENUM.MasterData.item_data, masterDataList: masterDataList);
-		character_data = MasterDataManager.Instance.GetMaster_Data<Dictionary<string, MasterClass.Character_Data>>(_masterData: ENUM.MasterData.character_data, masterDataList: masterDataList);
+		item_data = MasterDataManager.Instance.GetMaster_Data<Dictionary<string, MasterClass.Item_Data>>(ENUM.MasterData.item_data, masterDataList);
+		character_data = MasterDataManager.Instance.GetMaster_Data<Dictionary<string, MasterClass.Character_Data>>(ENUM.MasterData.character_data, masterDataList);
 	}
 
 	private void Awake()
@@ -310,7 +310,7 @@ public class Popup_CommonObtain : GamePanel
 		// spawn, arrange and set active to 12 light
 		for (int i = 0; i < 12; i++)
 		{
-			GameObject lightObj = PoolManager.Instance.SpawnInList(prefabName: LIGHT_OBJ_NAME, prefab: light_Obj, targetList: m_LightObjList);
+			GameObject lightObj = PoolManager.Instance.SpawnInList(LIGHT_OBJ_NAME, light_Obj, m_LightObjList);
 			lightObj.transform.localPosition = Vector3.zero;
 			lightObj.transform.localScale = new Vector3(1f, 1f, 1f);
 			lightObj.transform.localRotation = Quaternion.Euler(euler: new Vector3(0, 0, i * 30));
@@ -333,7 +333,7 @@ public class Popup_CommonObtain : GamePanel
 		sequence.AppendInterval(interval: duration).AppendCallback(() =>
 		{
 
-			GameObject itemObj = PoolManager.Instance.SpawnInList(prefabName: ITEM_OBJ_NAME, prefab: item_Obj, targetList: m_ItemObjList);
+			GameObject itemObj = PoolManager.Instance.SpawnInList(ITEM_OBJ_NAME, item_Obj, m_ItemObjList);
 
 			// put item layout to the first
 			if (index == 0)
@@ -357,21 +357,21 @@ public class Popup_CommonObtain : GamePanel
 						this.BottomAnimation();
 					return;
 				}
-				if (DataManager.Instance.GetItemType(item_id: itemInfo.id) == 6
-					|| DataManager.Instance.GetItemType(item_id: itemInfo.id) == 4)
+				if (DataManager.Instance.GetItemType(itemInfo.id) == 6
+					|| DataManager.Instance.GetItemType(itemInfo.id) == 4)
 				{
-					item.SetInfo(id: itemInfo.id, count: itemInfo.count, generalLv: itemInfo.lv, type: itemInfo.type, actionAfterClickButton: null).EnableLongPressShowItemDetail();
+					item.SetInfo(itemInfo.id, itemInfo.count, itemInfo.lv, itemInfo.type, null).EnableLongPressShowItemDetail();
 					itemObj.SetActive(true);
 				}
 				else
 				{
-					item.SetInfo(id: itemInfo.id, count: itemInfo.count, type: itemInfo.type).EnableLongPressShowItemDetail();
+					item.SetInfo(itemInfo.id, itemInfo.count, itemInfo.type).EnableLongPressShowItemDetail();
 					itemObj.SetActive(true);
 				}
 			}
 			else
 			{
-				item.SetInfo(id: itemInfo.id, count: itemInfo.count, type: itemInfo.type);
+				item.SetInfo(itemInfo.id, itemInfo.count, itemInfo.type);
 				itemObj.SetActive(true);
 			}
 			if (index > 6)
@@ -402,9 +402,9 @@ public class Popup_CommonObtain : GamePanel
 		m_CanConfirm = false;
 		this.skip_Obj.SetActive(true);
 		m_SequenceList.Clear();
-		PoolManager.Instance.DespawnList(prefabName: FAN_OBJ_NAME, targetList: this.m_FanObjList);
-		PoolManager.Instance.DespawnList(prefabName: LIGHT_OBJ_NAME, targetList: this.m_LightObjList);
-		PoolManager.Instance.DespawnList(prefabName: ITEM_OBJ_NAME, targetList: this.m_ItemObjList);
+		PoolManager.Instance.DespawnList(FAN_OBJ_NAME, this.m_FanObjList);
+		PoolManager.Instance.DespawnList(LIGHT_OBJ_NAME, this.m_LightObjList);
+		PoolManager.Instance.DespawnList(ITEM_OBJ_NAME, this.m_ItemObjList);
 		this.item_grid_layout_obj.SetActive(false);
 		Utility.SetAlpha(tran: this.congrat_Text.transform);
 		this.congrat_Text.transform.localScale = Vector3.zero;
@@ -425,7 +425,7 @@ public class Popup_CommonObtain : GamePanel
 
 	public override void Out(UnityAction action)
 	{
-		MonoBehaviourSingleton<MasterDataManager>.Instance.ResetMasterData(masterDataList: masterDataList);
+		MonoBehaviourSingleton<MasterDataManager>.Instance.ResetMasterData(masterDataList);
 		base.Out(action: action);
 	}
 
@@ -472,7 +472,7 @@ public class Popup_CommonObtain : GamePanel
 		else
 			oldRotationZ = 70 - (index - 1) * 10;
 		float rotationZ = 70 - (index) * 10;
-		GameObject fanObj = PoolManager.Instance.SpawnInList(prefabName: FAN_OBJ_NAME, prefab: fan_Obj, targetList: m_FanObjList);
+		GameObject fanObj = PoolManager.Instance.SpawnInList(FAN_OBJ_NAME, fan_Obj, m_FanObjList);
 		fanObj.transform.localRotation = Quaternion.Euler(euler: new Vector3(0, 0, oldRotationZ));
 		fanObj.transform.localPosition = Vector3.zero;
 		fanObj.transform.localScale = new Vector3(1f, 1f, 1f);
@@ -657,7 +657,7 @@ public class Popup_CommonObtain : GamePanel
 			else if (m_CanConfirm || MonoBehaviourSingleton<EventManager>.Instance.IsPlaying)
 			{
 				m_CanConfirm = false;
-				MonoBehaviourSingleton<AudioManager>.Instance.PlayEffect(audio: CONST.SE_Confirm);
+				MonoBehaviourSingleton<AudioManager>.Instance.PlayEffect(CONST.SE_Confirm);
 				MonoBehaviourSingleton<PanelManager>.Instance.ClosePopPanel(type: ENUM.PopPanelType.CommonObtain);
 				if (actionAfterClickOK != null)
 					actionAfterClickOK();
@@ -676,7 +676,7 @@ public class Popup_CommonObtain : GamePanel
 			{
 				m_CanConfirm = false;
 
-				MonoBehaviourSingleton<AudioManager>.Instance.PlayEffect(audio: CONST.SE_Confirm);
+				MonoBehaviourSingleton<AudioManager>.Instance.PlayEffect(CONST.SE_Confirm);
 				if (actionAfterClickOK != null)
 					actionAfterClickOK();
 				MonoBehaviourSingleton<PanelManager>.Instance.ClosePopPanel(type: ENUM.PopPanelType.CommonObtain);
@@ -701,7 +701,7 @@ public class Popup_CommonObtain : GamePanel
 			{
 				if (itemInfoArray[j].type == ENUM.ItemOneSlotType.Item)
 				{
-					DataManager.Instance.AddPlayerItem(itemID: itemInfoArray[j].id, count: itemInfoArray[j].count);
+					DataManager.Instance.AddPlayerItem(itemInfoArray[j].id, itemInfoArray[j].count);
 				}
 			}
 		}

@@ -1,4 +1,6 @@
+using System.Collections.Generic;
 using UnityEngine;
+using UnityEngine.UI;
 using ElneRo;
 
 /// <summary>
@@ -12,10 +14,48 @@ public class IAP_Main : GamePanel
         Vip
     }
 
+    /// <summary>
+    /// 看板角色說話的時機
+    /// </summary>
+    public enum State
+    {
+        BuyVipSuccess
+    }
+
+    public GameObject iapPage_Obj;
+    public GameObject vipPage_Obj;
+    public Text talk_Text;
+
+    private readonly Dictionary<State, string> TALK_KEY_DICT = new Dictionary<State, string>
+    {
+        { State.BuyVipSuccess, "015000053" },
+    };
+
     private Type m_Type = Type.IAP;
 
     public override void SetInfo(params object[] _data)
     {
         m_Type = (Type)_data[0];
+        ShowPage();
+    }
+
+    /// <summary>
+    /// 儲值頁與VIP頁互換
+    /// </summary>
+    public void ChangePage()
+    {
+        m_Type = m_Type == Type.IAP ? Type.Vip : Type.IAP;
+        ShowPage();
+    }
+
+    public void CharTalk(State state)
+    {
+        talk_Text.text = Localization.GetString(TALK_KEY_DICT[state]);
+    }
+
+    private void ShowPage()
+    {
+        iapPage_Obj.SetActive(m_Type == Type.IAP);
+        vipPage_Obj.SetActive(m_Type == Type.Vip);
     }
 }

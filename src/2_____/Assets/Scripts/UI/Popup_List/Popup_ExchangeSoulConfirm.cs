@@ -4,7 +4,7 @@ using System.Collections.Generic;
 using MasterClass;
 using UnityEngine.UI;
 
-public class Popup_SoulExchangeConfirm : GamePanel
+public class Popup_ExchangeSoulConfirm : GamePanel
 {
     public GameObject forExchangeItem_Obj;
     public GameObject getSoulItem_Obj;

@@ -4,7 +4,7 @@ using UnityEngine.UI;
 using System.Linq;
 using ElneRo;
 
-public class Popup_GetTurntableList : GamePanel
+public class Popup_TurntableReward : GamePanel
 {
     public GameObject rewardOneSlot_obj;
     public GameObject close_btn;

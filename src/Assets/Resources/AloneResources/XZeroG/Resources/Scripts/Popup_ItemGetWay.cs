@@ -1,9 +1,10 @@
 using UnityEngine;
 using UnityEngine.UI;
 using ElneRo;
+using ENUM;
 using System.Collections.Generic;
 
-public class Popup_ItemGetWayList : GamePanel
+public class Popup_ItemGetWay : GamePanel
 {
 	public GameObject getWay_obj;
 	public GameObject name_obj;
