@@ -8,7 +8,7 @@
 //   AES: key = MD5(UTF8(KEY)), iv = MD5(UTF8(IV)), CBC, PKCS7 (the client's GameAPI.KEY / GameAPI.IV)
 //
 // Actions: a static method marked [Action("player/me")] (any class of this assembly) answers that action; an
-// action ending in "/*" answers every action under that prefix. An action with no method is answered from
+// action ending in "*" answers every action that starts with what stands before it. An action with no method is answered from
 // Data/Player/{action}.json (the player's own copy, kept in memory) or else Data/Actions/{action}.json.
 using System;
 using System.Collections.Generic;
@@ -275,7 +275,7 @@ namespace GameServer
             Func<Request, object> handler;
             if (Actions.TryGetValue(request.Action, out handler))
                 return handler(request);
-            string prefix = Actions.Keys.Where(k => k.EndsWith("/*") && request.Action.StartsWith(k.Substring(0, k.Length - 1)))
+            string prefix = Actions.Keys.Where(k => k.EndsWith("*") && request.Action.StartsWith(k.Substring(0, k.Length - 1)))
                                         .OrderByDescending(k => k.Length).FirstOrDefault();
             if (prefix != null)
                 return Actions[prefix](request);

@@ -128,40 +128,11 @@ namespace GameServer
             return answer;
         }
 
-        [Action("master_data_char")]
-        public static object Master_Data_Char(Request request)
+        // master_data_char, _daily, _idle, _month, _seldom, _sometimes: the tables of that group.
+        [Action("master_data_*")]
+        public static object Master_Data(Request request)
         {
-            return Group("char");
-        }
-
-        [Action("master_data_daily")]
-        public static object Master_Data_Daily(Request request)
-        {
-            return Group("daily");
-        }
-
-        [Action("master_data_idle")]
-        public static object Master_Data_Idle(Request request)
-        {
-            return Group("idle");
-        }
-
-        [Action("master_data_month")]
-        public static object Master_Data_Month(Request request)
-        {
-            return Group("month");
-        }
-
-        [Action("master_data_seldom")]
-        public static object Master_Data_Seldom(Request request)
-        {
-            return Group("seldom");
-        }
-
-        [Action("master_data_sometimes")]
-        public static object Master_Data_Sometimes(Request request)
-        {
-            return Group("sometimes");
+            return Group(request.Action.Substring("master_data_".Length));
         }
     }
 }

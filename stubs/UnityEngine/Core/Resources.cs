@@ -302,7 +302,7 @@ namespace UnityEngine
                     f.SetValue(component, c);
                     Fill(c, depth + 1);
                 }
-                else if (value == null && (ft == typeof(Sprite) || ft == typeof(Texture) || ft == typeof(Texture2D) || ft == typeof(AudioClip)))
+                else if (value == null && (ft == typeof(Sprite) || ft == typeof(Texture) || ft == typeof(Texture2D) || ft == typeof(AudioClip) || ft == typeof(Font)))
                 {
                     f.SetValue(component, Placeholder(ft, f.Name));
                 }
