@@ -186,6 +186,10 @@ public class Title_Main : GamePanel
         MonoBehaviourSingleton<GameAPI>.Instance.Player_Guardian(null);
         MonoBehaviourSingleton<GameAPI>.Instance.Player_Item(null);
         MonoBehaviourSingleton<GameAPI>.Instance.Player_Query_Quartz(null);
+        MonoBehaviourSingleton<GameAPI>.Instance.Player_Beast_List(null);
+        MonoBehaviourSingleton<GameAPI>.Instance.Player_Get_Soul_List(null);
+        MonoBehaviourSingleton<GameAPI>.Instance.Player_Get_Lng_List(null);
+        MonoBehaviourSingleton<GameAPI>.Instance.Player_Practice_Query(null);
         MonoBehaviourSingleton<GameAPI>.Instance.System_Collect_Info(null);
         MonoBehaviourSingleton<GameAPI>.Instance.Event_First_Transaction(null);
         MonoBehaviourSingleton<GameAPI>.Instance.Event_Lobby_Icon_List(OnPlayerData);

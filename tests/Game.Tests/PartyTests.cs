@@ -1,0 +1,43 @@
+// The player puts a unit into the party from the lobby: party -> an empty slot -> a unit -> use -> back; the
+// server keeps the party and the party screen shows it when opened again.
+using System;
+using System.Linq;
+using Player;
+using UnityEngine;
+using Xunit;
+
+namespace Game.Tests
+{
+    public class PartyTests
+    {
+        [Fact]
+        public void AUnitPutIntoAnEmptySlotIsKeptByTheServerAndShownWhenThePartyIsOpenedAgain()
+        {
+            Environment.SetEnvironmentVariable("GAME_PLATFORM_ID", "party-test-" + Guid.NewGuid().ToString("N"));
+            try
+            {
+                PlayerHost host = GameBoot.Start();
+                GameBoot.EnterLobby(host);
+
+                Assert.True(host.Click("MainCamera/Canvas/GameLobby_Bottom/party_btn"), host.Show());
+                Assert.Contains("Party_Main/name_Text  \"Aria\"", host.Show());
+                Assert.True(host.Click("MainCamera/Canvas/Party_Bot/2"), host.Show());
+                Assert.True(host.Click("MainCamera/Canvas/PartyUnitSelect_Main/2/use_Obj"), host.Show());
+                Assert.Contains("Party_Main/name_Text  \"Cyra\"", host.Show());
+                Assert.True(host.Click("MainCamera/Canvas/Member_Top/Back_Btn"), host.Show());
+
+                GameServer.Player player = GameServer.Players.Find("S1", Environment.GetEnvironmentVariable("GAME_PLATFORM_ID"));
+                Assert.Equal(new[] { 1001, 1002, 1003, 0, 0 }, player.State["player/party"]["party_data"]["1"].Select(t => (int)t).ToArray());
+
+                Assert.True(host.Click("MainCamera/Canvas/GameLobby_Bottom/party_btn"), host.Show());
+                Assert.True(host.Click("MainCamera/Canvas/Party_Bot/2"), host.Show());
+                Assert.Contains("Party_Main/name_Text  \"Cyra\"", host.Show());
+                Assert.Empty(EngineHost.Errors);
+            }
+            finally
+            {
+                Environment.SetEnvironmentVariable("GAME_PLATFORM_ID", null);
+            }
+        }
+    }
+}
