@@ -1,0 +1,66 @@
+// Stand-in of the game server's guardian level-up (not rebuilt): a player's guardians are their copy of
+// Data/Player/player/guardian.json (answers "player/guardian"); player/guardian_lv_up raises one unlocked guardian a level,
+// paying the next level's cost_gold and material_1..3 ("glv_improver_1".."3" items) of master guardian_lv_data.
+using System.IO;
+using System.Linq;
+using Newtonsoft.Json.Linq;
+
+namespace GameServer
+{
+    public static class Guardian
+    {
+        const int MATERIAL_COUNT = 3;
+
+        static JObject MasterTable(string name)
+        {
+            return (JObject)Server.ReadData(Path.Combine("Master", name + ".json"));
+        }
+
+        // body: guardian_id. Answers APIClass.Player_Guardian_Lv_Up; the guardian's level, the gold and the items are kept.
+        [Action("player/guardian_lv_up")]
+        static object LvUp(Request request)
+        {
+            Player player = request.NeedPlayer();
+            string guardianId = request.Get("guardian_id");
+            JObject guardian = (JObject)player.State["player/guardian"]["guardian_data"][guardianId];
+            if (guardian == null || (int)guardian["guardian_unlock"] != 1)
+                throw new ApiError(Server.STATUS_SERVER_ERROR, "no unlocked guardian " + guardianId);
+
+            int nextLv = (int)guardian["guardian_lv"] + 1;
+            int maxLv = (int)MasterTable("game_settings_table_data")["guardian_level_max"];
+            JObject cost = (JObject)MasterTable("guardian_lv_data")[nextLv.ToString()];
+            if (nextLv > maxLv || cost == null)
+                throw new ApiError(Server.STATUS_SERVER_ERROR, "guardian " + guardianId + " at max level");
+
+            JObject user = player.UserData;
+            JObject items = (JObject)player.State["player/item"]["item_data"];
+            if ((int)user["gold"] < (int)cost["cost_gold"])
+                throw new ApiError(Server.STATUS_SERVER_ERROR, "not enough gold");
+            for (int i = 1; i <= MATERIAL_COUNT; i++)
+            {
+                if (((int?)items["glv_improver_" + i] ?? 0) < (int)cost["material_" + i])
+                    throw new ApiError(Server.STATUS_SERVER_ERROR, "not enough glv_improver_" + i);
+            }
+
+            user["gold"] = (int)user["gold"] - (int)cost["cost_gold"];
+            for (int i = 1; i <= MATERIAL_COUNT; i++)
+            {
+                string itemId = "glv_improver_" + i;
+                int need = (int)cost["material_" + i];
+                if (need == 0)
+                    continue;
+                int left = (int)items[itemId] - need;
+                if (left > 0)
+                    items[itemId] = left;
+                else
+                    items.Remove(itemId);
+            }
+            guardian["guardian_lv"] = nextLv;
+
+            JObject units = (JObject)player.State["player/unit"]["unit_data"];
+            JObject answer = new JObject();
+            answer["power_after"] = units.Properties().Sum(p => (int?)p.Value["power"] ?? 0);
+            return answer;
+        }
+    }
+}

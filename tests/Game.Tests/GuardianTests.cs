@@ -1,0 +1,41 @@
+// The player opens the guardian screen from the lobby and levels up the guardian a new player is given.
+using System;
+using ElneRo;
+using Player;
+using Xunit;
+
+namespace Game.Tests
+{
+    public class GuardianTests
+    {
+        [Fact]
+        public void ALevelUpPaidFromTheGuardianScreenIsKeptByTheServerAndShown()
+        {
+            Environment.SetEnvironmentVariable("GAME_PLATFORM_ID", "guardian-test-" + Guid.NewGuid().ToString("N"));
+            try
+            {
+                PlayerHost host = GameBoot.Start();
+                GameBoot.EnterLobby(host);
+
+                Assert.True(host.Click("MainCamera/Canvas/GameLobby_Bottom/patronsaint_btn"), host.Show());
+                host.Wait(1f);
+                Assert.True(host.Click("MainCamera/Canvas/Guardian_Main/1/levelUp_Obj"), host.Show());
+                host.Wait(1f);
+                Assert.True(host.Click("MainCamera/Canvas/Popup_Guardian/levelUp_Obj"), host.Show());
+                host.Wait(1f);
+
+                GameServer.Player player = GameServer.Players.Find("S1", Environment.GetEnvironmentVariable("GAME_PLATFORM_ID"));
+                Assert.Equal(2, (int)player.State["player/guardian"]["guardian_data"]["1"]["guardian_lv"]);
+                Assert.Equal(5000 - 400, (int)player.UserData["gold"]);
+                Assert.Equal(5 - 2, (int)player.State["player/item"]["item_data"]["glv_improver_1"]);
+                Assert.Contains("Guardian_Main/1/level_Text  \"" + Localization.GetString("038000005") + "2\"", host.Show());
+                Assert.Contains("Popup_Guardian/level_Text  \"" + Localization.GetString("038000006") + "2\"", host.Show());
+                Assert.Contains("Popup_Guardian/glv_improver_1/countText  \"3/3\"", host.Show());
+            }
+            finally
+            {
+                Environment.SetEnvironmentVariable("GAME_PLATFORM_ID", null);
+            }
+        }
+    }
+}
