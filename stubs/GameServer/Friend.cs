@@ -1,0 +1,120 @@
+// Stand-in of the game server's friend actions (not rebuilt): a player's friends are their copy of Data/Player/friend/list.json
+// (answers "friend/list"), the requests they were sent their copy of Data/Player/friend/agree_list.json ("friend/agree_list").
+// friend/recommend_list answers the other players of the same server who are neither friends nor asked yet; friend/apply
+// puts the asking player into the other's requests; friend/agree makes both players friends of each other.
+using System;
+using System.Linq;
+using Newtonsoft.Json.Linq;
+
+namespace GameServer
+{
+    public static class Friend
+    {
+        static JObject FriendList(Player player)
+        {
+            return (JObject)player.State["friend/list"]["friend_list_data"];
+        }
+
+        static JObject AgreeList(Player player)
+        {
+            return (JObject)player.State["friend/agree_list"]["friend_list_data"];
+        }
+
+        static Player OtherPlayer(Player self, string uid)
+        {
+            Player player = Players.All.FirstOrDefault(p => p.Uid == uid && p != self && p.ServerNumber == self.ServerNumber);
+            if (player == null)
+                throw new ApiError(Server.STATUS_NO_PLAYER, "no player " + uid);
+            return player;
+        }
+
+        // One player as the friend lists show them (APIClass.Friend_Recommend_List/Friend_Agree_List.Friend_List_Data).
+        static JObject Entry(Player player)
+        {
+            JObject user = player.UserData;
+            JObject units = (JObject)player.State["player/unit"]["unit_data"];
+            string leader = user["leader_unit"].ToString();
+            JToken leaderUnit = units[leader];
+            DateTime lastLogin = player.LastLogin == default(DateTime) ? DateTime.UtcNow : player.LastLogin;
+
+            JObject entry = new JObject();
+            entry["nickname"] = user["nickname"].DeepClone();
+            entry["level"] = user["level"].DeepClone();
+            entry["vip_level"] = user["vip_level"].DeepClone();
+            entry["last_login"] = (int)new DateTimeOffset(lastLogin, TimeSpan.Zero).ToUnixTimeSeconds();
+            entry["is_new"] = false;
+            entry["leader_unit"] = leaderUnit == null ? string.Empty : leader;
+            entry["leader_unit_lv"] = leaderUnit == null ? 0 : (int)leaderUnit["lv"];
+            entry["leader_unit_quality_lv"] = leaderUnit == null ? 0 : (int)leaderUnit["quality_lv"];
+            entry["leader_unit_star_lv"] = leaderUnit == null ? 0 : (int)leaderUnit["star_lv"];
+            return entry;
+        }
+
+        static void AddFriend(Player player, Player friend)
+        {
+            JObject entry = Entry(friend);
+            entry["is_can_ap_gift_today"] = true;
+            entry["is_can_ap_receive_today"] = false;
+            FriendList(player)[friend.Uid] = entry;
+            player.State["friend/list"]["friend_count"] = FriendList(player).Count;
+        }
+
+        // Answers APIClass.Friend_Recommend_List (and Friend_Refresh_Recommend): the server's other players, leaving out
+        // friends, players already asked and players who asked.
+        [Action("friend/recommend_list")]
+        [Action("friend/refresh_recommend")]
+        static object RecommendList(Request request)
+        {
+            Player self = request.NeedPlayer();
+            JObject list = new JObject();
+            foreach (Player player in Players.All.Where(p => p != self && p.ServerNumber == self.ServerNumber))
+            {
+                if (FriendList(self)[player.Uid] != null || AgreeList(player)[self.Uid] != null || AgreeList(self)[player.Uid] != null)
+                    continue;
+                list[player.Uid] = Entry(player);
+            }
+            JObject answer = new JObject();
+            answer["friend_list_data"] = list;
+            return answer;
+        }
+
+        // body: uid. The asking player's request is kept in that player's "friend/agree_list", new until seen.
+        [Action("friend/apply")]
+        static object Apply(Request request)
+        {
+            Player self = request.NeedPlayer();
+            Player player = OtherPlayer(self, request.Get("uid"));
+            if (FriendList(self)[player.Uid] != null)
+                throw new ApiError(Server.STATUS_SERVER_ERROR, "already friends");
+            JObject entry = Entry(self);
+            entry["is_new"] = true;
+            AgreeList(player)[self.Uid] = entry;
+            return new JObject();
+        }
+
+        // body: uid (a player who asked). Both become friends; answers APIClass.Friend_Agree: the agreeing player's friend list.
+        [Action("friend/agree")]
+        static object Agree(Request request)
+        {
+            Player self = request.NeedPlayer();
+            Player player = OtherPlayer(self, request.Get("uid"));
+            if (AgreeList(self)[player.Uid] == null)
+                throw new ApiError(Server.STATUS_SERVER_ERROR, "no request from " + player.Uid);
+            AgreeList(self).Remove(player.Uid);
+            AgreeList(player).Remove(self.Uid);
+            AddFriend(self, player);
+            AddFriend(player, self);
+            return self.State["friend/list"];
+        }
+
+        // body: type (1: the requests). The requests are no longer new.
+        [Action("friend/disable_new")]
+        static object DisableNew(Request request)
+        {
+            Player self = request.NeedPlayer();
+            foreach (JProperty entry in AgreeList(self).Properties())
+                entry.Value["is_new"] = false;
+            return new JObject();
+        }
+    }
+}
