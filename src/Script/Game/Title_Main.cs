@@ -200,7 +200,11 @@ public class Title_Main : GamePanel
     private void OnPlayerData(bool isSuccess, int errorCode, object userData)
     {
         if (isSuccess)
+        {
+            // 大廳按鈕在顯示前先取用的面板 (Party_Main -> Equip)
+            MonoBehaviourSingleton<PanelManager>.Instance.LoadPanelOnly(GamePanelType.Equip);
             MonoBehaviourSingleton<PanelManager>.Instance.ShowPanel(GamePanelType.GameLobby);
+        }
     }
 
     /// <summary>
