@@ -24,6 +24,24 @@ namespace Player
         public void Boot(string dataPath)
         {
             EngineHost.Reset(dataPath);
+            LayCanvases();
+            new GameObject("StartUp").AddComponent<StartUp>();
+            EngineHost.LayScene = LayScene;
+            EngineHost.RunFor(SettleSeconds);
+        }
+
+        // A scene the game loads: its canvases and, for the battle ("Gameplay"), the object that starts it.
+        static void LayScene(string sceneName)
+        {
+            LayCanvases();
+            if (sceneName == "Gameplay")
+                new GameObject("Gameplay_Test").AddComponent<Gameplay_Test>();
+        }
+
+        // The canvases every scene of the game holds (the lobby's "Menu", the battle's "Gameplay"...): panels and
+        // pop-ups open under them.
+        static void LayCanvases()
+        {
             new GameObject("Canvas").AddComponent<Canvas>();
             GameObject camera = new GameObject("MainCamera");
             camera.tag = "MainCamera";
@@ -32,8 +50,6 @@ namespace Player
             cameraCanvas.AddComponent<Canvas>();
             cameraCanvas.transform.SetParent(camera.transform, false);
             new GameObject("Canvas_Chat").AddComponent<Canvas>();
-            new GameObject("StartUp").AddComponent<StartUp>();
-            EngineHost.RunFor(SettleSeconds);
         }
 
         public void Wait(float seconds)

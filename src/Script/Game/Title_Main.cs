@@ -170,6 +170,7 @@ public class Title_Main : GamePanel
         {
             ObscuredPrefs.SetString(MASTER_VERSION_KEY, m_MasterVersion);
             MonoBehaviourSingleton<MasterDataManager>.Instance.ClearMasterData();
+            MonoBehaviourSingleton<EventManager>.Instance.GetEventMasterData();
             GetPlayerData();
         }
     }
@@ -190,6 +191,8 @@ public class Title_Main : GamePanel
         MonoBehaviourSingleton<GameAPI>.Instance.Player_Get_Soul_List(null);
         MonoBehaviourSingleton<GameAPI>.Instance.Player_Get_Lng_List(null);
         MonoBehaviourSingleton<GameAPI>.Instance.Player_Practice_Query(null);
+        MonoBehaviourSingleton<GameAPI>.Instance.Player_Vip_Status(null);
+        MonoBehaviourSingleton<GameAPI>.Instance.Player_Stage_Treasure_Info(null);
         MonoBehaviourSingleton<GameAPI>.Instance.System_Collect_Info(null);
         MonoBehaviourSingleton<GameAPI>.Instance.Event_First_Transaction(null);
         MonoBehaviourSingleton<GameAPI>.Instance.Event_Get_Sign_In_Form(null);

@@ -332,7 +332,7 @@ public class Stage_Main : GamePanel
 
     private void SetTopText()
     {
-        Member_Top memberTop = PanelManager.Instance.GetPanelScript<Member_Top>(ENUM.GamePanelType.Equip, ENUM.PanelType.Top);
+        Member_Top memberTop = PanelManager.Instance.GetPanelScript<Member_Top>(ENUM.GamePanelType.Stage, ENUM.PanelType.Top);
         memberTop.CheckTitleWrod(m_AreaData.area[nowAreaId].group);
     }
 

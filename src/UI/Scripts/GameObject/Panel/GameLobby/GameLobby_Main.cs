@@ -11,6 +11,21 @@ public class GameLobby_Main : GamePanel
     private Queue<PopPanelType> m_PopupQueue = new Queue<PopPanelType>();
     private bool m_IsPopupQueueSet = false;
 
+    // 主線關卡 (關卡地圖)
+    public GameObject stage_btn;
+
+    void Awake()
+    {
+        EventListener.Get(stage_btn).onClick = OnClickFunction;
+    }
+
+    private void OnClickFunction(GameObject btn)
+    {
+        MonoBehaviourSingleton<AudioManager>.Instance.PlayEffect(CONST.SE_Common);
+        if (btn == stage_btn)
+            MonoBehaviourSingleton<PanelManager>.Instance.ShowPanel(GamePanelType.Stage);
+    }
+
     public override void In()
     {
         if (!m_IsPopupQueueSet)
