@@ -1,0 +1,211 @@
+// Stand-in of the game server's arena actions (not rebuilt): every player of a server holds a rank, given in the
+// order the players were made; the list shows the players nearest above the asking one (below for the first);
+// a challenge spends one of the day's challenges (game_settings_table_data.pk_times_max); the result is decided
+// here from the two teams' power (the higher wins, a tie goes to the defender), the winner taking the loser's
+// rank when it was the better one; both players keep a report of the fight.
+using System.Collections.Generic;
+using System.IO;
+using System.Linq;
+using Newtonsoft.Json.Linq;
+
+namespace GameServer
+{
+    public static class Arena
+    {
+        const string STATE = "arena";
+        const int LIST_COUNT = 3;
+
+        static JToken Master(string table)
+        {
+            return Server.ReadData(Path.Combine("Master", table + ".json"));
+        }
+
+        // The player's arena data, made on first need: rank after every ranked player of the server.
+        static JObject Data(Player player)
+        {
+            if (!player.State.ContainsKey(STATE))
+            {
+                int rank = Ranked(player.ServerNumber).Count() + 1;
+                JObject data = new JObject();
+                data["rank"] = rank;
+                data["max_rank"] = rank;
+                data["remaining_count"] = (int)Master("game_settings_table_data")["pk_times_max"];
+                data["buy_count"] = 0;
+                data["target"] = string.Empty;
+                data["report"] = new JArray();
+                player.State[STATE] = data;
+            }
+            return (JObject)player.State[STATE];
+        }
+
+        static IEnumerable<Player> Ranked(string serverNumber)
+        {
+            return Players.All.Where(p => p.ServerNumber == serverNumber && p.State.ContainsKey(STATE));
+        }
+
+        // Every player of the server gets its rank, in the order they were made.
+        static void RankAll(string serverNumber)
+        {
+            foreach (Player p in Players.All.Where(p => p.ServerNumber == serverNumber).ToList())
+                Data(p);
+        }
+
+        static int Rank(Player player)
+        {
+            return (int)Data(player)["rank"];
+        }
+
+        // The units of the player's team (party team_id, the party in use when that team is not set), as
+        // APIClass.Player_User_Teaminfo.Teaminfo_Data.
+        static List<JObject> Team(Player player, string teamId)
+        {
+            JToken party = player.State["player/party"];
+            JToken uids = party["party_data"][teamId] ?? party["party_data"][party["use_party"].ToString()];
+            JObject units = (JObject)player.State["player/unit"]["unit_data"];
+            List<JObject> team = new List<JObject>();
+            foreach (JToken uid in uids)
+            {
+                JObject unit = units[uid.ToString()] as JObject;
+                if ((int)uid == 0 || unit == null)
+                    continue;
+                JObject data = (JObject)unit.DeepClone();
+                data["unit_id"] = uid.ToString();
+                team.Add(data);
+            }
+            return team;
+        }
+
+        static int Power(Player player)
+        {
+            return Team(player, player.State["player/party"]["use_party"].ToString()).Sum(u => (int?)u["power"] ?? 0);
+        }
+
+        // Nickname, team power and leader as the arena list and the result show a player.
+        static JObject Show(Player player)
+        {
+            JObject user = player.UserData;
+            List<JObject> team = Team(player, player.State["player/party"]["use_party"].ToString());
+            JObject leader = team.FirstOrDefault(u => (string)u["unit_id"] == user["leader_unit"].ToString()) ?? team.FirstOrDefault();
+            JObject shown = new JObject();
+            shown["nickname"] = user["nickname"].DeepClone();
+            shown["team_power"] = Power(player);
+            shown["leader_unit"] = new JObject
+            {
+                ["unit_id"] = leader == null ? string.Empty : (string)leader["unit_id"],
+                ["lv"] = leader == null ? 0 : (int)leader["lv"],
+                ["quality_lv"] = leader == null ? 0 : (int)leader["quality_lv"],
+                ["star_lv"] = leader == null ? 0 : (int)leader["star_lv"],
+            };
+            return shown;
+        }
+
+        // Answers APIClass.Player_Ranking_Realtime_List.
+        [Action("player/ranking_realtime_list")]
+        static object List(Request request)
+        {
+            Player player = request.NeedPlayer();
+            RankAll(player.ServerNumber);
+            JObject data = Data(player);
+            int rank = (int)data["rank"];
+            List<Player> others = Ranked(player.ServerNumber).Where(p => p != player).ToList();
+            List<Player> shown = others.Where(p => Rank(p) < rank).OrderByDescending(Rank).Take(LIST_COUNT).ToList();
+            if (shown.Count == 0)
+                shown = others.OrderBy(Rank).Take(LIST_COUNT).ToList();
+
+            JObject list = new JObject();
+            foreach (Player other in shown.OrderBy(Rank))
+            {
+                JObject entry = Show(other);
+                entry["rank"] = Rank(other).ToString();
+                entry["level"] = other.UserData["level"].DeepClone();
+                list[other.Uid] = entry;
+            }
+            JObject answer = new JObject();
+            answer["arena_list_data"] = list;
+            answer["arena_rank"] = rank;
+            answer["arena_max_rank"] = data["max_rank"].DeepClone();
+            answer["arena_remaining_count"] = data["remaining_count"].DeepClone();
+            answer["buy_arena_count"] = data["buy_count"].DeepClone();
+            return answer;
+        }
+
+        // body: target_player_uid. Spends one challenge and keeps the target for the result.
+        [Action("player/ranking_realtime_challengetarget")]
+        static object ChallengeTarget(Request request)
+        {
+            Player player = request.NeedPlayer();
+            string uid = request.Get("target_player_uid");
+            Player target = Players.All.FirstOrDefault(p => p.Uid == uid && p.ServerNumber == player.ServerNumber && p != player);
+            if (target == null)
+                throw new ApiError(Server.STATUS_NO_PLAYER, "no player " + uid);
+            JObject data = Data(player);
+            if ((int)data["remaining_count"] <= 0)
+                throw new ApiError(Server.STATUS_SERVER_ERROR, "no challenge left");
+            Data(target);
+            data["remaining_count"] = (int)data["remaining_count"] - 1;
+            data["target"] = uid;
+            JObject answer = new JObject();
+            answer["drop_count"] = 0;
+            return answer;
+        }
+
+        // body: uid, team_id. Answers APIClass.Player_User_Teaminfo: that player's team.
+        [Action("player/user_teaminfo")]
+        static object UserTeaminfo(Request request)
+        {
+            Player self = request.NeedPlayer();
+            string uid = request.Get("uid");
+            Player player = Players.All.FirstOrDefault(p => p.Uid == uid && p.ServerNumber == self.ServerNumber);
+            if (player == null)
+                throw new ApiError(Server.STATUS_NO_PLAYER, "no player " + uid);
+            JObject answer = new JObject();
+            answer["teaminfo_data"] = new JArray(Team(player, request.Get("team_id")));
+            return answer;
+        }
+
+        // body: battle_results (the client's, kept in the report). The server decides from the two teams' power.
+        // Answers APIClass.Player_Ranking_Realtime_Challengeresult.
+        [Action("player/ranking_realtime_challengeresult")]
+        static object ChallengeResult(Request request)
+        {
+            Player player = request.NeedPlayer();
+            JObject data = Data(player);
+            Player target = Players.All.FirstOrDefault(p => p.Uid == (string)data["target"] && p.ServerNumber == player.ServerNumber);
+            if (target == null)
+                throw new ApiError(Server.STATUS_SERVER_ERROR, "no challenge started");
+            JObject targetData = Data(target);
+            int power = Power(player);
+            int targetPower = Power(target);
+            bool win = power > targetPower;
+            int rank = (int)data["rank"];
+            int targetRank = (int)targetData["rank"];
+            if (win && targetRank < rank)
+            {
+                data["rank"] = targetRank;
+                targetData["rank"] = rank;
+                data["max_rank"] = System.Math.Min((int)data["max_rank"], targetRank);
+            }
+            data["target"] = string.Empty;
+
+            JObject report = new JObject();
+            report["attacker"] = player.Uid;
+            report["defender"] = target.Uid;
+            report["attacker_power"] = power;
+            report["defender_power"] = targetPower;
+            report["attacker_win"] = win;
+            report["client_result"] = request.Body["battle_results"]?.DeepClone();
+            report["attacker_rank"] = data["rank"].DeepClone();
+            report["defender_rank"] = targetData["rank"].DeepClone();
+            ((JArray)data["report"]).Add(report);
+            ((JArray)targetData["report"]).Add(report.DeepClone());
+
+            JObject answer = new JObject();
+            answer["reward_list"] = new JArray();
+            answer["reward_drop_list"] = new JArray();
+            answer["target_player_data"] = Show(target);
+            answer["target_rank"] = targetData["rank"].DeepClone();
+            answer["arena_rank"] = data["rank"].DeepClone();
+            return answer;
+        }
+    }
+}

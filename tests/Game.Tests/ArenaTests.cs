@@ -1,0 +1,54 @@
+// The player goes from the lobby's missions to the arena, sees the players of the server ranked above as challenge
+// targets with their rank and power, and challenges one: the server spends a challenge and the battle scene loads.
+using System;
+using ElneRo;
+using Player;
+using Xunit;
+
+namespace Game.Tests
+{
+    public class ArenaTests
+    {
+        [Fact]
+        public void TheArenaListsTheServersPlayersAndAChallengeSpendsOneAndStartsTheBattle()
+        {
+            string id = Guid.NewGuid().ToString("N");
+            // The stand-in clears its players when it starts: started before the other players are made.
+            Assert.NotNull(GameBoot.ServerUrl);
+            GameServer.Player strong = GameServer.Players.Create("S1", "arena-test-strong-" + id);
+            strong.State["player/unit"]["unit_data"]["1001"]["power"] = 9000;
+            GameServer.Player weak = GameServer.Players.Create("S1", "arena-test-weak-" + id);
+            try
+            {
+                Environment.SetEnvironmentVariable("GAME_PLATFORM_ID", "arena-test-" + id);
+                PlayerHost host = GameBoot.Start();
+                GameBoot.EnterLobby(host);
+                GameServer.Player self = GameServer.Players.Find("S1", "arena-test-" + id);
+
+                Assert.True(host.Click("MainCamera/Canvas/GameLobby_Top/mission_btn"), host.Show());
+                host.Wait(2f);
+                Assert.True(host.Click("MainCamera/Canvas/Mission_Main/2/confirm_Btn"), host.Show());
+                host.Wait(3f);
+                string shown = host.Show();
+                int weakRank = (int)weak.State["arena"]["rank"];
+                Assert.Contains("Arena_Main/" + strong.Uid + "/Power/Value_Text  \"10100\"", shown);
+                Assert.Contains("Arena_Main/" + weak.Uid + "/PlayerName_Text  \"Player" + weak.Uid + "\"", shown);
+                Assert.Contains("Arena_Main/" + weak.Uid + "/TextRank/Value_Text  \"" + weakRank + "\"", shown);
+                Assert.Contains("Arena_Main/titleRankObj/Value_Text  \"" + (weakRank + 1) + "\"", shown);
+                Assert.Contains("Arena_Main/challengeTimesObj/Value_Text  \"5 / 5\"", shown);
+
+                Assert.True(host.Click("MainCamera/Canvas/Arena_Main/" + weak.Uid + "/Challenge_Btn"), shown);
+                host.Wait(3f);
+                Assert.Equal(4, (int)self.State["arena"]["remaining_count"]);
+                Assert.Equal(weak.Uid, (string)self.State["arena"]["target"]);
+                Assert.Equal("Gameplay", UnityEngine.SceneManagement.SceneManager.GetActiveScene().name);
+                Assert.Equal(weakRank.ToString(), DataManager.Instance.GetLastAreanEnemy().rank);
+                Assert.Empty(UnityEngine.EngineHost.Errors);
+            }
+            finally
+            {
+                Environment.SetEnvironmentVariable("GAME_PLATFORM_ID", null);
+            }
+        }
+    }
+}
