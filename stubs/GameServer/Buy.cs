@@ -38,16 +38,6 @@ namespace GameServer
             return (JObject)today;
         }
 
-        static void SpendQuartz(Player player, int cost)
-        {
-            JObject quartz = (JObject)player.State["player/query_quartz"]["quartz_data"];
-            if ((int)quartz["free"] + (int)quartz["paid"] < cost)
-                throw new ApiError(Server.STATUS_SERVER_ERROR, "not enough quartz");
-            int free = Math.Min((int)quartz["free"], cost);
-            quartz["free"] = (int)quartz["free"] - free;
-            quartz["paid"] = (int)quartz["paid"] - (cost - free);
-        }
-
         // Answers APIClass.Player_Query_Buy_Gold.
         [Action("player/query_buy_gold")]
         static object QueryBuyGold(Request request)
@@ -89,7 +79,7 @@ namespace GameServer
                     cost += (int)charge[i.ToString()]["cost_dia"];
                     gold += (int)charge[i.ToString()]["money"];
                 }
-                SpendQuartz(player, cost);
+                Wallet.SpendQuartz(player, cost);
                 today["gold"] = bought + quantity;
             }
             player.UserData["gold"] = (int)player.UserData["gold"] + gold;
@@ -125,7 +115,7 @@ namespace GameServer
             int bought = (int)today["ap"];
             if (bought + 1 > (int)VipData(player)["ap_buy_count"])
                 throw new ApiError(Server.STATUS_SERVER_ERROR, "no AP buys left today");
-            SpendQuartz(player, (int)Master("energy_charge_data")[(bought + 1).ToString()]);
+            Wallet.SpendQuartz(player, (int)Master("energy_charge_data")[(bought + 1).ToString()]);
             today["ap"] = bought + 1;
             player.UserData["ap"] = (int)player.UserData["ap"] + (int)Server.ReadData(Path.Combine("Settings", "buy.json"))["ap_per_buy"];
             return new JObject();

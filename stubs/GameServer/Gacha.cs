@@ -12,7 +12,6 @@ namespace GameServer
 {
     public static class Gacha
     {
-        const int CURRENCY_QUARTZ = 2;
         const int REWARD_TYPE_UNIT = 1;
         const int REWARD_TYPE_ITEM = 2;
 
@@ -45,16 +44,11 @@ namespace GameServer
             JToken gacha = pool == null ? null : pool["gachas"].FirstOrDefault(g => (string)g["gacha_id"] == request.Get("gacha_id"));
             if (gacha == null)
                 throw new ApiError(Server.STATUS_SERVER_ERROR, "no gacha " + request.Get("gacha_series_id") + "/" + request.Get("gacha_id"));
-            if ((int)pool["consumption"] != CURRENCY_QUARTZ)
+            if ((int)pool["consumption"] != Wallet.QUARTZ)
                 throw new ApiError(Server.STATUS_SERVER_ERROR, "only quartz draws are served");
 
             int cost = (int)gacha["cost"];
-            JObject quartz = (JObject)player.State["player/query_quartz"]["quartz_data"];
-            if ((int)quartz["free"] + (int)quartz["paid"] < cost)
-                throw new ApiError(Server.STATUS_SERVER_ERROR, "not enough quartz");
-            int free = Math.Min((int)quartz["free"], cost);
-            quartz["free"] = (int)quartz["free"] - free;
-            quartz["paid"] = (int)quartz["paid"] - (cost - free);
+            Wallet.SpendQuartz(player, cost);
 
             JArray drawList = new JArray();
             for (int i = 0; i < (int)gacha["frequency"]; i++)
@@ -111,9 +105,7 @@ namespace GameServer
                 draw["reward_id"] = character["frag"].DeepClone();
                 draw["reward_qty"] = character["frag_replace"].DeepClone();
             }
-            JObject items = (JObject)player.State["player/item"]["item_data"];
-            string itemId = (string)draw["reward_id"];
-            items[itemId] = ((int?)items[itemId] ?? 0) + (int)draw["reward_qty"];
+            Wallet.GiveItem(player, (string)draw["reward_id"], (int)draw["reward_qty"]);
             return draw;
         }
 

@@ -12,7 +12,6 @@ namespace GameServer
         const int STATE_NOT_READ = 0;
         const int STATE_READ = 1;
         const int STATE_RECEIVED = 2;
-        const int REWARD_TYPE_ITEM = 2;
 
         static JObject MailList(Player player)
         {
@@ -52,7 +51,6 @@ namespace GameServer
             Player player = request.NeedPlayer();
             JToken ids = request.Body["mail_id"];
             IEnumerable<string> mailIds = ids is JArray ? ids.Select(id => id.ToString()) : new[] { request.Get("mail_id") };
-            JObject items = (JObject)player.State["player/item"]["item_data"];
             JArray receiveList = new JArray();
             JArray receiveMailId = new JArray();
             foreach (string mailId in mailIds)
@@ -62,11 +60,7 @@ namespace GameServer
                     continue;
                 foreach (JToken attachment in (JArray)mail["attachment"])
                 {
-                    if ((int)attachment["reward_type"] == REWARD_TYPE_ITEM)
-                    {
-                        string itemId = (string)attachment["reward_id"];
-                        items[itemId] = ((int?)items[itemId] ?? 0) + (int)attachment["quantity"];
-                    }
+                    Wallet.Give(player, (int)attachment["reward_type"], (string)attachment["reward_id"], (int)attachment["quantity"]);
                     receiveList.Add(attachment.DeepClone());
                 }
                 SetState(player, mailId, STATE_RECEIVED);

@@ -16,15 +16,6 @@ namespace GameServer
         const int STATUS_DONE = 1;
         const int STATUS_CLAIMED = 3;
 
-        // ENUM.ItemOneSlotType of a reward, and ENUM.Currency ids -> the user_data field that holds them
-        const int REWARD_ITEM = 2;
-        const int REWARD_CURRENCY = 3;
-        static readonly Dictionary<string, string> s_Currencies = new Dictionary<string, string>
-        {
-            { "1", "gold" }, { "3", "honor_gold" }, { "4", "honor_silver" }, { "5", "guild_gold" },
-            { "6", "equip_frag_gold" }, { "7", "friend_point" }, { "8", "ordeal_gold" },
-        };
-
         static JObject RefreshTypes(Player player)
         {
             return (JObject)player.State["mission/list"]["refresh_type"];
@@ -82,7 +73,7 @@ namespace GameServer
                 }
                 foreach (JToken reward in rewardData[(string)missionData[id]["reward_id"]]["reward_list"])
                 {
-                    Give(player, (int)reward["type"], (string)reward["item_id"], (int)reward["count"]);
+                    Wallet.Give(player, (int)reward["type"], (string)reward["item_id"], (int)reward["count"]);
                     JObject one = new JObject();
                     one["reward_type"] = reward["type"].DeepClone();
                     one["reward_id"] = reward["item_id"].DeepClone();
@@ -92,22 +83,6 @@ namespace GameServer
                 }
             }
             return received;
-        }
-
-        static void Give(Player player, int type, string id, int count)
-        {
-            if (type == REWARD_ITEM)
-            {
-                JObject items = (JObject)player.State["player/item"]["item_data"];
-                items[id] = ((int?)items[id] ?? 0) + count;
-            }
-            else if (type == REWARD_CURRENCY && s_Currencies.ContainsKey(id))
-            {
-                JObject user = player.UserData;
-                user[s_Currencies[id]] = (int)user[s_Currencies[id]] + count;
-            }
-            else
-                throw new ApiError(Server.STATUS_SERVER_ERROR, "no such reward: type " + type + " id " + id);
         }
     }
 }

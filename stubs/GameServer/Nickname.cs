@@ -67,13 +67,7 @@ namespace GameServer
             }
             else
             {
-                JObject quartz = (JObject)player.State["player/query_quartz"]["quartz_data"];
-                int cost = RenameCost;
-                if ((int)quartz["free"] + (int)quartz["paid"] < cost)
-                    throw new ApiError(Server.STATUS_SERVER_ERROR, "not enough quartz");
-                int free = System.Math.Min((int)quartz["free"], cost);
-                quartz["free"] = (int)quartz["free"] - free;
-                quartz["paid"] = (int)quartz["paid"] - (cost - free);
+                Wallet.SpendQuartz(player, RenameCost);
             }
             user["nickname"]["str"] = name;
             user["nickname"]["is_default"] = false;

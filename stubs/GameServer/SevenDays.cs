@@ -15,9 +15,6 @@ namespace GameServer
         const int STATUS_DONE = 1;
         const int STATUS_CLAIMED = 3;
         const int DAYS = 7;
-        const int REWARD_TYPE_ITEM = 2;
-        const int REWARD_TYPE_CURRENCY = 3;
-        const string CURRENCY_GOLD = "1";
 
         static JObject Event(Player player)
         {
@@ -63,15 +60,7 @@ namespace GameServer
                 int type = (int)reward["reward_type"];
                 string id = (string)reward["reward_id"];
                 int quantity = (int)reward["quantity"];
-                if (type == REWARD_TYPE_ITEM)
-                {
-                    JObject items = (JObject)player.State["player/item"]["item_data"];
-                    items[id] = ((int?)items[id] ?? 0) + quantity;
-                }
-                else if (type == REWARD_TYPE_CURRENCY && id == CURRENCY_GOLD)
-                    player.UserData["gold"] = (int)player.UserData["gold"] + quantity;
-                else
-                    throw new ApiError(Server.STATUS_SERVER_ERROR, "reward type " + type + " id " + id + " is not kept by this server");
+                Wallet.Give(player, type, id, quantity);
                 JObject one = new JObject();
                 one["reward_type"] = type;
                 one["reward_id"] = id;

@@ -10,9 +10,6 @@ namespace GameServer
 {
     public static class SignIn
     {
-        const int REWARD_TYPE_ITEM = 2;
-        const int REWARD_TYPE_CURRENCY = 3;
-        const string CURRENCY_GOLD = "1";
 
         // State["event/get_sign_in_form"]: the answer; State["sign_in"]: the month it counts and the last day signed.
         static JObject Form(Player player)
@@ -61,18 +58,13 @@ namespace GameServer
             int type = (int)reward["type"];
             string id = (string)reward["item_id"];
             int quantity = (int)reward["count"];
-            if (type != REWARD_TYPE_ITEM && !(type == REWARD_TYPE_CURRENCY && id == CURRENCY_GOLD))
+            if (type != Wallet.REWARD_ITEM && !(type == Wallet.REWARD_CURRENCY && id == Wallet.GOLD.ToString()))
                 throw new ApiError(Server.STATUS_SERVER_ERROR, "reward " + rewardId + " is not kept by this server");
             if ((bool)form["today_sign_in"])
             {
                 int bought = (int)form["buy_sign_in_conut"];
                 int cost = bought < 1 ? 20 : 20 + (bought - 1) * 10;
-                JObject quartz = (JObject)player.State["player/query_quartz"]["quartz_data"];
-                if ((int)quartz["free"] + (int)quartz["paid"] < cost)
-                    throw new ApiError(Server.STATUS_SERVER_ERROR, "not enough quartz");
-                int free = Math.Min((int)quartz["free"], cost);
-                quartz["free"] = (int)quartz["free"] - free;
-                quartz["paid"] = (int)quartz["paid"] - (cost - free);
+                Wallet.SpendQuartz(player, cost);
                 form["buy_sign_in_conut"] = bought + 1;
             }
             else
@@ -82,15 +74,7 @@ namespace GameServer
             }
             form["month_sign_in_count"] = count + 1;
 
-            if (type == REWARD_TYPE_ITEM)
-            {
-                JObject items = (JObject)player.State["player/item"]["item_data"];
-                items[id] = ((int?)items[id] ?? 0) + quantity;
-            }
-            else
-            {
-                player.UserData["gold"] = (int)player.UserData["gold"] + quantity;
-            }
+            Wallet.Give(player, type, id, quantity);
 
             JObject receive = new JObject();
             receive["reward_type"] = type;

@@ -1,0 +1,69 @@
+// What a player of the game server stand-in holds and spends: items (player/item), the currencies kept in
+// user_data (numbered as the client's ENUM.Currency), and quartz, free quartz spent before paid.
+using System;
+using Newtonsoft.Json.Linq;
+
+namespace GameServer
+{
+    public static class Wallet
+    {
+        // ENUM.ItemOneSlotType of a reward
+        public const int REWARD_ITEM = 2;
+        public const int REWARD_CURRENCY = 3;
+        // ENUM.Currency
+        public const int GOLD = 1;
+        public const int QUARTZ = 7;
+        static readonly string[] CURRENCIES = { "", "gold", "honor_gold", "honor_silver", "ordeal_gold", "guild_gold", "equip_frag_gold", "quartz", "friend_point", "wood_point", "stone_point" };
+
+        public static void GiveItem(Player player, string id, int count)
+        {
+            JObject items = (JObject)player.State["player/item"]["item_data"];
+            items[id] = ((int?)items[id] ?? 0) + count;
+        }
+
+        // A reward of ENUM.ItemOneSlotType type: an item, or a currency by its ENUM.Currency id.
+        public static void Give(Player player, int type, string id, int count)
+        {
+            if (type == REWARD_ITEM)
+                GiveItem(player, id, count);
+            else if (type == REWARD_CURRENCY && id == QUARTZ.ToString())
+                player.State["player/query_quartz"]["quartz_data"]["free"] = (int)player.State["player/query_quartz"]["quartz_data"]["free"] + count;
+            else if (type == REWARD_CURRENCY && UserDataField(player, id) != null)
+                player.UserData[UserDataField(player, id)] = (int)player.UserData[UserDataField(player, id)] + count;
+            else
+                throw new ApiError(Server.STATUS_SERVER_ERROR, "no such reward: type " + type + " id " + id);
+        }
+
+        public static void SpendQuartz(Player player, int cost)
+        {
+            JObject quartz = (JObject)player.State["player/query_quartz"]["quartz_data"];
+            if ((int)quartz["free"] + (int)quartz["paid"] < cost)
+                throw new ApiError(Server.STATUS_SERVER_ERROR, "not enough quartz");
+            int free = Math.Min((int)quartz["free"], cost);
+            quartz["free"] = (int)quartz["free"] - free;
+            quartz["paid"] = (int)quartz["paid"] - (cost - free);
+        }
+
+        // A price in a currency of ENUM.Currency.
+        public static void Pay(Player player, int currency, int price)
+        {
+            if (currency == QUARTZ)
+            {
+                SpendQuartz(player, price);
+                return;
+            }
+            string name = UserDataField(player, currency.ToString());
+            if (name == null || (int)player.UserData[name] < price)
+                throw new ApiError(Server.STATUS_SERVER_ERROR, "not enough currency " + currency);
+            player.UserData[name] = (int)player.UserData[name] - price;
+        }
+
+        static string UserDataField(Player player, string currency)
+        {
+            int index;
+            if (!int.TryParse(currency, out index) || index <= 0 || index >= CURRENCIES.Length || player.UserData[CURRENCIES[index]] == null)
+                return null;
+            return CURRENCIES[index];
+        }
+    }
+}
