@@ -208,7 +208,8 @@ namespace UnityEngine
         // The view beside the path (<path>.prefab.txt): one line per child, "child/path: Component1, Component2",
         // making the children along the path (an empty path is the root) and adding the components not there;
         // " !inactive" at the end leaves that object inactive; '#' comments and blank lines are skipped; a segment
-        // "field[i]" is element i of that array/List<> field (NewElement).
+        // "field[i]" is element i of that array/List<> field (NewElement); "path -> parent/path" moves the object at path
+        // (e.g. a field's template) under parent/path, as a prefab holds a list's template inside the scroll content.
         static void ApplyView(GameObject root, string path)
         {
             string file = string.IsNullOrEmpty(EngineHost.ResourcesPath) ? null : Path.Combine(EngineHost.ResourcesPath, path + ".prefab.txt");
@@ -223,10 +224,14 @@ namespace UnityEngine
                 bool inactive = line.EndsWith(" !inactive");
                 if (inactive)
                     line = line.Substring(0, line.Length - " !inactive".Length);
+                int arrow = line.IndexOf(" -> ");
+                if (arrow > 0)
+                {
+                    ViewPath(root, line.Substring(0, arrow)).SetParent(ViewPath(root, line.Substring(arrow + 4)), false);
+                    continue;
+                }
                 int colon = line.IndexOf(':');
-                Transform t = root.transform;
-                foreach (string part in (colon < 0 ? line : line.Substring(0, colon)).Split('/', options))
-                    t = t.Find(part) ?? NewElement(t, part) ?? NewChild(t, part);
+                Transform t = ViewPath(root, colon < 0 ? line : line.Substring(0, colon));
                 foreach (string className in colon < 0 ? new string[0] : line.Substring(colon + 1).Split(',', options))
                 {
                     Type type = FindComponentClass(className);
@@ -238,6 +243,15 @@ namespace UnityEngine
                 if (inactive)
                     t.gameObject.m_ActiveSelf = false;
             }
+        }
+
+        // The object at a view path, made along the way where it is not there.
+        static Transform ViewPath(GameObject root, string line)
+        {
+            Transform t = root.transform;
+            foreach (string part in line.Split('/', StringSplitOptions.RemoveEmptyEntries | StringSplitOptions.TrimEntries))
+                t = t.Find(part) ?? NewElement(t, part) ?? NewChild(t, part);
+            return t;
         }
 
         // A segment "field[i]" names element i of an array/List<> field of a component on the object above it: a new
