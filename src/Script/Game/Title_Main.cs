@@ -170,7 +170,6 @@ public class Title_Main : GamePanel
         {
             ObscuredPrefs.SetString(MASTER_VERSION_KEY, m_MasterVersion);
             MonoBehaviourSingleton<MasterDataManager>.Instance.ClearMasterData();
-            MonoBehaviourSingleton<EventManager>.Instance.GetEventMasterData();
             GetPlayerData();
         }
     }
@@ -180,8 +179,10 @@ public class Title_Main : GamePanel
     /// </summary>
     private void GetPlayerData()
     {
+        MonoBehaviourSingleton<EventManager>.Instance.GetEventMasterData();
         MonoBehaviourSingleton<GameAPI>.Instance.SetStart();
         MonoBehaviourSingleton<GameAPI>.Instance.Player_Me();
+        MonoBehaviourSingleton<GameAPI>.Instance.Player_User_Info(MonoBehaviourSingleton<GameAPI>.Instance.GetLogin().uid, null);
         MonoBehaviourSingleton<GameAPI>.Instance.Player_Party(null);
         MonoBehaviourSingleton<GameAPI>.Instance.Player_Unit(null);
         MonoBehaviourSingleton<GameAPI>.Instance.Player_Guardian(null);
