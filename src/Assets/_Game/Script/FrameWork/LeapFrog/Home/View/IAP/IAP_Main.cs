@@ -1,10 +1,12 @@
 using System.Collections.Generic;
+using System.Linq;
 using UnityEngine;
 using UnityEngine.UI;
 using ElneRo;
 
 /// <summary>
 /// 儲值面板 (GamePanelType.IAP): 開啟時顯示的頁面由SetPanelInfo的Type決定 (儲值 / VIP)
+/// 儲值頁列出伺服器的儲值商品 (player/buy_quartz_list), 點選商品即購買 (GameManager.Purchase)
 /// </summary>
 public class IAP_Main : GamePanel
 {
@@ -25,6 +27,7 @@ public class IAP_Main : GamePanel
     public GameObject iapPage_Obj;
     public GameObject vipPage_Obj;
     public Text talk_Text;
+    public GameObject iapOneSlot_Obj;
 
     private readonly Dictionary<State, string> TALK_KEY_DICT = new Dictionary<State, string>
     {
@@ -32,6 +35,9 @@ public class IAP_Main : GamePanel
     };
 
     private Type m_Type = Type.IAP;
+    private List<GameObject> m_IAPSlotList = new List<GameObject>();
+
+    private readonly string IAP_OBJ_NAME = "IAP_OneSlot_OBJ";
 
     public override void SetInfo(params object[] _data)
     {
@@ -57,5 +63,47 @@ public class IAP_Main : GamePanel
     {
         iapPage_Obj.SetActive(m_Type == Type.IAP);
         vipPage_Obj.SetActive(m_Type == Type.Vip);
+        if (m_Type == Type.IAP)
+        {
+            ShowIAPList();
+        }
+    }
+
+    /// <summary>
+    /// 向伺服器取得儲值商品, 向商店查詢商品資訊(價格)後列出
+    /// </summary>
+    private void ShowIAPList()
+    {
+        MonoBehaviourSingleton<GameAPI>.Instance.Player_Buy_Quartz_List((isSuccess, errorCode, userData) =>
+        {
+            if (!isSuccess)
+            {
+                return;
+            }
+            Dictionary<string, APIClass.Player_Buy_Quartz_List.Buy_Quartz_List> iapDict = MonoBehaviourSingleton<GameAPI>.Instance.GetPlayer_Buy_Quartz_List().buy_quartz_list;
+            GM.InitIAPInfo(iapDict.Values.Select(data => data.product_id).ToArray(), () =>
+            {
+                PM.DespawnList(IAP_OBJ_NAME, m_IAPSlotList);
+                int index = 0;
+                foreach (KeyValuePair<string, APIClass.Player_Buy_Quartz_List.Buy_Quartz_List> pair in iapDict)
+                {
+                    GameObject obj = PM.SpawnInList(IAP_OBJ_NAME, iapOneSlot_Obj, m_IAPSlotList);
+                    obj.name = pair.Key;
+                    obj.SetActive(true);
+                    obj.GetComponent<IAP_OneSlot>().SetInfo(pair.Key, index++, pair.Value);
+                    EventListener.Get(obj).onClick = OnClickIAP;
+                }
+            });
+        });
+    }
+
+    /// <summary>
+    /// 購買點選的儲值商品 (單次購買), 完成後重新列出商品
+    /// </summary>
+    private void OnClickIAP(GameObject obj)
+    {
+        AM.PlayEffect(CONST.SE_Common);
+        IAP_OneSlot slot = obj.GetComponent<IAP_OneSlot>();
+        GM.Purchase(0, "0", "0", slot.ID, slot.ProductID, ShowIAPList);
     }
 }
