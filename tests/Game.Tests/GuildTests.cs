@@ -24,7 +24,8 @@ namespace Game.Tests
 
                 Assert.True(host.Click("MainCamera/Canvas/GameLobby_Bottom/guild_btn"), host.Show());
                 Assert.Contains("\"" + name + "\"", host.Show());
-                Assert.True(host.Click("MainCamera/Canvas/Popup_ALLGuildList/" + GameServer.Guild.All.Where(c => c.ServerNumber == "S1").ToList().IndexOf(corps)), host.Show());
+                string row = host.Show().Split('\n').First(l => l.EndsWith("/name_text  \"" + name + "\"")).Split("/name_text")[0];
+                Assert.True(host.Click(row), host.Show());
                 Assert.True(host.Click("MainCamera/Canvas/Popup_ALLGuildList/guild_view/join_btn"), host.Show());
                 Assert.True(host.Click("MainCamera/Canvas/Popup_CommonMessage/middle_Button"), host.Show());
                 host.Wait(8f);

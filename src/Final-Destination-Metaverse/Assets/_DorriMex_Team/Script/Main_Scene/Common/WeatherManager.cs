@@ -44,6 +44,19 @@ public class WeatherManager : MonoBehaviourSingleton<WeatherManager>
 		        new Vector3(189f, 164f, 0f),
 		        new Vector3(174f, 18f, 0f)
 		    }
+		},
+		{
+		    Weather.Night,
+		    new List<Vector3>
+		    {
+		        new Vector3(0f, -3f, 0f),
+		        new Vector3(-314f, 24f, 0f),
+		        new Vector3(-315f, 310f, 0f),
+		        new Vector3(463f, 22f, 0f),
+		        new Vector3(448f, 183f, 0f),
+		        new Vector3(189f, 164f, 0f),
+		        new Vector3(174f, 18f, 0f)
+		    }
 		}
 	};
 
