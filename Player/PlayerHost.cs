@@ -30,17 +30,25 @@ namespace Player
             EngineHost.RunFor(SettleSeconds);
         }
 
-        // A scene the game loads: its canvases and, for the battle ("Gameplay"), the object that starts it.
+        // A scene the game loads: its canvases and, for the battle ("Gameplay"), the object that starts it and the
+        // battle's canvas under the camera, whose layers effects and loot are laid on (EffectManager, LootManager).
         static void LayScene(string sceneName)
         {
-            LayCanvases();
+            GameObject camera = LayCanvases();
             if (sceneName == "Gameplay")
+            {
+                GameObject battleCanvas = new GameObject("Gameplay_Canvas");
+                battleCanvas.AddComponent<Canvas>();
+                battleCanvas.transform.SetParent(camera.transform, false);
+                new GameObject("Effect").transform.SetParent(battleCanvas.transform, false);
+                new GameObject("Loot").transform.SetParent(battleCanvas.transform, false);
                 new GameObject("Gameplay_Test").AddComponent<Gameplay_Test>();
+            }
         }
 
         // The canvases every scene of the game holds (the lobby's "Menu", the battle's "Gameplay"...): panels and
         // pop-ups open under them.
-        static void LayCanvases()
+        static GameObject LayCanvases()
         {
             new GameObject("Canvas").AddComponent<Canvas>();
             GameObject camera = new GameObject("MainCamera");
@@ -50,6 +58,7 @@ namespace Player
             cameraCanvas.AddComponent<Canvas>();
             cameraCanvas.transform.SetParent(camera.transform, false);
             new GameObject("Canvas_Chat").AddComponent<Canvas>();
+            return camera;
         }
 
         public void Wait(float seconds)

@@ -43,6 +43,13 @@ public partial class GameplayManager
 
         m_GameTimer += DeltaTime;
 
+        // 關卡時間用盡: 失敗
+        if (StageData.time_limit > 0 && m_GameTimer >= StageData.time_limit)
+        {
+            EndGame(false);
+            return;
+        }
+
         if (m_IsNextWave && !IsCasting && !m_IsPause)
         {
             NextWave();

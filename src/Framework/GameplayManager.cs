@@ -282,6 +282,14 @@ public partial class GameplayManager : MonoBehaviourSingleton<GameplayManager>
     }
 
     /// <summary>
+    /// 雙方進場完成, 戰鬥開始
+    /// </summary>
+    public void StartGame()
+    {
+        SetState(State.Start);
+    }
+
+    /// <summary>
     /// 戰鬥結束: 過關(true)或失敗(false)
     /// </summary>
     public void EndGame(bool isWin)

@@ -1,7 +1,10 @@
 // Stand-in of the game server's main stage actions (not rebuilt): player/enter_stage takes the stage's AP
 // (stage_data.ap_cost) from "player/me" once the stage is open to the player (it stands in "player/stage") and
 // answers APIClass.Player_Enter_Stage: the drops the stage gives (stage_drop_data of its stage_drop_key_array) and
-// the chosen supporter's unit (from "player/stage_support").
+// the chosen supporter's unit (from "player/stage_support"). player/stage_victory ends the entered stage won: marks it
+// finished in "player/stage" with its stars (evaluate) and best score, opens its next_stage, pays the stage's gold
+// and exp (levels from user_level_data) into "player/me" and its drops into "player/item", and answers
+// APIClass.Player_Stage_Victory.
 using System.IO;
 using Newtonsoft.Json.Linq;
 
@@ -9,6 +12,9 @@ namespace GameServer
 {
     public static class Stage
     {
+        // The stage the player entered last (player/enter_stage), ended by player/stage_victory.
+        const string ENTERED_STAGE = "stage/entered";
+
         // body: stage_id, party_num, support_uid.
         [Action("player/enter_stage")]
         static object EnterStage(Request request)
@@ -26,6 +32,7 @@ namespace GameServer
             if ((int)user["ap"] < apCost)
                 throw new ApiError(Server.STATUS_SERVER_ERROR, "not enough ap");
             user["ap"] = (int)user["ap"] - apCost;
+            player.State[ENTERED_STAGE] = stageId;
 
             JArray loot = new JArray();
             JToken drops = Server.ReadData(Path.Combine("Master", "stage_drop_data.json"));
@@ -54,6 +61,62 @@ namespace GameServer
                 unit["star_lv"] = support["unit_star_lv"];
                 answer["support_unit_data"] = unit;
             }
+            return answer;
+        }
+
+        // body: evaluate (the three stars, 1 = reached), score.
+        [Action("player/stage_victory")]
+        static object StageVictory(Request request)
+        {
+            Player player = request.NeedPlayer();
+            JToken entered;
+            if (!player.State.TryGetValue(ENTERED_STAGE, out entered) || entered.Type != JTokenType.String)
+                throw new ApiError(Server.STATUS_SERVER_ERROR, "no stage entered");
+            string stageId = (string)entered;
+            player.State.Remove(ENTERED_STAGE);
+            JToken stage = Server.ReadData(Path.Combine("Master", "stage_data.json"))[stageId];
+            JObject area = (JObject)player.State["player/stage"]["stage_data"][(string)stage["type"]]["stage"];
+
+            JArray evaluate = (JArray)request.Body["evaluate"];
+            int score = (int)request.Body["score"];
+            JObject cleared = (JObject)area[stageId];
+            cleared["is_finished"] = true;
+            JArray stars = (JArray)cleared["evaluate"];
+            for (int i = 0; i < stars.Count && i < evaluate.Count; i++)
+            {
+                if ((int)evaluate[i] > (int)stars[i])
+                    stars[i] = evaluate[i];
+            }
+            if (score > (int)cleared["max_score"])
+                cleared["max_score"] = score;
+            foreach (JToken next in stage["next_stage"])
+            {
+                if (area[(string)next] == null)
+                {
+                    area[(string)next] = JObject.Parse("{\"is_finished\": false, \"evaluate\": [0, 0, 0], \"max_score\": 0, \"sss_reward\": false, \"sweep_count\": 0, \"charge_sweep_count\": 0}");
+                }
+            }
+
+            JObject user = player.UserData;
+            user["gold"] = (long)user["gold"] + (int)stage["gold"];
+            user["exp"] = (int)user["exp"] + (int)stage["exp"];
+            JToken levels = Server.ReadData(Path.Combine("Master", "user_level_data.json"));
+            while (levels[((int)user["level"] + 1).ToString()] != null && (int)user["exp"] >= (int)levels[((int)user["level"] + 1).ToString()]["exp"])
+                user["level"] = (int)user["level"] + 1;
+
+            JObject items = (JObject)player.State["player/item"]["item_data"];
+            JToken drops = Server.ReadData(Path.Combine("Master", "stage_drop_data.json"));
+            foreach (JToken key in stage["stage_drop_key_array"])
+            {
+                foreach (JToken drop in drops[(string)key]["drop_list"])
+                {
+                    string itemId = (string)drop["item_id"];
+                    items[itemId] = (items[itemId] == null ? 0 : (int)items[itemId]) + (int)drop["count"];
+                }
+            }
+
+            JObject answer = new JObject();
+            answer["shop_mystic_is_active"] = false;
             return answer;
         }
     }

@@ -1,7 +1,8 @@
 // Stand-in for the Spine runtime (spine-csharp), namespace Spine: skeleton data, skeleton, bones, animations, events,
-// track entries and the AnimationState that plays animations on tracks over time and fires Start/Complete/End.
-// Skeleton data is art: a blank placeholder that has every animation asked for (each lasting ANIMATION_DURATION
-// seconds) and every bone asked for (at the origin), and no events.
+// track entries and the AnimationState that plays animations on tracks over time and fires Start/Complete/End, and
+// Event when a track's time passes one of its animation's events. Skeleton data is art: a blank placeholder that has
+// every animation asked for (each lasting ANIMATION_DURATION seconds) and every bone asked for (at the origin); its
+// animations hold only the events given to it (AddEvent; spine-unity's data asset gives those the game ships).
 using System.Collections.Generic;
 
 namespace Spine
@@ -12,6 +13,7 @@ namespace Spine
         public const float ANIMATION_DURATION = 1f;
 
         private readonly Dictionary<string, SpineAnimation> m_Animations = new Dictionary<string, SpineAnimation>();
+        private readonly Dictionary<string, List<Event>> m_Events = new Dictionary<string, List<Event>>();
 
         public SkeletonData(string name)
         {
@@ -32,9 +34,26 @@ namespace Spine
             if (!m_Animations.TryGetValue(animationName, out a))
             {
                 a = new SpineAnimation(animationName, ANIMATION_DURATION);
+                List<Event> events;
+                if (m_Events.TryGetValue(animationName, out events))
+                {
+                    a.Events.AddRange(events);
+                }
                 m_Animations.Add(animationName, a);
             }
             return a;
+        }
+
+        /// <summary>Gives the animation of that name an event at time seconds (before the animation is first asked for).</summary>
+        public void AddEvent(string animationName, string eventName, float time)
+        {
+            List<Event> events;
+            if (!m_Events.TryGetValue(animationName, out events))
+            {
+                events = new List<Event>();
+                m_Events.Add(animationName, events);
+            }
+            events.Add(new Event(time, new EventData(eventName)));
         }
     }
 
@@ -53,6 +72,9 @@ namespace Spine
         public string Name { get; private set; }
 
         public float Duration { get; set; }
+
+        /// <summary>The animation's events, each at its Time.</summary>
+        internal List<Event> Events { get; } = new List<Event>();
     }
 
     public class EventData
@@ -67,10 +89,13 @@ namespace Spine
 
     public class Event
     {
-        public Event(EventData data)
+        public Event(float time, EventData data)
         {
+            Time = time;
             Data = data;
         }
+
+        public float Time { get; private set; }
 
         public EventData Data { get; private set; }
     }
@@ -149,12 +174,13 @@ namespace Spine
         {
             Start,
             Complete,
-            End
+            End,
+            Event
         }
 
         private readonly SkeletonData m_Data;
         private readonly List<TrackEntry> m_Tracks = new List<TrackEntry>();
-        private readonly Queue<KeyValuePair<EventKind, TrackEntry>> m_Queue = new Queue<KeyValuePair<EventKind, TrackEntry>>();
+        private readonly Queue<(EventKind Kind, TrackEntry Entry, Event Event)> m_Queue = new Queue<(EventKind Kind, TrackEntry Entry, Event Event)>();
         private bool m_Draining;
 
         public AnimationState(SkeletonData data)
@@ -252,6 +278,7 @@ namespace Spine
                 float step = delta;
                 float previous = entry.TrackTime;
                 entry.TrackTime += step;
+                QueueEvents(entry, previous);
                 QueueCompletes(entry, previous);
                 while (entry.Next != null && entry.TrackTime >= entry.Next.m_Delay && m_Tracks[i] == entry)
                 {
@@ -261,11 +288,38 @@ namespace Spine
                     EndEntry(entry);
                     SetCurrent(i, next);
                     next.TrackTime = over;
+                    QueueEvents(next, 0f);
                     QueueCompletes(next, 0f);
                     entry = next;
                 }
             }
             Drain();
+        }
+
+        /// <summary>Queues the events of the entry's animation whose time the track passed (previous &lt;= time &lt; now), each pass of a loop.</summary>
+        private void QueueEvents(TrackEntry entry, float previous)
+        {
+            List<Event> events = entry.Animation.Events;
+            float duration = entry.Animation.Duration;
+            if (events.Count == 0 || entry.TrackTime < 0f)
+            {
+                return;
+            }
+            float from = previous < 0f ? 0f : previous;
+            bool loops = entry.Loop && duration > 0f;
+            int first = loops ? (int)System.Math.Floor(from / duration) : 0;
+            int last = loops ? (int)System.Math.Floor(entry.TrackTime / duration) : 0;
+            for (int n = first; n <= last; n++)
+            {
+                foreach (Event e in events)
+                {
+                    float time = n * duration + e.Time;
+                    if (time >= from && time < entry.TrackTime)
+                    {
+                        m_Queue.Enqueue((EventKind.Event, entry, e));
+                    }
+                }
+            }
         }
 
         private void QueueCompletes(TrackEntry entry, float previous)
@@ -280,7 +334,7 @@ namespace Spine
                 if (!entry.m_CompletedOnce)
                 {
                     entry.m_CompletedOnce = true;
-                    m_Queue.Enqueue(new KeyValuePair<EventKind, TrackEntry>(EventKind.Complete, entry));
+                    m_Queue.Enqueue((EventKind.Complete, entry, null));
                 }
                 return;
             }
@@ -291,13 +345,13 @@ namespace Spine
                 for (int n = before; n < after; n++)
                 {
                     entry.m_CompletedOnce = true;
-                    m_Queue.Enqueue(new KeyValuePair<EventKind, TrackEntry>(EventKind.Complete, entry));
+                    m_Queue.Enqueue((EventKind.Complete, entry, null));
                 }
             }
             else if (!entry.m_CompletedOnce && entry.TrackTime >= duration)
             {
                 entry.m_CompletedOnce = true;
-                m_Queue.Enqueue(new KeyValuePair<EventKind, TrackEntry>(EventKind.Complete, entry));
+                m_Queue.Enqueue((EventKind.Complete, entry, null));
             }
         }
 
@@ -321,7 +375,7 @@ namespace Spine
             if (!entry.m_Started)
             {
                 entry.m_Started = true;
-                m_Queue.Enqueue(new KeyValuePair<EventKind, TrackEntry>(EventKind.Start, entry));
+                m_Queue.Enqueue((EventKind.Start, entry, null));
             }
         }
 
@@ -330,7 +384,7 @@ namespace Spine
             if (!entry.m_Ended)
             {
                 entry.m_Ended = true;
-                m_Queue.Enqueue(new KeyValuePair<EventKind, TrackEntry>(EventKind.End, entry));
+                m_Queue.Enqueue((EventKind.End, entry, null));
             }
         }
 
@@ -346,17 +400,20 @@ namespace Spine
             {
                 while (m_Queue.Count > 0)
                 {
-                    KeyValuePair<EventKind, TrackEntry> e = m_Queue.Dequeue();
-                    switch (e.Key)
+                    (EventKind Kind, TrackEntry Entry, Event Event) e = m_Queue.Dequeue();
+                    switch (e.Kind)
                     {
                         case EventKind.Start:
-                            if (Start != null) Start(e.Value);
+                            if (Start != null) Start(e.Entry);
                             break;
                         case EventKind.Complete:
-                            if (Complete != null) Complete(e.Value);
+                            if (Complete != null) Complete(e.Entry);
                             break;
                         case EventKind.End:
-                            if (End != null) End(e.Value);
+                            if (End != null) End(e.Entry);
+                            break;
+                        case EventKind.Event:
+                            if (Event != null) Event(e.Entry, e.Event);
                             break;
                     }
                 }

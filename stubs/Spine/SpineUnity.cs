@@ -1,6 +1,8 @@
 // Stand-in for spine-unity, namespace Spine.Unity: SkeletonDataAsset, the SkeletonGraphic (UI) and SkeletonAnimation
 // components, whose Update advances their AnimationState over the engine's game time, and the attributes and
-// extensions that src uses. Skeleton data is a blank placeholder (see Spine.SkeletonData).
+// extensions that src uses. Skeleton data is a blank placeholder (see Spine.SkeletonData) named after its skeleton
+// (the asset's name without "_SkeletonData"), with the animation events the game ships in Resources/Spine/events.txt:
+// lines "skeleton/animation: event@seconds, event@seconds" ("*" for the skeleton: any skeleton's animation of that name).
 using System;
 using UnityEngine;
 using UnityEngine.UI;
@@ -9,15 +11,53 @@ namespace Spine.Unity
 {
     public class SkeletonDataAsset : ScriptableObject
     {
+        private const string EVENTS_PATH = "Spine/events";
+        private const string ASSET_SUFFIX = "_SkeletonData";
+
         private SkeletonData m_SkeletonData;
 
         public SkeletonData GetSkeletonData(bool quiet)
         {
             if (m_SkeletonData == null)
             {
-                m_SkeletonData = new SkeletonData(name);
+                string skeletonName = name != null && name.EndsWith(ASSET_SUFFIX) ? name.Substring(0, name.Length - ASSET_SUFFIX.Length) : name;
+                m_SkeletonData = new SkeletonData(skeletonName);
+                AddEvents(m_SkeletonData);
             }
             return m_SkeletonData;
+        }
+
+        /// <summary>Gives the skeleton data the events that Resources/Spine/events.txt lists for its skeleton or for "*".</summary>
+        private static void AddEvents(SkeletonData data)
+        {
+            TextAsset file = Resources.Load<TextAsset>(EVENTS_PATH);
+            if (file == null)
+            {
+                return;
+            }
+            foreach (string line in file.text.Split('\n'))
+            {
+                int colon = line.IndexOf(':');
+                int slash = line.IndexOf('/');
+                if (line.TrimStart().StartsWith("#") || colon < 0 || slash < 0 || slash > colon)
+                {
+                    continue;
+                }
+                string skeleton = line.Substring(0, slash).Trim();
+                if (skeleton != "*" && skeleton != data.Name)
+                {
+                    continue;
+                }
+                string animation = line.Substring(slash + 1, colon - slash - 1).Trim();
+                foreach (string item in line.Substring(colon + 1).Split(','))
+                {
+                    string[] parts = item.Split('@');
+                    if (parts.Length == 2)
+                    {
+                        data.AddEvent(animation, parts[0].Trim(), float.Parse(parts[1].Trim(), System.Globalization.CultureInfo.InvariantCulture));
+                    }
+                }
+            }
         }
     }
 

@@ -1,8 +1,11 @@
+using System.Collections.Generic;
 using UnityEngine;
 using UnityEngine.UI;
+using ElneRo;
 
 /// <summary>
-/// 戰鬥畫面: 掉落的金幣與寶箱飛往的位置, 金幣數, 最後一波Boss出現時的警告
+/// 戰鬥畫面: 掉落的金幣與寶箱飛往的位置, 金幣數, 最後一波Boss出現時的警告.
+/// 面板進場時生成我方隊伍與各波敵人並開始戰鬥, 戰鬥結束後回報伺服器並開啟結算
 /// </summary>
 public class Gameplay_Main : GamePanel
 {
@@ -14,6 +17,13 @@ public class Gameplay_Main : GamePanel
     // Boss出現時的警告
     [SerializeField] private GameObject m_Warning;
     [SerializeField] private Text m_WarningPowerText;
+
+    // 我方與敵方進場的起始位置
+    private const float PARTY_STARTING_X = -200f;
+    private const float ENEMY_STARTING_X = 200f;
+
+    // 三星條件: 過關, 時間內過關(秒), 無人陣亡
+    private const int STAR_CLEAR_TIME = 60;
 
     public Vector3 CoinPosition { get { return m_Coin.position; } }
 
@@ -34,5 +44,101 @@ public class Gameplay_Main : GamePanel
     {
         m_WarningPowerText.text = power.ToString("N0");
         m_Warning.SetActive(true);
+    }
+
+    protected override void OnIn()
+    {
+        // 關卡表的關卡在此開始戰鬥 (競技場等其他戰鬥不在關卡表中)
+        if (MonoBehaviourSingleton<MasterDataManager>.Instance.GetMaster_Data<Dictionary<string, MasterClass.Stage_Data>>(ENUM.MasterData.stage_data).ContainsKey(MonoBehaviourSingleton<GameplayManager>.Instance.StageID))
+        {
+            StartBattle();
+        }
+    }
+
+    /// <summary>
+    /// 生成我方隊伍(使用中的隊伍)與關卡各波的敵人, 全部載入後開始戰鬥
+    /// </summary>
+    private void StartBattle()
+    {
+        GameplayManager gameplay = MonoBehaviourSingleton<GameplayManager>.Instance;
+        AIManager aiManager = MonoBehaviourSingleton<AIManager>.Instance;
+        gameplay.onState += OnState;
+
+        MonoBehaviourSingleton<CharacterStatManager>.Instance.Init();
+        MonoBehaviourSingleton<LootManager>.Instance.SetLoot();
+
+        APIClass.Player_Party party = MonoBehaviourSingleton<GameAPI>.Instance.GetPlayer_Party();
+        Dictionary<string, APIClass.Player_Unit.Unit_Data> unitData = MonoBehaviourSingleton<GameAPI>.Instance.GetPlayer_Unit().unit_data;
+        List<CharacterStatManager.Data> partyData = new List<CharacterStatManager.Data>();
+        foreach (int id in party.party_data[party.use_party.ToString()])
+        {
+            if (id != 0)
+            {
+                partyData.Add(MonoBehaviourSingleton<CharacterStatManager>.Instance.ConvertToData(id.ToString(), unitData[id.ToString()]));
+            }
+        }
+
+        Dictionary<string, MasterClass.Enemy_Group_Data> enemyGroupData = MonoBehaviourSingleton<MasterDataManager>.Instance.GetMaster_Data<Dictionary<string, MasterClass.Enemy_Group_Data>>(ENUM.MasterData.enemy_group_data);
+        string[] enemyGroups = gameplay.StageData.ene_group;
+        Transform parent = gameplay.GetEnemyTransform();
+
+        aiManager.GenerateParty(partyData.ToArray(), parent, PARTY_STARTING_X, () =>
+        {
+            int count = 0;
+            for (int wave = 1; wave <= enemyGroups.Length; wave++)
+            {
+                aiManager.GenerateEnemy(enemyGroupData[enemyGroups[wave - 1]].enemy_list, wave, parent, ENEMY_STARTING_X, () =>
+                {
+                    count++;
+                    if (count == enemyGroups.Length)
+                    {
+                        aiManager.SetFinalWavePower(enemyGroups.Length);
+                        aiManager.SetReady();
+                        StartCoroutine(aiManager.SortPartyPos(ENUM.PlayerType.Enemy, ENEMY_STARTING_X, () =>
+                        {
+                            gameplay.StartGame();
+                            aiManager.StartCD();
+                        }));
+                    }
+                });
+            }
+        });
+    }
+
+    /// <summary>
+    /// 戰鬥結束: 過關時回報伺服器(三星條件與分數)後開啟勝利畫面, 失敗時開啟失敗畫面
+    /// </summary>
+    private void OnState(GameplayManager.State state)
+    {
+        GameplayManager gameplay = MonoBehaviourSingleton<GameplayManager>.Instance;
+        if (state == GameplayManager.State.Clear)
+        {
+            gameplay.onState -= OnState;
+            int clearTime = Mathf.CeilToInt(gameplay.GameTimer);
+            int[] evaluate = new int[3];
+            evaluate[0] = 1;
+            evaluate[1] = clearTime <= STAR_CLEAR_TIME ? 1 : 0;
+            evaluate[2] = MonoBehaviourSingleton<AIManager>.Instance.IsAllAlive() ? 1 : 0;
+            int score = MonoBehaviourSingleton<DataManager>.Instance.CalculateStageScore(evaluate, clearTime);
+            Dictionary<string, bool> playerState = MonoBehaviourSingleton<AIManager>.Instance.GetPlayerState();
+
+            MonoBehaviourSingleton<GameAPI>.Instance.Player_Stage_Victory(evaluate, score, (isSuccess, errorCode, userData) =>
+            {
+                if (!isSuccess)
+                {
+                    return;
+                }
+                MonoBehaviourSingleton<GameAPI>.Instance.Player_Me((isMeSuccess, meErrorCode, meData) =>
+                {
+                    MonoBehaviourSingleton<PanelManager>.Instance.SetPopPanelInfo(ENUM.PopPanelType.BattleWin, playerState, clearTime, evaluate);
+                    MonoBehaviourSingleton<PanelManager>.Instance.ShowPopPanel(ENUM.PopPanelType.BattleWin);
+                });
+            });
+        }
+        else if (state == GameplayManager.State.End)
+        {
+            gameplay.onState -= OnState;
+            MonoBehaviourSingleton<PanelManager>.Instance.ShowPopPanel(ENUM.PopPanelType.BattleLose);
+        }
     }
 }
