@@ -238,10 +238,28 @@ namespace UnityEngine
                     if (type == null)
                         Debug.LogError(file + ": no component class " + className);
                     else if (t.gameObject.GetComponent(type) == null)
-                        Fill(t.gameObject.AddComponent(type), 1);
+                    {
+                        Component added = t.gameObject.AddComponent(type);
+                        Fill(added, 1);
+                        FillAbstractField(t, added);
+                    }
                 }
                 if (inactive)
                     t.gameObject.m_ActiveSelf = false;
+            }
+        }
+
+        // A component put on an object named after a field of an abstract type (e.g. a LayoutGroup) that the object above
+        // leaves empty fills that field, as the prefab's concrete component does.
+        static void FillAbstractField(Transform t, Component added)
+        {
+            if (t.parent == null)
+                return;
+            foreach (Component owner in t.parent.gameObject.GetComponents(typeof(Component)))
+            {
+                FieldInfo f = Cloner.SerializedFields(owner.GetType()).FirstOrDefault(x => x.Name == t.name);
+                if (f != null && f.FieldType.IsAbstract && f.GetValue(owner) == null && f.FieldType.IsInstanceOfType(added))
+                    f.SetValue(owner, added);
             }
         }
 
