@@ -1,5 +1,6 @@
 // Stand-in of the game server's main stage actions (not rebuilt): player/enter_stage takes the stage's AP
-// (stage_data.ap_cost) from "player/me" once the stage is open to the player (it stands in "player/stage") and
+// (stage_data.ap_cost) from "player/me" once the stage is open to the player (it stands in "player/stage", or for an
+// event stage in "player/event_stage") and
 // answers APIClass.Player_Enter_Stage: the drops the stage gives (stage_drop_data of its stage_drop_key_array) and
 // the chosen supporter's unit (from "player/stage_support"). player/stage_victory ends the entered stage won: marks it
 // finished in "player/stage" with its stars (evaluate) and best score, opens its next_stage, pays the stage's gold
@@ -24,7 +25,7 @@ namespace GameServer
             JToken stage = Server.ReadData(Path.Combine("Master", "stage_data.json"))[stageId];
             if (stage == null)
                 throw new ApiError(Server.STATUS_SERVER_ERROR, "no stage " + stageId);
-            JToken area = player.State["player/stage"]["stage_data"][(string)stage["type"]];
+            JToken area = player.State["player/stage"]["stage_data"][(string)stage["type"]] ?? player.State["player/event_stage"]["stage_data"][(string)stage["type"]];
             if (area == null || area["stage"][stageId] == null)
                 throw new ApiError(Server.STATUS_SERVER_ERROR, "stage " + stageId + " is not open");
             JObject user = player.UserData;
