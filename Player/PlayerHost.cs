@@ -57,8 +57,18 @@ namespace Player
             GameObject cameraCanvas = new GameObject("Canvas");
             cameraCanvas.AddComponent<Canvas>();
             cameraCanvas.transform.SetParent(camera.transform, false);
-            new GameObject("Canvas_Chat").AddComponent<Canvas>();
+            GameObject chatCanvas = new GameObject("Canvas_Chat");
+            chatCanvas.AddComponent<Canvas>();
+            LayChat(chatCanvas);
             return camera;
+        }
+
+        // The chat's part of the scene under Canvas_Chat: the ChatManager with the button that opens the chat (its
+        // serialized chat_btn), as its prefab holds it.
+        static void LayChat(GameObject chatCanvas)
+        {
+            GameObject manager = (GameObject)UnityEngine.Object.Instantiate(Resources.Load("ChatManager"), chatCanvas.transform);
+            manager.name = "ChatManager";
         }
 
         public void Wait(float seconds)
