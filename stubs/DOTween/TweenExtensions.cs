@@ -72,14 +72,19 @@ namespace DG.Tweening
             return s;
         }
 
+        // A sequence never made (null) takes nothing: the panels chain on one they left unset.
         public static Sequence AppendInterval(this Sequence s, float interval)
         {
+            if (s == null)
+                return s;
             s.AddInterval(interval);
             return s;
         }
 
         public static Sequence AppendCallback(this Sequence s, TweenCallback callback)
         {
+            if (s == null)
+                return s;
             s.AddCallback(s.Duration, callback, false);
             return s;
         }

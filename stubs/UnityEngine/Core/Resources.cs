@@ -209,7 +209,8 @@ namespace UnityEngine
         // making the children along the path (an empty path is the root) and adding the components not there;
         // " !inactive" at the end leaves that object inactive; '#' comments and blank lines are skipped; a segment
         // "field[i]" is element i of that array/List<> field (NewElement); "path -> parent/path" moves the object at path
-        // (e.g. a field's template) under parent/path, as a prefab holds a list's template inside the scroll content.
+        // (e.g. a field's template) under parent/path, as a prefab holds a list's template inside the scroll content;
+        // "path as Name" names the object at path (e.g. an array element the code tells by its name).
         static void ApplyView(GameObject root, string path)
         {
             string file = string.IsNullOrEmpty(EngineHost.ResourcesPath) ? null : Path.Combine(EngineHost.ResourcesPath, path + ".prefab.txt");
@@ -224,6 +225,12 @@ namespace UnityEngine
                 bool inactive = line.EndsWith(" !inactive");
                 if (inactive)
                     line = line.Substring(0, line.Length - " !inactive".Length);
+                int rename = line.IndexOf(" as ");
+                if (rename > 0)
+                {
+                    ViewPath(root, line.Substring(0, rename)).gameObject.name = line.Substring(rename + 4).Trim();
+                    continue;
+                }
                 int arrow = line.IndexOf(" -> ");
                 if (arrow > 0)
                 {

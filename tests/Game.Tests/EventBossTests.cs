@@ -1,0 +1,49 @@
+// The player takes on the event boss from the lobby: event boss -> its challenges left and ranking -> its missions ->
+// the done mission's reward claimed -> a challenge started, the battle scene loaded; the server keeps both.
+using System;
+using Player;
+using UnityEngine;
+using UnityEngine.SceneManagement;
+using Xunit;
+
+namespace Game.Tests
+{
+    public class EventBossTests
+    {
+        [Fact]
+        public void AMissionOfTheEventBossIsClaimedAndAChallengeStartedFromTheLobby()
+        {
+            Environment.SetEnvironmentVariable("GAME_PLATFORM_ID", "eventboss-test-" + Guid.NewGuid().ToString("N"));
+            try
+            {
+                PlayerHost host = GameBoot.Start();
+                GameBoot.EnterLobby(host);
+                GameServer.Player player = GameServer.Players.Find("S1", Environment.GetEnvironmentVariable("GAME_PLATFORM_ID"));
+                int gold = (int)player.UserData["gold"];
+
+                Assert.True(host.Click("MainCamera/Canvas/GameLobby_Top/eventBossBtn"), host.Show());
+                host.Wait(2f);
+                Assert.Contains("EventBoss_Main/energyText  \"3/3\"", host.Show());
+                Assert.Contains("EventBoss_Main/content/rankObj(Clone)/nameText  \"" + player.UserData["nickname"]["str"] + "\"", host.Show());
+
+                Assert.True(host.Click("MainCamera/Canvas/EventBoss_Main/missionBtn"), host.Show());
+                Assert.True(host.Click("MainCamera/Canvas/Popup_EventBossMission/missionObj(Clone)/receiveBtn"), host.Show());
+                host.Wait(2f);
+                Assert.Equal(gold + 500, (int)player.UserData["gold"]);
+                Assert.Equal(3, (int)player.State["event/boss_mission_list"]["refresh_type"]["1"]["mission_data"]["eb_1"]["status"]);
+                Assert.Contains("Popup_CommonObtain/item_grid_layout_obj/1/countText  \"500\"", host.Show());
+
+                Assert.True(host.Click("MainCamera/Canvas/EventBoss_Main/startBtn"), host.Show());
+                host.Wait(2f);
+                Assert.Equal(2, (int)player.State["event/boss_info"]["boss_data"]["daily_last_fight_count"]);
+                Assert.Equal("Gameplay", SceneManager.GetActiveScene().name);
+                Assert.Equal("main_0103", ElneRo.MonoBehaviourSingleton<DataManager>.Instance.CurrentStageID);
+                Assert.True(EngineHost.Errors.Count == 0, string.Join("\n", EngineHost.Errors));
+            }
+            finally
+            {
+                Environment.SetEnvironmentVariable("GAME_PLATFORM_ID", null);
+            }
+        }
+    }
+}
