@@ -5,8 +5,10 @@
 // the chosen supporter's unit (from "player/stage_support"). player/stage_victory ends the entered stage won: marks it
 // finished in "player/stage" with its stars (evaluate) and best score, opens its next_stage, pays the stage's gold
 // and exp (levels from user_level_data) into "player/me" and its drops into "player/item", and answers
-// APIClass.Player_Stage_Victory.
+// APIClass.Player_Stage_Victory. player/stage_sweep sweeps a stage cleared with three stars: takes its AP, pays it
+// as a victory does and counts the sweep in "player/stage", answering APIClass.Player_Stage_Sweep.
 using System.IO;
+using System.Linq;
 using Newtonsoft.Json.Linq;
 
 namespace GameServer
@@ -98,6 +100,61 @@ namespace GameServer
                 }
             }
 
+            Pay(player, stage);
+
+            JObject answer = new JObject();
+            answer["shop_mystic_is_active"] = false;
+            return answer;
+        }
+
+        // body: stage_id, count. Sweeps a stage cleared with three stars count times: each time takes its AP, pays
+        // its gold, exp and drops (as a victory does) and counts the sweep; answers APIClass.Player_Stage_Sweep, one
+        // loot list a sweep (gold as reward_type 3 "1", exp as 4, the drops by their type as player/enter_stage gives them).
+        [Action("player/stage_sweep")]
+        static object StageSweep(Request request)
+        {
+            Player player = request.NeedPlayer();
+            string stageId = request.Get("stage_id");
+            int count = (int)request.Body["count"];
+            JToken stage = Server.ReadData(Path.Combine("Master", "stage_data.json"))[stageId];
+            if (stage == null || count < 1)
+                throw new ApiError(Server.STATUS_SERVER_ERROR, "no stage " + stageId);
+            JToken cleared = player.State["player/stage"]["stage_data"][(string)stage["type"]]?["stage"]?[stageId];
+            if (cleared == null || !(bool)cleared["is_finished"] || ((JArray)cleared["evaluate"]).Any(star => (int)star == 0))
+                throw new ApiError(Server.STATUS_SERVER_ERROR, "stage " + stageId + " is not cleared with three stars");
+            JObject user = player.UserData;
+            int apCost = (int)stage["ap_cost"] * count;
+            if ((int)user["ap"] < apCost)
+                throw new ApiError(Server.STATUS_SERVER_ERROR, "not enough ap");
+            user["ap"] = (int)user["ap"] - apCost;
+
+            JArray loots = new JArray();
+            JToken drops = Server.ReadData(Path.Combine("Master", "stage_drop_data.json"));
+            for (int i = 0; i < count; i++)
+            {
+                Pay(player, stage);
+                JArray loot = new JArray();
+                loot.Add(JObject.FromObject(new { reward_type = 3, reward_id = "1", quantity = (int)stage["gold"] }));
+                loot.Add(JObject.FromObject(new { reward_type = 4, reward_id = "", quantity = (int)stage["exp"] }));
+                foreach (JToken key in stage["stage_drop_key_array"])
+                {
+                    foreach (JToken drop in drops[(string)key]["drop_list"])
+                        loot.Add(JObject.FromObject(new { reward_type = (int)drop["type"], reward_id = (string)drop["item_id"], quantity = (int)drop["count"] }));
+                }
+                loots.Add(loot);
+            }
+            cleared["sweep_count"] = (int)cleared["sweep_count"] + count;
+
+            JObject answer = new JObject();
+            answer["stage_loot"] = loots;
+            answer["shop_mystic_is_active"] = false;
+            return answer;
+        }
+
+        // Pays a won or swept stage: its gold and exp (levels from user_level_data) into "player/me", its drops
+        // (stage_drop_data of its stage_drop_key_array) into "player/item".
+        static void Pay(Player player, JToken stage)
+        {
             JObject user = player.UserData;
             user["gold"] = (long)user["gold"] + (int)stage["gold"];
             user["exp"] = (int)user["exp"] + (int)stage["exp"];
@@ -115,10 +172,6 @@ namespace GameServer
                     items[itemId] = (items[itemId] == null ? 0 : (int)items[itemId]) + (int)drop["count"];
                 }
             }
-
-            JObject answer = new JObject();
-            answer["shop_mystic_is_active"] = false;
-            return answer;
         }
     }
 }
