@@ -70,6 +70,9 @@ namespace GameServer
                     continue;
                 JObject data = (JObject)unit.DeepClone();
                 data["unit_id"] = uid.ToString();
+                // The bonus stats the unit gets from its player's other systems (myth monsters, guardians, fates,
+                // souls, practice, guild, relationships): the stand-in's template players have none of them.
+                data["addition_ability_info"] = new JObject();
                 team.Add(data);
             }
             return team;

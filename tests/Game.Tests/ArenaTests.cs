@@ -1,5 +1,7 @@
 // The player goes from the lobby's missions to the arena, sees the players of the server ranked above as challenge
-// targets with their rank and power, and challenges one: the server spends a challenge and the battle scene loads.
+// targets with their rank and power, and challenges one: the server spends a challenge and the battle scene loads; the
+// fight against the weaker team is won over game time, the server swaps the two ranks, the result pop-up shows the win
+// and leads back to the arena, which shows the new rank.
 using System;
 using ElneRo;
 using Player;
@@ -18,6 +20,7 @@ namespace Game.Tests
             GameServer.Player strong = GameServer.Players.Create("S1", "arena-test-strong-" + id);
             strong.State["player/unit"]["unit_data"]["1001"]["power"] = 9000;
             GameServer.Player weak = GameServer.Players.Create("S1", "arena-test-weak-" + id);
+            weak.State["player/party"]["party_data"]["1"] = new Newtonsoft.Json.Linq.JArray(1003, 0, 0, 0, 0);
             try
             {
                 Environment.SetEnvironmentVariable("GAME_PLATFORM_ID", "arena-test-" + id);
@@ -44,6 +47,20 @@ namespace Game.Tests
                 Assert.Equal("Gameplay", UnityEngine.SceneManagement.SceneManager.GetActiveScene().name);
                 Assert.Equal(weakRank.ToString(), DataManager.Instance.GetLastAreanEnemy().rank);
                 Assert.Empty(UnityEngine.EngineHost.Errors);
+
+                host.Wait(60f);
+                Assert.Equal(GameplayManager.State.Clear, MonoBehaviourSingleton<GameplayManager>.Instance.GameState);
+                Assert.Equal(weakRank, (int)self.State["arena"]["rank"]);
+                Assert.Equal(weakRank + 1, (int)weak.State["arena"]["rank"]);
+                Assert.Single(weak.State["arena"]["report"]);
+                shown = host.Show();
+                Assert.Contains("Popup_ArenaBattleResult/enemyPlayerNameText  \"Player" + weak.Uid + "\"", shown);
+                Assert.True(GameBoot.Find<Popup_ArenaBattleResult>().lightObj.activeSelf, shown);
+                Assert.True(host.Click("MainCamera/Canvas/Popup_ArenaBattleResult"), shown);
+                host.Wait(5f);
+                Assert.Equal("Menu", UnityEngine.SceneManagement.SceneManager.GetActiveScene().name);
+                Assert.Contains("Arena_Main/titleRankObj/Value_Text  \"" + weakRank + "\"", host.Show());
+                Assert.True(UnityEngine.EngineHost.Errors.Count == 0, string.Join("\n", UnityEngine.EngineHost.Errors));
             }
             finally
             {

@@ -48,7 +48,7 @@ public class Gameplay_Main : GamePanel
 
     protected override void OnIn()
     {
-        // 關卡表的關卡在此開始戰鬥 (競技場等其他戰鬥不在關卡表中)
+        // 關卡表的關卡在此開始戰鬥 (競技場為關卡pk_001)
         if (MonoBehaviourSingleton<MasterDataManager>.Instance.GetMaster_Data<Dictionary<string, MasterClass.Stage_Data>>(ENUM.MasterData.stage_data).ContainsKey(MonoBehaviourSingleton<GameplayManager>.Instance.StageID))
         {
             StartBattle();
@@ -84,6 +84,23 @@ public class Gameplay_Main : GamePanel
 
         aiManager.GenerateParty(partyData.ToArray(), parent, PARTY_STARTING_X, () =>
         {
+            // 競技場: 敵方為挑戰對象的隊伍 (player/user_teaminfo)
+            if ((ENUM.StageType)gameplay.StageData.type == ENUM.StageType.Arena)
+            {
+                List<CharacterStatManager.Data> arenaData = new List<CharacterStatManager.Data>();
+                foreach (APIClass.Player_User_Teaminfo.Teaminfo_Data unit in MonoBehaviourSingleton<GameAPI>.Instance.GetPlayer_User_Teaminfo().teaminfo_data)
+                {
+                    arenaData.Add(MonoBehaviourSingleton<CharacterStatManager>.Instance.ConvertToData(unit));
+                }
+                aiManager.GenerateArena(arenaData.ToArray(), parent, ENEMY_STARTING_X, () =>
+                {
+                    aiManager.SetReady();
+                    gameplay.StartGame();
+                    aiManager.StartCD();
+                });
+                return;
+            }
+
             int count = 0;
             for (int wave = 1; wave <= enemyGroups.Length; wave++)
             {
@@ -111,7 +128,22 @@ public class Gameplay_Main : GamePanel
     private void OnState(GameplayManager.State state)
     {
         GameplayManager gameplay = MonoBehaviourSingleton<GameplayManager>.Instance;
-        if (state == GameplayManager.State.Clear)
+        if ((state == GameplayManager.State.Clear || state == GameplayManager.State.End) && (ENUM.StageType)gameplay.StageData.type == ENUM.StageType.Arena)
+        {
+            // 競技場: 回報勝負後開啟競技場結算 (名次由伺服器決定)
+            gameplay.onState -= OnState;
+            bool isWin = state == GameplayManager.State.Clear;
+            MonoBehaviourSingleton<GameAPI>.Instance.Player_Ranking_Realtime_Challengeresult(isWin, (isSuccess, errorCode, userData) =>
+            {
+                if (!isSuccess)
+                {
+                    return;
+                }
+                MonoBehaviourSingleton<PanelManager>.Instance.SetPopPanelInfo(ENUM.PopPanelType.ArenaBattleResult, isWin);
+                MonoBehaviourSingleton<PanelManager>.Instance.ShowPopPanel(ENUM.PopPanelType.ArenaBattleResult);
+            });
+        }
+        else if (state == GameplayManager.State.Clear)
         {
             gameplay.onState -= OnState;
             int clearTime = Mathf.CeilToInt(gameplay.GameTimer);
