@@ -164,7 +164,7 @@ namespace GameServer
             if (corps == null)
                 throw new ApiError(Server.STATUS_SERVER_ERROR, "not in a guild");
             JObject answer = new JObject();
-            answer["corps_building_fund_times_today"] = 0;
+            answer["corps_building_fund_times_today"] = GuildDonate.TimesToday(player);
             answer["corps_treasure_visible"] = false;
             answer["corps_treasure_received_today"] = false;
             answer["corps_building_list"] = corps.Buildings.DeepClone();
