@@ -1,0 +1,48 @@
+// The player gives a unit gifts from the lobby: units -> a unit's card -> relationship -> the Flower Bouquet gift twice;
+// the unit's intimacy level shown rises and the server keeps the level and the gifts spent.
+using System;
+using Player;
+using UnityEngine;
+using Xunit;
+
+namespace Game.Tests
+{
+    public class RelationshipTests
+    {
+        [Fact]
+        public void GiftsGivenInTheRelationshipRaiseTheUnitsIntimacyLevelShownAndKeptByTheServer()
+        {
+            Environment.SetEnvironmentVariable("GAME_PLATFORM_ID", "relationship-test-" + Guid.NewGuid().ToString("N"));
+            try
+            {
+                PlayerHost host = GameBoot.Start();
+                GameBoot.EnterLobby(host);
+
+                Assert.True(host.Click("MainCamera/Canvas/GameLobby_Bottom/member_btn"), host.Show());
+                host.Wait(1f);
+                Assert.True(host.Click("MainCamera/Canvas/PartyUnitSelect_Main/0/charDetail_Btn"), host.Show());
+                Assert.True(host.Click("MainCamera/Canvas/PartyUnitSelect_Main/relationship_Btn"), host.Show());
+                host.Wait(1f);
+                Assert.Contains("Popup_Relationship/level_text  \"0\"", host.Show());
+                Assert.Contains("Popup_Relationship/90001/countText  \"3\"", host.Show());
+
+                Assert.True(host.Click("MainCamera/Canvas/Popup_Relationship/90001"), host.Show());
+                host.Wait(1f);
+                Assert.True(host.Click("MainCamera/Canvas/Popup_Relationship/90001"), host.Show());
+                host.Wait(1f);
+                Assert.Contains("Popup_Relationship/level_text  \"1\"", host.Show());
+                Assert.Contains("Popup_Relationship/90001/countText  \"1\"", host.Show());
+
+                GameServer.Player player = GameServer.Players.Find("S1", Environment.GetEnvironmentVariable("GAME_PLATFORM_ID"));
+                Assert.Equal(1, (int)player.State["player/unit"]["unit_data"]["1001"]["favorite_lv"]);
+                Assert.Equal(0, (int)player.State["player/unit"]["unit_data"]["1001"]["favorite_exp"]);
+                Assert.Equal(1, (int)player.State["player/item"]["item_data"]["90001"]);
+                Assert.Empty(EngineHost.Errors);
+            }
+            finally
+            {
+                Environment.SetEnvironmentVariable("GAME_PLATFORM_ID", null);
+            }
+        }
+    }
+}
