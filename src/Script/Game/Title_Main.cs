@@ -208,6 +208,7 @@ public class Title_Main : GamePanel
         {
             // 大廳按鈕在顯示前先取用的面板 (Party_Main -> Equip)
             MonoBehaviourSingleton<PanelManager>.Instance.LoadPanelOnly(GamePanelType.Equip);
+            MonoBehaviourSingleton<PanelManager>.Instance.LoadPanelOnly(GamePanelType.Forging);
             MonoBehaviourSingleton<PanelManager>.Instance.ShowPanel(GamePanelType.GameLobby);
         }
     }

@@ -331,6 +331,13 @@ namespace UnityEngine
                 {
                     if (value != null || ft.IsAbstract || depth >= MaxDepth)
                         continue;
+                    // a part's reference to the game panel above it (e.g. "main") is that panel, as the prefab holds it
+                    Component above = ft.Assembly == typeof(Object).Assembly || component.transform.parent == null ? null : component.transform.parent.gameObject.GetComponentInParent(ft, true);
+                    if (above != null)
+                    {
+                        f.SetValue(component, above);
+                        continue;
+                    }
                     Transform child = NewChild(component, f.Name);
                     if (typeof(Transform).IsAssignableFrom(ft))
                     {
