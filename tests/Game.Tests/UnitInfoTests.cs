@@ -1,0 +1,42 @@
+// The player opens a unit's info from the party screen: its name, level, stats and fates (from master data, the
+// player's unit and the server's player/query_fate) are shown, and the story tab shows its profile.
+using System;
+using Player;
+using UnityEngine;
+using Xunit;
+
+namespace Game.Tests
+{
+    public class UnitInfoTests
+    {
+        [Fact]
+        public void TheUnitInfoOpenedFromThePartyShowsTheUnitsStatsAndFatesAndItsStoryTab()
+        {
+            Environment.SetEnvironmentVariable("GAME_PLATFORM_ID", "unitinfo-test-" + Guid.NewGuid().ToString("N"));
+            try
+            {
+                PlayerHost host = GameBoot.Start();
+                GameBoot.EnterLobby(host);
+
+                Assert.True(host.Click("MainCamera/Canvas/GameLobby_Bottom/party_btn"), host.Show());
+                Assert.True(host.Click("MainCamera/Canvas/Party_Main/charInfo_btn"), host.Show());
+                string show = host.Show();
+                Assert.Contains("PartyUnitInfo_Main/unitInfo/name_text  \"Aria\"", show);
+                Assert.Contains("PartyUnitInfo_Main/unitInfo/lv_text  \"0330000041\"", show);
+                Assert.Contains("PartyUnitInfo_Main/unitInfo/power_text  \"0360000331200\"", show);
+                Assert.Contains("PartyUnitInfo_Main/unitInfo/states_text[0]  \"036000036128\"", show);
+                Assert.Contains("PartyUnitInfo_Main/unitInfo/fates_obj[0]/name_text  \"Old Friends\"", show);
+                Assert.Contains("PartyUnitInfo_Main/unitInfo/fates_obj[1]/name_text  \"Aria's Awakening\"", show);
+
+                Assert.True(host.Click("MainCamera/Canvas/PartyUnitInfo_Main/tabs_obj[1]"), host.Show());
+                show = host.Show();
+                Assert.Contains("PartyUnitInfo_Main/unitWiki/story_obj/Value_Text  \"Brave\"", show);
+                Assert.DoesNotContain("PartyUnitInfo_Main/unitInfo/name_text", show);
+            }
+            finally
+            {
+                Environment.SetEnvironmentVariable("GAME_PLATFORM_ID", null);
+            }
+        }
+    }
+}
