@@ -111,7 +111,7 @@ namespace GameServer
 
         static JObject NewUnit(int lv)
         {
-            return JObject.Parse("{\"lv\": " + Math.Max(lv, 1) + ", \"exp\": 0, \"power\": 1000, \"quality_lv\": 0, \"star_lv\": 1, \"favorite_lv\": 0, "
+            return JObject.Parse("{\"lv\": " + Math.Max(lv, 1) + ", \"exp\": 0, \"power\": 1000, \"quality_lv\": 0, \"star_lv\": 1, \"favorite_lv\": 1, "
                 + "\"favorite_exp\": 0, \"fate\": [], \"skill_info\": [1, 1, 1, 1, 1], \"equip_info\": [[1, 0, 0, 0], [1, 0, 0, 0], [1, 0, 0, 0], "
                 + "[1, 0, 0, 0], [1, 0, 0, 0], [1, 0, 0, 0]], \"is_in_house\": false, \"exceed_point\": 0, \"exceed_lv\": 0, \"exceed_info\": {}, "
                 + "\"soul_info\": \"\", \"specific_ability_info\": \"\", \"share\": 0}");

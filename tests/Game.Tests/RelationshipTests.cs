@@ -23,18 +23,18 @@ namespace Game.Tests
                 Assert.True(host.Click("MainCamera/Canvas/PartyUnitSelect_Main/0/charDetail_Btn"), host.Show());
                 Assert.True(host.Click("MainCamera/Canvas/PartyUnitSelect_Main/relationship_Btn"), host.Show());
                 host.Wait(1f);
-                Assert.Contains("Popup_Relationship/level_text  \"0\"", host.Show());
+                Assert.Contains("Popup_Relationship/level_text  \"1\"", host.Show());
                 Assert.Contains("Popup_Relationship/90001/countText  \"3\"", host.Show());
 
                 Assert.True(host.Click("MainCamera/Canvas/Popup_Relationship/90001"), host.Show());
                 host.Wait(1f);
                 Assert.True(host.Click("MainCamera/Canvas/Popup_Relationship/90001"), host.Show());
                 host.Wait(1f);
-                Assert.Contains("Popup_Relationship/level_text  \"1\"", host.Show());
+                Assert.Contains("Popup_Relationship/level_text  \"2\"", host.Show());
                 Assert.Contains("Popup_Relationship/90001/countText  \"1\"", host.Show());
 
                 GameServer.Player player = GameServer.Players.Find("S1", Environment.GetEnvironmentVariable("GAME_PLATFORM_ID"));
-                Assert.Equal(1, (int)player.State["player/unit"]["unit_data"]["1001"]["favorite_lv"]);
+                Assert.Equal(2, (int)player.State["player/unit"]["unit_data"]["1001"]["favorite_lv"]);
                 Assert.Equal(0, (int)player.State["player/unit"]["unit_data"]["1001"]["favorite_exp"]);
                 Assert.Equal(1, (int)player.State["player/item"]["item_data"]["90001"]);
                 Assert.Empty(EngineHost.Errors);

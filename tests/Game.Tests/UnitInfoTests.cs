@@ -24,7 +24,7 @@ namespace Game.Tests
                 Assert.Contains("PartyUnitInfo_Main/unitInfo/name_text  \"Aria\"", show);
                 Assert.Contains("PartyUnitInfo_Main/unitInfo/lv_text  \"0330000041\"", show);
                 Assert.Contains("PartyUnitInfo_Main/unitInfo/power_text  \"0360000331200\"", show);
-                Assert.Contains("PartyUnitInfo_Main/unitInfo/states_text[0]  \"036000036128\"", show);
+                Assert.Contains("PartyUnitInfo_Main/unitInfo/states_text[0]  \"036000036129\"", show);
                 Assert.Contains("PartyUnitInfo_Main/unitInfo/fates_obj[0]/name_text  \"Old Friends\"", show);
                 Assert.Contains("PartyUnitInfo_Main/unitInfo/fates_obj[1]/name_text  \"Aria's Awakening\"", show);
 
@@ -32,6 +32,7 @@ namespace Game.Tests
                 show = host.Show();
                 Assert.Contains("PartyUnitInfo_Main/unitWiki/story_obj/Value_Text  \"Brave\"", show);
                 Assert.DoesNotContain("PartyUnitInfo_Main/unitInfo/name_text", show);
+                Assert.Empty(EngineHost.Errors);
             }
             finally
             {
