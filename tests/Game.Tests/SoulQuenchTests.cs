@@ -1,0 +1,47 @@
+// The player puts a soul on a unit from the soul screen's quench tab: training menu -> souls -> quench tab -> the
+// quench soul (selected as the list opens) -> action; the server keeps the soul on the unit, and the quench list
+// marks it worn with the action turned to take it off.
+using System;
+using Player;
+using UnityEngine;
+using Xunit;
+
+namespace Game.Tests
+{
+    public class SoulQuenchTests
+    {
+        [Fact]
+        public void TheSoulPutOnFromTheQuenchTabIsKeptByTheServerAndShownWorn()
+        {
+            Environment.SetEnvironmentVariable("GAME_PLATFORM_ID", "quench-test-" + Guid.NewGuid().ToString("N"));
+            try
+            {
+                PlayerHost host = GameBoot.Start();
+                GameBoot.EnterLobby(host);
+
+                Assert.True(host.Click("MainCamera/Canvas/GameLobby_Bottom/practice_btn"), host.Show());
+                Assert.True(host.Click("MainCamera/Canvas/PracticeMenu_Main/soul_btn"), host.Show());
+                Assert.True(host.Click("MainCamera/Canvas/Soul_Main/rightTab2_Obj"), host.Show());
+                Assert.Contains("Soul_Main/quenchSoulList[0]/60001/60001/nameText  \"Soul of Flame\"", host.Show());
+                Assert.Contains("Soul_Main/action_Btn/Title_Text  \"030000006\"", host.Show());
+                Assert.True(host.Click("MainCamera/Canvas/Soul_Main/action_Btn"), host.Show());
+
+                Assert.Contains("Soul_Main/action_Btn/Title_Text  \"030000007\"", host.Show());
+                Assert.Contains("Soul_Main/SoulBoard_Obj[0]/60001/nameText  \"Soul of Flame\"", host.Show());
+                Assert.Contains("Soul_Main/plusValue_Obj(Clone)/Value_Text  \"+3%\"", host.Show());
+                QuenchObj quench = GameBoot.Find<QuenchObj>();
+                Assert.Equal(5, quench.status);
+                Assert.True(quench.equipedFrame_Image.activeSelf);
+
+                GameServer.Player player = GameServer.Players.Find("S1", Environment.GetEnvironmentVariable("GAME_PLATFORM_ID"));
+                Assert.Equal(1001, (int)player.State["player/get_soul_list"]["soul_data"]["1"]["unit_id"]);
+                Assert.Equal(1, (int)player.State["player/get_soul_list"]["soul_data"]["1"]["space"]);
+                Assert.Empty(EngineHost.Errors);
+            }
+            finally
+            {
+                Environment.SetEnvironmentVariable("GAME_PLATFORM_ID", null);
+            }
+        }
+    }
+}
