@@ -18,7 +18,7 @@ namespace Player
         // Game time run after each click or typed text, so that what it starts (a panel load, a request) is done.
         public const float SettleSeconds = 2f;
 
-        static readonly string[] Canvases = { "Canvas", "MainCamera", "Canvas_Chat" };
+        static readonly string[] Canvases = { "Canvas", "MainCamera", "Canvas_Chat", "EventManager" };
 
         // Lays the boot scene as the game's first scene holds it and starts it.
         public void Boot(string dataPath)

@@ -1,0 +1,71 @@
+// Stand-in of the game server's story actions (not rebuilt): the stories a player has seen, kept in "story/list"
+// (story/check_point adds them), and a story's reward (story/receive_reward: story_data's story_reward ->
+// cmn_reward_data, paid once; the story is kept as seen).
+using System.IO;
+using System.Linq;
+using Newtonsoft.Json.Linq;
+
+namespace GameServer
+{
+    public static class Story
+    {
+        // body: story_id (array). Answers APIClass.Story_Check_Point: the stories kept as seen.
+        [Action("story/check_point")]
+        static object CheckPoint(Request request)
+        {
+            Player player = request.NeedPlayer();
+            JToken ids = request.Body["story_id"];
+            if (ids == null)
+                throw new ApiError(Server.STATUS_SERVER_ERROR, "story_id is needed");
+            foreach (JToken id in ids.Type == JTokenType.Array ? ids : new JArray(ids))
+                See(player, (string)id);
+            return player.State["story/list"].DeepClone();
+        }
+
+        // body: story_id. Pays the story's reward once and keeps the story as seen; answers APIClass.Story_Receive_Reward.
+        [Action("story/receive_reward")]
+        static object ReceiveReward(Request request)
+        {
+            Player player = request.NeedPlayer();
+            string storyId = request.Get("story_id");
+            JObject story = FindStory(storyId);
+            if (story == null)
+                throw new ApiError(Server.STATUS_SERVER_ERROR, "no story " + storyId);
+            JArray received = new JArray();
+            if (See(player, storyId) && !string.IsNullOrEmpty((string)story["story_reward"]))
+            {
+                JObject rewardData = (JObject)Server.ReadData(Path.Combine(MasterData.FOLDER, "cmn_reward_data.json"));
+                foreach (JToken reward in rewardData[(string)story["story_reward"]]["reward_list"])
+                {
+                    Wallet.Give(player, (int)reward["type"], (string)reward["item_id"], (int)reward["count"]);
+                    JObject one = new JObject();
+                    one["reward_type"] = reward["type"].DeepClone();
+                    one["reward_id"] = reward["item_id"].DeepClone();
+                    one["quantity"] = reward["count"].DeepClone();
+                    one["reward_lv"] = reward["lv"].DeepClone();
+                    received.Add(one);
+                }
+            }
+            JObject answer = new JObject();
+            answer["receive_list"] = received;
+            return answer;
+        }
+
+        // Keeps the story as seen; false when it was already.
+        static bool See(Player player, string id)
+        {
+            JArray seen = (JArray)player.State["story/list"]["story_id"];
+            if (seen.Any(s => (string)s == id))
+                return false;
+            seen.Add(id);
+            return true;
+        }
+
+        // A story of story_data by the id the client keys it under (story_data[type].story[id]).
+        static JObject FindStory(string id)
+        {
+            JObject storyData = (JObject)Server.ReadData(Path.Combine(MasterData.FOLDER, "story_data.json"));
+            return storyData.Properties().Select(type => type.Value["story"]?[id] as JObject).FirstOrDefault(s => s != null);
+        }
+    }
+}

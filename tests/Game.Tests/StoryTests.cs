@@ -1,0 +1,47 @@
+// The first main stage's story plays on the stage map from the lobby: after the chapter tip its lines type out over
+// game time, a touch skips to the end, the server keeps the story as seen and pays its reward, and the map goes on.
+using System;
+using Player;
+using UnityEngine;
+using Xunit;
+
+namespace Game.Tests
+{
+    public class StoryTests
+    {
+        [Fact]
+        public void TheFirstStagesStoryTypesOutIsSkippedByATouchAndIsKeptAsSeen()
+        {
+            Environment.SetEnvironmentVariable("GAME_PLATFORM_ID", "story-test-" + Guid.NewGuid().ToString("N"));
+            try
+            {
+                PlayerHost host = GameBoot.Start();
+                GameBoot.EnterLobby(host);
+                GameServer.Player player = GameServer.Players.Find("S1", Environment.GetEnvironmentVariable("GAME_PLATFORM_ID"));
+                int stones = (int?)player.State["player/item"]["item_data"]["10001"] ?? 0;
+
+                Assert.True(host.Click("MainCamera/Canvas/GameLobby_Main/stage_btn"), host.Show());
+                Assert.True(host.Click("MainCamera/Canvas/Popup_ChapterTip/closeBtnObj"), host.Show());
+                Assert.Contains("EventManager/Event_Title(Clone)/Single/Text  \"Our jou\"", host.Show());
+                Assert.True(ElneRo.MonoBehaviourSingleton<EventManager>.Instance.IsPlaying);
+                host.Wait(5f);
+                Assert.Contains("EventManager/Event_Title(Clone)/Single/Text  \"Stay", host.Show());
+                Assert.Empty(player.State["story/list"]["story_id"]);
+
+                Assert.True(host.Click("EventManager/Event_Title(Clone)/Touch_Obj"), host.Show());
+                Assert.False(ElneRo.MonoBehaviourSingleton<EventManager>.Instance.IsPlaying);
+                Assert.DoesNotContain("Event_Title", host.Show());
+                Assert.Equal("1", (string)player.State["story/list"]["story_id"][0]);
+                Assert.Equal(stones + 1, (int)player.State["player/item"]["item_data"]["10001"]);
+
+                Assert.True(host.Click("MainCamera/Canvas/Stage_Main/main_0101"), host.Show());
+                Assert.Contains("Popup_EnterStageConfirm/stageNameLabel  \"Stage 1-1\"", host.Show());
+                Assert.True(EngineHost.Errors.Count == 0, string.Join("\n", EngineHost.Errors));
+            }
+            finally
+            {
+                Environment.SetEnvironmentVariable("GAME_PLATFORM_ID", null);
+            }
+        }
+    }
+}
