@@ -28,14 +28,24 @@ namespace GameServer
             return answer;
         }
 
-        // body: buy_type, activity_id, event_id, id (the pack's key in the list). Opens an unpaid order for the pack's
+        // The player's first-purchase offer (event/firstv2_transaction) when id is its product_serial_number: the first
+        // purchase buys its product as a single purchase of that id.
+        static JToken FirstPurchaseOffer(Player player, string id)
+        {
+            JToken offer;
+            if (!player.State.TryGetValue("event/firstv2_transaction", out offer) || (string)offer["product_serial_number"] != id)
+                return null;
+            return offer;
+        }
+
+        // body: buy_type, activity_id, event_id, id (the pack's key in the list, or the first-purchase offer's serial). Opens an unpaid order for the pack's
         // product at its price. Answers APIClass.Player_Create_Gameorder.
         [Action("player/create_gameorder")]
         static object CreateGameorder(Request request)
         {
             Player player = request.NeedPlayer();
             JObject settings = Settings();
-            JToken pack = settings["buy_quartz_list"][request.Get("id") ?? string.Empty];
+            JToken pack = settings["buy_quartz_list"][request.Get("id") ?? string.Empty] ?? FirstPurchaseOffer(player, request.Get("id"));
             if (int.Parse(request.Get("buy_type")) != BUY_TYPE_SINGLE || pack == null)
                 throw new ApiError(Server.STATUS_SERVER_ERROR, "no such pack: buy_type " + request.Get("buy_type") + " id " + request.Get("id"));
             JToken orders;
