@@ -7,6 +7,7 @@ using ElneRo;
 /// <summary>
 /// 儲值面板 (GamePanelType.IAP): 開啟時顯示的頁面由SetPanelInfo的Type決定 (儲值 / VIP)
 /// 儲值頁列出伺服器的儲值商品 (player/buy_quartz_list), 點選商品即購買 (GameManager.Purchase)
+/// VIP頁依VIP等級(vip_data)列出各等級的禮包 (VIP_OneSlot, player/query_vip_pack)
 /// </summary>
 public class IAP_Main : GamePanel
 {
@@ -28,6 +29,7 @@ public class IAP_Main : GamePanel
     public GameObject vipPage_Obj;
     public Text talk_Text;
     public GameObject iapOneSlot_Obj;
+    public GameObject vipOneSlot_Obj;
 
     private readonly Dictionary<State, string> TALK_KEY_DICT = new Dictionary<State, string>
     {
@@ -36,8 +38,10 @@ public class IAP_Main : GamePanel
 
     private Type m_Type = Type.IAP;
     private List<GameObject> m_IAPSlotList = new List<GameObject>();
+    private List<GameObject> m_VipSlotList = new List<GameObject>();
 
     private readonly string IAP_OBJ_NAME = "IAP_OneSlot_OBJ";
+    private readonly string VIP_OBJ_NAME = "VIP_OneSlot_OBJ";
 
     public override void SetInfo(params object[] _data)
     {
@@ -67,6 +71,33 @@ public class IAP_Main : GamePanel
         {
             ShowIAPList();
         }
+        else
+        {
+            ShowVipList();
+        }
+    }
+
+    /// <summary>
+    /// 向伺服器取得VIP禮包購買狀態後, 依VIP等級(vip_data)列出各等級的禮包
+    /// </summary>
+    private void ShowVipList()
+    {
+        MonoBehaviourSingleton<GameAPI>.Instance.Player_Query_Vip_Pack((isSuccess, errorCode, userData) =>
+        {
+            if (!isSuccess)
+            {
+                return;
+            }
+            Dictionary<string, MasterClass.Vip_Data> vipDataDic = MonoBehaviourSingleton<MasterDataManager>.Instance.GetMaster_Data<Dictionary<string, MasterClass.Vip_Data>>(ENUM.MasterData.vip_data);
+            PM.DespawnList(VIP_OBJ_NAME, m_VipSlotList);
+            foreach (int level in vipDataDic.Keys.Select(int.Parse).OrderBy(lv => lv))
+            {
+                GameObject obj = PM.SpawnInList(VIP_OBJ_NAME, vipOneSlot_Obj, m_VipSlotList);
+                obj.name = level.ToString();
+                obj.SetActive(true);
+                obj.GetComponent<VIP_OneSlot>().SetInfo(level, this);
+            }
+        });
     }
 
     /// <summary>
