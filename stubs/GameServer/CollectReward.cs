@@ -27,18 +27,8 @@ namespace GameServer
             if (claimed.Any(key => (string)key == groupId))
                 throw new ApiError(Server.STATUS_SERVER_ERROR, "collection group " + groupId + " already claimed");
 
-            JObject rewardData = (JObject)Server.ReadData(Path.Combine(MasterData.FOLDER, "cmn_reward_data.json"));
             JArray received = new JArray();
-            foreach (JToken reward in rewardData[(string)group["cmn_reward_id"]]["reward_list"])
-            {
-                Wallet.Give(player, (int)reward["type"], (string)reward["item_id"], (int)reward["count"]);
-                JObject one = new JObject();
-                one["reward_type"] = reward["type"].DeepClone();
-                one["reward_id"] = reward["item_id"].DeepClone();
-                one["quantity"] = reward["count"].DeepClone();
-                one["reward_lv"] = reward["lv"].DeepClone();
-                received.Add(one);
-            }
+            Wallet.GiveReward(player, (string)group["cmn_reward_id"], received);
             claimed.Add(groupId);
             return new JObject(new JProperty("reward_list", received));
         }

@@ -126,21 +126,11 @@ namespace GameServer
         static object Claim(Player player, IEnumerable<JProperty> missions)
         {
             JObject missionData = Master("mission_data");
-            JObject rewardData = Master("cmn_reward_data");
             JArray received = new JArray();
             foreach (JProperty mission in missions)
             {
                 mission.Value["status"] = STATUS_CLAIMED;
-                foreach (JToken reward in rewardData[(string)missionData[mission.Name]["reward_id"]]["reward_list"])
-                {
-                    Wallet.Give(player, (int)reward["type"], (string)reward["item_id"], (int)reward["count"]);
-                    JObject one = new JObject();
-                    one["reward_type"] = reward["type"].DeepClone();
-                    one["reward_id"] = reward["item_id"].DeepClone();
-                    one["quantity"] = reward["count"].DeepClone();
-                    one["reward_lv"] = reward["lv"].DeepClone();
-                    received.Add(one);
-                }
+                Wallet.GiveReward(player, (string)missionData[mission.Name]["reward_id"], received);
             }
             JObject answer = new JObject();
             answer["receive_list"] = received;

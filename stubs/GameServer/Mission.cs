@@ -62,7 +62,6 @@ namespace GameServer
         static JArray Claim(Player player, IEnumerable<string> ids)
         {
             JObject missionData = (JObject)Server.ReadData(Path.Combine(MasterData.FOLDER, "mission_data.json"));
-            JObject rewardData = (JObject)Server.ReadData(Path.Combine(MasterData.FOLDER, "cmn_reward_data.json"));
             JArray received = new JArray();
             foreach (string id in ids)
             {
@@ -71,16 +70,7 @@ namespace GameServer
                     if (type.Value["mission_data"][id] != null)
                         type.Value["mission_data"][id]["status"] = STATUS_CLAIMED;
                 }
-                foreach (JToken reward in rewardData[(string)missionData[id]["reward_id"]]["reward_list"])
-                {
-                    Wallet.Give(player, (int)reward["type"], (string)reward["item_id"], (int)reward["count"]);
-                    JObject one = new JObject();
-                    one["reward_type"] = reward["type"].DeepClone();
-                    one["reward_id"] = reward["item_id"].DeepClone();
-                    one["quantity"] = reward["count"].DeepClone();
-                    one["reward_lv"] = reward["lv"].DeepClone();
-                    received.Add(one);
-                }
+                Wallet.GiveReward(player, (string)missionData[id]["reward_id"], received);
             }
             return received;
         }

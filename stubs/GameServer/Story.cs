@@ -34,17 +34,7 @@ namespace GameServer
             JArray received = new JArray();
             if (See(player, storyId) && !string.IsNullOrEmpty((string)story["story_reward"]))
             {
-                JObject rewardData = (JObject)Server.ReadData(Path.Combine(MasterData.FOLDER, "cmn_reward_data.json"));
-                foreach (JToken reward in rewardData[(string)story["story_reward"]]["reward_list"])
-                {
-                    Wallet.Give(player, (int)reward["type"], (string)reward["item_id"], (int)reward["count"]);
-                    JObject one = new JObject();
-                    one["reward_type"] = reward["type"].DeepClone();
-                    one["reward_id"] = reward["item_id"].DeepClone();
-                    one["quantity"] = reward["count"].DeepClone();
-                    one["reward_lv"] = reward["lv"].DeepClone();
-                    received.Add(one);
-                }
+                Wallet.GiveReward(player, (string)story["story_reward"], received);
             }
             JObject answer = new JObject();
             answer["receive_list"] = received;

@@ -1,6 +1,7 @@
 // What a player of the game server stand-in holds and spends: items (player/item), the currencies kept in
 // user_data (numbered as the client's ENUM.Currency), and quartz, free quartz spent before paid.
 using System;
+using System.IO;
 using Newtonsoft.Json.Linq;
 
 namespace GameServer
@@ -32,6 +33,22 @@ namespace GameServer
                 player.UserData[UserDataField(player, id)] = (int)player.UserData[UserDataField(player, id)] + count;
             else
                 throw new ApiError(Server.STATUS_SERVER_ERROR, "no such reward: type " + type + " id " + id);
+        }
+
+        // A reward of cmn_reward_data: each of its rewards given, and added to received as the client's receive_list holds it.
+        public static void GiveReward(Player player, string rewardId, JArray received)
+        {
+            JObject rewardData = (JObject)Server.ReadData(Path.Combine(MasterData.FOLDER, "cmn_reward_data.json"));
+            foreach (JToken reward in rewardData[rewardId]["reward_list"])
+            {
+                Give(player, (int)reward["type"], (string)reward["item_id"], (int)reward["count"]);
+                JObject one = new JObject();
+                one["reward_type"] = reward["type"].DeepClone();
+                one["reward_id"] = reward["item_id"].DeepClone();
+                one["quantity"] = reward["count"].DeepClone();
+                one["reward_lv"] = reward["lv"].DeepClone();
+                received.Add(one);
+            }
         }
 
         public static void SpendQuartz(Player player, int cost)
