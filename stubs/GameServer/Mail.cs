@@ -1,6 +1,7 @@
 // Stand-in of the game server's mailbox actions (not rebuilt): a player's mails are their copy of Data/Player/mail/list.json
 // (answers "mail/list") and, by mail id, of Data/Player/mail/detail.json (content and attachment). mail/detail answers one
-// mail and marks it read; mail/receive hands the attachments of unreceived mails to the player's items ("player/item").
+// mail and marks it read; mail/receive hands the attachments of unreceived mails to the player's items ("player/item"),
+// mail/receiveall those of every mail; mail/delete keeps the mails as deleted (state 3).
 using System.Collections.Generic;
 using System.Linq;
 using Newtonsoft.Json.Linq;
@@ -12,6 +13,7 @@ namespace GameServer
         const int STATE_NOT_READ = 0;
         const int STATE_READ = 1;
         const int STATE_RECEIVED = 2;
+        const int STATE_DELETED = 3;
 
         static JObject MailList(Player player)
         {
@@ -49,14 +51,44 @@ namespace GameServer
         static object Receive(Request request)
         {
             Player player = request.NeedPlayer();
+            return ReceiveMails(player, MailIds(request));
+        }
+
+        // No body. Answers APIClass.Mail_Receiveall: every unreceived mail's attachments handed over, as mail/receive.
+        [Action("mail/receiveall")]
+        static object ReceiveAll(Request request)
+        {
+            Player player = request.NeedPlayer();
+            return ReceiveMails(player, MailList(player).Properties().Where(mail => (int)mail.Value["state"] != STATE_DELETED).Select(mail => mail.Name).ToList());
+        }
+
+        // body: mail_id (array). Answers APIClass.Mail_Delete: the attachments still unreceived are handed over first
+        // (as mail/receive), then the mails are kept as deleted (the list leaves them out).
+        [Action("mail/delete")]
+        static object Delete(Request request)
+        {
+            Player player = request.NeedPlayer();
+            List<string> mailIds = MailIds(request).ToList();
+            object answer = ReceiveMails(player, mailIds);
+            foreach (string mailId in mailIds)
+                SetState(player, mailId, STATE_DELETED);
+            return answer;
+        }
+
+        static IEnumerable<string> MailIds(Request request)
+        {
             JToken ids = request.Body["mail_id"];
-            IEnumerable<string> mailIds = ids is JArray ? ids.Select(id => id.ToString()) : new[] { request.Get("mail_id") };
+            return ids is JArray ? ids.Select(id => id.ToString()) : new[] { request.Get("mail_id") };
+        }
+
+        static object ReceiveMails(Player player, IEnumerable<string> mailIds)
+        {
             JArray receiveList = new JArray();
             JArray receiveMailId = new JArray();
             foreach (string mailId in mailIds)
             {
                 JObject mail = MailDetail(player, mailId);
-                if (!(bool)MailList(player)[mailId]["is_attach"] || (int)mail["state"] == STATE_RECEIVED)
+                if (!(bool)MailList(player)[mailId]["is_attach"] || (int)mail["state"] >= STATE_RECEIVED)
                     continue;
                 foreach (JToken attachment in (JArray)mail["attachment"])
                 {
