@@ -2,7 +2,10 @@
 // order the players were made; the list shows the players nearest above the asking one (below for the first);
 // a challenge spends one of the day's challenges (game_settings_table_data.pk_times_max); the result is decided
 // here from the two teams' power (the higher wins, a tie goes to the defender), the winner taking the loser's
-// rank when it was the better one; both players keep a report of the fight.
+// rank when it was the better one; both players keep a report of the fight. The change button shows the next
+// LIST_COUNT of those players, on from the last of them back to the nearest; a challenge more is bought with quartz,
+// as many as the VIP level's arena_challenge_count of master vip_data, the n-th costing 15 * n as the screen
+// says.
 using System.Collections.Generic;
 using System.IO;
 using System.Linq;
@@ -31,6 +34,7 @@ namespace GameServer
                 data["max_rank"] = rank;
                 data["remaining_count"] = (int)Master("game_settings_table_data")["pk_times_max"];
                 data["buy_count"] = 0;
+                data["batch"] = 0;
                 data["target"] = string.Empty;
                 data["report"] = new JArray();
                 player.State[STATE] = data;
@@ -102,18 +106,20 @@ namespace GameServer
             return shown;
         }
 
-        // Answers APIClass.Player_Ranking_Realtime_List.
-        [Action("player/ranking_realtime_list")]
-        static object List(Request request)
+        // The players nearest above the player's rank (below for the first), nearest first, LIST_COUNT of them from
+        // the player's batch on (back to the nearest past the last): answers APIClass.Player_Ranking_Realtime_List.
+        static JObject ListAnswer(Player player)
         {
-            Player player = request.NeedPlayer();
             RankAll(player.ServerNumber);
             JObject data = Data(player);
             int rank = (int)data["rank"];
             List<Player> others = Ranked(player.ServerNumber).Where(p => p != player).ToList();
-            List<Player> shown = others.Where(p => Rank(p) < rank).OrderByDescending(Rank).Take(LIST_COUNT).ToList();
-            if (shown.Count == 0)
-                shown = others.OrderBy(Rank).Take(LIST_COUNT).ToList();
+            List<Player> near = others.Where(p => Rank(p) < rank).OrderByDescending(Rank).ToList();
+            if (near.Count == 0)
+                near = others.OrderBy(Rank).ToList();
+            int batches = (near.Count + LIST_COUNT - 1) / LIST_COUNT;
+            int batch = batches == 0 ? 0 : ((int?)data["batch"] ?? 0) % batches;
+            List<Player> shown = near.Skip(batch * LIST_COUNT).Take(LIST_COUNT).ToList();
 
             JObject list = new JObject();
             foreach (Player other in shown.OrderBy(Rank))
@@ -127,6 +133,42 @@ namespace GameServer
             answer["arena_list_data"] = list;
             answer["arena_rank"] = rank;
             answer["arena_max_rank"] = data["max_rank"].DeepClone();
+            answer["arena_remaining_count"] = data["remaining_count"].DeepClone();
+            answer["buy_arena_count"] = data["buy_count"].DeepClone();
+            return answer;
+        }
+
+        [Action("player/ranking_realtime_list")]
+        static object List(Request request)
+        {
+            return ListAnswer(request.NeedPlayer());
+        }
+
+        // The change button: the next batch of players is kept as the player's. Answers
+        // APIClass.Player_Refresh_Ranking_Realtime_List.
+        [Action("player/refresh_ranking_realtime_list")]
+        static object RefreshList(Request request)
+        {
+            Player player = request.NeedPlayer();
+            JObject data = Data(player);
+            data["batch"] = ((int?)data["batch"] ?? 0) + 1;
+            return ListAnswer(player);
+        }
+
+        // One challenge more, paid with quartz. Answers APIClass.Player_Ranking_Realtime_Challengebuy.
+        [Action("player/ranking_realtime_challengebuy")]
+        static object ChallengeBuy(Request request)
+        {
+            Player player = request.NeedPlayer();
+            JObject data = Data(player);
+            int bought = (int)data["buy_count"];
+            int most = (int)Master("vip_data")[player.UserData["vip_level"].ToString()]["arena_challenge_count"];
+            if (bought >= most)
+                throw new ApiError(Server.STATUS_SERVER_ERROR, "no challenge left to buy");
+            Wallet.SpendQuartz(player, 15 + bought * 15);
+            data["buy_count"] = bought + 1;
+            data["remaining_count"] = (int)data["remaining_count"] + 1;
+            JObject answer = new JObject();
             answer["arena_remaining_count"] = data["remaining_count"].DeepClone();
             answer["buy_arena_count"] = data["buy_count"].DeepClone();
             return answer;

@@ -1,0 +1,51 @@
+// The player raises a soul's star from the soul screen: training menu -> souls -> the worn soul on the board -> combine
+// -> combine; the server turns two spare copies into one soul a star higher and takes the gold the screen showed, and
+// the soul list sorted by star shows the new soul at the higher star.
+using System;
+using System.Linq;
+using Newtonsoft.Json.Linq;
+using Player;
+using UnityEngine;
+using Xunit;
+
+namespace Game.Tests
+{
+    public class SoulStarTests
+    {
+        [Fact]
+        public void TwoSpareSoulsCombineIntoOneAStarHigherKeptByTheServerAndShown()
+        {
+            Environment.SetEnvironmentVariable("GAME_PLATFORM_ID", "soulstar-test-" + Guid.NewGuid().ToString("N"));
+            try
+            {
+                PlayerHost host = GameBoot.Start();
+                GameBoot.EnterLobby(host);
+                GameServer.Player player = GameServer.Players.Find("S1", Environment.GetEnvironmentVariable("GAME_PLATFORM_ID"));
+                int gold = (int)player.UserData["gold"];
+
+                Assert.True(host.Click("MainCamera/Canvas/GameLobby_Bottom/practice_btn"), host.Show());
+                Assert.True(host.Click("MainCamera/Canvas/PracticeMenu_Main/soul_btn"), host.Show());
+                Assert.True(host.Click("MainCamera/Canvas/Soul_Main/exclusive_Obj[0]/action_Btn"), host.Show());
+                Assert.True(host.Click("MainCamera/Canvas/Soul_Main/SoulBoard_Obj[0]/60001"), host.Show());
+                Assert.True(host.Click("MainCamera/Canvas/Popup_SoulSelect/combine_Btn"), host.Show());
+                Assert.Contains("Popup_SoulCombine/needCoin_Text  \"100\"", host.Show());
+                Assert.True(host.Click("MainCamera/Canvas/Popup_SoulCombine/combine_Btn"), host.Show());
+                Assert.True(host.Click("MainCamera/Canvas/Popup_SoulCombine/close_Btn"), host.Show());
+                Assert.True(host.Click("MainCamera/Canvas/Popup_SoulSelect/starSort_Btn"), host.Show());
+                Assert.True(host.Click("MainCamera/Canvas/Popup_SoulSelect/soul_Obj(Clone)"), host.Show());
+                Assert.Contains("Popup_SoulSelect/targetSoul/60001/plusValue_Text  \"+2\"", host.Show());
+                Assert.Contains("Popup_SoulSelect/plusValue_Obj(Clone)/beforeValue_Text  \"+2%\"", host.Show());
+
+                JObject souls = (JObject)player.State["player/get_soul_list"]["soul_data"];
+                Assert.Equal(new[] { 1, 2 }, souls.Properties().Select(s => (int)s.Value["star"]).OrderBy(s => s));
+                Assert.Equal(1001, (int)souls["1"]["unit_id"]);
+                Assert.Equal(gold - 100, (int)player.UserData["gold"]);
+                Assert.Empty(EngineHost.Errors);
+            }
+            finally
+            {
+                Environment.SetEnvironmentVariable("GAME_PLATFORM_ID", null);
+            }
+        }
+    }
+}
