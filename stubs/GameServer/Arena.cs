@@ -241,6 +241,7 @@ namespace GameServer
             report["client_result"] = request.Body["battle_results"]?.DeepClone();
             report["attacker_rank"] = data["rank"].DeepClone();
             report["defender_rank"] = targetData["rank"].DeepClone();
+            report["battle_at"] = System.DateTimeOffset.UtcNow.ToUnixTimeSeconds();
             ((JArray)data["report"]).Add(report);
             ((JArray)targetData["report"]).Add(report.DeepClone());
 
@@ -250,6 +251,37 @@ namespace GameServer
             answer["target_player_data"] = Show(target);
             answer["target_rank"] = targetData["rank"].DeepClone();
             answer["arena_rank"] = data["rank"].DeepClone();
+            return answer;
+        }
+
+        // The player's kept reports, newest first, each from the player's side: the other player (nickname and
+        // leader as now, power at the fight), won or lost, and the rank the fight left the player at. Answers
+        // APIClass.Player_Ranking_Realtime_Dojo.
+        [Action("player/ranking_realtime_dojo")]
+        static object Dojo(Request request)
+        {
+            Player player = request.NeedPlayer();
+            JArray list = new JArray();
+            foreach (JToken report in ((JArray)Data(player)["report"]).Reverse())
+            {
+                bool attacker = (string)report["attacker"] == player.Uid;
+                string uid = (string)report[attacker ? "defender" : "attacker"];
+                Player other = Players.All.FirstOrDefault(p => p.Uid == uid && p.ServerNumber == player.ServerNumber);
+                if (other == null)
+                    continue;
+                JObject shown = Show(other);
+                JObject entry = new JObject();
+                entry["uid"] = uid;
+                entry["rank"] = report[attacker ? "attacker_rank" : "defender_rank"].DeepClone();
+                entry["battle_result"] = (bool)report["attacker_win"] == attacker ? 1 : 0;
+                entry["battle_at"] = (int?)report["battle_at"] ?? 0;
+                entry["nickname"] = shown["nickname"];
+                entry["team_power"] = report[attacker ? "defender_power" : "attacker_power"].DeepClone();
+                entry["leader_unit"] = new JObject { ["unit_id"] = shown["leader_unit"]["unit_id"].DeepClone() };
+                list.Add(entry);
+            }
+            JObject answer = new JObject();
+            answer["dojo_list_data"] = list;
             return answer;
         }
     }
