@@ -87,7 +87,7 @@ namespace GameServer
                 entry["level"] = member.UserData["level"].DeepClone();
                 entry["vip_level"] = member.UserData["vip_level"]?.DeepClone() ?? 0;
                 entry["team_power"] = Power(member);
-                entry["last_login"] = new DateTimeOffset(member.LastLogin).ToUnixTimeSeconds();
+                entry["last_login"] = new DateTimeOffset(member.LastLogin == default(DateTime) ? DateTime.UtcNow : member.LastLogin).ToUnixTimeSeconds();
                 members[member.Uid] = entry;
             }
             JObject answer = new JObject();
