@@ -45,26 +45,30 @@ namespace GameServer
             Player player = request.NeedPlayer();
             string aid = request.Get("aid");
             JObject data = Event(player);
+            if (((int)data["activity_receiving_end_at"]) < DateTimeOffset.UtcNow.ToUnixTimeSeconds())
+                throw new ApiError(Server.STATUS_SERVER_ERROR, "the seven-day event is over");
+            return ClaimTask(player, data, aid);
+        }
+
+        // The done task aid of an unlocked day of a day-by-day event (this one, the returning player's): its rewards
+        // given, the task kept claimed; answers the receive_list.
+        public static JObject ClaimTask(Player player, JObject data, string aid)
+        {
             JToken task = data["activity_reward_list"].Children<JProperty>()
                 .Where(day => !(bool)day.Value["onlock"])
                 .SelectMany(day => day.Value["type_list"].Children<JProperty>())
                 .Select(type => type.Value[aid]).FirstOrDefault(t => t != null);
             if (task == null || (int)task["receiving_status"] != STATUS_DONE)
                 throw new ApiError(Server.STATUS_SERVER_ERROR, "task " + aid + " is not done or already claimed");
-            if (((int)data["activity_receiving_end_at"]) < DateTimeOffset.UtcNow.ToUnixTimeSeconds())
-                throw new ApiError(Server.STATUS_SERVER_ERROR, "the seven-day event is over");
 
             JArray received = new JArray();
             foreach (JToken reward in task["reward_list"])
             {
-                int type = (int)reward["reward_type"];
-                string id = (string)reward["reward_id"];
-                int quantity = (int)reward["quantity"];
-                Wallet.Give(player, type, id, quantity);
+                Wallet.Give(player, (int)reward["reward_type"], (string)reward["reward_id"], (int)reward["quantity"]);
                 JObject one = new JObject();
-                one["reward_type"] = type;
-                one["reward_id"] = id;
-                one["quantity"] = quantity;
+                one["reward_type"] = reward["reward_type"].DeepClone();
+                one["reward_id"] = reward["reward_id"].DeepClone();
+                one["quantity"] = reward["quantity"].DeepClone();
                 one["reward_lv"] = reward["reward_lv"].DeepClone();
                 received.Add(one);
             }

@@ -15,7 +15,6 @@ namespace GameServer
     public static class UserReturn
     {
         const int STATUS_DONE = 1;
-        const int STATUS_CLAIMED = 3;
         const int DAYS = 7;
 
         static bool IsOpen(JObject data)
@@ -59,26 +58,7 @@ namespace GameServer
             JObject data = Event(player);
             if (!IsOpen(data))
                 throw new ApiError(Server.STATUS_SERVER_ERROR, "no returning-player event for this player");
-            JToken task = data["activity_reward_list"].Children<JProperty>()
-                .Where(day => !(bool)day.Value["onlock"])
-                .SelectMany(day => day.Value["type_list"].Children<JProperty>())
-                .Select(type => type.Value[aid]).FirstOrDefault(t => t != null);
-            if (task == null || (int)task["receiving_status"] != STATUS_DONE)
-                throw new ApiError(Server.STATUS_SERVER_ERROR, "task " + aid + " is not done or already claimed");
-
-            JArray received = new JArray();
-            foreach (JToken reward in task["reward_list"])
-            {
-                Wallet.Give(player, (int)reward["reward_type"], (string)reward["reward_id"], (int)reward["quantity"]);
-                JObject one = new JObject();
-                one["reward_type"] = reward["reward_type"].DeepClone();
-                one["reward_id"] = reward["reward_id"].DeepClone();
-                one["quantity"] = reward["quantity"].DeepClone();
-                one["reward_lv"] = reward["reward_lv"].DeepClone();
-                received.Add(one);
-            }
-            task["receiving_status"] = STATUS_CLAIMED;
-            return new JObject(new JProperty("receive_list", received));
+            return SevenDays.ClaimTask(player, data, aid);
         }
     }
 }
