@@ -3,7 +3,10 @@
 // exploration started (start_at, unix seconds) and the chosen explore_timereward_id, and its end_at is start_at plus
 // that id's seconds of master explore_timereward_data. explore/explore_start sends units that are not exploring, as
 // strong as the difficulty's power_limit (master explore_data); explore/explore_receive_award, once end_at has passed,
-// gives the difficulty's reward_id (cmn_reward_data) and frees the field and its units.
+// gives the difficulty's reward_id (cmn_reward_data) and frees the field and its units. explore/explore_finish_quartz
+// ends a running exploration for 50 quartz an hour left (as the client counts it); explore/explore_id_unlock opens a
+// locked field for its act_quartz_cost; explore/explore_lv_up raises the field's blessing (map_lv) for the next level's
+// item_cost of the blessing item or its quartz_cost (master explore_level_data).
 using System;
 using System.IO;
 using System.Linq;
@@ -13,6 +16,9 @@ namespace GameServer
 {
     public static class Explore
     {
+        // the blessing's level-up item (the client's CONST.EXPLORE_LV_UP_ITEM_ID)
+        const string ITEM = "explore_lv_up";
+
         static JObject MasterTable(string name)
         {
             return (JObject)Server.ReadData(Path.Combine("Master", name + ".json"));
@@ -88,6 +94,59 @@ namespace GameServer
             field["unit_id_list"] = new JArray(units);
             foreach (string unit in units)
                 exploring.Add(unit);
+            return new JObject();
+        }
+
+        // body: map_id.
+        [Action("explore/explore_finish_quartz")]
+        static object FinishQuartz(Request request)
+        {
+            Player player = request.NeedPlayer();
+            string mapId = request.Get("map_id");
+            JObject field = Field(player, mapId);
+            long left = EndAt(field) - Now();
+            if ((long)field["start_at"] == 0 || left <= 0)
+                throw new ApiError(Server.STATUS_SERVER_ERROR, "field " + mapId + " has no running exploration");
+            Wallet.SpendQuartz(player, (int)Math.Ceiling(left / 3600f) * 50);
+            field["start_at"] = (long)field["start_at"] - left - 1;
+            return new JObject();
+        }
+
+        // body: map_id.
+        [Action("explore/explore_id_unlock")]
+        static object IdUnlock(Request request)
+        {
+            Player player = request.NeedPlayer();
+            string mapId = request.Get("map_id");
+            JObject field = Field(player, mapId);
+            if ((int)field["map_unlock"] == 1)
+                throw new ApiError(Server.STATUS_SERVER_ERROR, "field " + mapId + " is already unlocked");
+            Wallet.SpendQuartz(player, (int)MasterTable("explore_data")[mapId]["act_quartz_cost"]);
+            field["map_unlock"] = 1;
+            return new JObject();
+        }
+
+        // body: map_id, useItem (pay with the blessing item, else with quartz).
+        [Action("explore/explore_lv_up")]
+        static object LvUp(Request request)
+        {
+            Player player = request.NeedPlayer();
+            string mapId = request.Get("map_id");
+            JObject field = Field(player, mapId);
+            JToken next = MasterTable("explore_level_data")[((int)field["map_lv"] + 1).ToString()];
+            if (next == null || (int)field["map_unlock"] != 1)
+                throw new ApiError(Server.STATUS_SERVER_ERROR, "field " + mapId + " is locked or at its top level");
+            if ((bool)request.Body["useItem"])
+            {
+                JObject items = (JObject)player.State["player/item"]["item_data"];
+                int have = (int?)items[ITEM] ?? 0;
+                if (have < (int)next["item_cost"])
+                    throw new ApiError(Server.STATUS_SERVER_ERROR, "not enough " + ITEM);
+                items[ITEM] = have - (int)next["item_cost"];
+            }
+            else
+                Wallet.SpendQuartz(player, (int)next["quartz_cost"]);
+            field["map_lv"] = (int)field["map_lv"] + 1;
             return new JObject();
         }
 
