@@ -20,6 +20,11 @@ namespace Player
 
         static readonly string[] Canvases = { "Canvas", "MainCamera", "Canvas_Chat", "EventManager" };
 
+        // Where the commands' answers and the toasts go (the command loop's output).
+        TextWriter m_Output;
+        Popup_ToastMessage m_Toast;
+        string m_ToastText;
+
         // Lays the boot scene as the game's first scene holds it and starts it.
         public void Boot(string dataPath)
         {
@@ -27,7 +32,22 @@ namespace Player
             LayCanvases();
             new GameObject("StartUp").AddComponent<StartUp>();
             EngineHost.LayScene = LayScene;
+            EngineHost.FrameDone = NoteToast;
             EngineHost.RunFor(SettleSeconds);
+        }
+
+        // A toast (Popup_ToastMessage) lasts a second, less than a click's settling time: its text is printed as it
+        // appears.
+        void NoteToast()
+        {
+            if (m_Output == null)
+                return;
+            Popup_ToastMessage toast = UnityEngine.Object.FindObjectOfType<Popup_ToastMessage>();
+            string text = toast == null || !toast.gameObject.activeInHierarchy ? null : toast.message_Text.text;
+            if (text != null && (toast != m_Toast || text != m_ToastText))
+                m_Output.WriteLine("toast: " + text);
+            m_Toast = toast;
+            m_ToastText = text;
         }
 
         // A scene the game loads: its canvases and, for the battle ("Gameplay"), the object that starts it and the
@@ -74,6 +94,17 @@ namespace Player
         public void Wait(float seconds)
         {
             EngineHost.RunFor(seconds);
+        }
+
+        // Lets real time pass while frames run, a frame's time each (countdowns that read the real clock).
+        public void Sleep(float seconds)
+        {
+            DateTime end = DateTime.Now.AddSeconds(seconds);
+            while (DateTime.Now < end)
+            {
+                EngineHost.Frame();
+                System.Threading.Thread.Sleep((int)(EngineHost.FrameTime * 1000));
+            }
         }
 
         // The active UI under the canvases: a line for each object that shows a text or takes a touch.
@@ -156,6 +187,7 @@ namespace Player
         // Carries out one command line; returns false on quit.
         public bool Run(string line, TextWriter output)
         {
+            m_Output = output;
             line = line.Trim();
             if (line.Length == 0 || line.StartsWith("#"))
                 return true;
@@ -172,21 +204,27 @@ namespace Player
                         output.WriteLine("nothing to click at " + rest);
                     break;
                 case "type":
+                    // `type PATH` or `type PATH ""` empties the field
                     int split = rest.IndexOf(' ');
-                    if (split < 0 || !Type(rest.Substring(0, split), rest.Substring(split + 1)))
-                        output.WriteLine("no input field at " + (split < 0 ? rest : rest.Substring(0, split)));
+                    string path = split < 0 ? rest : rest.Substring(0, split);
+                    string text = split < 0 ? "" : rest.Substring(split + 1);
+                    if (!Type(path, text == "\"\"" ? "" : text))
+                        output.WriteLine("no input field at " + path);
                     break;
                 case "wait":
+                case "sleep":
                     float seconds;
-                    if (float.TryParse(rest, NumberStyles.Float, CultureInfo.InvariantCulture, out seconds))
+                    if (!float.TryParse(rest, NumberStyles.Float, CultureInfo.InvariantCulture, out seconds))
+                        output.WriteLine(command + " SECONDS");
+                    else if (command == "wait")
                         Wait(seconds);
                     else
-                        output.WriteLine("wait SECONDS");
+                        Sleep(seconds);
                     break;
                 case "quit":
                     return false;
                 default:
-                    output.WriteLine("commands: show, click PATH, type PATH TEXT, wait SECONDS, quit");
+                    output.WriteLine("commands: show, click PATH, type PATH [TEXT], wait SECONDS, sleep SECONDS, quit");
                     break;
             }
             return true;

@@ -1,4 +1,5 @@
-// The player buys gold and AP with quartz from the lobby's top bar: the day's free gold, a paid gold buy and an AP buy.
+// The player buys gold and AP with quartz from the lobby's top bar: the day's free gold, a paid gold buy and an AP buy;
+// the bar then shows the new amounts.
 using System;
 using ElneRo;
 using Player;
@@ -37,6 +38,10 @@ namespace Game.Tests
                 Assert.Equal(1, (int)player.State["buy/today"]["gold"]);
                 Assert.Equal(1, (int)player.State["buy/today"]["ap"]);
                 Assert.DoesNotContain("Popup_BuyAp", host.Show());
+                // the lobby's bar shows what the server now holds
+                Assert.Contains("GameLobby_Top/gold_Text  \"8,000\"", host.Show());
+                Assert.Contains("GameLobby_Top/diamond_Text  \"260\"", host.Show());
+                Assert.Contains("GameLobby_Top/stamina_Text  \"180 / 60\"", host.Show());
                 Assert.Empty(UnityEngine.EngineHost.Errors);
             }
             finally

@@ -171,6 +171,7 @@ public sealed partial class GameAPI : MonoBehaviourSingleton<GameAPI>
             dataPack.apiText = data == null || data.Type == JTokenType.Null ? string.Empty : data.ToString(Formatting.None);
             if (pack.receiveback != null)
                 pack.receiveback(dataPack);
+
         }
 
         if (onNotification != null && !string.IsNullOrEmpty(message))
@@ -185,6 +186,14 @@ public sealed partial class GameAPI : MonoBehaviourSingleton<GameAPI>
 
         if (pack.callback != null)
             pack.callback(status == ERROR_CODE_NONE, status, pack.userData);
+
+        // 動作可能改變玩家持有的數值 (金幣, 花晶, 體力, 經驗...): 回呼之後更新 player/me 與 query_quartz,
+        // 讓各介面 (GameManager.onGoldRefresh...) 與客戶端的檢查看到伺服器的數值
+        if (status == ERROR_CODE_NONE && mPlayer_Me != null && action != ACTION_PLAYER_ME && action != ACTION_PLAYER_QUERY_QUARTZ)
+        {
+            yield return OnHttpRequestReceive(GenerateURL(ACTION_PLAYER_ME), string.Empty, RequestType.GET, createListenPack(OnPlayer_Me, null), ACTION_PLAYER_ME, timestamp, false);
+            yield return OnHttpRequestReceive(GenerateURL(ACTION_PLAYER_QUERY_QUARTZ), string.Empty, RequestType.GET, createListenPack(OnPlayer_Query_Quartz, null), ACTION_PLAYER_QUERY_QUARTZ, timestamp, false);
+        }
 
         if (current)
             NextActionQueue();

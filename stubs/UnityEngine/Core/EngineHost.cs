@@ -34,7 +34,15 @@ namespace UnityEngine
             Errors.Clear();
         }
 
-        public static void Frame() { Engine.Frame(); }
+        // Called after each frame, so the host can note what the frame showed (the Player prints toasts).
+        public static Action FrameDone { get; set; }
+
+        public static void Frame()
+        {
+            Engine.Frame();
+            if (FrameDone != null)
+                FrameDone();
+        }
 
         public static void RunFor(float seconds)
         {
