@@ -42,6 +42,17 @@ public sealed partial class GameAPI : MonoBehaviourSingleton<GameAPI>
         return mCave_Current;
     }
 
+    public void Cave_Fight_End(OnCallback callback, bool lockButton = true, object userData = null)
+    {
+        ListenPack pack = createListenPack(new OnReceive(OnCave_Fight_End), callback, userData);
+        HttpRequestToServer(ACTION_CAVE_FIGHT_END, null, RequestType.POST, pack, lockButton);
+    }
+
+    private void OnCave_Fight_End(DataPack pack)
+    {
+        mCave_Fight_End = MonoBehaviourSingleton<ApiGenerator>.Instance.JSONPopulate<APIClass.Cave_Fight_End>(pack.apiText, typeof(APIClass.Cave_Fight_End));
+    }
+
     public APIClass.Cave_Fight_End GetCave_Fight_End()
     {
         return mCave_Fight_End;

@@ -154,7 +154,7 @@ public class Gameplay_Main : GamePanel
             int score = MonoBehaviourSingleton<DataManager>.Instance.CalculateStageScore(evaluate, clearTime);
             Dictionary<string, bool> playerState = MonoBehaviourSingleton<AIManager>.Instance.GetPlayerState();
 
-            MonoBehaviourSingleton<GameAPI>.Instance.Player_Stage_Victory(evaluate, score, (isSuccess, errorCode, userData) =>
+            GameAPI.OnCallback onVictory = (isSuccess, errorCode, userData) =>
             {
                 if (!isSuccess)
                 {
@@ -165,7 +165,16 @@ public class Gameplay_Main : GamePanel
                     MonoBehaviourSingleton<PanelManager>.Instance.SetPopPanelInfo(ENUM.PopPanelType.BattleWin, playerState, clearTime, evaluate);
                     MonoBehaviourSingleton<PanelManager>.Instance.ShowPopPanel(ENUM.PopPanelType.BattleWin);
                 });
-            });
+            };
+            // 洞窟: 過關的樓層回報 cave/fight_end (獲得的增益)
+            if ((ENUM.StageType)gameplay.StageData.type == ENUM.StageType.Cave)
+            {
+                MonoBehaviourSingleton<GameAPI>.Instance.Cave_Fight_End(onVictory);
+            }
+            else
+            {
+                MonoBehaviourSingleton<GameAPI>.Instance.Player_Stage_Victory(evaluate, score, onVictory);
+            }
         }
         else if (state == GameplayManager.State.End)
         {
