@@ -570,7 +570,11 @@ public partial class GameManager : MonoBehaviourSingleton<GameManager>
                 // movevalue: 面板名稱或編號 (ENUM.GamePanelType)
                 if (Enum.TryParse(moveValue, true, out panelType) && Enum.IsDefined(typeof(ENUM.GamePanelType), panelType))
                 {
-                    MoveToPanel(panelType, null);
+                    // 探索與ImproveMenu相同: 下方面板為探索隊伍
+                    MoveToPanel(panelType, panelType != ENUM.GamePanelType.FieldExploration ? (UnityAction)null : () =>
+                    {
+                        MonoBehaviourSingleton<PanelManager>.Instance.SetPanelInfo(ENUM.GamePanelType.SPStage, ENUM.PanelType.Bottom, ENUM.SelectType.Explore);
+                    });
                 }
                 break;
             case ENUM.BUTTON_GOTO_TYPE.EVENT_STAGE:

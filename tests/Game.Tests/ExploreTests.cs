@@ -26,8 +26,6 @@ namespace Game.Tests
                 host.Wait(2f);
                 Assert.True(host.Click("MainCamera/Canvas/Mission_Main/4/confirm_Btn"), host.Show());
                 host.Wait(2f);
-                Assert.True(host.Click("MainCamera/Canvas/ImproveMenu/explore_btn"), host.Show());
-                host.Wait(2f);
                 Assert.Contains(FIELD + "/titleText  \"Field 1\"", host.Show());
 
                 Assert.True(host.Click("MainCamera/Canvas/SPStage_Bottom/change_btn"), host.Show());
