@@ -4,6 +4,9 @@
 // player's first look at it, its rewards claimable one day more; the day tabs after today stay locked.
 // event/activity_sevenday_receive claims one done task (aid = the task's key): it is kept claimed, its reward_list goes
 // to the player's items or currencies, and what was given is answered as APIClass.Event_Activity_Sevenday_Receive.
+// A task of the buy tab (041000181) of type 1 under way is bought with its finish_values of quartz and claimed at once.
+// The cumulative reward boxes (stage_reward) count the bought tasks (now_values), as the client adds one a purchase;
+// the same action with a box's key (aid) opens a box whose count is reached: its reward_list given, kept claimed.
 using System;
 using System.Linq;
 using Newtonsoft.Json.Linq;
@@ -13,6 +16,8 @@ namespace GameServer
     public static class SevenDays
     {
         const int STATUS_DONE = 1;
+        const int STATUS_UNDER_WAY = 2;
+        const string TYPE_BUY = "041000181";
         const int STATUS_CLAIMED = 3;
         const int DAYS = 7;
 
@@ -29,6 +34,9 @@ namespace GameServer
             long today = (now - start) / 86400 + 1;
             foreach (JProperty day in ((JObject)data["activity_reward_list"]).Properties())
                 day.Value["onlock"] = int.Parse(day.Name) > today;
+            int bought = BuyTasks(data).Count(task => (int)task["receiving_status"] == STATUS_CLAIMED);
+            foreach (JProperty box in ((JObject)data["stage_reward"]).Properties())
+                box.Value["now_values"] = bought;
             return data;
         }
 
@@ -47,7 +55,28 @@ namespace GameServer
             JObject data = Event(player);
             if (((int)data["activity_receiving_end_at"]) < DateTimeOffset.UtcNow.ToUnixTimeSeconds())
                 throw new ApiError(Server.STATUS_SERVER_ERROR, "the seven-day event is over");
-            return ClaimTask(player, data, aid);
+            JToken buy = BuyTasks(data, true).FirstOrDefault(task => (string)task["id"] == aid);
+            if (buy != null && (int)buy["type"] == 1 && (int)buy["receiving_status"] == STATUS_UNDER_WAY)
+            {
+                Wallet.SpendQuartz(player, (int)buy["finish_values"]);
+                buy["receiving_status"] = STATUS_DONE;
+            }
+            JToken box = data["stage_reward"][aid];
+            if (box == null)
+                return ClaimTask(player, data, aid);
+            if ((int)box["receiving_status"] == STATUS_CLAIMED || (int)box["now_values"] < (int)box["finish_values"])
+                throw new ApiError(Server.STATUS_SERVER_ERROR, "box " + aid + " is not reached or already claimed");
+            box["receiving_status"] = STATUS_CLAIMED;
+            return new JObject(new JProperty("receive_list", Give(player, box["reward_list"])));
+        }
+
+        // The tasks of the buy tab of every day (of the unlocked days only).
+        static System.Collections.Generic.IEnumerable<JToken> BuyTasks(JObject data, bool unlockedOnly = false)
+        {
+            return data["activity_reward_list"].Children<JProperty>()
+                .Where(day => !unlockedOnly || !(bool)day.Value["onlock"])
+                .Select(day => day.Value["type_list"][TYPE_BUY]).Where(type => type != null)
+                .SelectMany(type => type.Children<JProperty>().Select(task => task.Value));
         }
 
         // The done task aid of an unlocked day of a day-by-day event (this one, the returning player's): its rewards
@@ -61,8 +90,15 @@ namespace GameServer
             if (task == null || (int)task["receiving_status"] != STATUS_DONE)
                 throw new ApiError(Server.STATUS_SERVER_ERROR, "task " + aid + " is not done or already claimed");
 
+            task["receiving_status"] = STATUS_CLAIMED;
+            return new JObject(new JProperty("receive_list", Give(player, task["reward_list"])));
+        }
+
+        // Gives each reward of a reward_list; answers them as a receive_list.
+        static JArray Give(Player player, JToken rewards)
+        {
             JArray received = new JArray();
-            foreach (JToken reward in task["reward_list"])
+            foreach (JToken reward in rewards)
             {
                 Wallet.Give(player, (int)reward["reward_type"], (string)reward["reward_id"], (int)reward["quantity"]);
                 JObject one = new JObject();
@@ -72,8 +108,7 @@ namespace GameServer
                 one["reward_lv"] = reward["reward_lv"].DeepClone();
                 received.Add(one);
             }
-            task["receiving_status"] = STATUS_CLAIMED;
-            return new JObject(new JProperty("receive_list", received));
+            return received;
         }
     }
 }

@@ -1,4 +1,5 @@
-// The player claims a done seven-day task from the lobby: seven days -> day 1's done task -> its reward obtained.
+// The player claims a done seven-day task from the lobby: seven days -> day 1's done task -> its reward obtained;
+// a locked day's tab previews its rewards; a pack bought with quartz fills the reward box, which then opens and pays.
 using System;
 using ElneRo;
 using Player;
@@ -31,6 +32,58 @@ namespace Game.Tests
                 Assert.Equal(3, (int)player.State["event/get_activity_sevenday_list"]["activity_reward_list"]["1"]["type_list"]["041000180"]["sd_1_1"]["receiving_status"]);
                 Assert.Contains("Popup_CommonObtain/item_grid_layout_obj/10001/countText  \"2\"", host.Show());
                 Assert.Contains("SevenDays_Main/missionObj(Clone)/confirmBtnObj/Text  \"" + Localization.GetString("005000042") + "\"", host.Show());
+                Assert.Empty(UnityEngine.EngineHost.Errors);
+            }
+            finally
+            {
+                Environment.SetEnvironmentVariable("GAME_PLATFORM_ID", null);
+            }
+        }
+
+        [Fact]
+        public void ALockedDaysTabListsItsRewards()
+        {
+            PlayerHost host = GameBoot.Start();
+            GameBoot.EnterLobby(host);
+            Assert.True(host.Click("MainCamera/Canvas/GameLobby_Top/event_seven_days_btn"), host.Show());
+            host.Wait(3f);
+            Assert.Contains("SevenDays_Main/tabScrollRect/content/2/Text  \"Day 2\"", host.Show());
+            Assert.True(host.Click("MainCamera/Canvas/SevenDays_Main/tabScrollRect/content/2"), host.Show());
+
+            Assert.Contains("Popup_SevenDayReward/titleText  \"Day 2 rewards\"", host.Show());
+            Assert.Contains("Popup_SevenDayReward/10001/countText  \"3\"", host.Show());
+            Assert.True(host.Click("MainCamera/Canvas/Popup_SevenDayReward/closeBtn"), host.Show());
+            Assert.DoesNotContain("Popup_SevenDayReward", host.Show());
+            Assert.Empty(UnityEngine.EngineHost.Errors);
+        }
+
+        [Fact]
+        public void ABoughtPackFillsTheRewardBoxWhichOpensAndPays()
+        {
+            Environment.SetEnvironmentVariable("GAME_PLATFORM_ID", "sevendays-box-test-" + Guid.NewGuid().ToString("N"));
+            try
+            {
+                PlayerHost host = GameBoot.Start();
+                GameBoot.EnterLobby(host);
+                GameServer.Player player = GameServer.Players.Find("S1", Environment.GetEnvironmentVariable("GAME_PLATFORM_ID"));
+                Assert.True(host.Click("MainCamera/Canvas/GameLobby_Top/event_seven_days_btn"), host.Show());
+                host.Wait(3f);
+                Assert.Contains("SevenDays_Main/barImage/1/Condition_Text  \"0/1\"", host.Show());
+                Assert.True(host.Click("MainCamera/Canvas/SevenDays_Main/041000181"), host.Show());
+                Assert.Contains("SevenDays_Main/missionObj(Clone)/quartzNodeObj/Text  \"100\"", host.Show());
+                Assert.True(host.Click("MainCamera/Canvas/SevenDays_Main/missionObj(Clone)/confirmBtnObj"), host.Show());
+                host.Wait(3f);
+                Assert.Equal(200, (int)player.State["player/query_quartz"]["quartz_data"]["free"]);
+                Assert.True(host.Click("MainCamera/Canvas/Popup_CommonObtain/confirm_Obj"), host.Show());
+                Assert.Contains("SevenDays_Main/barImage/1/Condition_Text  \"1/1\"", host.Show());
+
+                Assert.True(host.Click("MainCamera/Canvas/SevenDays_Main/barImage/1"), host.Show());
+                Assert.Contains("Popup_EventFlowerCardRewardBoxConfirm/10002/countText  \"5\"", host.Show());
+                Assert.True(host.Click("MainCamera/Canvas/Popup_EventFlowerCardRewardBoxConfirm/confirmBtnObj"), host.Show());
+                host.Wait(3f);
+                Assert.Contains("Popup_CommonObtain/item_grid_layout_obj/10002/countText  \"5\"", host.Show());
+                Assert.Equal(3, (int)player.State["event/get_activity_sevenday_list"]["stage_reward"]["1"]["receiving_status"]);
+                Assert.Equal(3 + 3 + 5, (int)player.State["player/item"]["item_data"]["10002"]);
                 Assert.Empty(UnityEngine.EngineHost.Errors);
             }
             finally
