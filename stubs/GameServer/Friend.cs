@@ -1,7 +1,10 @@
 // Stand-in of the game server's friend actions (not rebuilt): a player's friends are their copy of Data/Player/friend/list.json
 // (answers "friend/list"), the requests they were sent their copy of Data/Player/friend/agree_list.json ("friend/agree_list").
 // friend/recommend_list answers the other players of the same server who are neither friends nor asked yet; friend/apply
-// puts the asking player into the other's requests; friend/agree makes both players friends of each other.
+// puts the asking player into the other's requests; friend/agree makes both players friends of each other. One of the
+// server's other players (Data/Others) accepts a request at once and sends the new friend AP, as a player would.
+// friend/search finds the server's players by nickname; friend/reject(_all) drops requests, friend/agree_all agrees
+// to every one; friend/remove ends a friendship on both sides.
 using System;
 using System.Linq;
 using Newtonsoft.Json.Linq;
@@ -89,6 +92,72 @@ namespace GameServer
             JObject entry = Entry(self);
             entry["is_new"] = true;
             AgreeList(player)[self.Uid] = entry;
+            if (player.Other)
+            {
+                MakeFriends(player, self);
+                FriendGift.Gift(player, self.Uid);
+            }
+            return new JObject();
+        }
+
+        static void MakeFriends(Player self, Player player)
+        {
+            AgreeList(self).Remove(player.Uid);
+            AgreeList(player).Remove(self.Uid);
+            AddFriend(self, player);
+            AddFriend(player, self);
+        }
+
+        // body: nickname. Answers APIClass.Friend_Search: the server's other players of that nickname.
+        [Action("friend/search")]
+        static object Search(Request request)
+        {
+            Player self = request.NeedPlayer();
+            string nickname = request.Get("nickname");
+            JObject list = new JObject();
+            foreach (Player player in Players.All.Where(p => p != self && p.ServerNumber == self.ServerNumber && (string)p.UserData["nickname"]["str"] == nickname))
+                list[player.Uid] = Entry(player);
+            JObject answer = new JObject();
+            answer["friend_list_data"] = list;
+            return answer;
+        }
+
+        // Answers APIClass.Friend_Agree_All: the agreeing player's friend list with every asking player in it.
+        [Action("friend/agree_all")]
+        static object AgreeAll(Request request)
+        {
+            Player self = request.NeedPlayer();
+            foreach (Player player in Players.All.Where(p => AgreeList(self)[p.Uid] != null && p.ServerNumber == self.ServerNumber).ToList())
+                MakeFriends(self, player);
+            return self.State["friend/list"];
+        }
+
+        // body: uid (a player who asked).
+        [Action("friend/reject")]
+        static object Reject(Request request)
+        {
+            AgreeList(request.NeedPlayer()).Remove(request.Get("uid"));
+            return new JObject();
+        }
+
+        [Action("friend/reject_all")]
+        static object RejectAll(Request request)
+        {
+            AgreeList(request.NeedPlayer()).RemoveAll();
+            return new JObject();
+        }
+
+        // body: uid (a friend). Neither is the other's friend any more.
+        [Action("friend/remove")]
+        static object Remove(Request request)
+        {
+            Player self = request.NeedPlayer();
+            Player player = OtherPlayer(self, request.Get("uid"));
+            if (!FriendList(self).Remove(player.Uid))
+                throw new ApiError(Server.STATUS_SERVER_ERROR, "not friends with " + player.Uid);
+            FriendList(player).Remove(self.Uid);
+            self.State["friend/list"]["friend_count"] = FriendList(self).Count;
+            player.State["friend/list"]["friend_count"] = FriendList(player).Count;
             return new JObject();
         }
 
@@ -100,10 +169,7 @@ namespace GameServer
             Player player = OtherPlayer(self, request.Get("uid"));
             if (AgreeList(self)[player.Uid] == null)
                 throw new ApiError(Server.STATUS_SERVER_ERROR, "no request from " + player.Uid);
-            AgreeList(self).Remove(player.Uid);
-            AgreeList(player).Remove(self.Uid);
-            AddFriend(self, player);
-            AddFriend(player, self);
+            MakeFriends(self, player);
             return self.State["friend/list"];
         }
 

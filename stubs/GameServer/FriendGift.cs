@@ -35,7 +35,7 @@ namespace GameServer
             return entry != null && (bool)entry["is_can_ap_receive_today"] && (int)List(self)["receive_last_count_today"] > 0;
         }
 
-        static void Gift(Player self, string uid)
+        public static void Gift(Player self, string uid)
         {
             Player friend = Players.All.FirstOrDefault(p => p.Uid == uid && p.ServerNumber == self.ServerNumber);
             Entry(self, uid)["is_can_ap_gift_today"] = false;

@@ -72,6 +72,22 @@ namespace GameServer
             }
         }
 
+        // The guilds of Data/Others/guilds.json, of the other players there, and the castles they hold.
+        public static void Seed()
+        {
+            foreach (JObject data in Server.ReadData(Path.Combine("Others", "guilds.json")) ?? new JArray())
+            {
+                string server = (string)data["server"];
+                Corps corps = Found(Players.All.First(p => p.Uid == (string)data["master"]), (string)data["name"], (string)data["icon"], (int)data["type"]);
+                corps.LevelLimit = (int)data["level_limit"];
+                corps.Info = (string)data["info"];
+                foreach (JToken uid in data["members"])
+                    Join(corps, Players.All.First(p => p.Uid == (string)uid));
+                foreach (JToken castle in data["castles"])
+                    GuildWar.Hold(corps, (string)castle);
+            }
+        }
+
         static void Join(Corps corps, Player player)
         {
             corps.Applications.Remove(player);

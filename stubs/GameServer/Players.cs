@@ -2,10 +2,13 @@
 // and the actions that make them and sign them in (server_list, login, player/create).
 // A new player's data is a copy of the files under Data/Player/ ("player/me.json" answers "player/me"), with
 // "{uid}", "{platform_id}" and "{server}" filled in; actions that change the player change that copy.
+// The server's other players (Data/Others/players.json) are made when it starts: the same copy with the file's answers
+// merged over it (nickname, level, units, party); they answer at once what a player would (Friend, FriendGift).
 using System;
 using System.Collections.Generic;
 using System.IO;
 using System.Linq;
+using Newtonsoft.Json;
 using Newtonsoft.Json.Linq;
 
 namespace GameServer
@@ -17,6 +20,7 @@ namespace GameServer
         public string ServerNumber;
         public string Session;
         public DateTime LastLogin;
+        public bool Other;          // one of Data/Others/players.json, never logged in
 
         // The player's answers by action ("player/me" -> {"user_data": {...}}), copied from Data/Player/.
         public readonly Dictionary<string, JToken> State = new Dictionary<string, JToken>();
@@ -78,10 +82,10 @@ namespace GameServer
             return s_Players.FirstOrDefault(p => p.Session == session);
         }
 
-        public static Player Create(string serverNumber, string platformId)
+        public static Player Create(string serverNumber, string platformId, string uid = null)
         {
             Player player = new Player();
-            player.Uid = (s_NextUid++).ToString();
+            player.Uid = uid ?? (s_NextUid++).ToString();
             player.PlatformId = platformId;
             player.ServerNumber = serverNumber;
             foreach (KeyValuePair<string, string> template in Templates)
@@ -91,6 +95,20 @@ namespace GameServer
             }
             s_Players.Add(player);
             return player;
+        }
+
+        // Makes the other players of Data/Others/players.json, then their guilds.
+        public static void Seed()
+        {
+            JToken others = Server.ReadData(Path.Combine("Others", "players.json"));
+            foreach (JObject other in others ?? new JArray())
+            {
+                Player player = Create((string)other["server"], (string)other["platform_id"], (string)other["uid"]);
+                player.Other = true;
+                foreach (JProperty answer in other.Properties().Where(p => player.State.ContainsKey(p.Name)))
+                    ((JObject)player.State[answer.Name]).Merge(answer.Value, new JsonMergeSettings { MergeArrayHandling = MergeArrayHandling.Replace });
+            }
+            Guild.Seed();
         }
 
         public static void Clear()

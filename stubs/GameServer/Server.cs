@@ -132,6 +132,7 @@ namespace GameServer
                 if (s_Listener != null)
                     return s_BaseUrl;
                 RegisterActions();
+                Players.Seed();
                 for (int attempt = 0; ; attempt++)
                 {
                     int p = port != 0 ? port : FreePort();

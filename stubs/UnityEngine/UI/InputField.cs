@@ -1,4 +1,4 @@
-// Part of the stand-in of the Unity engine: UnityEngine.UI.InputField (text with onValueChanged; the host ends an edit with onEndEdit).
+// Part of the stand-in of the Unity engine: UnityEngine.UI.InputField (text with onValueChanged, shown in its child "Text"; the host ends an edit with onEndEdit).
 using System;
 using UnityEngine.Events;
 
@@ -32,6 +32,12 @@ namespace UnityEngine.UI
 
         public void SetTextWithoutNotify(string value) { SetText(value, false); }
 
+        // The Text that shows the typed text: the field's child "Text", as Unity's InputField prefab holds it.
+        public Text textComponent
+        {
+            get { Transform t = transform.Find("Text"); return t == null ? null : t.GetComponent<Text>(); }
+        }
+
         void SetText(string value, bool notify)
         {
             value = value ?? "";
@@ -40,6 +46,8 @@ namespace UnityEngine.UI
             if (value == m_Text)
                 return;
             m_Text = value;
+            if (textComponent != null)
+                textComponent.text = m_Text;
             if (notify)
                 m_OnValueChanged.Invoke(m_Text);
         }
