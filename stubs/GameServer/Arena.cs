@@ -5,7 +5,11 @@
 // rank when it was the better one; both players keep a report of the fight. The change button shows the next
 // LIST_COUNT of those players, on from the last of them back to the nearest; a challenge more is bought with quartz,
 // as many as the VIP level's arena_challenge_count of master vip_data, the n-th costing 15 * n as the screen
-// says.
+// says. The hall of fame (player/arena_ranking_list) shows the HALL_OF_FAME_COUNT best-ranked players of the server.
+// The arena missions are the mission_data ids starting "pk_" (player/arena_mission_list): refresh type 1, the day's
+// challenges made (pk_times_max + bought - left); type 2, the best rank reached (done at a rank of threshold or
+// better). mission/complete claims one done (Mission hands arena ids on here), player/daily_claim_all and
+// player/achievement_claim_all every done one of type 1 / 2; the ids claimed are kept in the player's arena data.
 using System.Collections.Generic;
 using System.IO;
 using System.Linq;
@@ -17,6 +21,7 @@ namespace GameServer
     {
         const string STATE = "arena";
         const int LIST_COUNT = 3;
+        const int HALL_OF_FAME_COUNT = 10;
 
         static JToken Master(string table)
         {
@@ -37,6 +42,7 @@ namespace GameServer
                 data["batch"] = 0;
                 data["target"] = string.Empty;
                 data["report"] = new JArray();
+                data["claimed"] = new JArray();
                 player.State[STATE] = data;
             }
             return (JObject)player.State[STATE];
@@ -142,6 +148,107 @@ namespace GameServer
         static object List(Request request)
         {
             return ListAnswer(request.NeedPlayer());
+        }
+
+        // The best-ranked players of the server, by uid: answers APIClass.Player_Arena_Ranking_List.
+        [Action("player/arena_ranking_list")]
+        static object RankingList(Request request)
+        {
+            Player player = request.NeedPlayer();
+            RankAll(player.ServerNumber);
+            JObject list = new JObject();
+            foreach (Player other in Ranked(player.ServerNumber).OrderBy(Rank).Take(HALL_OF_FAME_COUNT))
+            {
+                JObject entry = Show(other);
+                entry["rank"] = Rank(other).ToString();
+                list[other.Uid] = entry;
+            }
+            JObject answer = new JObject();
+            answer["arena_list_data"] = list;
+            return answer;
+        }
+
+        const string MISSION_PREFIX = "pk_";
+        const int MISSION_DONE = 1;
+        const int MISSION_UNDER_WAY = 2;
+        const int MISSION_CLAIMED = 3;
+
+        public static bool IsMission(string id)
+        {
+            return id.StartsWith(MISSION_PREFIX);
+        }
+
+        // The arena missions of a refresh type with their value and status, by id.
+        static JObject Missions(Player player, string refreshType)
+        {
+            JObject data = Data(player);
+            int made = (int)Master("game_settings_table_data")["pk_times_max"] + (int)data["buy_count"] - (int)data["remaining_count"];
+            JArray claimed = (JArray)(data["claimed"] ?? (data["claimed"] = new JArray()));
+            JObject missions = new JObject();
+            foreach (JProperty mission in ((JObject)Master("mission_data")).Properties())
+            {
+                if (!IsMission(mission.Name) || mission.Value["refresh_type"].ToString() != refreshType)
+                    continue;
+                int threshold = (int)mission.Value["threshold"];
+                int value = refreshType == "1" ? made : (int)data["max_rank"];
+                bool done = refreshType == "1" ? value >= threshold : value <= threshold;
+                JObject one = new JObject();
+                one["mission_value"] = value;
+                one["status"] = claimed.Any(c => (string)c == mission.Name) ? MISSION_CLAIMED : done ? MISSION_DONE : MISSION_UNDER_WAY;
+                missions[mission.Name] = one;
+            }
+            return missions;
+        }
+
+        // Answers APIClass.Player_Arena_Mission_List.
+        [Action("player/arena_mission_list")]
+        static object MissionList(Request request)
+        {
+            Player player = request.NeedPlayer();
+            JObject data = Data(player);
+            JObject types = new JObject();
+            foreach (string type in new[] { "1", "2" })
+                types[type] = new JObject { ["mission_data"] = Missions(player, type) };
+            JObject answer = new JObject();
+            answer["refresh_type"] = types;
+            answer["arena_rank"] = data["rank"].DeepClone();
+            answer["arena_max_rank"] = data["max_rank"].DeepClone();
+            answer["arena_remaining_count"] = data["remaining_count"].DeepClone();
+            answer["buy_arena_count"] = data["buy_count"].DeepClone();
+            return answer;
+        }
+
+        // Claims the done arena missions among ids (an error when none is); answers the receive_list.
+        public static object ClaimMissions(Player player, IEnumerable<string> ids)
+        {
+            JObject missions = Missions(player, "1");
+            missions.Merge(Missions(player, "2"));
+            List<string> done = ids.Where(id => missions[id] != null && (int)missions[id]["status"] == MISSION_DONE).ToList();
+            if (done.Count == 0)
+                throw new ApiError(Server.STATUS_SERVER_ERROR, "no arena mission done to claim");
+            JArray received = new JArray();
+            foreach (string id in done)
+            {
+                ((JArray)Data(player)["claimed"]).Add(id);
+                Wallet.GiveReward(player, (string)Master("mission_data")[id]["reward_id"], received);
+            }
+            JObject answer = new JObject();
+            answer["receive_list"] = received;
+            return answer;
+        }
+
+        [Action("player/daily_claim_all")]
+        static object DailyClaimAll(Request request)
+        {
+            Player player = request.NeedPlayer();
+            return ClaimMissions(player, Missions(player, "1").Properties().Select(p => p.Name).ToList());
+        }
+
+        [Action("player/achievement_claim_all")]
+        static object AchievementClaimAll(Request request)
+        {
+            Player player = request.NeedPlayer();
+            return ClaimMissions(player, Missions(player, "2").Properties().Select(p => p.Name).ToList());
         }
 
         // The change button: the next batch of players is kept as the player's. Answers

@@ -1,6 +1,6 @@
 // Stand-in of the game server's mission actions (not rebuilt): the player's missions and their progress are
 // "mission/list" (kept per player, from the template Data/Player/mission/list.json; status 1 = done, not claimed,
-// 2 = under way, 3 = claimed); mission/complete claims one done mission, mission/daily_claim_all and
+// 2 = under way, 3 = claimed); mission/complete claims one done mission (an arena mission through Arena), mission/daily_claim_all and
 // mission/achievement_claim_all every done mission of refresh type "1" / "2". A claim gives the player the mission's
 // reward (mission_data.reward_id -> cmn_reward_data: items kept in "player/item", currencies in "player/me") and
 // answers what was given as APIClass.Mission_Complete / Mission_Daily_Claim_All / Mission_Achievement_Claim_All.
@@ -27,6 +27,8 @@ namespace GameServer
         {
             Player player = request.NeedPlayer();
             string id = request.Get("mission_id");
+            if (Arena.IsMission(id))
+                return Arena.ClaimMissions(player, new[] { id });
             JToken mission = RefreshTypes(player).Properties().Select(p => p.Value["mission_data"][id]).FirstOrDefault(m => m != null);
             if (mission == null || (int)mission["status"] != STATUS_DONE)
                 throw new ApiError(Server.STATUS_SERVER_ERROR, "mission " + id + " is not done or already claimed");
