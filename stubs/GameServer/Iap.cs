@@ -45,7 +45,7 @@ namespace GameServer
         {
             Player player = request.NeedPlayer();
             JObject settings = Settings();
-            JToken pack = settings["buy_quartz_list"][request.Get("id") ?? string.Empty] ?? FirstPurchaseOffer(player, request.Get("id"));
+            JToken pack = settings["buy_quartz_list"][request.Get("id") ?? string.Empty] ?? FirstPurchaseOffer(player, request.Get("id")) ?? EventTotals.Product(player, request.Get("id"));
             if (int.Parse(request.Get("buy_type")) != BUY_TYPE_SINGLE || pack == null)
                 throw new ApiError(Server.STATUS_SERVER_ERROR, "no such pack: buy_type " + request.Get("buy_type") + " id " + request.Get("id"));
             JToken orders;

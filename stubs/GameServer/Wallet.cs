@@ -59,6 +59,7 @@ namespace GameServer
             int free = Math.Min((int)quartz["free"], cost);
             quartz["free"] = (int)quartz["free"] - free;
             quartz["paid"] = (int)quartz["paid"] - (cost - free);
+            EventShop.QuartzSpent(player, cost);
         }
 
         // A price in a currency of ENUM.Currency.

@@ -1,0 +1,150 @@
+// The event hub's boards, each reached as a player does (lobby -> event stage -> the event's map -> its exchange
+// button -> the event hub) and its tab: one job of each board, with what the screen shows and what the server keeps.
+// A reward that needs a payment opens an order that billing (the stand-in) leaves unpaid: nothing is given.
+using System;
+using Newtonsoft.Json.Linq;
+using Player;
+using Xunit;
+
+namespace Game.Tests
+{
+    public class EventBoardsTests : IDisposable
+    {
+        const string HUB = "MainCamera/Canvas/Event_Main/";
+        readonly PlayerHost m_Host;
+        readonly GameServer.Player m_Player;
+
+        public EventBoardsTests()
+        {
+            string platformId = "eventboards-test-" + Guid.NewGuid().ToString("N");
+            Environment.SetEnvironmentVariable("GAME_PLATFORM_ID", platformId);
+            m_Host = GameBoot.Start();
+            GameBoot.EnterLobby(m_Host);
+            m_Player = GameServer.Players.Find("S1", platformId);
+            Assert.True(m_Host.Click("MainCamera/Canvas/GameLobby_Top/event_stage_button"), m_Host.Show());
+            Assert.True(m_Host.Click("MainCamera/Canvas/Popup_ChoiceEventStage/choiceEventStageOneSlot_obj(Clone)/bannerObj"), m_Host.Show());
+            Assert.True(m_Host.Click("MainCamera/Canvas/EventStage_Main/goChangeObj"), m_Host.Show());
+            m_Host.Wait(1f);
+        }
+
+        public void Dispose()
+        {
+            Environment.SetEnvironmentVariable("GAME_PLATFORM_ID", null);
+        }
+
+        int Item(string id)
+        {
+            return (int?)m_Player.State["player/item"]["item_data"][id] ?? 0;
+        }
+
+        int Quartz()
+        {
+            return (int)m_Player.State["player/query_quartz"]["quartz_data"]["free"];
+        }
+
+        void Click(string path)
+        {
+            Assert.True(m_Host.Click(HUB + path), m_Host.Show());
+        }
+
+        void CloseObtain()
+        {
+            m_Host.Wait(2f);
+            Assert.True(m_Host.Click("MainCamera/Canvas/Popup_CommonObtain/confirm_Obj"), m_Host.Show());
+        }
+
+        void NoErrors()
+        {
+            Assert.True(UnityEngine.EngineHost.Errors.Count == 0, string.Join("\n", UnityEngine.EngineHost.Errors));
+        }
+
+        // Buys the sale's potion pack (limited to one) for 50 quartz.
+        void BuySalePack()
+        {
+            Click("1_101");
+            Assert.Contains("TimeLimitShop/eventTimeLimitShopOneSlotObj(Clone)/titleText  \"Potion pack(1/1)\"", m_Host.Show());
+            Click("TimeLimitShop/eventTimeLimitShopOneSlotObj(Clone)/ConfirmButton");
+            CloseObtain();
+        }
+
+        [Fact]
+        public void ASalePackIsBoughtForQuartzOnceOnly()
+        {
+            BuySalePack();
+            Assert.Contains("TimeLimitShop/eventTimeLimitShopOneSlotObj(Clone)/titleText  \"Potion pack(0/1)\"", m_Host.Show());
+            Assert.Equal(300 - 50, Quartz());
+            Assert.Equal(5 + 2, Item("10001"));
+            Assert.Equal(1, (int)m_Player.State["event/get_shop_sale_list"]["shop_activity_data"]["activity_reward_list"]["1"]["buy_count"]);
+            NoErrors();
+        }
+
+        [Fact]
+        public void QuartzSpentGivesSpendingPointsThatBuyAPack()
+        {
+            BuySalePack();
+            Click("3_103");
+            Assert.Contains("ConsumptionPoints/pointObj/Point_Text  \"50\"", m_Host.Show());
+            Click("ConsumptionPoints/eventConsumptionPointsOneSlotObj(Clone)/ConfirmButton");
+            CloseObtain();
+            Assert.Contains("ConsumptionPoints/pointObj/Point_Text  \"0\"", m_Host.Show());
+            Assert.Equal(5 + 2 + 1, Item("10001"));
+            Assert.Equal(0, (int)m_Player.State["event/consumption_points_list"]["consumption_points_data"]["point_quantity"]);
+            NoErrors();
+        }
+
+        [Fact]
+        public void TheBonusShopRefusesWithoutBonusPoints()
+        {
+            Click("2_102");
+            Assert.Contains("BonusShop/bonusShopOneSlotObj(Clone)/titleText  \"Potion crate(3/3)\"", m_Host.Show());
+            Click("BonusShop/bonusShopOneSlotObj(Clone)/ConfirmButton");
+            Assert.Contains("Popup_CommonMessage/message_Text  \"Not enough bonus points.\"", m_Host.Show());
+            Assert.Equal(3, Item("10002"));
+            Assert.Equal(0, (int)m_Player.State["event/get_shop_bonus_list"]["bonus_activity_data"]["activity_reward_list"]["1"]["buy_count"]);
+            NoErrors();
+        }
+
+        [Fact]
+        public void ASpendingRewardReachedByTheQuartzSpentIsClaimedOnce()
+        {
+            BuySalePack();
+            Click("5_105");
+            Assert.Contains("AccumulationConsumption/accumulateQuartzCostValueText  \"50\"", m_Host.Show());
+            Assert.Contains("AccumulationConsumption/eventAccumulationConsumptionOneSlotObj(Clone)/confirmBtnObj/Text  \"Claim\"", m_Host.Show());
+            Click("AccumulationConsumption/eventAccumulationConsumptionOneSlotObj(Clone)/confirmBtnObj");
+            CloseObtain();
+            Assert.Equal(5000 + 2000, (int)m_Player.UserData["gold"]);
+            JToken tiers = m_Player.State["event/get_grand_total_comsume_reward_list"]["grand_total_comsume_activity_data"]["activity_reward_list"];
+            Assert.Equal(3, (int)tiers["1"]["receiving_status"]);
+            Assert.Equal(2, (int)tiers["2"]["receiving_status"]);
+            Assert.Contains("confirmBtnObj/Text  \"Claimed\"", m_Host.Show());
+            NoErrors();
+        }
+
+        [Fact]
+        public void ATopUpRewardNotReachedLeadsToTheTopUpPage()
+        {
+            Click("4_104");
+            Assert.Contains("AccumulationPurchase/eventAccumulationPurchaseOneSlotObj(Clone)/confirmBtnObj/Text  \"Buy\"", m_Host.Show());
+            Click("AccumulationPurchase/eventAccumulationPurchaseOneSlotObj(Clone)/confirmBtnObj");
+            Assert.Contains("IAP_Main/iapPage_Obj/1/name_Text  \"60 Quartz\"", m_Host.Show());
+            Assert.Equal(3, Item("10002"));
+            NoErrors();
+        }
+
+        [Fact]
+        public void AOneTimePackOpensAnOrderThatBillingLeavesUnpaid()
+        {
+            Click("6_106");
+            Assert.Contains("OneTimesPurchase/eventOneTimesPurchaseOneSlotObj(Clone)/titleText  \"Starter pack\"", m_Host.Show());
+            Click("OneTimesPurchase/eventOneTimesPurchaseOneSlotObj(Clone)/confirmBtnObj");
+            JProperty order = Assert.Single(((JObject)m_Player.State["gameorder"]).Properties());
+            Assert.Equal("event_pack_30", (string)order.Value["product_id"]);
+            Assert.False((bool)order.Value["paid"]);
+            Assert.Equal(2, (int)m_Player.State["event/get_cost_reward_list"]["single_cost_activity_data"]["activity_reward_list"]["1"]["receiving_status"]);
+            Assert.Equal(5, Item("10001"));
+            Assert.Contains("OneTimesPurchase/eventOneTimesPurchaseOneSlotObj(Clone)/confirmBtnObj/Text  \"Buy\"", m_Host.Show());
+            NoErrors();
+        }
+    }
+}
