@@ -31,7 +31,8 @@ namespace Player
         }
 
         // A scene the game loads: its canvases and, for the battle ("Gameplay"), the object that starts it and the
-        // battle's canvas under the camera, whose layers effects and loot are laid on (EffectManager, LootManager).
+        // battle's canvas under the camera, whose layers effects and loot are laid on (EffectManager, LootManager),
+        // with the scene's EffectManager.
         static void LayScene(string sceneName)
         {
             GameObject camera = LayCanvases();
@@ -42,6 +43,10 @@ namespace Player
                 battleCanvas.transform.SetParent(camera.transform, false);
                 new GameObject("Effect").transform.SetParent(battleCanvas.transform, false);
                 new GameObject("Loot").transform.SetParent(battleCanvas.transform, false);
+                // the scene's EffectManager (not kept past the scene): the effect objects it makes go with the scene
+                GameObject effectManager = new GameObject("EffectManager");
+                effectManager.transform.SetParent(battleCanvas.transform, false);
+                effectManager.AddComponent<EffectManager>();
                 new GameObject("Gameplay_Test").AddComponent<Gameplay_Test>();
             }
         }
