@@ -128,9 +128,10 @@ namespace DG.Tweening
             {
                 return;
             }
+            // completed as Complete() does: a sequence's inserted callbacks are not fired
             if (complete && m_Loops >= 0 && !m_IsComplete)
             {
-                GotoTime(FullDuration, true);
+                GotoTime(FullDuration, false);
             }
             m_IsKilled = true;
             m_IsPlaying = false;
