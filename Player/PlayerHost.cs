@@ -10,6 +10,7 @@ using System.Text.RegularExpressions;
 using UnityEngine;
 using UnityEngine.EventSystems;
 using UnityEngine.UI;
+using Room;
 
 namespace Player
 {
@@ -32,9 +33,20 @@ namespace Player
 
         // A scene the game loads: its canvases and, for the battle ("Gameplay"), the object that starts it and the
         // battle's canvas under the camera, whose layers effects and loot are laid on (EffectManager, LootManager).
+        // The house ("Room", a friend's "RoomFriend") lays its panels on the top "Canvas" (EventManager looks there)
+        // over the "Room" world; a mini-game ("Game_1".."Game_3") lays its screen there; "GalleTecLogo", the start
+        // scene, is laid as at boot.
         static void LayScene(string sceneName)
         {
-            GameObject camera = LayCanvases();
+            if (sceneName == "GalleTecLogo")
+            {
+                LayCanvases();
+                new GameObject("StartUp").AddComponent<StartUp>();
+                return;
+            }
+            bool isRoom = sceneName == "Room" || sceneName == "RoomFriend";
+            bool isMiniGame = sceneName.StartsWith("Game_");
+            GameObject camera = LayCanvases(!isRoom && !isMiniGame);
             if (sceneName == "Gameplay")
             {
                 GameObject battleCanvas = new GameObject("Gameplay_Canvas");
@@ -44,19 +56,87 @@ namespace Player
                 new GameObject("Loot").transform.SetParent(battleCanvas.transform, false);
                 new GameObject("Gameplay_Test").AddComponent<Gameplay_Test>();
             }
+            else if (isRoom)
+            {
+                LayRoom();
+            }
+            else if (isMiniGame)
+            {
+                LayMiniGame(sceneName);
+            }
+        }
+
+        // The house's world: "Room" (RoomReference) holding its sorter, the managers, and the anchor that is dragged
+        // and scaled, under which the tiles (TileManager: floor 5x5, each wall 5x3, shown while editing), the placed
+        // and the unplaced furniture and characters stand. Tiles take touches on a box a little smaller than the tile.
+        static void LayRoom()
+        {
+            GameObject room = new GameObject("Room");
+            RoomReference reference = room.AddComponent<RoomReference>();
+            reference.sorter = room.AddComponent<Sorter>();
+            new GameObject("RoomManager").transform.SetParent(room.transform, false);
+            room.transform.Find("RoomManager").gameObject.AddComponent<RoomManager>();
+            new GameObject("AIManager").transform.SetParent(room.transform, false);
+            room.transform.Find("AIManager").gameObject.AddComponent<Room.AIManager>();
+            reference.anchorTransform = new GameObject("Anchor").transform;
+            reference.anchorTransform.SetParent(room.transform, false);
+            GameObject tiles = new GameObject("Tiles");
+            tiles.transform.SetParent(reference.anchorTransform, false);
+            tiles.AddComponent<TileManager>();
+            for (int x = 0; x < 5; x++)
+            {
+                for (int y = 0; y < 5; y++)
+                    LayTile(tiles.transform, TileType.Floor, x, y, TileManager.GetPosition(x, y));
+                for (int h = 0; h < 3; h++)
+                {
+                    LayTile(tiles.transform, TileType.LeftWall, x, h, TileManager.GetPosition(x, -1) + new Vector3(0f, 1.5f + h, 0f));
+                    LayTile(tiles.transform, TileType.RightWall, x, h, TileManager.GetPosition(-1, x) + new Vector3(0f, 1.5f + h, 0f));
+                }
+            }
+            reference.placedTransform = new GameObject("Placed").transform;
+            reference.placedTransform.SetParent(reference.anchorTransform, false);
+            reference.unplacedTransform = new GameObject("Unplaced").transform;
+            reference.unplacedTransform.SetParent(reference.anchorTransform, false);
+        }
+
+        static void LayTile(Transform parent, TileType type, int x, int y, Vector3 position)
+        {
+            GameObject go = new GameObject(type + "_" + x + "_" + y);
+            go.transform.SetParent(parent, false);
+            go.transform.localPosition = position * TileManager.TILE_SIZE;
+            Tile tile = go.AddComponent<Tile>();
+            tile.x = x;
+            tile.y = y;
+            tile.tileType = type;
+            go.AddComponent<SpriteRenderer>();
+            go.AddComponent<BoxCollider>().size = new Vector3(TileManager.TILE_SIZE * 0.8f, TileManager.TILE_SIZE * 0.4f, 1f);
+            go.SetActive(false);
+        }
+
+        // A mini-game's screen on the top canvas: Game_1_Main or Game_2_Main, the game that MiniGameManager plays
+        // (GameManager shows it); Game_3 holds its pieces (Game_3_AI, Game_3_Arrow, Game_3_CharacterControl) and no
+        // screen that plays them.
+        static void LayMiniGame(string sceneName)
+        {
+            Transform canvas = GameObject.Find("Canvas").transform;
+            string[] parts = sceneName == "Game_3" ? new[] { "Game_3_CharacterControl", "Game_3_AI", "Game_3_Arrow" } : new[] { sceneName + "_Main" };
+            foreach (string part in parts)
+            {
+                GameObject go = (GameObject)UnityEngine.Object.Instantiate(Resources.Load("Scenes/" + part), canvas);
+                go.name = part;
+            }
         }
 
         // The canvases every scene of the game holds (the lobby's "Menu", the battle's "Gameplay"...): panels and
         // pop-ups open under them.
-        static GameObject LayCanvases()
+        static GameObject LayCanvases(bool cameraCanvas = true)
         {
             new GameObject("Canvas").AddComponent<Canvas>();
             GameObject camera = new GameObject("MainCamera");
             camera.tag = "MainCamera";
             camera.AddComponent<Camera>();
-            GameObject cameraCanvas = new GameObject("Canvas");
-            cameraCanvas.AddComponent<Canvas>();
-            cameraCanvas.transform.SetParent(camera.transform, false);
+            if (cameraCanvas)
+                new GameObject("Canvas").AddComponent<Canvas>().transform.SetParent(camera.transform, false);
             GameObject chatCanvas = new GameObject("Canvas_Chat");
             chatCanvas.AddComponent<Canvas>();
             LayChat(chatCanvas);
@@ -85,7 +165,26 @@ namespace Player
                 if (Array.IndexOf(Canvases, root.name) >= 0 && root.activeInHierarchy)
                     Describe(root.transform, root.name, sb);
             }
+            foreach (GameObject root in EngineHost.GetRootObjects())
+            {
+                if (root.name == "Room" && root.activeInHierarchy)
+                    DescribeWorld(root.transform, root.name, sb);
+            }
             return sb.ToString();
+        }
+
+        // The house's world objects that take a tap (a box collider): furniture, characters, their bubbles and
+        // buttons, and the tiles while they are shown.
+        static void DescribeWorld(Transform t, string path, StringBuilder sb)
+        {
+            if (t.GetComponent<BoxCollider>() != null)
+                sb.Append(path).Append("  tap\n");
+            for (int i = 0; i < t.childCount; i++)
+            {
+                Transform child = t.GetChild(i);
+                if (child.gameObject.activeSelf)
+                    DescribeWorld(child, path + "/" + child.name, sb);
+            }
         }
 
         static void Describe(Transform t, string path, StringBuilder sb)
@@ -140,6 +239,57 @@ namespace Player
             return taken;
         }
 
+        // The screen point of an object: a UI object's canvas position from the screen's centre, a world object's
+        // point through the main camera.
+        static Vector3 ScreenPoint(GameObject go)
+        {
+            Vector3 p = go.transform.position;
+            if (go.GetComponentInParent<Canvas>() != null || Camera.main == null)
+                return new Vector3(Screen.width * 0.5f + p.x, Screen.height * 0.5f + p.y, 0f);
+            Vector3 s = Camera.main.WorldToScreenPoint(p);
+            return new Vector3(s.x, s.y, 0f);
+        }
+
+        // A touch at an object's screen point: the mouse pressed there for a frame and released, its pointer
+        // handlers told (a click), and what it starts run.
+        public bool Tap(string path)
+        {
+            GameObject go = Find(path);
+            if (go == null)
+                return false;
+            Vector3 point = ScreenPoint(go);
+            EngineHost.MouseDown(point, go);
+            EngineHost.Frame();
+            EngineHost.MouseUp(point, go, true);
+            EngineHost.RunFor(SettleSeconds);
+            return true;
+        }
+
+        // A press at FROM held for HOLD seconds, moved to TO over a third of a second (following TO if it moves), held
+        // there a moment and released; the pressed object gets its pointer down and up.
+        public bool Drag(string fromPath, string toPath, float hold)
+        {
+            GameObject from = Find(fromPath);
+            if (from == null || Find(toPath) == null)
+                return false;
+            Vector3 start = ScreenPoint(from);
+            EngineHost.MouseDown(start, from);
+            EngineHost.RunFor(hold);
+            const int steps = 10;
+            Vector3 end = start;
+            for (int i = 1; i <= steps + 3; i++)
+            {
+                GameObject to = Find(toPath);
+                if (to != null)
+                    end = ScreenPoint(to);
+                EngineHost.MouseMove(Vector3.Lerp(start, end, Mathf.Min(1f, i / (float)steps)));
+                EngineHost.Frame();
+            }
+            EngineHost.MouseUp(end, from);
+            EngineHost.RunFor(SettleSeconds);
+            return true;
+        }
+
         // Fills an InputField as a player's typing does: the text changes, then editing ends.
         public bool Type(string path, string text)
         {
@@ -176,6 +326,18 @@ namespace Player
                     if (split < 0 || !Type(rest.Substring(0, split), rest.Substring(split + 1)))
                         output.WriteLine("no input field at " + (split < 0 ? rest : rest.Substring(0, split)));
                     break;
+                case "tap":
+                    if (!Tap(rest))
+                        output.WriteLine("nothing to tap at " + rest);
+                    break;
+                case "drag":
+                    string[] args = rest.Split(' ', StringSplitOptions.RemoveEmptyEntries);
+                    float hold = 0.6f;
+                    if (args.Length < 2 || (args.Length > 2 && !float.TryParse(args[2], NumberStyles.Float, CultureInfo.InvariantCulture, out hold)))
+                        output.WriteLine("drag FROM TO [HOLD]");
+                    else if (!Drag(args[0], args[1], hold))
+                        output.WriteLine("nothing to drag from " + args[0] + " to " + args[1]);
+                    break;
                 case "wait":
                     float seconds;
                     if (float.TryParse(rest, NumberStyles.Float, CultureInfo.InvariantCulture, out seconds))
@@ -186,7 +348,7 @@ namespace Player
                 case "quit":
                     return false;
                 default:
-                    output.WriteLine("commands: show, click PATH, type PATH TEXT, wait SECONDS, quit");
+                    output.WriteLine("commands: show, click PATH, type PATH TEXT, tap PATH, drag FROM TO [HOLD], wait SECONDS, quit");
                     break;
             }
             return true;

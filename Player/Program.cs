@@ -21,7 +21,7 @@ namespace Player
             TextReader input = commandFile == null ? Console.In : new StreamReader(commandFile);
             PlayerHost host = new PlayerHost();
             host.Boot(dataPath);
-            Console.WriteLine("ready: show, click PATH, type PATH TEXT, wait SECONDS, quit");
+            Console.WriteLine("ready: show, click PATH, type PATH TEXT, tap PATH, drag FROM TO [HOLD], wait SECONDS, quit");
             string line;
             while ((line = input.ReadLine()) != null)
             {

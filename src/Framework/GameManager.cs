@@ -161,6 +161,7 @@ public partial class GameManager : MonoBehaviourSingleton<GameManager>
     {
         if (scene.name != MENU_SCENE)
         {
+            ShowScenePanel(scene.name);
             return;
         }
 
@@ -174,6 +175,44 @@ public partial class GameManager : MonoBehaviourSingleton<GameManager>
             action();
         }
         MonoBehaviourSingleton<PanelManager>.Instance.ShowPanel(type, 0f);
+    }
+
+    /// <summary>
+    /// 房間場景: 取得倉庫的家具與家具商品後顯示房間; 朋友房間場景: 顯示朋友房間; 小遊戲場景: 場景裡的小遊戲面板進場
+    /// </summary>
+    private void ShowScenePanel(string sceneName)
+    {
+        if (sceneName == "Room")
+        {
+            MonoBehaviourSingleton<GameAPI>.Instance.House_Get_Idle_Furniture(delegate (bool isSuccess, int errorCode, object userData)
+            {
+                if (!isSuccess)
+                {
+                    return;
+                }
+                MonoBehaviourSingleton<GameAPI>.Instance.House_Get_Furniture_Purchase_Items(delegate (bool isItemsSuccess, int itemsErrorCode, object itemsUserData)
+                {
+                    if (isItemsSuccess)
+                    {
+                        MonoBehaviourSingleton<PanelManager>.Instance.ShowPanel(ENUM.GamePanelType.Room, 0f);
+                    }
+                });
+            });
+        }
+        else if (sceneName == "RoomFriend")
+        {
+            MonoBehaviourSingleton<PanelManager>.Instance.ShowPanel(ENUM.GamePanelType.RoomFriend, 0f);
+        }
+        else
+        {
+            foreach (GamePanel panel in FindObjectsOfType<GamePanel>())
+            {
+                if (panel is IMiniGame)
+                {
+                    panel.In();
+                }
+            }
+        }
     }
     #endregion
 

@@ -433,6 +433,7 @@ public class RoomManager : MonoBehaviourSingleton<RoomManager>
 	/// </summary>
 	public void ShowReward(int exp, CLASS.ItemInfo[] items, UnityAction action)
 	{
+		AddResource(items);
 		MonoBehaviourSingleton<GameManager>.Instance.ShowCommonObtain(items, false, action);
 	}
 
@@ -441,7 +442,38 @@ public class RoomManager : MonoBehaviourSingleton<RoomManager>
 	/// </summary>
 	public void ShowReward(ENUM.RoomReward type, CLASS.ItemInfo[] items, UnityAction action)
 	{
+		AddResource(items);
 		MonoBehaviourSingleton<GameManager>.Instance.ShowCommonObtain(items, false, action);
+	}
+
+	/// <summary>
+	/// 領到的木頭、石頭加到房子的資源
+	/// </summary>
+	private void AddResource(CLASS.ItemInfo[] items)
+	{
+		APIClass.House_Get_Me_House houseInfo = MonoBehaviourSingleton<GameAPI>.Instance.GetHouse_Get_Me_House();
+
+		foreach (CLASS.ItemInfo item in items)
+		{
+			if (item.type != ENUM.ItemOneSlotType.Currency)
+			{
+				continue;
+			}
+
+			if (item.id == ((int)ENUM.Currency.wood_point).ToString())
+			{
+				houseInfo.wood_point += item.count;
+			}
+			else if (item.id == ((int)ENUM.Currency.stone_point).ToString())
+			{
+				houseInfo.stone_point += item.count;
+			}
+		}
+
+		if (MonoBehaviourSingleton<GameManager>.Instance.onRoomRefresh != null)
+		{
+			MonoBehaviourSingleton<GameManager>.Instance.onRoomRefresh();
+		}
 	}
 
 	private APIClass.House.Furniture GetFurnitureInfo(Furniture furniture)

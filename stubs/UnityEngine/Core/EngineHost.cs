@@ -31,6 +31,7 @@ namespace UnityEngine
             Random.Reset();
             Application.Reset(dataPath);
             PlayerPrefs.Reset();
+            Input.Reset();
             Errors.Clear();
         }
 
@@ -66,6 +67,36 @@ namespace UnityEngine
             taken |= Send<IPointerUpHandler>(go, h => h.OnPointerUp(data));
             taken |= Send<IPointerClickHandler>(go, h => h.OnPointerClick(data));
             return taken;
+        }
+
+        // The mouse (Input.mousePosition, GetMouseButtonDown/Up) pressed, moved and released at screen points; a press
+        // or release also reaches the pointer handlers of the object under it (given), as an EventSystem sends them.
+        public static void MouseDown(Vector3 screenPoint, GameObject go = null)
+        {
+            Input.SetMouse(screenPoint, true, false);
+            if (go != null && go.activeInHierarchy)
+                Send<IPointerDownHandler>(go, h => h.OnPointerDown(Pointer(go)));
+        }
+
+        public static void MouseMove(Vector3 screenPoint)
+        {
+            Input.SetMouse(screenPoint, false, false);
+        }
+
+        public static void MouseUp(Vector3 screenPoint, GameObject go = null, bool click = false)
+        {
+            Input.SetMouse(screenPoint, false, true);
+            if (go != null && go.activeInHierarchy)
+            {
+                Send<IPointerUpHandler>(go, h => h.OnPointerUp(Pointer(go)));
+                if (click)
+                    Send<IPointerClickHandler>(go, h => h.OnPointerClick(Pointer(go)));
+            }
+        }
+
+        static PointerEventData Pointer(GameObject go)
+        {
+            return new PointerEventData(EventSystem.current) { pointerPress = go, rawPointerPress = go, pointerEnter = go, eligibleForClick = true, clickCount = 1, clickTime = Time.unscaledTime };
         }
 
         static bool Send<T>(GameObject go, Action<T> action) where T : class

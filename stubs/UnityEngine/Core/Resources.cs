@@ -210,7 +210,8 @@ namespace UnityEngine
         // " !inactive" at the end leaves that object inactive; '#' comments and blank lines are skipped; a segment
         // "field[i]" is element i of that array/List<> field (NewElement); "path -> parent/path" moves the object at path
         // (e.g. a field's template) under parent/path, as a prefab holds a list's template inside the scroll content;
-        // "path as Name" names the object at path (e.g. an array element the code tells by its name).
+        // "path as Name" names the object at path (e.g. an array element the code tells by its name); "path = Component.member
+        // value" sets a value the prefab holds (a collider's size, an object's localPosition: numbers, "x,y,z", true, an enum name).
         static void ApplyView(GameObject root, string path)
         {
             string file = string.IsNullOrEmpty(EngineHost.ResourcesPath) ? null : Path.Combine(EngineHost.ResourcesPath, path + ".prefab.txt");
@@ -229,6 +230,12 @@ namespace UnityEngine
                 if (rename > 0)
                 {
                     ViewPath(root, line.Substring(0, rename)).gameObject.name = line.Substring(rename + 4).Trim();
+                    continue;
+                }
+                int assign = line.StartsWith("= ") ? 0 : line.IndexOf(" = ");
+                if (assign >= 0)
+                {
+                    SetValue(ViewPath(root, line.Substring(0, assign)), line.Substring(assign + 2).Trim(), file);
                     continue;
                 }
                 int arrow = line.IndexOf(" -> ");
@@ -254,6 +261,32 @@ namespace UnityEngine
                 if (inactive)
                     t.gameObject.m_ActiveSelf = false;
             }
+        }
+
+        // "Component.member value" on the object at t: a field or property of that component set to the value.
+        static void SetValue(Transform t, string text, string file)
+        {
+            int space = text.IndexOf(' ');
+            int dot = text.LastIndexOf('.', space < 0 ? text.Length - 1 : space);
+            Type type = dot > 0 ? FindComponentClass(text.Substring(0, dot)) : null;
+            Component c = type == null ? null : t.gameObject.GetComponent(type);
+            string member = dot > 0 && space > dot ? text.Substring(dot + 1, space - dot - 1) : null;
+            FieldInfo f = c == null || member == null ? null : c.GetType().GetField(member, BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic);
+            PropertyInfo p = c == null || member == null || f != null ? null : c.GetType().GetProperty(member);
+            Type vt = f != null ? f.FieldType : p?.PropertyType;
+            if (vt == null)
+            {
+                Debug.LogError(file + ": cannot set " + text);
+                return;
+            }
+            string raw = text.Substring(space + 1).Trim();
+            float[] n = vt == typeof(Vector3) || vt == typeof(Vector2) ? raw.Split(',').Select(x => float.Parse(x, System.Globalization.CultureInfo.InvariantCulture)).ToArray() : null;
+            object value = vt == typeof(Vector3) ? new Vector3(n[0], n[1], n.Length > 2 ? n[2] : 0f) : vt == typeof(Vector2) ? new Vector2(n[0], n[1])
+                : vt.IsEnum ? Enum.Parse(vt, raw) : Convert.ChangeType(raw, vt, System.Globalization.CultureInfo.InvariantCulture);
+            if (f != null)
+                f.SetValue(c, value);
+            else
+                p.SetValue(c, value);
         }
 
         // A component put on an object named after a field of an abstract type (e.g. a LayoutGroup) that the object above
