@@ -161,6 +161,7 @@ public partial class GameManager : MonoBehaviourSingleton<GameManager>
     {
         if (scene.name != MENU_SCENE)
         {
+            ShowScenePanel(scene.name);
             return;
         }
 
@@ -174,6 +175,44 @@ public partial class GameManager : MonoBehaviourSingleton<GameManager>
             action();
         }
         MonoBehaviourSingleton<PanelManager>.Instance.ShowPanel(type, 0f);
+    }
+
+    /// <summary>
+    /// 房間場景: 取得倉庫的家具與家具商品後顯示房間; 朋友房間場景: 顯示朋友房間; 小遊戲場景: 場景裡的小遊戲面板進場
+    /// </summary>
+    private void ShowScenePanel(string sceneName)
+    {
+        if (sceneName == "Room")
+        {
+            MonoBehaviourSingleton<GameAPI>.Instance.House_Get_Idle_Furniture(delegate (bool isSuccess, int errorCode, object userData)
+            {
+                if (!isSuccess)
+                {
+                    return;
+                }
+                MonoBehaviourSingleton<GameAPI>.Instance.House_Get_Furniture_Purchase_Items(delegate (bool isItemsSuccess, int itemsErrorCode, object itemsUserData)
+                {
+                    if (isItemsSuccess)
+                    {
+                        MonoBehaviourSingleton<PanelManager>.Instance.ShowPanel(ENUM.GamePanelType.Room, 0f);
+                    }
+                });
+            });
+        }
+        else if (sceneName == "RoomFriend")
+        {
+            MonoBehaviourSingleton<PanelManager>.Instance.ShowPanel(ENUM.GamePanelType.RoomFriend, 0f);
+        }
+        else
+        {
+            foreach (GamePanel panel in FindObjectsOfType<GamePanel>())
+            {
+                if (panel is IMiniGame)
+                {
+                    panel.In();
+                }
+            }
+        }
     }
     #endregion
 
@@ -570,7 +609,11 @@ public partial class GameManager : MonoBehaviourSingleton<GameManager>
                 // movevalue: 面板名稱或編號 (ENUM.GamePanelType)
                 if (Enum.TryParse(moveValue, true, out panelType) && Enum.IsDefined(typeof(ENUM.GamePanelType), panelType))
                 {
-                    MoveToPanel(panelType, null);
+                    // 探索與ImproveMenu相同: 下方面板為探索隊伍
+                    MoveToPanel(panelType, panelType != ENUM.GamePanelType.FieldExploration ? (UnityAction)null : () =>
+                    {
+                        MonoBehaviourSingleton<PanelManager>.Instance.SetPanelInfo(ENUM.GamePanelType.SPStage, ENUM.PanelType.Bottom, ENUM.SelectType.Explore);
+                    });
                 }
                 break;
             case ENUM.BUTTON_GOTO_TYPE.EVENT_STAGE:
