@@ -1,5 +1,6 @@
 // The cave from a new player: a floor fought and cleared, its buff taken from the buff boxes and the next floor reached
-// (the buff list and the strong enemy that came show); the floor's drops, the floor rewards and a bought reset.
+// (the buff list and the strong enemy that came show); ten floors cleared and swept after a reset; the floor's drops,
+// the floor rewards and a bought reset.
 using System;
 using Newtonsoft.Json.Linq;
 using Player;
@@ -51,6 +52,42 @@ namespace Game.Tests
                 string shown = host.Show();
                 Assert.Contains("Popup_CaveStrongEnemy/1001/name_Text  \"Strong Enemy 1\"", shown);
                 Assert.Contains("Popup_CaveStrongEnemy/1001/count_Text  \"3\"", shown);
+                Assert.Empty(UnityEngine.EngineHost.Errors);
+            }
+            finally
+            {
+                Environment.SetEnvironmentVariable("GAME_PLATFORM_ID", null);
+            }
+        }
+
+        [Fact]
+        public void TenClearedFloorsAreSweptAfterAReset()
+        {
+            try
+            {
+                PlayerHost host = OpenCave("cave-sweep-test-", out JObject cave);
+                for (int floor = 1; floor <= 10; floor++)
+                {
+                    Assert.True(host.Click(CAVE + "start_Btn"), host.Show());
+                    host.Wait(40f);
+                    Assert.True(host.Click("MainCamera/Canvas/Popup_BattleWin/continueObj"), "floor " + floor + "\n" + host.Show());
+                    Assert.True(host.Click("MainCamera/Canvas/Popup_CaveFinish/skipObj"), host.Show());
+                    host.Wait(4f);
+                    Assert.True(host.Click("MainCamera/Canvas/Popup_CaveBuffSelect/Box_Btn[1]"), host.Show());
+                    Assert.True(host.Click("MainCamera/Canvas/Popup_CaveBuffSelect/confirm_Btn"), host.Show());
+                }
+                Assert.Equal(10, (int)cave["max_floor"]);
+                Assert.True(host.Click(CAVE + "restart_Btn"), host.Show());
+                Assert.True(host.Click("MainCamera/Canvas/Popup_CommonMessage/right_Button"), host.Show());
+                Assert.Contains(CAVE + "nowStage_Text  \"Floor 1\"", host.Show());
+
+                Assert.True(host.Click(CAVE + "sweep_Btn"), host.Show());
+                string shown = host.Show();
+                Assert.Contains("Popup_CaveSweepResult/title_Text  \"Floor 1 - Floor 5\"", shown);
+                Assert.Contains("Popup_CaveSweepResult/40001/countText  \"25\"", shown);
+                Assert.True(host.Click("MainCamera/Canvas/Popup_CaveSweepResult/close_btn"), shown);
+                Assert.Contains(CAVE + "nowStage_Text  \"Floor 6\"", host.Show());
+                Assert.Equal(6, (int)cave["today_floor"]);
                 Assert.Empty(UnityEngine.EngineHost.Errors);
             }
             finally
