@@ -29,7 +29,7 @@ namespace Game.Tests
                 host.Wait(2f);
 
                 Assert.Contains("Popup_CommonObtain/item_grid_layout_obj/10001/countText  \"1\"", host.Show());
-                Assert.Contains("Collection_Main/goGacha_Btn/Btn_Text  \"041000069\"", host.Show());
+                Assert.Contains("Collection_Main/goGacha_Btn/Btn_Text  \"" + Localization.GetString("041000069") + "\"", host.Show());
                 Assert.Equal(before + 1, (int)items["10001"]);
                 Assert.Equal("1", (string)Assert.Single((JArray)player.State["system/collect_info"]["collect_reward_receive"]));
 

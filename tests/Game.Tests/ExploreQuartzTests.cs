@@ -18,7 +18,6 @@ namespace Game.Tests
             player = GameServer.Players.Find("S1", Environment.GetEnvironmentVariable("GAME_PLATFORM_ID"));
             Assert.True(host.Click("MainCamera/Canvas/GameLobby_Top/mission_btn"), host.Show());
             Assert.True(host.Click("MainCamera/Canvas/Mission_Main/4/confirm_Btn"), host.Show());
-            Assert.True(host.Click("MainCamera/Canvas/ImproveMenu/explore_btn"), host.Show());
             return host;
         }
 
