@@ -2,6 +2,7 @@
 // (the buff list and the strong enemy that came show); ten floors cleared and swept after a reset; the floor's drops,
 // the floor rewards and a bought reset.
 using System;
+using ElneRo;
 using Newtonsoft.Json.Linq;
 using Player;
 using Xunit;
@@ -39,7 +40,7 @@ namespace Game.Tests
                 Assert.True(host.Click("MainCamera/Canvas/Popup_CaveBuffSelect/Box_Btn[0]"), host.Show());
                 Assert.Contains("Popup_CaveBuffSelect/Box_Btn[0]/GetBuff/Text  \"Buff 1\"", host.Show());
                 Assert.True(host.Click("MainCamera/Canvas/Popup_CaveBuffSelect/confirm_Btn"), host.Show());
-                Assert.Contains(CAVE + "nowStage_Text  \"Floor 2\"", host.Show());
+                Assert.Contains(CAVE + "nowStage_Text  \"" + Localization.GetString("031000001", 2) + "\"", host.Show());
                 Assert.Equal(2, (int)cave["today_floor"]);
                 Assert.Equal(1, (int)cave["max_floor"]);
                 Assert.Equal(1, (int)cave["buff_list"]["1"]);
@@ -79,14 +80,14 @@ namespace Game.Tests
                 Assert.Equal(10, (int)cave["max_floor"]);
                 Assert.True(host.Click(CAVE + "restart_Btn"), host.Show());
                 Assert.True(host.Click("MainCamera/Canvas/Popup_CommonMessage/right_Button"), host.Show());
-                Assert.Contains(CAVE + "nowStage_Text  \"Floor 1\"", host.Show());
+                Assert.Contains(CAVE + "nowStage_Text  \"" + Localization.GetString("031000001", 1) + "\"", host.Show());
 
                 Assert.True(host.Click(CAVE + "sweep_Btn"), host.Show());
                 string shown = host.Show();
-                Assert.Contains("Popup_CaveSweepResult/title_Text  \"Floor 1 - Floor 5\"", shown);
+                Assert.Contains("Popup_CaveSweepResult/title_Text  \"" + Localization.GetString("031000001", 1) + " - " + Localization.GetString("031000001", 5) + "\"", shown);
                 Assert.Contains("Popup_CaveSweepResult/40001/countText  \"25\"", shown);
                 Assert.True(host.Click("MainCamera/Canvas/Popup_CaveSweepResult/close_btn"), shown);
-                Assert.Contains(CAVE + "nowStage_Text  \"Floor 6\"", host.Show());
+                Assert.Contains(CAVE + "nowStage_Text  \"" + Localization.GetString("031000001", 6) + "\"", host.Show());
                 Assert.Equal(6, (int)cave["today_floor"]);
                 Assert.Empty(UnityEngine.EngineHost.Errors);
             }
@@ -115,9 +116,9 @@ namespace Game.Tests
                 Assert.True(host.Click("MainCamera/Canvas/Popup_CommonMessage/right_Button"), host.Show());
                 Assert.Equal(0, (int)cave["today_last_reset_count"]);
                 Assert.True(host.Click(CAVE + "restart_Btn"), host.Show());
-                Assert.Contains("Popup_CommonMessage/message_Text  \"Buy a reset for 50 quartz?\"", host.Show());
+                Assert.Contains("Popup_CommonMessage/message_Text  \"" + Localization.GetString("031000035", 50) + "\"", host.Show());
                 Assert.True(host.Click("MainCamera/Canvas/Popup_CommonMessage/right_Button"), host.Show());
-                Assert.Contains(CAVE + "resetTime_Text  \"Resets left today: 1\"", host.Show());
+                Assert.Contains(CAVE + "resetTime_Text  \"" + Localization.GetString("031000009", 1) + "\"", host.Show());
                 Assert.Equal(1, (int)cave["today_last_reset_count"]);
                 Assert.Equal(1, (int)cave["today_vip_buy_reset_count"]);
                 Assert.Empty(UnityEngine.EngineHost.Errors);
