@@ -1,5 +1,5 @@
 // The player puts a unit into the party from the lobby: party -> an empty slot -> a unit -> use -> back; the
-// server keeps the party and the party screen shows it when opened again.
+// server keeps the party and the party screen shows it when opened again; a member is not offered twice.
 using System;
 using System.Linq;
 using Player;
@@ -22,7 +22,10 @@ namespace Game.Tests
                 Assert.True(host.Click("MainCamera/Canvas/GameLobby_Bottom/party_btn"), host.Show());
                 Assert.Contains("Party_Main/name_Text  \"Aria\"", host.Show());
                 Assert.True(host.Click("MainCamera/Canvas/Party_Bot/2"), host.Show());
-                Assert.True(host.Click("MainCamera/Canvas/PartyUnitSelect_Main/2/use_Obj"), host.Show());
+                // a party member has no use button, an empty filler card no buttons at all
+                Assert.DoesNotContain("PartyUnitSelect_Main/0/character_Obj/unused_Obj/use_Obj", host.Show());
+                Assert.DoesNotContain("PartyUnitSelect_Main/character_Obj(Clone)/", host.Show());
+                Assert.True(host.Click("MainCamera/Canvas/PartyUnitSelect_Main/2/character_Obj/unused_Obj/use_Obj"), host.Show());
                 Assert.Contains("Party_Main/name_Text  \"Cyra\"", host.Show());
                 Assert.True(host.Click("MainCamera/Canvas/Member_Top/Back_Btn"), host.Show());
 

@@ -20,7 +20,7 @@ namespace Game.Tests
 
                 Assert.True(host.Click("MainCamera/Canvas/GameLobby_Bottom/member_btn"), host.Show());
                 host.Wait(1f);
-                Assert.True(host.Click("MainCamera/Canvas/PartyUnitSelect_Main/0/charDetail_Btn"), host.Show());
+                Assert.True(host.Click("MainCamera/Canvas/PartyUnitSelect_Main/0/character_Obj/charDetail_Btn"), host.Show());
                 Assert.True(host.Click("MainCamera/Canvas/PartyUnitSelect_Main/relationship_Btn"), host.Show());
                 host.Wait(1f);
                 Assert.Contains("Popup_Relationship/level_text  \"1\"", host.Show());

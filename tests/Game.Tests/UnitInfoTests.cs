@@ -1,5 +1,6 @@
 // The player opens a unit's info from the party screen: its name, level, stats and fates (from master data, the
-// player's unit and the server's player/query_fate) are shown, and the story tab shows its profile.
+// player's unit and the server's player/query_fate) are shown, a skill's info pop-up shows its level, and the story
+// tab shows its profile.
 using System;
 using Player;
 using UnityEngine;
@@ -27,6 +28,15 @@ namespace Game.Tests
                 Assert.Contains("PartyUnitInfo_Main/unitInfo/states_text[0]  \"036000036129\"", show);
                 Assert.Contains("PartyUnitInfo_Main/unitInfo/fates_obj[0]/name_text  \"Old Friends\"", show);
                 Assert.Contains("PartyUnitInfo_Main/unitInfo/fates_obj[1]/name_text  \"Aria's Awakening\"", show);
+
+                // a skill's info: its name, level and description
+                Assert.True(host.Click("MainCamera/Canvas/PartyUnitInfo_Main/unitInfo/skillOneSlot_obj(Clone)/Collider"), host.Show());
+                show = host.Show();
+                Assert.Contains("Popup_SkillInfo/name_text  \"Aria Skill 1\"", show);
+                Assert.Contains("Popup_SkillInfo/lv_obj/SkillLevel_Text  \"1\"", show);
+                Assert.Contains("Popup_SkillInfo/description_text  \"Deals damage.\\n\"", show);
+                Assert.True(host.Click("MainCamera/Canvas/Popup_SkillInfo/close_btn"), host.Show());
+                Assert.DoesNotContain("Popup_SkillInfo", host.Show());
 
                 Assert.True(host.Click("MainCamera/Canvas/PartyUnitInfo_Main/tabs_obj[1]"), host.Show());
                 show = host.Show();
