@@ -1,5 +1,6 @@
 // The player gives a unit gifts from the lobby: units -> a unit's card -> relationship -> the Flower Bouquet gift twice;
-// the unit's intimacy level shown rises and the server keeps the level and the gifts spent.
+// the unit's intimacy level shown rises and the server keeps the level and the gifts spent. One-click gifts give all the
+// gifts held at once, and the grade reached is shown.
 using System;
 using Player;
 using UnityEngine;
@@ -37,6 +38,36 @@ namespace Game.Tests
                 Assert.Equal(2, (int)player.State["player/unit"]["unit_data"]["1001"]["favorite_lv"]);
                 Assert.Equal(0, (int)player.State["player/unit"]["unit_data"]["1001"]["favorite_exp"]);
                 Assert.Equal(1, (int)player.State["player/item"]["item_data"]["90001"]);
+                Assert.Empty(EngineHost.Errors);
+            }
+            finally
+            {
+                Environment.SetEnvironmentVariable("GAME_PLATFORM_ID", null);
+            }
+        }
+
+        [Fact]
+        public void OneClickGiftsGiveEveryGiftHeldAndShowTheGradeReached()
+        {
+            Environment.SetEnvironmentVariable("GAME_PLATFORM_ID", "relationship-test-" + Guid.NewGuid().ToString("N"));
+            try
+            {
+                PlayerHost host = GameBoot.Start();
+                GameBoot.EnterLobby(host);
+                Assert.True(host.Click("MainCamera/Canvas/GameLobby_Bottom/member_btn"), host.Show());
+                host.Wait(1f);
+                Assert.True(host.Click("MainCamera/Canvas/PartyUnitSelect_Main/0/character_Obj/charDetail_Btn"), host.Show());
+                Assert.True(host.Click("MainCamera/Canvas/PartyUnitSelect_Main/relationship_Btn"), host.Show());
+                Assert.True(host.Click("MainCamera/Canvas/Popup_Relationship/one_click_obj"), host.Show());
+                Assert.Contains("Popup_RelationOneClick/after_lv_text  \"3\"", host.Show());
+                Assert.True(host.Click("MainCamera/Canvas/Popup_RelationOneClick/confirm_btn"), host.Show());
+
+                Assert.Contains("Popup_RelationshipGradeUp/relationIcon_obj/Text  \"Grade 2\"", host.Show());
+                Assert.True(host.Click("MainCamera/Canvas/Popup_RelationshipGradeUp/mask_image"), host.Show());
+                Assert.Contains("Popup_Relationship/level_text  \"3\"", host.Show());
+                GameServer.Player player = GameServer.Players.Find("S1", Environment.GetEnvironmentVariable("GAME_PLATFORM_ID"));
+                Assert.Equal(3, (int)player.State["player/unit"]["unit_data"]["1001"]["favorite_lv"]);
+                Assert.Equal(0, (int)player.State["player/item"]["item_data"]["90002"]);
                 Assert.Empty(EngineHost.Errors);
             }
             finally

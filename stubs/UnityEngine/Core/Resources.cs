@@ -211,7 +211,8 @@ namespace UnityEngine
         // "field[i]" is element i of that array/List<> field (NewElement); "path -> parent/path" moves the object at path
         // (e.g. a field's template) under parent/path, as a prefab holds a list's template inside the scroll content;
         // "path as Name" names the object at path (e.g. an array element the code tells by its name); "path = Component.member
-        // value" sets a value the prefab holds (a collider's size, an object's localPosition: numbers, "x,y,z", true, an enum name).
+        // value" sets a value the prefab holds (a collider's size, an object's localPosition: numbers, "x,y,z", true, an enum name,
+        // an array "1,2,3").
         static void ApplyView(GameObject root, string path)
         {
             string file = string.IsNullOrEmpty(EngineHost.ResourcesPath) ? null : Path.Combine(EngineHost.ResourcesPath, path + ".prefab.txt");
@@ -282,11 +283,21 @@ namespace UnityEngine
             string raw = text.Substring(space + 1).Trim();
             float[] n = vt == typeof(Vector3) || vt == typeof(Vector2) ? raw.Split(',').Select(x => float.Parse(x, System.Globalization.CultureInfo.InvariantCulture)).ToArray() : null;
             object value = vt == typeof(Vector3) ? new Vector3(n[0], n[1], n.Length > 2 ? n[2] : 0f) : vt == typeof(Vector2) ? new Vector2(n[0], n[1])
-                : vt.IsEnum ? Enum.Parse(vt, raw) : Convert.ChangeType(raw, vt, System.Globalization.CultureInfo.InvariantCulture);
+                : vt.IsEnum ? Enum.Parse(vt, raw) : vt.IsArray ? ToArray(raw.Split(','), vt.GetElementType())
+                : Convert.ChangeType(raw, vt, System.Globalization.CultureInfo.InvariantCulture);
             if (f != null)
                 f.SetValue(c, value);
             else
                 p.SetValue(c, value);
+        }
+
+        // An array the prefab holds ("10,20,30"), each element of the array's element type.
+        static Array ToArray(string[] items, Type elementType)
+        {
+            Array array = Array.CreateInstance(elementType, items.Length);
+            for (int i = 0; i < items.Length; i++)
+                array.SetValue(Convert.ChangeType(items[i].Trim(), elementType, System.Globalization.CultureInfo.InvariantCulture), i);
+            return array;
         }
 
         // A component put on an object named after a field of an abstract type (e.g. a LayoutGroup) that the object above
