@@ -18,6 +18,9 @@ public class Popup_ItemInfo : GamePanel
 
     [Header("Use Btn")]
     public GameObject useBtnObj;
+
+    [Header("Exchange Btn")]
+    public GameObject exchangeBtnObj;
     #endregion
 
     #region Private Variable
@@ -42,6 +45,7 @@ public class Popup_ItemInfo : GamePanel
     {
         EventListener.Get(closeBtnObj).onClick = OnClickFunction;
         EventListener.Get(useBtnObj).onClick = OnClickFunction;
+        EventListener.Get(exchangeBtnObj).onClick = OnClickFunction;
     }
 
     public override void SetInfo(params object[] _data)
@@ -61,6 +65,11 @@ public class Popup_ItemInfo : GamePanel
 
         //可單一使用的道具(AP道具)才有使用鈕
         useBtnObj.SetActive(DataManager.Instance.CheckItemIsAPItem(itemKey));
+
+        //可出售或分解的道具才有出售/分解鈕
+        var abandonType = (ENUM.ITEM_ABANDON_TYPE)itemData.abandon;
+        exchangeBtnObj.SetActive(abandonType != ENUM.ITEM_ABANDON_TYPE.None);
+        Utility.GetComponent<Text>(exchangeBtnObj, "Btn_Text").text = Localization.GetString(abandonType == ENUM.ITEM_ABANDON_TYPE.Sell ? "020000017" : "020000018"); //出售/分解
     }
 
     private void OnClickFunction(GameObject clickedObj)
@@ -75,6 +84,13 @@ public class Popup_ItemInfo : GamePanel
         else if (clickedObj == useBtnObj)
         {
             Use_Item();
+        }
+        else if (clickedObj == exchangeBtnObj)
+        {
+            //選擇數量後出售/分解, 背包數量於ExchangeConfirm更新
+            PanelManager.Instance.ClosePopPanel(ENUM.PopPanelType.ItemInfo);
+            PanelManager.Instance.SetPopPanelInfo(ENUM.PopPanelType.ItemExchange, new object[] { itemData, itemCount, itemKey });
+            PanelManager.Instance.ShowPopPanel(ENUM.PopPanelType.ItemExchange);
         }
     }
 
