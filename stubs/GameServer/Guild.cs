@@ -24,6 +24,8 @@ namespace GameServer
         public readonly List<Player> Members = new List<Player>();
         public readonly List<Player> Applications = new List<Player>();
         public readonly JObject Buildings = new JObject();
+        public readonly Dictionary<Player, int> Positions = new Dictionary<Player, int>();  // set by the master; else 1 master, 4 member
+        public readonly JObject Messages = new JObject();       // the message board: id -> APIClass.System_Corps_Get_Message.message_data
     }
 
     public static class Guild
@@ -32,7 +34,7 @@ namespace GameServer
         static int s_NextId = 1;
         static readonly string[] BUILDINGS = { "Guild_Dining", "Guild_Cloth", "Guild_Bath", "Guild_Temple", "Guild_Play", "Guild_Dorm", "Guild_Dessert", "Guild_Shop" };
 
-        static int MaxPersons
+        public static int MaxPersons
         {
             get { return (int)Server.ReadData(Path.Combine("Master", "game_settings_table_data.json"))["corps_people_max"]; }
         }
@@ -72,6 +74,11 @@ namespace GameServer
             }
         }
 
+        public static void End(Corps corps)
+        {
+            s_Corps.Remove(corps);
+        }
+
         // The guilds of Data/Others/guilds.json, of the other players there, and the castles they hold.
         public static void Seed()
         {
@@ -88,7 +95,7 @@ namespace GameServer
             }
         }
 
-        static void Join(Corps corps, Player player)
+        public static void Join(Corps corps, Player player)
         {
             corps.Applications.Remove(player);
             corps.Members.Add(player);

@@ -72,7 +72,7 @@ namespace GameServer
             return (int?)player.UserData["team_power"] ?? 0;
         }
 
-        // Answers APIClass.System_Corps_Query_Member: the master is position 1, the others 4.
+        // Answers APIClass.System_Corps_Query_Member: the master is position 1, the others 4 unless the master set another.
         [Action("system/corps_query_member")]
         static object QueryMember(Request request)
         {
@@ -82,7 +82,7 @@ namespace GameServer
             {
                 JObject entry = new JObject();
                 entry["id"] = int.Parse(member.Uid);
-                entry["position"] = member == corps.Master ? 1 : 4;
+                entry["position"] = corps.Positions.ContainsKey(member) ? corps.Positions[member] : member == corps.Master ? 1 : 4;
                 entry["nickname"] = member.UserData["nickname"].DeepClone();
                 entry["level"] = member.UserData["level"].DeepClone();
                 entry["vip_level"] = member.UserData["vip_level"]?.DeepClone() ?? 0;

@@ -14,6 +14,7 @@ namespace GameServer
         // ENUM.Currency
         public const int GOLD = 1;
         public const int QUARTZ = 7;
+        public const int EXP = 11;
         static readonly string[] CURRENCIES = { "", "gold", "honor_gold", "honor_silver", "ordeal_gold", "guild_gold", "equip_frag_gold", "quartz", "friend_point", "wood_point", "stone_point" };
 
         public static void GiveItem(Player player, string id, int count)
@@ -29,10 +30,22 @@ namespace GameServer
                 GiveItem(player, id, count);
             else if (type == REWARD_CURRENCY && id == QUARTZ.ToString())
                 player.State["player/query_quartz"]["quartz_data"]["free"] = (int)player.State["player/query_quartz"]["quartz_data"]["free"] + count;
+            else if (type == REWARD_CURRENCY && id == EXP.ToString())
+                GiveExp(player, count);
             else if (type == REWARD_CURRENCY && UserDataField(player, id) != null)
                 player.UserData[UserDataField(player, id)] = (int)player.UserData[UserDataField(player, id)] + count;
             else
                 throw new ApiError(Server.STATUS_SERVER_ERROR, "no such reward: type " + type + " id " + id);
+        }
+
+        // The player's exp, levelled up as far as master user_level_data's exp allows.
+        public static void GiveExp(Player player, int count)
+        {
+            JObject user = player.UserData;
+            user["exp"] = (int)user["exp"] + count;
+            JToken levels = Server.ReadData(Path.Combine(MasterData.FOLDER, "user_level_data.json"));
+            while (levels[((int)user["level"] + 1).ToString()] != null && (int)user["exp"] >= (int)levels[((int)user["level"] + 1).ToString()]["exp"])
+                user["level"] = (int)user["level"] + 1;
         }
 
         // A reward of cmn_reward_data: each of its rewards given, and added to received as the client's receive_list holds it.
