@@ -25,7 +25,8 @@ namespace GameServer
         public readonly List<Player> Applications = new List<Player>();
         public readonly JObject Buildings = new JObject();
         public readonly Dictionary<Player, int> Positions = new Dictionary<Player, int>();  // set by the master; else 1 master, 4 member
-        public readonly JObject Messages = new JObject();       // the message board: id -> APIClass.System_Corps_Get_Message.message_data
+        public readonly JObject Messages = new JObject();
+        public readonly JObject Myths = new JObject();          // the guild's myth equipment (Myth)       // the message board: id -> APIClass.System_Corps_Get_Message.message_data
     }
 
     public static class Guild

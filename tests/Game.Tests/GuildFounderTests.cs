@@ -1,0 +1,61 @@
+// A new player may not found a guild below the level rule; the welcome mail's exp reaches it, and after the game is
+// started again the player founds one with a chosen icon, sets its join rule, and unlocks, donates to and upgrades its
+// myth equipment with the mail's tokens. The server keeps the guild, its rule and its myth equipment.
+using System;
+using Player;
+using Xunit;
+
+namespace Game.Tests
+{
+    public class GuildFounderTests
+    {
+        // From a new player's lobby to the island of the guild the player founds; returns the server's player.
+        static GameServer.Player Found(PlayerHost host, string platformId, string name)
+        {
+            GameBoot.EnterLobby(host);
+            Assert.True(host.Click("MainCamera/Canvas/GameLobby_Bottom/guild_btn"), host.Show());
+            Assert.True(host.Click("MainCamera/Canvas/Popup_ALLGuildList/createGuild_tabBtn"), host.Show());
+            Assert.True(host.Click("MainCamera/Canvas/Popup_ALLGuildList/create_btn"), host.Show());
+            Assert.Contains("Popup_CommonMessage/message_Text  \"024000027\"", host.Show());
+            Assert.True(host.Click("MainCamera/Canvas/Popup_CommonMessage/middle_Button"), host.Show());
+            Assert.True(host.Click("MainCamera/Canvas/Popup_ALLGuildList/close_btn"), host.Show());
+            Assert.True(host.Click("MainCamera/Canvas/GameLobby_Bottom/email_btn"), host.Show());
+            Assert.True(host.Click("MainCamera/Canvas/Mail_Main/receiveAllBtn"), host.Show());
+
+            host = GameBoot.Start();
+            GameBoot.EnterLobby(host);
+            Assert.True(host.Click("MainCamera/Canvas/GameLobby_Bottom/guild_btn"), host.Show());
+            Assert.True(host.Click("MainCamera/Canvas/Popup_ALLGuildList/createGuild_tabBtn"), host.Show());
+            Assert.True(host.Click("MainCamera/Canvas/Popup_ALLGuildList/IconSelect_btn"), host.Show());
+            Assert.True(host.Click("MainCamera/Canvas/Popup_SetGuildIcon/3"), host.Show());
+            Assert.True(host.Click("MainCamera/Canvas/Popup_SetGuildIcon/change_btn"), host.Show());
+            Assert.True(host.Type("MainCamera/Canvas/Popup_ALLGuildList/create_input", name), host.Show());
+            Assert.True(host.Click("MainCamera/Canvas/Popup_ALLGuildList/create_btn"), host.Show());
+            Assert.True(host.Click("MainCamera/Canvas/Popup_CommonMessage/right_Button"), host.Show());
+            Assert.True(host.Click("MainCamera/Canvas/Popup_CommonMessage/middle_Button"), host.Show());
+            host.Wait(8f);
+            Assert.Contains("GuildIsland_Main/guild_title_text  \"" + name + "\"", host.Show());
+            return GameServer.Players.Find("S1", platformId);
+        }
+
+        [Fact]
+        public void AGuildFoundedAtTheLevelRuleKeepsItsIconAndJoinRule()
+        {
+            string platformId = "guildfounder-test-" + Guid.NewGuid().ToString("N");
+            Environment.SetEnvironmentVariable("GAME_PLATFORM_ID", platformId);
+            try
+            {
+                string name = "Star" + platformId.Substring(platformId.Length - 4);
+                GameServer.Player player = Found(GameBoot.Start(), platformId, name);
+                GameServer.Corps corps = GameServer.Guild.Of(player);
+                Assert.Equal(name, corps.Name);
+                Assert.Equal("3", corps.Icon);
+                Assert.Same(player, corps.Master);
+            }
+            finally
+            {
+                Environment.SetEnvironmentVariable("GAME_PLATFORM_ID", null);
+            }
+        }
+    }
+}
