@@ -57,5 +57,50 @@ namespace Game.Tests
                 Environment.SetEnvironmentVariable("GAME_PLATFORM_ID", null);
             }
         }
+
+        [Fact]
+        public void TheFounderSetsTheJoinRuleAndUnlocksDonatesToAndUpgradesAMythEquipment()
+        {
+            string platformId = "guildmyth-test-" + Guid.NewGuid().ToString("N");
+            Environment.SetEnvironmentVariable("GAME_PLATFORM_ID", platformId);
+            try
+            {
+                GameServer.Player player = Found(GameBoot.Start(), platformId, "Myth" + platformId.Substring(platformId.Length - 4));
+                PlayerHost host = GameBoot.Start();
+                GameBoot.EnterLobby(host);
+                Assert.True(host.Click("MainCamera/Canvas/GameLobby_Bottom/guild_btn"), host.Show());
+                host.Wait(8f);
+                Assert.True(host.Click("MainCamera/Canvas/GuildIsland_Main/castle"), host.Show());
+                host.Wait(3f);
+                Assert.True(host.Click("MainCamera/Canvas/Popup_GuildLobby/settingTab_btn"), host.Show());
+                Assert.True(host.Click("MainCamera/Canvas/Popup_GuildLobby/setting_btn"), host.Show());
+                Assert.True(host.Click("MainCamera/Canvas/Popup_ApplyGuildLimitSetting/joinLimitRightBtnObj"), host.Show());
+                Assert.True(host.Click("MainCamera/Canvas/Popup_ApplyGuildLimitSetting/confirmBtnObj"), host.Show());
+                Assert.Equal(2, GameServer.Guild.Of(player).Type);
+                Assert.True(host.Click("MainCamera/Canvas/Popup_GuildLobby/close_btn"), host.Show());
+
+                Assert.True(host.Click("MainCamera/Canvas/GuildIsland_Main/Guild_Temple"), host.Show());
+                host.Wait(2f);
+                Assert.True(host.Click("MainCamera/Canvas/GuildIsland_Main/menu_enter_btn"), host.Show());
+                host.Wait(3f);
+                Assert.True(host.Click("MainCamera/Canvas/MythEquip_Main/donateBtnObj"), host.Show());
+                Assert.True(host.Click("MainCamera/Canvas/Popup_CommonMessage/right_Button"), host.Show());
+                Assert.True(host.Click("MainCamera/Canvas/MythEquip_Main/donateBtnObj"), host.Show());
+                Assert.True(host.Click("MainCamera/Canvas/Popup_MythEquipDonate/maxBtnObj"), host.Show());
+                Assert.True(host.Click("MainCamera/Canvas/Popup_MythEquipDonate/confirmBtnObj"), host.Show());
+                host.Wait(3f);
+                Assert.Contains("Popup_MythEquipUpgrade/equipNameText", host.Show());
+                Assert.True(host.Click("MainCamera/Canvas/Popup_MythEquipUpgrade/closeBtnObj"), host.Show());
+                Assert.Contains("MythEquip_Main/equipLvText  \"Lv.10\"", host.Show());
+                Newtonsoft.Json.Linq.JToken myth = GameServer.Guild.Of(player).Myths["Myth001"];
+                Assert.True((bool)myth["unlock"]);
+                Assert.Equal(10, (int)myth["lv"]);
+                Assert.Equal(3, (int)player.State["player/item"]["item_data"]["70001"]);
+            }
+            finally
+            {
+                Environment.SetEnvironmentVariable("GAME_PLATFORM_ID", null);
+            }
+        }
     }
 }
