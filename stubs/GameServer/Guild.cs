@@ -91,8 +91,15 @@ namespace GameServer
                 corps.Info = (string)data["info"];
                 foreach (JToken uid in data["members"])
                     Join(corps, Players.All.First(p => p.Uid == (string)uid));
-                foreach (JToken castle in data["castles"])
-                    GuildWar.Hold(corps, (string)castle);
+                foreach (JProperty castle in ((JObject)data["castles"]).Properties())
+                {
+                    GuildWar.Hold(corps, castle.Name);
+                    GuildWar.SetStage(server, castle.Name, (int)castle.Value["stage"]);
+                    foreach (JProperty hp in ((JObject)castle.Value["hp"] ?? new JObject()).Properties())
+                        GuildWar.Building(corps, castle.Name, hp.Name)["hp"] = (long)hp.Value;
+                }
+                if (data["attack"] != null)
+                    GuildWar.Target(corps, (string)data["attack"]);
             }
         }
 

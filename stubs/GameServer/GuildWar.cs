@@ -4,7 +4,8 @@
 // system/corps_war_city_list the castles as the asking guild sees them (button_status 2: it holds the castle, goes to
 // defend it; 1: it may choose it as a target); system/corps_war_def_city_info a held castle's buildings;
 // system/corps_war_defense_jobs builds a building one level up for the castle's "defence" quartz (the hp kept at the
-// same share of its maximum). The war's stage is one for all (GuildWar.Stage, 1 = strategy: building time).
+// same share of its maximum). The war's stage is one for all (GuildWar.Stage, 1 = strategy: building time) but where a castle
+// of Data/Others/guilds.json keeps its own (StageOf); a guild's chosen target castle shows button_status 3.
 using System;
 using System.Collections.Generic;
 using System.IO;
@@ -24,6 +25,37 @@ namespace GameServer
         static readonly Dictionary<string, Corps> s_Holders = new Dictionary<string, Corps>();
         // guild id + castle id + building id -> level and hp
         static readonly Dictionary<string, JObject> s_Buildings = new Dictionary<string, JObject>();
+        // server number + castle id -> the castle's own war stage, where it is not Stage (Data/Others/guilds.json)
+        static readonly Dictionary<string, int> s_Stages = new Dictionary<string, int>();
+        // a guild -> the castle it chose to attack (system/select_attack_city)
+        static readonly Dictionary<Corps, string> s_Targets = new Dictionary<Corps, string>();
+
+        public static int StageOf(string serverNumber, string castleId)
+        {
+            int stage;
+            return s_Stages.TryGetValue(serverNumber + "/" + castleId, out stage) ? stage : Stage;
+        }
+
+        public static void SetStage(string serverNumber, string castleId, int stage)
+        {
+            s_Stages[serverNumber + "/" + castleId] = stage;
+        }
+
+        public static void Target(Corps corps, string castleId)
+        {
+            s_Targets[corps] = castleId;
+        }
+
+        public static string TargetOf(Corps corps)
+        {
+            string castleId;
+            return s_Targets.TryGetValue(corps, out castleId) ? castleId : null;
+        }
+
+        public static Corps HolderOf(string serverNumber, string castleId)
+        {
+            return Holder(serverNumber, castleId);
+        }
 
         static JObject Castles
         {
@@ -138,7 +170,7 @@ namespace GameServer
                 city["corps_total_member"] = holder != null ? holder.Members.Count : 0;
                 city["corps_apply_count"] = 0;
                 city["offensive_corps_count"] = 0;
-                city["button_status"] = holder == own ? 2 : 1;
+                city["button_status"] = holder == own ? 2 : TargetOf(own) == CASTLES[i] ? 3 : 1;
                 city["nickname"] = holder != null ? holder.Master.UserData["nickname"].DeepClone() : new JObject { ["is_default"] = false, ["str"] = city["corps_name"], ["sn_id"] = "" };
                 list[CASTLES[i]] = city;
             }
@@ -163,10 +195,10 @@ namespace GameServer
             foreach (string building in BUILDINGS)
                 buildings[building] = Building(corps, castleId, building).DeepClone();
             JObject answer = new JObject();
-            answer["stage"] = Stage;
+            answer["stage"] = StageOf(player.ServerNumber, castleId);
             answer["corps_type"] = 1;
-            answer["challenge_corps_quantity"] = 0;
-            answer["remaining_count"] = (int)Server.ReadData(Path.Combine("Master", "vip_data.json"))[((int?)player.UserData["vip_level"] ?? 0).ToString()]["battle_ap"];
+            answer["challenge_corps_quantity"] = s_Targets.Count(t => t.Value == castleId && t.Key.ServerNumber == player.ServerNumber);
+            answer["remaining_count"] = GuildWarFight.RemainingCount(player);
             answer["end_time"] = new DateTimeOffset(DateTime.UtcNow.Date.AddDays(1)).ToUnixTimeSeconds();
             answer["war_main"] = new JObject { ["apply_total_power"] = corps.Members.Sum(Power), ["apply_persons"] = corps.Members.Count, ["corps_persons"] = corps.Members.Count };
             answer["city_info"] = buildings;
@@ -184,7 +216,7 @@ namespace GameServer
             string buildingId = request.Get("building_id");
             if (Holder(player.ServerNumber, castleId) != corps || !BUILDINGS.Contains(buildingId))
                 throw new ApiError(Server.STATUS_SERVER_ERROR, "the guild holds no " + castleId + " " + buildingId);
-            if (Stage != 1)
+            if (StageOf(player.ServerNumber, castleId) != 1)
                 throw new ApiError(Server.STATUS_SERVER_ERROR, "not the strategy stage");
             JObject building = Building(corps, castleId, buildingId);
             int lv = (int)building["lv"];
