@@ -286,6 +286,8 @@ public partial class GameplayManager : MonoBehaviourSingleton<GameplayManager>
     /// </summary>
     public void StartGame()
     {
+        // 活動Boss: 開戰時進入第一階段
+        m_ShouldChangePhase = (ENUM.StageType)StageData.type == ENUM.StageType.EventBoss;
         SetState(State.Start);
     }
 
@@ -360,6 +362,14 @@ public partial class GameplayManager : MonoBehaviourSingleton<GameplayManager>
     public void SetEventBossDamage(ulong damage)
     {
         m_EventBossDamage += damage;
+    }
+
+    /// <summary>
+    /// 活動Boss受到的總傷害
+    /// </summary>
+    public ulong EventBossDamage
+    {
+        get { return m_EventBossDamage; }
     }
 
     public void FinishTutorial()

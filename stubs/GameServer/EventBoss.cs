@@ -2,7 +2,8 @@
 // player, from the template Data/Player/event/boss_info.json: the boss group of event_boss_data, the best score, the
 // challenges left today). The event runs seven days from the player's first look at it; the player's rank is the place of
 // the best score among the players of the server (as player/ranking_list type 10 ranks them). event/boss_fight_start
-// takes one challenge for a difficulty of the boss group and counts it in the challenge missions ("019000284").
+// takes one challenge for a difficulty of the boss group and counts it in the challenge missions ("019000284");
+// event/boss_fight_end scores the started fight from its damage and time and keeps the best score.
 // The missions are "event/boss_mission_list" (template Data/Player/event/boss_mission_list.json; status 1 = done, not
 // claimed, 2 = under way, 3 = claimed); event/boss_mission_complete claims one done mission and
 // event/boss_mission_claim_all every done one: the mission's reward (mission_data.reward_id -> cmn_reward_data) goes to
@@ -22,6 +23,7 @@ namespace GameServer
         const int STATUS_CLAIMED = 3;
         const int DAYS = 7;
         const string CHALLENGE_MISSION = "019000284";
+        const int TIME_BONUS = 10;
 
         static JObject Master(string table)
         {
@@ -81,6 +83,7 @@ namespace GameServer
             if ((int)boss["daily_last_fight_count"] <= 0)
                 throw new ApiError(Server.STATUS_SERVER_ERROR, "no challenge left today");
             boss["daily_last_fight_count"] = (int)boss["daily_last_fight_count"] - 1;
+            player.State["event/boss_fight"] = new JObject { ["difficult"] = difficult };
 
             JObject missionData = Master("mission_data");
             foreach (JProperty mission in Missions(player).Where(m => (string)missionData[m.Name]["name"] == CHALLENGE_MISSION))
@@ -94,6 +97,43 @@ namespace GameServer
             answer["boss_data"] = new JObject();
             answer["boss_data"]["daily_last_fight_count"] = boss["daily_last_fight_count"].DeepClone();
             answer["boss_data"]["daily_max_fight_count"] = boss["daily_max_fight_count"].DeepClone();
+            return answer;
+        }
+
+        // body: fight_time, fight_damage. The started fight's score: the damage, TIME_BONUS a second survived, times the
+        // difficulty's score_bonus percent; the best score (and its difficulty and team, party 9) is kept. Answers
+        // APIClass.Event_Boss_Fight_End.
+        [Action("event/boss_fight_end")]
+        static object FightEnd(Request request)
+        {
+            Player player = request.NeedPlayer();
+            JObject boss = BossData(player);
+            JToken fight;
+            if (!player.State.TryGetValue("event/boss_fight", out fight) || fight == null)
+                throw new ApiError(Server.STATUS_SERVER_ERROR, "no event boss fight started");
+            player.State.Remove("event/boss_fight");
+            string difficult = (string)fight["difficult"];
+            long damage = long.Parse(request.Get("fight_damage"));
+            int timeBonus = int.Parse(request.Get("fight_time")) * TIME_BONUS;
+            int bonus = (int)Master("event_boss_data")[(string)boss["group_id"]]["difficult_info"][difficult]["score_bonus"];
+            long score = (damage + timeBonus) * bonus / 100;
+            long best = (long)boss["max_score"];
+            if (score > best)
+            {
+                boss["max_score"] = score;
+                boss["max_score_difficult"] = int.Parse(difficult);
+                boss["team"] = player.State["player/party"]["party_data"]["9"].DeepClone();
+            }
+
+            JObject data = new JObject();
+            data["score_base"] = damage;
+            data["score_time_bonus"] = timeBonus;
+            data["score_difficult_bonus"] = bonus;
+            data["score"] = score;
+            data["max_score"] = boss["max_score"].DeepClone();
+            data["max_score_difficult"] = boss["max_score_difficult"].DeepClone();
+            JObject answer = new JObject();
+            answer["boss_data"] = data;
             return answer;
         }
 

@@ -1,5 +1,6 @@
 // The player takes on the event boss from the lobby: event boss -> its challenges left and ranking -> its missions ->
-// the done mission's reward claimed -> a challenge started, the battle scene loaded; the server keeps both.
+// the done mission's reward claimed -> a challenge started, the battle scene loaded, fought to its end: the finish pop-up
+// shows the score of the damage dealt, which the server keeps as the best.
 using System;
 using Player;
 using UnityEngine;
@@ -37,7 +38,17 @@ namespace Game.Tests
                 host.Wait(2f);
                 Assert.Equal(2, (int)player.State["event/boss_info"]["boss_data"]["daily_last_fight_count"]);
                 Assert.Equal("Gameplay", SceneManager.GetActiveScene().name);
-                Assert.Equal("main_0103", ElneRo.MonoBehaviourSingleton<DataManager>.Instance.CurrentStageID);
+                Assert.Equal("eb_0101", ElneRo.MonoBehaviourSingleton<DataManager>.Instance.CurrentStageID);
+
+                // The fight runs to its time limit; the damage dealt is sent, scored and kept as the best score.
+                host.Wait(45f);
+                long score = (long)player.State["event/boss_info"]["boss_data"]["max_score"];
+                Assert.True(ElneRo.MonoBehaviourSingleton<GameplayManager>.Instance.EventBossDamage > 0);
+                Assert.True(host.Click("MainCamera/Canvas/Popup_EventBossFinish/skipObj"), host.Show());
+                Assert.Contains("Popup_EventBossFinish/finalScoreText  \"" + score + "\"", host.Show());
+                Assert.True(host.Click("MainCamera/Canvas/Popup_EventBossFinish/closeBtn"), host.Show());
+                host.Wait(3f);
+                Assert.Contains("EventBoss_Main/content/rankObj(Clone)/scoreText  \"" + score + "\"", host.Show());
                 Assert.True(EngineHost.Errors.Count == 0, string.Join("\n", EngineHost.Errors));
             }
             finally

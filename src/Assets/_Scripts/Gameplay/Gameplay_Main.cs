@@ -70,7 +70,9 @@ public class Gameplay_Main : GamePanel
         APIClass.Player_Party party = MonoBehaviourSingleton<GameAPI>.Instance.GetPlayer_Party();
         Dictionary<string, APIClass.Player_Unit.Unit_Data> unitData = MonoBehaviourSingleton<GameAPI>.Instance.GetPlayer_Unit().unit_data;
         List<CharacterStatManager.Data> partyData = new List<CharacterStatManager.Data>();
-        foreach (int id in party.party_data[party.use_party.ToString()])
+        // 活動Boss以隊伍9出戰
+        string partyKey = (ENUM.StageType)gameplay.StageData.type == ENUM.StageType.EventBoss ? "9" : party.use_party.ToString();
+        foreach (int id in party.party_data[partyKey])
         {
             if (id != 0)
             {
@@ -102,6 +104,25 @@ public class Gameplay_Main : GamePanel
             }
 
             int count = 0;
+            // 活動Boss: 各階段的Boss (第一階段先出場)
+            if ((ENUM.StageType)gameplay.StageData.type == ENUM.StageType.EventBoss)
+            {
+                for (int wave = 1; wave <= enemyGroups.Length; wave++)
+                {
+                    aiManager.GenerateWorldBoss(enemyGroupData[enemyGroups[wave - 1]].enemy_list, wave, parent, ENEMY_STARTING_X, () =>
+                    {
+                        count++;
+                        if (count == enemyGroups.Length)
+                        {
+                            aiManager.SetReady();
+                            gameplay.StartGame();
+                            aiManager.StartCD();
+                        }
+                    });
+                }
+                return;
+            }
+
             for (int wave = 1; wave <= enemyGroups.Length; wave++)
             {
                 aiManager.GenerateEnemy(enemyGroupData[enemyGroups[wave - 1]].enemy_list, wave, parent, ENEMY_STARTING_X, () =>
@@ -141,6 +162,22 @@ public class Gameplay_Main : GamePanel
                 }
                 MonoBehaviourSingleton<PanelManager>.Instance.SetPopPanelInfo(ENUM.PopPanelType.ArenaBattleResult, isWin);
                 MonoBehaviourSingleton<PanelManager>.Instance.ShowPopPanel(ENUM.PopPanelType.ArenaBattleResult);
+            });
+        }
+        else if ((state == GameplayManager.State.Clear || state == GameplayManager.State.End) && (ENUM.StageType)gameplay.StageData.type == ENUM.StageType.EventBoss)
+        {
+            // 活動Boss: 回報戰鬥時間與造成的傷害後開啟活動Boss結算 (分數由伺服器計算)
+            gameplay.onState -= OnState;
+            bool isWin = state == GameplayManager.State.Clear;
+            int fightTime = Mathf.CeilToInt(gameplay.GameTimer);
+            MonoBehaviourSingleton<GameAPI>.Instance.Event_Boss_Fight_End(fightTime, gameplay.EventBossDamage, (isSuccess, errorCode, userData) =>
+            {
+                if (!isSuccess)
+                {
+                    return;
+                }
+                MonoBehaviourSingleton<PanelManager>.Instance.SetPopPanelInfo(ENUM.PopPanelType.EventBossFinish, isWin, fightTime);
+                MonoBehaviourSingleton<PanelManager>.Instance.ShowPopPanel(ENUM.PopPanelType.EventBossFinish);
             });
         }
         else if (state == GameplayManager.State.Clear)
