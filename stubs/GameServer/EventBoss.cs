@@ -3,7 +3,8 @@
 // challenges left today). The event runs seven days from the player's first look at it; the player's rank is the place of
 // the best score among the players of the server (as player/ranking_list type 10 ranks them). event/boss_fight_start
 // takes one challenge for a difficulty of the boss group and counts it in the challenge missions ("019000284");
-// event/boss_fight_end scores the started fight from its damage and time and keeps the best score.
+// event/boss_fight_end scores the started fight from its damage and time and keeps the best score; event/buy_boss_fight
+// sells challenges for quartz.
 // The missions are "event/boss_mission_list" (template Data/Player/event/boss_mission_list.json; status 1 = done, not
 // claimed, 2 = under way, 3 = claimed); event/boss_mission_complete claims one done mission and
 // event/boss_mission_claim_all every done one: the mission's reward (mission_data.reward_id -> cmn_reward_data) goes to
@@ -134,6 +135,23 @@ namespace GameServer
             data["max_score_difficult"] = boss["max_score_difficult"].DeepClone();
             JObject answer = new JObject();
             answer["boss_data"] = data;
+            return answer;
+        }
+
+        // event_boss_get_count challenges more for event_boss_quartz_cost quartz (game_settings_table_data). Answers
+        // APIClass.Event_Buy_Boss_Fight.
+        [Action("event/buy_boss_fight")]
+        static object BuyFight(Request request)
+        {
+            Player player = request.NeedPlayer();
+            JObject boss = BossData(player);
+            JObject settings = Master("game_settings_table_data");
+            Wallet.SpendQuartz(player, (int)settings["event_boss_quartz_cost"]);
+            boss["daily_last_fight_count"] = (int)boss["daily_last_fight_count"] + (int)settings["event_boss_get_count"];
+            JObject answer = new JObject();
+            answer["boss_data"] = new JObject();
+            answer["boss_data"]["daily_last_fight_count"] = boss["daily_last_fight_count"].DeepClone();
+            answer["boss_data"]["daily_max_fight_count"] = boss["daily_max_fight_count"].DeepClone();
             return answer;
         }
 

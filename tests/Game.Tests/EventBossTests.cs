@@ -56,5 +56,46 @@ namespace Game.Tests
                 Environment.SetEnvironmentVariable("GAME_PLATFORM_ID", null);
             }
         }
+
+        // With the day's challenges spent, the start button offers challenges for quartz: bought with 50 quartz, then
+        // refused once the quartz left is too little.
+        [Fact]
+        public void EventBossChallengesAreBoughtWithQuartzAndRefusedWithoutIt()
+        {
+            string platformId = "eventbossbuy-test-" + Guid.NewGuid().ToString("N");
+            Environment.SetEnvironmentVariable("GAME_PLATFORM_ID", platformId);
+            try
+            {
+                PlayerHost host = GameBoot.Start();
+                GameBoot.EnterLobby(host);
+                GameServer.Player player = GameServer.Players.Find("S1", platformId);
+                player.State["player/query_quartz"]["quartz_data"]["free"] = 60;
+                Assert.True(host.Click("MainCamera/Canvas/GameLobby_Top/eventBossBtn"), host.Show());
+                player.State["event/boss_info"]["boss_data"]["daily_last_fight_count"] = 0;
+                Assert.True(host.Click("MainCamera/Canvas/Member_Top/Back_Btn"), host.Show());
+                Assert.True(host.Click("MainCamera/Canvas/GameLobby_Top/eventBossBtn"), host.Show());
+
+                Assert.True(host.Click("MainCamera/Canvas/EventBoss_Main/startBtn"), host.Show());
+                Assert.Contains("Popup_BuyEventBossEnergy/quartzText  \"50\"", host.Show());
+                Assert.True(host.Click("MainCamera/Canvas/Popup_BuyEventBossEnergy/buyBtn"), host.Show());
+                Assert.Equal(5, (int)player.State["event/boss_info"]["boss_data"]["daily_last_fight_count"]);
+                Assert.Equal(10, (int)player.State["player/query_quartz"]["quartz_data"]["free"]);
+                Assert.Contains("EventBoss_Main/energyText  \"5/3\"", host.Show());
+
+                player.State["event/boss_info"]["boss_data"]["daily_last_fight_count"] = 0;
+                Assert.True(host.Click("MainCamera/Canvas/Member_Top/Back_Btn"), host.Show());
+                Assert.True(host.Click("MainCamera/Canvas/GameLobby_Top/eventBossBtn"), host.Show());
+                Assert.True(host.Click("MainCamera/Canvas/EventBoss_Main/startBtn"), host.Show());
+                Assert.True(host.Click("MainCamera/Canvas/Popup_BuyEventBossEnergy/buyBtn"), host.Show());
+                Assert.Contains("Popup_CommonMessage/message_Text  \"Not enough quartz.\"", host.Show());
+                Assert.Equal(0, (int)player.State["event/boss_info"]["boss_data"]["daily_last_fight_count"]);
+                Assert.Equal(10, (int)player.State["player/query_quartz"]["quartz_data"]["free"]);
+                Assert.True(EngineHost.Errors.Count == 0, string.Join("\n", EngineHost.Errors));
+            }
+            finally
+            {
+                Environment.SetEnvironmentVariable("GAME_PLATFORM_ID", null);
+            }
+        }
     }
 }
