@@ -4,7 +4,7 @@
 // the best score among the players of the server (as player/ranking_list type 10 ranks them). event/boss_fight_start
 // takes one challenge for a difficulty of the boss group and counts it in the challenge missions ("019000284");
 // event/boss_fight_end scores the started fight from its damage and time and keeps the best score; event/buy_boss_fight
-// sells challenges for quartz.
+// sells challenges for quartz; event/boss_unit_ranking ranks the units of the players' best teams.
 // The missions are "event/boss_mission_list" (template Data/Player/event/boss_mission_list.json; status 1 = done, not
 // claimed, 2 = under way, 3 = claimed); event/boss_mission_complete claims one done mission and
 // event/boss_mission_claim_all every done one: the mission's reward (mission_data.reward_id -> cmn_reward_data) goes to
@@ -60,13 +60,24 @@ namespace GameServer
             return player.State["event/boss_info"];
         }
 
+        // The units of the server's players' best-score teams, each scored the sum of those best scores, the higher
+        // first. Answers APIClass.Event_Boss_Unit_Ranking.
         [Action("event/boss_unit_ranking")]
         static object UnitRanking(Request request)
         {
-            request.NeedPlayer();
-            // The stand-in keeps no battle's units, so no unit is ranked.
+            Player player = request.NeedPlayer();
+            Dictionary<string, long> scores = new Dictionary<string, long>();
+            foreach (Player other in Players.All.Where(p => p.ServerNumber == player.ServerNumber && p.State.ContainsKey("event/boss_info")))
+            {
+                JToken team = other.State["event/boss_info"]["boss_data"]["team"];
+                foreach (JToken unit in team == null ? new JArray() : team.Where(u => (int)u != 0))
+                    scores[unit.ToString()] = (scores.ContainsKey(unit.ToString()) ? scores[unit.ToString()] : 0) + MaxScore(other);
+            }
+            JArray list = new JArray();
+            foreach (KeyValuePair<string, long> unit in scores.OrderByDescending(u => u.Value).ThenBy(u => u.Key))
+                list.Add(new JObject { ["rank"] = list.Count + 1, ["unit_id"] = unit.Key, ["score"] = unit.Value });
             JObject answer = new JObject();
-            answer["rank_list_data"] = new JArray();
+            answer["rank_list_data"] = list;
             return answer;
         }
 

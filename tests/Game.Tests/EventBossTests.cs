@@ -1,6 +1,6 @@
-// The player takes on the event boss from the lobby: event boss -> its challenges left and ranking -> its missions ->
-// the done mission's reward claimed -> a challenge started, the battle scene loaded, fought to its end: the finish pop-up
-// shows the score of the damage dealt, which the server keeps as the best.
+// The player takes on the event boss from the lobby: event boss -> its challenges left and ranking -> its rank rewards ->
+// its missions -> the done mission's reward claimed -> a challenge started, the battle scene loaded, fought to its end: the finish pop-up
+// shows the score of the damage dealt, which the server keeps as the best and counts for the team's units.
 using System;
 using Player;
 using UnityEngine;
@@ -27,6 +27,10 @@ namespace Game.Tests
                 Assert.Contains("EventBoss_Main/energyText  \"3/3\"", host.Show());
                 Assert.Contains("EventBoss_Main/content/rankObj(Clone)/nameText  \"" + player.UserData["nickname"]["str"] + "\"", host.Show());
 
+                Assert.True(host.Click("MainCamera/Canvas/EventBoss_Main/rankRewardBtn"), host.Show());
+                Assert.Contains("Popup_EventBossReward/rankObj(Clone)/rankNoText  \"No. 1 - 10\"", host.Show());
+                Assert.True(host.Click("MainCamera/Canvas/Popup_EventBossReward/closeBtn"), host.Show());
+
                 Assert.True(host.Click("MainCamera/Canvas/EventBoss_Main/missionBtn"), host.Show());
                 Assert.True(host.Click("MainCamera/Canvas/Popup_EventBossMission/missionObj(Clone)/receiveBtn"), host.Show());
                 host.Wait(2f);
@@ -49,6 +53,9 @@ namespace Game.Tests
                 Assert.True(host.Click("MainCamera/Canvas/Popup_EventBossFinish/closeBtn"), host.Show());
                 host.Wait(3f);
                 Assert.Contains("EventBoss_Main/content/rankObj(Clone)/scoreText  \"" + score + "\"", host.Show());
+                // The unit ranking counts the team's units with that score.
+                APIClass.Event_Boss_Unit_Ranking.Rank_List_Data[] units = ElneRo.MonoBehaviourSingleton<GameAPI>.Instance.GetEvent_Boss_Unit_Ranking().rank_list_data;
+                Assert.Contains(units, u => u.unit_id == "1001" && u.score >= score);
                 Assert.True(EngineHost.Errors.Count == 0, string.Join("\n", EngineHost.Errors));
             }
             finally
