@@ -1,5 +1,5 @@
 // Stand-in of the game server's leaderboard (not rebuilt): player/ranking_list ranks every player of the asking
-// player's server by what the ranking type names (1: level, 3: power, the sum of the player's units' power, 10: the event boss's best score), the
+// player's server by what the ranking type names (1: level, 3: power, the sum of the player's units' power, 8: the event PvP score, 10: the event boss's best score), the
 // higher first, a tie going to the player made first; types this stand-in keeps nothing for (2: spirit soldiers,
 // 4/5: Sparta) rank nobody. Computed from the kept state on each call, a page of page_size players at a time.
 using System;
@@ -13,6 +13,7 @@ namespace GameServer
     {
         const int TYPE_LEVEL = 1;
         const int TYPE_POWER = 3;
+        const int TYPE_EVENT_PVP = 8;
         const int TYPE_EVENT_BOSS = 10;
 
         // The score the ranking type names, or null when the player is not ranked by it.
@@ -25,6 +26,8 @@ namespace GameServer
                 case TYPE_POWER:
                     JObject units = (JObject)player.State["player/unit"]["unit_data"];
                     return units.Properties().Sum(p => (long?)p.Value["power"] ?? 0);
+                case TYPE_EVENT_PVP:
+                    return EventPvp.Score(player);
                 case TYPE_EVENT_BOSS:
                     return EventBoss.MaxScore(player);
                 default:

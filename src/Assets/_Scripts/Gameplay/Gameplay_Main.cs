@@ -70,8 +70,9 @@ public class Gameplay_Main : GamePanel
         APIClass.Player_Party party = MonoBehaviourSingleton<GameAPI>.Instance.GetPlayer_Party();
         Dictionary<string, APIClass.Player_Unit.Unit_Data> unitData = MonoBehaviourSingleton<GameAPI>.Instance.GetPlayer_Unit().unit_data;
         List<CharacterStatManager.Data> partyData = new List<CharacterStatManager.Data>();
-        // 活動Boss以隊伍9出戰
-        string partyKey = (ENUM.StageType)gameplay.StageData.type == ENUM.StageType.EventBoss ? "9" : party.use_party.ToString();
+        // 活動Boss以隊伍9, 活動PvP以隊伍8出戰
+        ENUM.StageType stageType = (ENUM.StageType)gameplay.StageData.type;
+        string partyKey = stageType == ENUM.StageType.EventBoss ? "9" : stageType == ENUM.StageType.EventPvp ? "8" : party.use_party.ToString();
         foreach (int id in party.party_data[partyKey])
         {
             if (id != 0)
@@ -86,8 +87,8 @@ public class Gameplay_Main : GamePanel
 
         aiManager.GenerateParty(partyData.ToArray(), parent, PARTY_STARTING_X, () =>
         {
-            // 競技場: 敵方為挑戰對象的隊伍 (player/user_teaminfo)
-            if ((ENUM.StageType)gameplay.StageData.type == ENUM.StageType.Arena)
+            // 競技場與活動PvP: 敵方為挑戰對象的隊伍 (player/user_teaminfo)
+            if ((ENUM.StageType)gameplay.StageData.type == ENUM.StageType.Arena || (ENUM.StageType)gameplay.StageData.type == ENUM.StageType.EventPvp)
             {
                 List<CharacterStatManager.Data> arenaData = new List<CharacterStatManager.Data>();
                 foreach (APIClass.Player_User_Teaminfo.Teaminfo_Data unit in MonoBehaviourSingleton<GameAPI>.Instance.GetPlayer_User_Teaminfo().teaminfo_data)
@@ -97,6 +98,18 @@ public class Gameplay_Main : GamePanel
                 aiManager.GenerateArena(arenaData.ToArray(), parent, ENEMY_STARTING_X, () =>
                 {
                     aiManager.SetReady();
+                    // 活動PvP: 對戰介紹結束後開始戰鬥
+                    if ((ENUM.StageType)gameplay.StageData.type == ENUM.StageType.EventPvp)
+                    {
+                        UnityEngine.Events.UnityAction startAction = () =>
+                        {
+                            gameplay.StartGame();
+                            aiManager.StartCD();
+                        };
+                        MonoBehaviourSingleton<PanelManager>.Instance.SetPopPanelInfo(ENUM.PopPanelType.EventPvpEntry, startAction);
+                        MonoBehaviourSingleton<PanelManager>.Instance.ShowPopPanel(ENUM.PopPanelType.EventPvpEntry);
+                        return;
+                    }
                     gameplay.StartGame();
                     aiManager.StartCD();
                 });
@@ -178,6 +191,18 @@ public class Gameplay_Main : GamePanel
                 }
                 MonoBehaviourSingleton<PanelManager>.Instance.SetPopPanelInfo(ENUM.PopPanelType.EventBossFinish, isWin, fightTime);
                 MonoBehaviourSingleton<PanelManager>.Instance.ShowPopPanel(ENUM.PopPanelType.EventBossFinish);
+            });
+        }
+        else if ((state == GameplayManager.State.Clear || state == GameplayManager.State.End) && (ENUM.StageType)gameplay.StageData.type == ENUM.StageType.EventPvp)
+        {
+            // 活動PvP: 回報勝負後回到活動PvP (分數與名次由伺服器更新)
+            gameplay.onState -= OnState;
+            MonoBehaviourSingleton<GameAPI>.Instance.Event_Pvp_Fight_End(state == GameplayManager.State.Clear ? 1 : 0, (isSuccess, errorCode, userData) =>
+            {
+                if (isSuccess)
+                {
+                    MonoBehaviourSingleton<GameManager>.Instance.LoadScenes("Menu");
+                }
             });
         }
         else if (state == GameplayManager.State.Clear)
