@@ -1,6 +1,6 @@
 // In the arena the hall of fame lists the server's best ranks, and the rewards pop-up lists the arena missions: a
 // reached-rank mission is claimed by its button, then receive-all claims the other done one and leaves the undone one;
-// the server pays the honor and keeps them claimed.
+// the server pays the honor and keeps them claimed; the honor shop sells its goods for that honor.
 using System;
 using System.Linq;
 using Newtonsoft.Json.Linq;
@@ -36,7 +36,17 @@ namespace Game.Tests
                 Assert.True(host.Click("MainCamera/Canvas/Popup_ArenaChallengeReward/receiveAllMissionBtnObj"), host.Show());
                 Assert.Equal(300, (int)self.UserData["honor_gold"]);
                 Assert.Equal(new[] { "pk_h1", "pk_h2" }, ((JArray)self.State["arena"]["claimed"]).Select(c => (string)c));
-                Assert.Contains("Popup_ArenaChallengeReward/pk_h2/confirmBtn/Text  \"Received\"", host.Show());
+                Assert.Contains("Popup_ArenaChallengeReward/pk_h2/confirmBtn/Text  \"" + ElneRo.Localization.GetString("019000053") + "\"", host.Show());
+
+                // The honor shop sells its goods for the honor.
+                Assert.True(host.Click("MainCamera/Canvas/Popup_ArenaChallengeReward/closeBtnObj"), host.Show());
+                Assert.True(host.Click("MainCamera/Canvas/Arena_Main/shopBtnObj"), host.Show());
+                int pouches = (int?)self.State["player/item"]["item_data"]["10002"] ?? 0;
+                Assert.Contains("Shop_Main/shopItemLayoutObj(Clone)/10002/costObj/Value_Text  \"50\"", host.Show());
+                Assert.True(host.Click("MainCamera/Canvas/Shop_Main/shopItemLayoutObj(Clone)/10002"), host.Show());
+                Assert.True(host.Click("MainCamera/Canvas/Popup_ShopBuy/buyBtn"), host.Show());
+                Assert.Equal(250, (int)self.UserData["honor_gold"]);
+                Assert.Equal(pouches + 1, (int)self.State["player/item"]["item_data"]["10002"]);
                 Assert.True(UnityEngine.EngineHost.Errors.Count == 0, string.Join("\n", UnityEngine.EngineHost.Errors));
             }
             finally
