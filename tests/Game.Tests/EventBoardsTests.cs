@@ -146,5 +146,61 @@ namespace Game.Tests
             Assert.Contains("OneTimesPurchase/eventOneTimesPurchaseOneSlotObj(Clone)/confirmBtnObj/Text  \"Buy\"", m_Host.Show());
             NoErrors();
         }
+            [Fact]
+        public void TheFirstLoginDayIsClaimedOnce()
+        {
+            Click("11_111");
+            Assert.Contains("TimeLimitLogin/eventTimeLimitLoginOneSlotObj(Clone)/dayText  \"Day 1\"", m_Host.Show());
+            Click("TimeLimitLogin/eventTimeLimitLoginOneSlotObj(Clone)/confirmBtnObj");
+            CloseObtain();
+            Assert.Equal(5 + 3, Item("10001"));
+            JToken days = m_Player.State["event/get_dau_reward_list"]["dau_activity_data"]["activity_reward_list"];
+            Assert.Equal(3, (int)days["1"]["receiving_status"]);
+            Assert.Equal(2, (int)days["2"]["receiving_status"]);
+            Assert.Contains("TimeLimitLogin/eventTimeLimitLoginOneSlotObj(Clone)/confirmBtnObj/Text  \"Claimed\"", m_Host.Show());
+            NoErrors();
+        }
+
+        [Fact]
+        public void AUnitTrialReachedByTheUnitsLevelPaysItsReward()
+        {
+            Click("12_112");
+            Assert.Contains("TimeLimitMission/missionOneSlot_obj(Clone)/title_text  \"Raise Bran to level 1\"", m_Host.Show());
+            Assert.Contains("TimeLimitMission/missionOneSlot_obj(Clone)/progress_text  \"1 / 10\"", m_Host.Show());
+            Click("TimeLimitMission/missionOneSlot_obj(Clone)/confirm_btn");
+            CloseObtain();
+            Assert.Equal(5000 + 500, (int)m_Player.UserData["gold"]);
+            Assert.Equal(3, (int)m_Player.State["event/get_unit_mission_list"]["mission_data"]["um_1"]["status"]);
+            Assert.Equal(0, (int)m_Player.State["event/get_unit_mission_list"]["mission_data"]["um_2"]["status"]);
+            NoErrors();
+        }
+
+        [Fact]
+        public void TheMealOfTheHourGivesItsAp()
+        {
+            int hour = DateTime.Now.Hour;
+            string meal = hour < 12 ? "0" : hour < 18 ? "1" : "2";
+            Click("13_113");
+            Assert.Contains("ReceiveAP/Meal_" + meal + "/ConfirmButton/Text  \"Eat\"", m_Host.Show());
+            Click("ReceiveAP/Meal_" + meal + "/ConfirmButton");
+            Assert.Equal(60 + 30, (int)m_Player.UserData["ap"]);
+            Assert.Equal(3, (int)m_Player.State["event/get_ap_list"]["reward_list"][meal]["status"]);
+            Assert.Contains("ReceiveAP/Meal_" + meal + "/ConfirmButton/Text  \"Taken\"", m_Host.Show());
+            NoErrors();
+        }
+
+        [Fact]
+        public void ThePowerReachedIsClaimedFromTheNewServerRanking()
+        {
+            Click("15_115");
+            Assert.Contains("NewServerCompetition/nowRankText  \"1\"", m_Host.Show());
+            Click("NewServerCompetition/eventNewServerCompetitionOneSlotObj(Clone)/confirmBtnObj");
+            CloseObtain();
+            Assert.Equal(5 + 2, Item("10001"));
+            JToken rows = m_Player.State["event/get_activity_ranking_list"]["activity_reward_list"];
+            Assert.Equal(3, (int)rows["1"]["receiving_status"]);
+            Assert.Equal(2, (int)rows["2"]["receiving_status"]);
+            NoErrors();
+        }
     }
 }
