@@ -501,7 +501,7 @@ namespace ENUM
     public enum REWARD_STATUS
     {
         RECEIVABLE = 1,
-        RECEIVED = 2,
+        RECEIVED = 3,
     }
     #endregion
 

@@ -202,5 +202,60 @@ namespace Game.Tests
             Assert.Equal(2, (int)rows["2"]["receiving_status"]);
             NoErrors();
         }
+            [Fact]
+        public void ADayOfTheTopUpRunIsLeftUnpaidAndLeadsToTheTopUpPage()
+        {
+            Click("7_107");
+            Assert.Contains("ContinuousPurchase/Tabs/30/Text  \"30 quartz\"", m_Host.Show());
+            Assert.Contains("ContinuousPurchase/eventContinuousPurchaseOneSlotObj(Clone)/confirmBtnObj/Text  \"Top up\"", m_Host.Show());
+            Click("ContinuousPurchase/eventContinuousPurchaseOneSlotObj(Clone)/confirmBtnObj");
+            Assert.Contains("IAP_Main/iapPage_Obj/1/name_Text  \"60 Quartz\"", m_Host.Show());
+            Assert.Equal(2, (int)m_Player.State["event/get_continuous_trade_list"]["list"]["30"]["day"]["1"]["receiving_status"]);
+            Assert.Equal(5, Item("10001"));
+            NoErrors();
+        }
+
+        [Fact]
+        public void TheGrowthFundBoughtWithQuartzPaysTheLevelReached()
+        {
+            Click("8_108");
+            Click("GrowFunds/bannerConfirmBtnObj");
+            Assert.Contains("Popup_CommonMessage/message_Text  \"Buy the fund for 100 quartz?\"", m_Host.Show());
+            Assert.True(m_Host.Click("MainCamera/Canvas/Popup_CommonMessage/right_Button"), m_Host.Show());
+            Assert.Contains("GrowFunds/bannerConfirmBtnObj/Text  \"Bought\"", m_Host.Show());
+            Click("GrowFunds/eventGrowFundsOneSlotObj(Clone)/confirmBtnObj");
+            CloseObtain();
+            Assert.Equal(300 - 100 + 150, Quartz());
+            JToken levels = m_Player.State["event/get_activity_vip_lv_list"]["list"];
+            Assert.Equal(3, (int)levels["1"]["receiving_status"]);
+            Assert.Equal(2, (int)levels["2"]["receiving_status"]);
+            NoErrors();
+        }
+
+        [Fact]
+        public void TheLevelGiftOfTheLevelReachedIsClaimed()
+        {
+            Click("9_109");
+            Assert.Contains("LevelIAP/eventLevelIAPOneSlotObj(Clone)/confirmBtnObj/Text  \"Level up\"", m_Host.Show());
+            Click("LevelIAP/eventLevelIAPOneSlotObj(Clone)/confirmBtnObj");
+            CloseObtain();
+            Assert.Equal(3 + 2, Item("10002"));
+            Assert.Equal(3, (int)m_Player.State["event/get_activity_lv_list"]["list"]["1"]["receiving_status"]);
+            Assert.Equal(4, (int)m_Player.State["event/get_activity_lv_list"]["list"]["2"]["receiving_status"]);
+            NoErrors();
+        }
+
+        [Fact]
+        public void TheFirstTopUpRewardsWaitForAPaymentAndLeadToTheTopUpPage()
+        {
+            Click("10_110");
+            Assert.Contains("FirstPurchase/rightTopTitleText  \"First top-up\"", m_Host.Show());
+            Assert.Contains("FirstPurchase/rightTopConfirmBtnObj/Text  \"Top up\"", m_Host.Show());
+            Click("FirstPurchase/rightTopConfirmBtnObj");
+            Assert.Contains("IAP_Main/iapPage_Obj/1/name_Text  \"60 Quartz\"", m_Host.Show());
+            Assert.Equal(2, (int)m_Player.State["event/first_reward_list"]["first_activity_data"]["1"]["receiving_status"]);
+            Assert.Null(m_Player.State["player/item"]["item_data"]["frag_1002"]);
+            NoErrors();
+        }
     }
 }
