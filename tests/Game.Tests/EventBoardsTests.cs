@@ -110,7 +110,7 @@ namespace Game.Tests
             BuySalePack();
             Click("5_105");
             Assert.Contains("AccumulationConsumption/accumulateQuartzCostValueText  \"50\"", m_Host.Show());
-            Assert.Contains("AccumulationConsumption/eventAccumulationConsumptionOneSlotObj(Clone)/confirmBtnObj/Text  \"Claim\"", m_Host.Show());
+            Assert.Contains("AccumulationConsumption/eventAccumulationConsumptionOneSlotObj(Clone)/confirmBtnObj/Text  \"Receive\"", m_Host.Show());
             Click("AccumulationConsumption/eventAccumulationConsumptionOneSlotObj(Clone)/confirmBtnObj");
             CloseObtain();
             Assert.Equal(5000 + 2000, (int)m_Player.UserData["gold"]);
@@ -193,7 +193,7 @@ namespace Game.Tests
         public void ThePowerReachedIsClaimedFromTheNewServerRanking()
         {
             Click("15_115");
-            Assert.Contains("NewServerCompetition/nowRankText  \"1\"", m_Host.Show());
+            Assert.Contains("NewServerCompetition/nowPowarText  \"3300\"", m_Host.Show());
             Click("NewServerCompetition/eventNewServerCompetitionOneSlotObj(Clone)/confirmBtnObj");
             CloseObtain();
             Assert.Equal(5 + 2, Item("10001"));
