@@ -78,7 +78,7 @@ namespace GameServer
             string stageId = (string)entered;
             player.State.Remove(ENTERED_STAGE);
             JToken stage = Server.ReadData(Path.Combine("Master", "stage_data.json"))[stageId];
-            JObject area = (JObject)player.State["player/stage"]["stage_data"][(string)stage["type"]]["stage"];
+            JObject area = (JObject)(player.State["player/stage"]["stage_data"][(string)stage["type"]] ?? player.State["player/event_stage"]["stage_data"][(string)stage["type"]])["stage"];
 
             JArray evaluate = (JArray)request.Body["evaluate"];
             int score = (int)request.Body["score"];

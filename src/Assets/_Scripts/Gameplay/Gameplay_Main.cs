@@ -160,6 +160,8 @@ public class Gameplay_Main : GamePanel
                 {
                     return;
                 }
+                // the stage's drops are kept by the server: the bag is read again
+                MonoBehaviourSingleton<GameAPI>.Instance.Player_Item(null);
                 MonoBehaviourSingleton<GameAPI>.Instance.Player_Me((isMeSuccess, meErrorCode, meData) =>
                 {
                     MonoBehaviourSingleton<PanelManager>.Instance.SetPopPanelInfo(ENUM.PopPanelType.BattleWin, playerState, clearTime, evaluate);
