@@ -30,14 +30,14 @@ namespace GameServer
             }
         }
 
-        // The row of an event list that sells product serial id ({product_id, product_serial_number, ...}), or null.
+        // The row of an event list that sells product serial (or order) id ({product_id, product_serial_number, ...}), or null.
         public static JToken Product(Player player, string id)
         {
             foreach (string action in player.State.Keys.Where(k => k.StartsWith("event/")).ToList())
             {
                 JContainer list = player.State[action] as JContainer;
                 JToken row = list == null ? null : list.DescendantsAndSelf().OfType<JObject>()
-                    .FirstOrDefault(o => o["product_id"] != null && (string)o["product_serial_number"] == id);
+                    .FirstOrDefault(o => o["product_id"] != null && ((string)o["product_serial_number"] == id || (string)o["order_id"] == id));
                 if (row != null)
                     return row;
             }

@@ -12,6 +12,8 @@ namespace GameServer
     {
         // ENUM buy_type of player/create_gameorder: a single purchase of a pack of the list
         const int BUY_TYPE_SINGLE = 0;
+        // ... and of an event's pack (event_id: the pack, id: its order_id)
+        const int BUY_TYPE_EVENT = 2;
 
         static JObject Settings()
         {
@@ -46,7 +48,7 @@ namespace GameServer
             Player player = request.NeedPlayer();
             JObject settings = Settings();
             JToken pack = settings["buy_quartz_list"][request.Get("id") ?? string.Empty] ?? FirstPurchaseOffer(player, request.Get("id")) ?? EventTotals.Product(player, request.Get("id"));
-            if (int.Parse(request.Get("buy_type")) != BUY_TYPE_SINGLE || pack == null)
+            if ((int.Parse(request.Get("buy_type")) != BUY_TYPE_SINGLE && int.Parse(request.Get("buy_type")) != BUY_TYPE_EVENT) || pack == null)
                 throw new ApiError(Server.STATUS_SERVER_ERROR, "no such pack: buy_type " + request.Get("buy_type") + " id " + request.Get("id"));
             JToken orders;
             if (!player.State.TryGetValue("gameorder", out orders))
@@ -54,7 +56,7 @@ namespace GameServer
                 orders = new JObject();
                 player.State["gameorder"] = orders;
             }
-            string productId = (string)pack["product_id"];
+            string productId = (string)pack["store_product_id"] ?? (string)pack["product_id"];
             JObject order = new JObject();
             order["id"] = request.Get("id");
             order["product_id"] = productId;
