@@ -169,11 +169,16 @@ public partial class GameManager : MonoBehaviourSingleton<GameManager>
         m_SceneAction = null;
         m_SceneTargetPanel = ENUM.GamePanelType.GameLobby;
 
-        if (action != null)
+        // 面板在顯示前先取用的面板 (Party_Main, Popup_BattleLose -> Equip), 同Title_Main; 動作在載入後執行
+        MonoBehaviourSingleton<PanelManager>.Instance.LoadPanelOnly(ENUM.GamePanelType.Equip);
+        MonoBehaviourSingleton<PanelManager>.Instance.LoadPanelOnly(ENUM.GamePanelType.Forging, () =>
         {
-            action();
-        }
-        MonoBehaviourSingleton<PanelManager>.Instance.ShowPanel(type, 0f);
+            if (action != null)
+            {
+                action();
+            }
+            MonoBehaviourSingleton<PanelManager>.Instance.ShowPanel(type, 0f);
+        });
     }
     #endregion
 

@@ -1,6 +1,6 @@
 // Stand-in of the game server's stage treasure boxes (not rebuilt): player/accept_stage_treasure opens a box of an
-// area once: a star box (star_box_data, box_type 1) when the stars of its area's stages (in "player/stage", or
-// "player/event_stage" for an event area) reach its star_cost, an area box (area_box_data, box_type 0) when the stage
+// area once: a star box (star_box_data, box_type 1) when the stars of its area's stages (area_data's area_of_stage; in
+// "player/stage", or "player/event_stage" for an event area) reach its star_cost, an area box (area_box_data, box_type 0) when the stage
 // of its conditions is finished. Its drop (stage_drop_data of its drop_id: items, or currencies as Wallet gives them)
 // is paid, and the box is kept opened in "player/stage_treasure_info". A box opened before or not reached is refused.
 using System.IO;
@@ -18,10 +18,12 @@ namespace GameServer
             return Server.ReadData(Path.Combine("Master", table + ".json"));
         }
 
-        // The stages of an area the player holds, main or event ones.
-        static JToken AreaStages(Player player, string areaId)
+        // The stages the player holds, main and event ones (each kept under its stage type), with their ids.
+        static System.Collections.Generic.IEnumerable<JProperty> Stages(Player player)
         {
-            return player.State["player/stage"]["stage_data"][areaId]?["stage"] ?? player.State["player/event_stage"]?["stage_data"]?[areaId]?["stage"];
+            JToken events = player.State.ContainsKey("player/event_stage") ? player.State["player/event_stage"]["stage_data"] : new JObject();
+            return player.State["player/stage"]["stage_data"].Children<JProperty>().Concat(events.Children<JProperty>())
+                .SelectMany(type => type.Value["stage"].Children<JProperty>());
         }
 
         static bool Reached(Player player, string boxId, int boxType)
@@ -29,17 +31,15 @@ namespace GameServer
             if (boxType == STAR_BOX)
             {
                 JToken box = Master("star_box_data")[boxId];
-                JToken stages = box == null ? null : AreaStages(player, (string)box["area_id"]);
-                int stars = stages == null ? 0 : stages.Children<JProperty>().Sum(stage => stage.Value["evaluate"].Sum(star => (int)star));
-                return box != null && stars >= (int)box["star_cost"];
+                if (box == null)
+                    return false;
+                JToken areaOfStage = Master("area_data")["area_of_stage"];
+                int stars = Stages(player).Where(stage => (string)areaOfStage[stage.Name] == (string)box["area_id"])
+                    .Sum(stage => stage.Value["evaluate"].Sum(star => (int)star));
+                return stars >= (int)box["star_cost"];
             }
             JToken areaBox = Master("area_box_data")[boxId];
-            if (areaBox == null)
-                return false;
-            string stageId = (string)areaBox["conditions"];
-            string areaId = (string)Master("area_data")["area_of_stage"][stageId];
-            JToken cleared = areaId == null ? null : AreaStages(player, areaId)?[stageId];
-            return cleared != null && (bool)cleared["is_finished"];
+            return areaBox != null && Stages(player).Any(stage => stage.Name == (string)areaBox["conditions"] && (bool)stage.Value["is_finished"]);
         }
 
         // body: box_id, box_type (the client's ENUM.TreasureBoxType: 0 area, 1 star).
