@@ -1,6 +1,7 @@
 // Stand-in of the game server's gacha actions (not rebuilt): the pools offered are Data/Gacha/gacha_list.json
-// (APIClass.Gacha_List; each reward of a pool carries a "weight" the server keeps to itself). gacha/draw takes the
-// cost of one draw from the player's quartz ("player/query_quartz", free quartz first), picks a reward of the pool by
+// (APIClass.Gacha_List; each reward of a pool carries a "weight" the server keeps to itself), one or more for each tab of
+// the gacha screen (machine_type). gacha/draw takes the cost of one draw in the pool's consumption currency of
+// ENUM.Currency (Wallet.Pay: quartz from "player/query_quartz", free quartz first), picks a reward of the pool by
 // weight, hands it to the player ("player/unit" for a unit not held yet, else its fragments; "player/item" for an
 // item) and keeps the draw in the player's "gacha/history".
 using System;
@@ -44,11 +45,8 @@ namespace GameServer
             JToken gacha = pool == null ? null : pool["gachas"].FirstOrDefault(g => (string)g["gacha_id"] == request.Get("gacha_id"));
             if (gacha == null)
                 throw new ApiError(Server.STATUS_SERVER_ERROR, "no gacha " + request.Get("gacha_series_id") + "/" + request.Get("gacha_id"));
-            if ((int)pool["consumption"] != Wallet.QUARTZ)
-                throw new ApiError(Server.STATUS_SERVER_ERROR, "only quartz draws are served");
-
             int cost = (int)gacha["cost"];
-            Wallet.SpendQuartz(player, cost);
+            Wallet.Pay(player, (int)pool["consumption"], cost);
 
             JArray drawList = new JArray();
             for (int i = 0; i < (int)gacha["frequency"]; i++)
@@ -59,7 +57,8 @@ namespace GameServer
             JObject record = new JObject();
             record["gacha_series_id"] = pool["gacha_series_id"].DeepClone();
             record["gacha_id"] = gacha["gacha_id"].DeepClone();
-            record["quartz_spent"] = cost;
+            record["consumption"] = pool["consumption"].DeepClone();
+            record["spent"] = cost;
             record["draw_list"] = drawList.DeepClone();
             ((JArray)player.State["gacha/history"]).Add(record);
 

@@ -3,7 +3,8 @@
 // per player in State["shop"] with their stock and bought count, until the shop's refresh_time (next UTC midnight)
 // passes or the player refreshes it (player/refresh_shop: shop_refresh_cost quartz of game_settings_table_data, at most
 // the VIP level's shop_refresh_count a day). A buy takes the price in the currency of ENUM.Currency that the good names
-// (Wallet.Pay), and puts the goods in the player's items.
+// (Wallet.Pay), and puts the goods in the player's items. The normal shop's goods carry their price; the other shops price
+// a good at its item's buy_<currency> of item_data times its count, as the client's ShopItem_OneSlot does.
 using System;
 using System.IO;
 using System.Linq;
@@ -16,6 +17,8 @@ namespace GameServer
         static readonly Random s_Random = new Random();
 
         // ENUM.Currency names by value (user_data fields).
+        static readonly string[] CURRENCY_NAMES = { "", "gold", "honor_gold", "honor_silver", "ordeal_gold", "guild_gold", "equip_frag_gold", "quartz" };
+
         static JObject Settings()
         {
             return (JObject)Server.ReadData(Path.Combine("Settings", "shop.json"));
@@ -29,6 +32,15 @@ namespace GameServer
         static int NextMidnight()
         {
             return (int)new DateTimeOffset(DateTime.UtcNow.Date.AddDays(1)).ToUnixTimeSeconds();
+        }
+
+        // The price of a good of a shop type.
+        static int Price(string type, JToken good)
+        {
+            if (type == "1")
+                return (int)good["price"];
+            JToken item = Server.ReadData(Path.Combine("Master", "item_data.json"))[(string)good["item_id"]];
+            return (int)item["buy_" + CURRENCY_NAMES[(int)good["currency_type"]]] * (int)good["item_count"];
         }
 
         // Draws the shop's goods anew from its pool; the day's refresh count starts again when the day changed.
@@ -86,7 +98,7 @@ namespace GameServer
                 item["item_count"] = good["item_count"];
                 item["currency_type"] = good["currency_type"];
                 item["discount"] = good["discount"];
-                item["price"] = good["price"];
+                item["price"] = Price(type, good);
                 item["item_stock"] = (int)good["item_stock"] - (int)good["bought"];
                 items.Add(item);
             }
@@ -158,7 +170,7 @@ namespace GameServer
             JObject good = (JObject)goods[index];
             if ((int)good["bought"] >= (int)good["item_stock"])
                 throw new ApiError(Server.STATUS_SERVER_ERROR, "sold out");
-            Wallet.Pay(player, (int)good["currency_type"], (int)good["price"]);
+            Wallet.Pay(player, (int)good["currency_type"], Price(type, good));
             good["bought"] = (int)good["bought"] + 1;
             Wallet.GiveItem(player, (string)good["item_id"], (int)good["item_count"]);
             return new JObject();

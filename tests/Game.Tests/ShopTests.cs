@@ -1,5 +1,6 @@
 // The player buys goods in the shop reached from the lobby (practice -> mythic creatures -> shop): the goods reach the
-// bag and the server takes the price, keeps the bought count and the player's gold.
+// bag and the server takes the price, keeps the bought count and the player's gold. Each store's tab lists its goods and
+// sells them for its currency, down to sold out at the good's stock.
 using System;
 using System.Linq;
 using Newtonsoft.Json.Linq;
@@ -25,6 +26,7 @@ namespace Game.Tests
                 host.Wait(1f);
                 Assert.True(host.Click("MainCamera/Canvas/MythMonster_Main/guildShopBtnObj"), host.Show());
                 host.Wait(1f);
+                Assert.True(host.Click("MainCamera/Canvas/Shop_Main/Tabs/normalStoreTabObj"), host.Show());
 
                 GameServer.Player player = GameServer.Players.Find("S1", Environment.GetEnvironmentVariable("GAME_PLATFORM_ID"));
                 JArray goods = (JArray)player.State["shop"]["1"]["goods"];
@@ -45,6 +47,53 @@ namespace Game.Tests
                 Assert.Equal(had + (int)good["item_count"], (int)items[id]);
                 Assert.Equal(1, (int)good["bought"]);
                 Assert.Equal(had + (int)good["item_count"], ElneRo.MonoBehaviourSingleton<DataManager>.Instance.GetPlayerItem(id));
+                Assert.Empty(UnityEngine.EngineHost.Errors);
+            }
+            finally
+            {
+                Environment.SetEnvironmentVariable("GAME_PLATFORM_ID", null);
+            }
+        }
+
+        [Fact]
+        public void EachStoreTabSellsItsGoodsForItsCurrencyDownToSoldOut()
+        {
+            Environment.SetEnvironmentVariable("GAME_PLATFORM_ID", "shoptabs-test-" + Guid.NewGuid().ToString("N"));
+            try
+            {
+                PlayerHost host = GameBoot.Start();
+                GameBoot.EnterLobby(host);
+                Assert.True(host.Click("MainCamera/Canvas/GameLobby_Bottom/practice_btn"), host.Show());
+                Assert.True(host.Click("MainCamera/Canvas/PracticeMenu_Main/myth_monster_btn"), host.Show());
+                Assert.True(host.Click("MainCamera/Canvas/MythMonster_Main/guildShopBtnObj"), host.Show());
+                GameServer.Player player = GameServer.Players.Find("S1", Environment.GetEnvironmentVariable("GAME_PLATFORM_ID"));
+                int potions = (int)player.State["player/item"]["item_data"]["10001"];
+
+                // honor gold store: AP potions (stock 2) at 20 honor gold each, bought twice down to sold out
+                Assert.True(host.Click("MainCamera/Canvas/Shop_Main/Tabs/honorGoldTabObj"), host.Show());
+                Assert.Contains("storeMainCurrencyTipText  \"Currency of the Honor Gold Store\"", host.Show());
+                for (int i = 0; i < 2; i++)
+                {
+                    Assert.DoesNotContain("10001/soldOutObj/Text", host.Show());
+                    Assert.True(host.Click("MainCamera/Canvas/Shop_Main/shopItemLayoutObj(Clone)/10001"), host.Show());
+                    Assert.True(host.Click("MainCamera/Canvas/Popup_ShopBuy/buyBtn"), host.Show());
+                }
+                Assert.Contains("shopItemLayoutObj(Clone)/10001/soldOutObj/Text  \"Sold out\"", host.Show());
+                Assert.True(host.Click("MainCamera/Canvas/Shop_Main/shopItemLayoutObj(Clone)/10001"), host.Show());
+                Assert.DoesNotContain("Popup_ShopBuy/buyBtn", host.Show());
+                Assert.Equal(100 - 40, (int)player.UserData["honor_gold"]);
+                Assert.Equal(potions + 2, (int)player.State["player/item"]["item_data"]["10001"]);
+
+                // honor silver and equipment stores: one good each for their currency
+                Assert.True(host.Click("MainCamera/Canvas/Popup_ShopBuy/closeBtn"), host.Show());
+                Assert.True(host.Click("MainCamera/Canvas/Shop_Main/Tabs/honorSilverStoreTabObj"), host.Show());
+                Assert.True(host.Click("MainCamera/Canvas/Shop_Main/shopItemLayoutObj(Clone)/10002"), host.Show());
+                Assert.True(host.Click("MainCamera/Canvas/Popup_ShopBuy/buyBtn"), host.Show());
+                Assert.Equal(100 - 20, (int)player.UserData["honor_silver"]);
+                Assert.True(host.Click("MainCamera/Canvas/Shop_Main/Tabs/equipStoreTabObj"), host.Show());
+                Assert.True(host.Click("MainCamera/Canvas/Shop_Main/shopItemLayoutObj(Clone)/equip_fragment"), host.Show());
+                Assert.True(host.Click("MainCamera/Canvas/Popup_ShopBuy/buyBtn"), host.Show());
+                Assert.Equal(100 - 25, (int)player.UserData["equip_frag_gold"]);
                 Assert.Empty(UnityEngine.EngineHost.Errors);
             }
             finally

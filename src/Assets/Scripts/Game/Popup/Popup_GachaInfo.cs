@@ -218,5 +218,9 @@ public class Popup_GachaInfo : GamePanel
 
             MonoBehaviourSingleton<PanelManager>.Instance.ClosePopPanel(ENUM.PopPanelType.GachaInfo);
         }
+        else
+        {
+            SetNowTab(System.Array.IndexOf(tab_Objs, obj));
+        }
     }
 }

@@ -102,7 +102,6 @@ public class Popup_ShopBuy : GamePanel {
                 if (isSuccess) {
                     MonoBehaviourSingleton<DataManager>.Instance.AddPlayerItem(shopItemInfo.item_id, shopItemInfo.item_count);    
                     targetShopItemScript.shopItemInfo.item_stock--;
-                    MonoBehaviourSingleton<DataManager>.Instance.GetPlayer_Shop_Infos()[shopStoreType].item_list[itemIndex].item_stock--;
                     targetShopItemScript.CheckSoldOut();
 
                     if (MonoBehaviourSingleton<GamePanelManager>.Instance.CurrentPanel.type == GamePanelType.Shop) {

@@ -1,0 +1,111 @@
+// The gacha's pools from the lobby (member list -> collection -> a group -> its gacha button): the pool's reward list
+// sorts its rewards by tab; each machine tab offers its pool and draws from it for the pool's currency; a tapped egg
+// (not skipped) opens the new-unit pop-up that shows what it holds.
+using System;
+using System.Linq;
+using ElneRo;
+using Newtonsoft.Json.Linq;
+using Player;
+using UnityEngine;
+using Xunit;
+
+namespace Game.Tests
+{
+    public class GachaPoolTests
+    {
+        static GameServer.Player OpenGacha(string name, out PlayerHost host)
+        {
+            string platformId = name + "-test-" + Guid.NewGuid().ToString("N");
+            Environment.SetEnvironmentVariable("GAME_PLATFORM_ID", platformId);
+            host = GameBoot.Start();
+            GameBoot.EnterLobby(host);
+            Assert.True(host.Click("MainCamera/Canvas/GameLobby_Bottom/member_btn"), host.Show());
+            Assert.True(host.Click("MainCamera/Canvas/PartyUnitSelect_Main/collection_Btn"), host.Show());
+            Assert.True(host.Click("MainCamera/Canvas/Collection_Main/1"), host.Show());
+            Assert.True(host.Click("MainCamera/Canvas/Collection_Main/goGacha_Btn"), host.Show());
+            return GameServer.Players.Find("S1", platformId);
+        }
+
+        static int Listed()
+        {
+            return UnityEngine.Object.FindObjectsOfType<Gacha_OneSlot>().Count(s => s.gameObject.activeInHierarchy && s.name == "item_Obj(Clone)");
+        }
+
+        [Fact]
+        public void ThePoolListSortsItsRewardsByTabAndEachTabDrawsFromItsPoolForItsCurrency()
+        {
+            try
+            {
+                PlayerHost host;
+                GameServer.Player player = OpenGacha("gachapool", out host);
+
+                Assert.True(host.Click("MainCamera/Canvas/GachaInfo_Main/gachaView/rewardList_btn"), host.Show());
+                Assert.Equal(4, Listed());
+                Assert.True(host.Click("MainCamera/Canvas/Popup_GachaInfo/tab_Objs[1]"), host.Show());
+                Assert.Equal(2, Listed());
+                Assert.DoesNotContain("Popup_GachaInfo/item_ScrollRect/item_Obj(Clone)/10001", host.Show());
+                Assert.True(host.Click("MainCamera/Canvas/Popup_GachaInfo/tab_Objs[3]"), host.Show());
+                Assert.Equal(2, Listed());
+                Assert.Contains("Popup_GachaInfo/item_ScrollRect/item_Obj(Clone)/10001/nameText  \"AP Potion\"", host.Show());
+                Assert.True(host.Click("MainCamera/Canvas/Popup_GachaInfo/confirm_Obj"), host.Show());
+
+                string[] tabs = { "friendTab_btn", "awakeTab_btn", "soulWeaponTab_btn", "soulTab_btn" };
+                string[] titles = { "Friend Summon", "Awakening Summon", "Soul Weapon Summon", "Soul Summon" };
+                int gold = (int)player.UserData["gold"];
+                for (int i = 0; i < tabs.Length; i++)
+                {
+                    Assert.True(host.Click("MainCamera/Canvas/GachaInfo_Main/" + tabs[i]), host.Show());
+                    Assert.Contains("gachaView/title_text  \"" + titles[i] + "\"", host.Show());
+                    Assert.True(host.Click("MainCamera/Canvas/GachaInfo_Main/gachaView/Gacha_Slot1/gacha_btn"), host.Show());
+                    Assert.True(host.Click("MainCamera/Canvas/Popup_CommonMessage/right_Button"), host.Show());
+                    Assert.True(host.Click("MainCamera/Canvas/GachaShow_Main/skip_btn"), host.Show());
+                    host.Wait(3f);
+                    JToken record = ((JArray)player.State["gacha/history"]).Last;
+                    Assert.Equal("gs_" + (i + 2), (string)record["gacha_series_id"]);
+                    string rewardId = (string)record["draw_list"][0]["reward_id"];
+                    Assert.Contains("eggName_text  \"" + MonoBehaviourSingleton<DataManager>.Instance.GetItemName(rewardId) + "\"", host.Show());
+                    Assert.True(host.Click("MainCamera/Canvas/GachaShow_Main/close_btn"), host.Show());
+                    host.Wait(3f);
+                }
+                Assert.Equal(20 - 10, (int)player.UserData["friend_point"]);
+                Assert.Equal(gold - 500 - 500, (int)player.UserData["gold"]);
+                JObject quartz = (JObject)player.State["player/query_quartz"]["quartz_data"];
+                Assert.Equal(300 - 50, (int)quartz["free"] + (int)quartz["paid"]);
+                Assert.Empty(EngineHost.Errors);
+            }
+            finally
+            {
+                Environment.SetEnvironmentVariable("GAME_PLATFORM_ID", null);
+            }
+        }
+
+        [Fact]
+        public void AnEggTappedOpenShowsTheNewUnitPopup()
+        {
+            try
+            {
+                PlayerHost host;
+                GameServer.Player player = OpenGacha("newunit", out host);
+
+                Assert.True(host.Click("MainCamera/Canvas/GachaInfo_Main/gachaView/Gacha_Slot1/gacha_btn"), host.Show());
+                Assert.True(host.Click("MainCamera/Canvas/Popup_CommonMessage/right_Button"), host.Show());
+                Assert.True(host.Click("MainCamera/Canvas/GachaShow_Main/egg_obj(Clone)"), host.Show());
+                host.Wait(3f);
+
+                JToken draw = ((JArray)player.State["gacha/history"])[0]["draw_list"][0];
+                string rewardId = (string)draw["reward_id"];
+                string name = (int)draw["reward_type"] == (int)ENUM.GACHA_REWARD_TYPE.Unit ? MonoBehaviourSingleton<DataManager>.Instance.GetCharacterName(rewardId)
+                    : MonoBehaviourSingleton<DataManager>.Instance.GetItemName(rewardId);
+                Assert.Contains("Popup_GetNewUnit/unitName_Text  \"" + name + "\"", host.Show());
+                Assert.True(host.Click("MainCamera/Canvas/Popup_GetNewUnit/confirm_Btn"), host.Show());
+                Assert.DoesNotContain("Popup_GetNewUnit", host.Show());
+                Assert.Contains("GachaShow_Main/close_btn", host.Show());
+                Assert.Empty(EngineHost.Errors);
+            }
+            finally
+            {
+                Environment.SetEnvironmentVariable("GAME_PLATFORM_ID", null);
+            }
+        }
+    }
+}
