@@ -34,11 +34,11 @@ namespace Game.Tests
                 host.Wait(1f);
                 Assert.Contains("skills_btn[0]/skillLevel_Obj/SkillLevel_Text  \"2\"", host.Show());
                 Assert.Contains("skills_btn[0]/goldCost_text  \"330\"", host.Show());
-                Assert.Contains("charSkillUp/skill_obj/Value_Text  \"9/10\"", host.Show());
+                Assert.Contains("charSkillUp/skill_obj/Value_Text  \"0/20\"", host.Show());
 
                 Assert.Equal(2, (int)player.State["player/unit"]["unit_data"]["1001"]["skill_info"][0]);
                 Assert.Equal(5000 - 220, (int)player.UserData["gold"]);
-                Assert.Equal(10 - 1, (int)player.UserData["skill_point"]);
+                Assert.Equal(1 - 1, (int)player.UserData["skill_point"]);
                 Assert.Empty(EngineHost.Errors);
             }
             finally

@@ -1,0 +1,110 @@
+// A new player's unit grows on the forging screen (lobby -> party -> forging): an EXP item and the one-key level-up
+// raise it to the player's level (a second one-key is refused there), its limit is broken and its star raised with the
+// template's materials and fragments; skill points run out after a skill level-up and are bought with quartz. The
+// server keeps each change and takes each price.
+using System;
+using Newtonsoft.Json.Linq;
+using Player;
+using UnityEngine;
+using Xunit;
+
+namespace Game.Tests
+{
+    public class ForgingTests
+    {
+        static PlayerHost OpenForging(string name, out GameServer.Player player)
+        {
+            string platformId = name + "-test-" + Guid.NewGuid().ToString("N");
+            Environment.SetEnvironmentVariable("GAME_PLATFORM_ID", platformId);
+            PlayerHost host = GameBoot.Start();
+            GameBoot.EnterLobby(host);
+            player = GameServer.Players.Find("S1", platformId);
+            Assert.True(host.Click("MainCamera/Canvas/GameLobby_Bottom/party_btn"), host.Show());
+            Assert.True(host.Click("MainCamera/Canvas/Party_Main/charForging_btn"), host.Show());
+            host.Wait(1f);
+            return host;
+        }
+
+        [Fact]
+        public void AUnitIsLevelledLimitBrokenAndStarredUpWithTheTemplatesMaterials()
+        {
+            try
+            {
+                GameServer.Player player;
+                PlayerHost host = OpenForging("forging", out player);
+                JObject unit = (JObject)player.State["player/unit"]["unit_data"]["1001"];
+                JObject items = (JObject)player.State["player/item"]["item_data"];
+
+                Assert.True(host.Click("MainCamera/Canvas/Forging_Main/charUpGrade/exp_water_01"), host.Show());
+                host.Wait(1f);
+                Assert.Equal(100, (int)unit["exp"]);
+                Assert.Contains("charInfo/exp_text  \"100/160\"", host.Show());
+                Assert.True(host.Click("MainCamera/Canvas/Forging_Main/charUpGrade/levelUp_Btn"), host.Show());
+                Assert.Contains("Popup_OneKeyLevelUp/afterLv_text  \"5\"", host.Show());
+                Assert.True(host.Click("MainCamera/Canvas/Popup_OneKeyLevelUp/confirm_btn"), host.Show());
+                Assert.Equal(5, (int)unit["lv"]);
+                Assert.Equal(0, (int)items["exp_water_02"]);
+                Assert.True(host.Click("MainCamera/Canvas/Forging_Main/charUpGrade/levelUp_Btn"), host.Show());
+                Assert.DoesNotContain("Popup_OneKeyLevelUp", host.Show());
+
+                Assert.True(host.Click("MainCamera/Canvas/Forging_Main/limit_btn"), host.Show());
+                Assert.True(host.Click("MainCamera/Canvas/Forging_Main/charLimitBreak/limitBreak_btn"), host.Show());
+                host.Wait(12f);
+                Assert.Contains("Popup_LimitBreakSuccess/newQuality_text  \"Aria + 1\"", host.Show());
+                Assert.True(host.Click("MainCamera/Canvas/Popup_LimitBreakSuccess/tab_btn"), host.Show());
+                Assert.Equal(1, (int)unit["quality_lv"]);
+                Assert.Equal(0, (int)items["breath"]);
+                Assert.True(host.Click("MainCamera/Canvas/Forging_Main/charLimitBreak/limitBreak_btn"), host.Show());
+                Assert.Equal(1, (int)unit["quality_lv"]);
+
+                Assert.True(host.Click("MainCamera/Canvas/Forging_Main/starUp_btn"), host.Show());
+                Assert.Contains("charStarUp/fragmentAmount_text  \"20/20\"", host.Show().Replace("<color=#FFFFFFFF>", "").Replace("</color>", ""));
+                Assert.True(host.Click("MainCamera/Canvas/Forging_Main/charStarUp/charFragment_btn"), host.Show());
+                host.Wait(10f);
+                Assert.Contains("Popup_StarUp/name_text  \"Aria + 1\"", host.Show());
+                Assert.True(host.Click("MainCamera/Canvas/Popup_StarUp/tab_btn"), host.Show());
+                Assert.Equal(2, (int)unit["star_lv"]);
+                Assert.Equal(0, (int)items["frag_1001"]);
+                Assert.Equal(5000 - 1000 - 2000, (int)player.UserData["gold"]);
+                Assert.True(host.Click("MainCamera/Canvas/Forging_Main/charStarUp/charFragment_btn"), host.Show());
+                Assert.Equal(2, (int)unit["star_lv"]);
+                Assert.Empty(EngineHost.Errors);
+            }
+            finally
+            {
+                Environment.SetEnvironmentVariable("GAME_PLATFORM_ID", null);
+            }
+        }
+
+        [Fact]
+        public void SkillPointsRunOutAndAreBoughtWithQuartz()
+        {
+            try
+            {
+                GameServer.Player player;
+                PlayerHost host = OpenForging("skillpoint", out player);
+                Assert.True(host.Click("MainCamera/Canvas/Forging_Main/charUpGrade/levelUp_Btn"), host.Show());
+                Assert.True(host.Click("MainCamera/Canvas/Popup_OneKeyLevelUp/confirm_btn"), host.Show());
+                Assert.True(host.Click("MainCamera/Canvas/Forging_Main/skillUp_btn"), host.Show());
+                host.Wait(1f);
+                Assert.True(host.Click("MainCamera/Canvas/Forging_Main/charSkillUp/skills_btn[0]/up_btn"), host.Show());
+                host.Wait(1f);
+                Assert.Equal(0, (int)player.UserData["skill_point"]);
+                Assert.True(host.Click("MainCamera/Canvas/Forging_Main/charSkillUp/skills_btn[0]/up_btn"), host.Show());
+                Assert.True(host.Click("MainCamera/Canvas/Popup_BuySkillPoint/buy_btn"), host.Show());
+
+                Assert.Contains("charSkillUp/skill_obj/Value_Text  \"20/20\"", host.Show());
+                Assert.Equal(20, (int)player.UserData["skill_point"]);
+                Assert.Equal(1, (int)player.State["player/vip_status"]["vip_status"]["buy_sp_count"]);
+                JObject quartz = (JObject)player.State["player/query_quartz"]["quartz_data"];
+                Assert.Equal(300 - 50, (int)quartz["free"] + (int)quartz["paid"]);
+                Assert.Equal(2, (int)player.State["player/unit"]["unit_data"]["1001"]["skill_info"][0]);
+                Assert.Empty(EngineHost.Errors);
+            }
+            finally
+            {
+                Environment.SetEnvironmentVariable("GAME_PLATFORM_ID", null);
+            }
+        }
+    }
+}
