@@ -1,7 +1,7 @@
-// A new player's unit grows on the forging screen (lobby -> party -> forging): an EXP item and the one-key level-up
-// raise it to the player's level (a second one-key is refused there), its limit is broken and its star raised with the
-// template's materials and fragments; skill points run out after a skill level-up and are bought with quartz. The
-// server keeps each change and takes each price.
+// A new player's unit grows on the forging screen (lobby -> party -> forging) once the player is level 2 (two stages
+// won): an EXP item and the one-key level-up raise it to the player's level (a second one-key is refused there), its
+// limit is broken and its star raised with the template's materials and fragments; skill points run out after a skill
+// level-up and are bought with quartz. The server keeps each change and takes each price.
 using System;
 using Newtonsoft.Json.Linq;
 using Player;
@@ -17,8 +17,9 @@ namespace Game.Tests
             string platformId = name + "-test-" + Guid.NewGuid().ToString("N");
             Environment.SetEnvironmentVariable("GAME_PLATFORM_ID", platformId);
             PlayerHost host = GameBoot.Start();
+            player = GameServer.Players.Create("S1", platformId);
+            player.UserData["level"] = 2;
             GameBoot.EnterLobby(host);
-            player = GameServer.Players.Find("S1", platformId);
             Assert.True(host.Click("MainCamera/Canvas/GameLobby_Bottom/party_btn"), host.Show());
             Assert.True(host.Click("MainCamera/Canvas/Party_Main/charForging_btn"), host.Show());
             host.Wait(1f);
@@ -40,10 +41,11 @@ namespace Game.Tests
                 Assert.Equal(100, (int)unit["exp"]);
                 Assert.Contains("charInfo/exp_text  \"100/160\"", host.Show());
                 Assert.True(host.Click("MainCamera/Canvas/Forging_Main/charUpGrade/levelUp_Btn"), host.Show());
-                Assert.Contains("Popup_OneKeyLevelUp/afterLv_text  \"5\"", host.Show());
+                Assert.Contains("Popup_OneKeyLevelUp/afterLv_text  \"2\"", host.Show());
                 Assert.True(host.Click("MainCamera/Canvas/Popup_OneKeyLevelUp/confirm_btn"), host.Show());
-                Assert.Equal(5, (int)unit["lv"]);
-                Assert.Equal(0, (int)items["exp_water_02"]);
+                Assert.Equal(2, (int)unit["lv"]);
+                Assert.Equal(100 + 300 + 100 - 160, (int)unit["exp"]);
+                Assert.Equal(0, (int)items["exp_water_01"] + (int)items["exp_water_02"]);
                 Assert.True(host.Click("MainCamera/Canvas/Forging_Main/charUpGrade/levelUp_Btn"), host.Show());
                 Assert.DoesNotContain("Popup_OneKeyLevelUp", host.Show());
 
@@ -90,7 +92,7 @@ namespace Game.Tests
                 Assert.True(host.Click("MainCamera/Canvas/Forging_Main/charSkillUp/skills_btn[0]/up_btn"), host.Show());
                 host.Wait(1f);
                 Assert.Equal(0, (int)player.UserData["skill_point"]);
-                Assert.True(host.Click("MainCamera/Canvas/Forging_Main/charSkillUp/skills_btn[0]/up_btn"), host.Show());
+                Assert.True(host.Click("MainCamera/Canvas/Forging_Main/charSkillUp/skills_btn[2]/up_btn"), host.Show());
                 Assert.True(host.Click("MainCamera/Canvas/Popup_BuySkillPoint/buy_btn"), host.Show());
 
                 Assert.Contains("charSkillUp/skill_obj/Value_Text  \"20/20\"", host.Show());

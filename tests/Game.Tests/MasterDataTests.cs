@@ -54,7 +54,7 @@ namespace Game.Tests
             Assert.Equal((string)ServedTable("area_data")["area_of_stage"]["main_0101"], master.GetMaster_Data<Area_Data>(MasterData.area_data).area_of_stage["main_0101"]);
             Assert.Equal(userLevel["2"].exp, GameAPI.Instance.GetMaster_Data_Sometimes().user_level_data["2"].exp);
 
-            Assert.EndsWith("/ " + userLevel[(GameAPI.Instance.GetPlayer_Me().user_data.level + 1).ToString()].exp.ToString("N0"), UnityEngine.Object.FindObjectOfType<GameLobby_Top>().exp_Text.text);
+            Assert.EndsWith("/ " + userLevel["2"].exp.ToString("N0"), UnityEngine.Object.FindObjectOfType<GameLobby_Top>().exp_Text.text);
         }
 
         [Fact]
@@ -62,17 +62,17 @@ namespace Game.Tests
         {
             string dataPath = GameBoot.NewDataPath();
             LoginToLobby(dataPath);
-            Assert.NotEqual(4321, MasterDataManager.Instance.GetMaster_Data<Dictionary<string, User_Level_Data>>(MasterData.user_level_data)["6"].exp);
+            Assert.NotEqual(4321, MasterDataManager.Instance.GetMaster_Data<Dictionary<string, User_Level_Data>>(MasterData.user_level_data)["2"].exp);
 
             JObject userLevel = ServedTable("user_level_data");
-            userLevel["6"]["exp"] = 4321;
+            userLevel["2"]["exp"] = 4321;
             File.WriteAllText(TableFile("user_level_data"), userLevel.ToString());
             JObject items = ServedTable("item_data");
             items["10001"]["name"] = "Grand AP Potion";
             File.WriteAllText(TableFile("item_data"), items.ToString());
 
             Player.PlayerHost host = LoginToLobby(dataPath);
-            Assert.Equal(4321, MasterDataManager.Instance.GetMaster_Data<Dictionary<string, User_Level_Data>>(MasterData.user_level_data)["6"].exp);
+            Assert.Equal(4321, MasterDataManager.Instance.GetMaster_Data<Dictionary<string, User_Level_Data>>(MasterData.user_level_data)["2"].exp);
             Assert.Equal("Grand AP Potion", MasterDataManager.Instance.GetMaster_Data<Dictionary<string, Item_Data>>(MasterData.item_data)["10001"].name);
             Assert.EndsWith("/ " + 4321.ToString("N0"), UnityEngine.Object.FindObjectOfType<GameLobby_Top>().exp_Text.text);
 

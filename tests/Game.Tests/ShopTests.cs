@@ -67,29 +67,29 @@ namespace Game.Tests
                 Assert.True(host.Click("MainCamera/Canvas/PracticeMenu_Main/myth_monster_btn"), host.Show());
                 Assert.True(host.Click("MainCamera/Canvas/MythMonster_Main/guildShopBtnObj"), host.Show());
                 GameServer.Player player = GameServer.Players.Find("S1", Environment.GetEnvironmentVariable("GAME_PLATFORM_ID"));
-                int potions = (int)player.State["player/item"]["item_data"]["10001"];
 
-                // honor gold store: AP potions (stock 2) at 20 honor gold each, bought twice down to sold out
-                Assert.True(host.Click("MainCamera/Canvas/Shop_Main/Tabs/honorGoldTabObj"), host.Show());
-                Assert.Contains("storeMainCurrencyTipText  \"Currency of the Honor Gold Store\"", host.Show());
+                // honor silver store: gold pouches (stock 2) at 20 honor silver each, bought twice down to sold out
+                Assert.True(host.Click("MainCamera/Canvas/Shop_Main/Tabs/honorSilverStoreTabObj"), host.Show());
+                Assert.Contains("storeMainCurrencyTipText  \"Currency of the Honor Silver Store\"", host.Show());
+                int pouches = (int)player.State["player/item"]["item_data"]["10002"];
                 for (int i = 0; i < 2; i++)
                 {
-                    Assert.DoesNotContain("10001/soldOutObj/Text", host.Show());
-                    Assert.True(host.Click("MainCamera/Canvas/Shop_Main/shopItemLayoutObj(Clone)/10001"), host.Show());
+                    Assert.DoesNotContain("10002/soldOutObj/Text", host.Show());
+                    Assert.True(host.Click("MainCamera/Canvas/Shop_Main/shopItemLayoutObj(Clone)/10002"), host.Show());
                     Assert.True(host.Click("MainCamera/Canvas/Popup_ShopBuy/buyBtn"), host.Show());
                 }
-                Assert.Contains("shopItemLayoutObj(Clone)/10001/soldOutObj/Text  \"Sold out\"", host.Show());
-                Assert.True(host.Click("MainCamera/Canvas/Shop_Main/shopItemLayoutObj(Clone)/10001"), host.Show());
-                Assert.DoesNotContain("Popup_ShopBuy/buyBtn", host.Show());
-                Assert.Equal(100 - 40, (int)player.UserData["honor_gold"]);
-                Assert.Equal(potions + 2, (int)player.State["player/item"]["item_data"]["10001"]);
-
-                // honor silver and equipment stores: one good each for their currency
-                Assert.True(host.Click("MainCamera/Canvas/Popup_ShopBuy/closeBtn"), host.Show());
-                Assert.True(host.Click("MainCamera/Canvas/Shop_Main/Tabs/honorSilverStoreTabObj"), host.Show());
+                Assert.Contains("shopItemLayoutObj(Clone)/10002/soldOutObj/Text  \"Sold out\"", host.Show());
                 Assert.True(host.Click("MainCamera/Canvas/Shop_Main/shopItemLayoutObj(Clone)/10002"), host.Show());
+                Assert.DoesNotContain("Popup_ShopBuy/buyBtn", host.Show());
+                Assert.Equal(100 - 40, (int)player.UserData["honor_silver"]);
+                Assert.Equal(pouches + 2, (int)player.State["player/item"]["item_data"]["10002"]);
+                Assert.True(host.Click("MainCamera/Canvas/Popup_ShopBuy/closeBtn"), host.Show());
+
+                // honor gold store (no honor yet: the buy is refused) and equipment store (one good for its currency)
+                Assert.True(host.Click("MainCamera/Canvas/Shop_Main/Tabs/honorGoldTabObj"), host.Show());
+                Assert.True(host.Click("MainCamera/Canvas/Shop_Main/shopItemLayoutObj(Clone)/10001"), host.Show());
                 Assert.True(host.Click("MainCamera/Canvas/Popup_ShopBuy/buyBtn"), host.Show());
-                Assert.Equal(100 - 20, (int)player.UserData["honor_silver"]);
+                Assert.Equal(0, (int)((JArray)player.State["shop"]["2"]["goods"]).First(g => (string)g["item_id"] == "10001")["bought"]);
                 Assert.True(host.Click("MainCamera/Canvas/Shop_Main/Tabs/equipStoreTabObj"), host.Show());
                 Assert.True(host.Click("MainCamera/Canvas/Shop_Main/shopItemLayoutObj(Clone)/equip_fragment"), host.Show());
                 Assert.True(host.Click("MainCamera/Canvas/Popup_ShopBuy/buyBtn"), host.Show());
