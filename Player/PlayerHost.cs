@@ -67,8 +67,9 @@ namespace Player
         }
 
         // The house's world: "Room" (RoomReference) holding its sorter, the managers, and the anchor that is dragged
-        // and scaled, under which the tiles (TileManager: floor 5x5, each wall 5x3, shown while editing), the placed
-        // and the unplaced furniture and characters stand. Tiles take touches on a box a little smaller than the tile.
+        // and scaled, under which the tiles (TileManager: floor 5x5, each wall 5x3, shown while editing) and the placed
+        // furniture and characters stand, and beside it the unplaced ones (held under the finger, not moved with the
+        // anchor). Tiles take touches on a box a little smaller than the tile.
         static void LayRoom()
         {
             GameObject room = new GameObject("Room");
@@ -96,7 +97,7 @@ namespace Player
             reference.placedTransform = new GameObject("Placed").transform;
             reference.placedTransform.SetParent(reference.anchorTransform, false);
             reference.unplacedTransform = new GameObject("Unplaced").transform;
-            reference.unplacedTransform.SetParent(reference.anchorTransform, false);
+            reference.unplacedTransform.SetParent(room.transform, false);
         }
 
         static void LayTile(Transform parent, TileType type, int x, int y, Vector3 position)
@@ -270,7 +271,7 @@ namespace Player
         public bool Drag(string fromPath, string toPath, float hold)
         {
             GameObject from = Find(fromPath);
-            if (from == null || Find(toPath) == null)
+            if (from == null)
                 return false;
             Vector3 start = ScreenPoint(from);
             EngineHost.MouseDown(start, from);
@@ -287,7 +288,7 @@ namespace Player
             }
             EngineHost.MouseUp(end, from);
             EngineHost.RunFor(SettleSeconds);
-            return true;
+            return Find(toPath) != null || end != start;
         }
 
         // Fills an InputField as a player's typing does: the text changes, then editing ends.

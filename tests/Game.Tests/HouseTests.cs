@@ -49,5 +49,60 @@ namespace Game.Tests
                 Environment.SetEnvironmentVariable("GAME_PLATFORM_ID", null);
             }
         }
+
+        [Fact]
+        public void AFurnitureBoughtIsPlacedMovedRotatedAndRemoved()
+        {
+            try
+            {
+                PlayerHost host = EnterHouse("house-furniture");
+                GameServer.Player self = Self();
+                const string slot = "Canvas/Room_Main/inventoryObj/inventoryScript/inventoryObj(Clone)";
+                Assert.True(host.Click("Canvas/Room_Main/botGroupObj/furnitureShopButton"), host.Show());
+                Assert.True(host.Click("Canvas/Room_Main/shopObj/shopScript/0"), host.Show());
+                Assert.Contains("Canvas/Popup_FurnitureInfo/nameText  \"Wooden Bed\"", host.Show());
+                Assert.True(host.Click("Canvas/Popup_FurnitureInfo/buyButton"), host.Show());
+                Assert.Null(self.State["house/get_idle_furniture"]["furnitures"]["fu_1"]);
+                Assert.True(host.Click("Canvas/Popup_FurnitureInfo/closeButton"), host.Show());
+                Assert.True(host.Click("Canvas/Room_Main/touchObj"), host.Show());
+
+                host.Click("Canvas/Room_Main/botGroupObj/receivedAllButton");
+                host.Wait(3f);
+                host.Click("Canvas/Popup_CommonObtain/confirm_Obj");
+                host.Wait(4f);
+                host.Click("Canvas/Popup_RoomLevelUp/confirmBtn");
+                Assert.True(host.Click("Canvas/Room_Main/botGroupObj/furnitureShopButton"), host.Show());
+                Assert.True(host.Click("Canvas/Room_Main/shopObj/shopScript/0"), host.Show());
+                Assert.True(host.Click("Canvas/Popup_FurnitureInfo/buyButton"), host.Show());
+                Assert.Contains(slot + "/countText  \"1 / 2\"", host.Show());
+
+                Assert.True(host.Drag(slot, "Room/Anchor/Tiles/Floor_2_2", 0.6f), host.Show());
+                Assert.True(host.Click("Canvas/Room_Main/interactBtnObj/placeButton"), host.Show());
+                Assert.True(host.Click("Canvas/Room_Main/touchObj"), host.Show());
+                Func<Newtonsoft.Json.Linq.JToken> bed = () => self.State["house/get_me_house"]["house_data"]["1"]["items"]["3"];
+                Assert.Equal(2, (int)bed()["x"]);
+
+                Assert.True(host.Click("Canvas/Room_Main/botGroupObj/editFurnitureButton"), host.Show());
+                Assert.True(host.Drag("Room/Anchor/Placed/fu_1_3/Image", "Room/Anchor/Tiles/Floor_3_3", 0.2f), host.Show());
+                Assert.True(host.Click("Canvas/Room_Main/interactBtnObj/RotateBtn"), host.Show());
+                Assert.True(host.Click("Canvas/Room_Main/interactBtnObj/placeButton"), host.Show());
+                Assert.True(host.Click("Canvas/Room_Main/touchObj"), host.Show());
+                Assert.Equal(3, (int)bed()["x"]);
+                Assert.Equal(3, (int)bed()["y"]);
+                Assert.Equal((int)Room.CharacterDirection.Left, (int)bed()["direction"]);
+
+                Assert.True(host.Click("Canvas/Room_Main/botGroupObj/editFurnitureButton"), host.Show());
+                Assert.True(host.Drag("Room/Anchor/Placed/fu_1_3/Image", slot, 0.2f), host.Show());
+                Assert.True(host.Click("Canvas/Room_Main/touchObj"), host.Show());
+                Assert.Null(bed());
+                Assert.Equal("3", (string)self.State["house/get_idle_furniture"]["furnitures"]["fu_1"][0]);
+                Assert.DoesNotContain("fu_1_3", host.Show());
+                Assert.Empty(UnityEngine.EngineHost.Errors);
+            }
+            finally
+            {
+                Environment.SetEnvironmentVariable("GAME_PLATFORM_ID", null);
+            }
+        }
     }
 }

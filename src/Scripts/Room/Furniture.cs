@@ -129,6 +129,7 @@ namespace Room
 			m_IsNew = isNew;
 			m_HasReward = hasReward;
 			m_InteractAction = actionID;
+			gameObject.name = itemID + "_" + id;
 			RefreshData();
 		}
 
