@@ -223,14 +223,11 @@ namespace GameServer
 
         static JArray AddIdle(Player player, string id, int quantity)
         {
-            JObject me = Me(player);
+            int next = Floors(player).Properties().SelectMany(f => ((JObject)f.Value["items"]).Properties().Select(i => int.Parse(i.Name)))
+                .Concat(Idle(player).Properties().SelectMany(p => p.Value.Select(x => int.Parse((string)x)))).DefaultIfEmpty(0).Max() + 1;
             JArray ids = new JArray();
             for (int i = 0; i < quantity; i++)
-            {
-                int next = ((int?)me["next_furniture_id"] ?? 3);
-                me["next_furniture_id"] = next + 1;
-                ids.Add(next.ToString());
-            }
+                ids.Add((next + i).ToString());
             JArray idle = (JArray)(Idle(player)[id] ?? (Idle(player)[id] = new JArray()));
             foreach (JToken one in ids)
                 idle.Add(one.DeepClone());

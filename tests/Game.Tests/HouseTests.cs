@@ -74,16 +74,16 @@ namespace Game.Tests
                 Assert.True(host.Click("Canvas/Room_Main/botGroupObj/furnitureShopButton"), host.Show());
                 Assert.True(host.Click("Canvas/Room_Main/shopObj/shopScript/0"), host.Show());
                 Assert.True(host.Click("Canvas/Popup_FurnitureInfo/buyButton"), host.Show());
-                Assert.Contains(slot + "/countText  \"1 / 2\"", host.Show());
+                Assert.Contains(slot + "/countText  \"1 / 3\"", host.Show());
 
                 Assert.True(host.Drag(slot, "Room/Anchor/Tiles/Floor_2_2", 0.6f), host.Show());
                 Assert.True(host.Click("Canvas/Room_Main/interactBtnObj/placeButton"), host.Show());
                 Assert.True(host.Click("Canvas/Room_Main/touchObj"), host.Show());
-                Func<Newtonsoft.Json.Linq.JToken> bed = () => self.State["house/get_me_house"]["house_data"]["1"]["items"]["3"];
+                Func<Newtonsoft.Json.Linq.JToken> bed = () => self.State["house/get_me_house"]["house_data"]["1"]["items"]["4"];
                 Assert.Equal(2, (int)bed()["x"]);
 
                 Assert.True(host.Click("Canvas/Room_Main/botGroupObj/editFurnitureButton"), host.Show());
-                Assert.True(host.Drag("Room/Anchor/Placed/fu_1_3/Image", "Room/Anchor/Tiles/Floor_3_3", 0.2f), host.Show());
+                Assert.True(host.Drag("Room/Anchor/Placed/fu_1_4/Image", "Room/Anchor/Tiles/Floor_3_3", 0.2f), host.Show());
                 Assert.True(host.Click("Canvas/Room_Main/interactBtnObj/RotateBtn"), host.Show());
                 Assert.True(host.Click("Canvas/Room_Main/interactBtnObj/placeButton"), host.Show());
                 Assert.True(host.Click("Canvas/Room_Main/touchObj"), host.Show());
@@ -92,11 +92,30 @@ namespace Game.Tests
                 Assert.Equal((int)Room.CharacterDirection.Left, (int)bed()["direction"]);
 
                 Assert.True(host.Click("Canvas/Room_Main/botGroupObj/editFurnitureButton"), host.Show());
-                Assert.True(host.Drag("Room/Anchor/Placed/fu_1_3/Image", slot, 0.2f), host.Show());
+                Assert.True(host.Drag("Room/Anchor/Placed/fu_1_4/Image", slot, 0.2f), host.Show());
                 Assert.True(host.Click("Canvas/Room_Main/touchObj"), host.Show());
                 Assert.Null(bed());
-                Assert.Equal("3", (string)self.State["house/get_idle_furniture"]["furnitures"]["fu_1"][0]);
-                Assert.DoesNotContain("fu_1_3", host.Show());
+                Assert.Equal("4", (string)self.State["house/get_idle_furniture"]["furnitures"]["fu_1"][0]);
+                Assert.DoesNotContain("fu_1_4", host.Show());
+                Assert.Empty(UnityEngine.EngineHost.Errors);
+            }
+            finally
+            {
+                Environment.SetEnvironmentVariable("GAME_PLATFORM_ID", null);
+            }
+        }
+
+        [Fact]
+        public void ACharacterDraggedFromTheListStaysInTheHouse()
+        {
+            try
+            {
+                PlayerHost host = EnterHouse("house-character");
+                Assert.True(host.Click("Canvas/Room_Main/botGroupObj/editCharacterButton"), host.Show());
+                Assert.True(host.Drag("Canvas/Room_Main/characterObj/characterScript/1002", "Room/Anchor/Tiles/Floor_2_2", 0.6f), host.Show());
+                Assert.True(host.Click("Canvas/Room_Main/touchObj"), host.Show());
+                Assert.Contains("Room/Anchor/Placed/1002  tap", host.Show());
+                Assert.NotNull(Self().State["house/get_me_house"]["house_data"]["1"]["units"]["1002"]);
                 Assert.Empty(UnityEngine.EngineHost.Errors);
             }
             finally
