@@ -178,24 +178,31 @@ public partial class GameManager : MonoBehaviourSingleton<GameManager>
     }
 
     /// <summary>
-    /// 房間場景: 取得倉庫的家具與家具商品後顯示房間; 朋友房間場景: 顯示朋友房間; 小遊戲場景: 場景裡的小遊戲面板進場
+    /// 房間場景: 取得房子(小遊戲等回來時已變)、倉庫的家具與家具商品後顯示房間; 朋友房間場景: 顯示朋友房間; 小遊戲場景: 場景裡的小遊戲面板進場
     /// </summary>
     private void ShowScenePanel(string sceneName)
     {
         if (sceneName == "Room")
         {
-            MonoBehaviourSingleton<GameAPI>.Instance.House_Get_Idle_Furniture(delegate (bool isSuccess, int errorCode, object userData)
+            MonoBehaviourSingleton<GameAPI>.Instance.House_Get_Me_House(delegate (bool isHouseSuccess, int houseErrorCode, object houseUserData)
             {
-                if (!isSuccess)
+                if (!isHouseSuccess)
                 {
                     return;
                 }
-                MonoBehaviourSingleton<GameAPI>.Instance.House_Get_Furniture_Purchase_Items(delegate (bool isItemsSuccess, int itemsErrorCode, object itemsUserData)
+                MonoBehaviourSingleton<GameAPI>.Instance.House_Get_Idle_Furniture(delegate (bool isSuccess, int errorCode, object userData)
                 {
-                    if (isItemsSuccess)
+                    if (!isSuccess)
                     {
-                        MonoBehaviourSingleton<PanelManager>.Instance.ShowPanel(ENUM.GamePanelType.Room, 0f);
+                        return;
                     }
+                    MonoBehaviourSingleton<GameAPI>.Instance.House_Get_Furniture_Purchase_Items(delegate (bool isItemsSuccess, int itemsErrorCode, object itemsUserData)
+                    {
+                        if (isItemsSuccess)
+                        {
+                            MonoBehaviourSingleton<PanelManager>.Instance.ShowPanel(ENUM.GamePanelType.Room, 0f);
+                        }
+                    });
                 });
             });
         }

@@ -123,5 +123,31 @@ namespace Game.Tests
                 Environment.SetEnvironmentVariable("GAME_PLATFORM_ID", null);
             }
         }
+
+        [Fact]
+        public void AMiniGamePlayedFromACharactersButtonEndsInItsResult()
+        {
+            try
+            {
+                PlayerHost host = EnterHouse("house-minigame");
+                Assert.True(host.Tap("Room/Anchor/Placed/1001"), host.Show());
+                Assert.True(host.Tap("Room/Anchor/Placed/1001/interactiveObj/Interact_Btn"), host.Show());
+                host.Wait(3f);
+                string game = host.Show().Contains("Canvas/Game_1_Main/") ? "Game_1_Main" : "Game_2_Main";
+                Assert.True(host.Click("Canvas/Popup_MiniGameRule/closeButton"), host.Show());
+                Assert.True(host.Click("Canvas/" + game + "/touchObj"), host.Show());
+                host.Wait(70f);
+                Assert.Contains("Canvas/Popup_MiniGameResult/rewardText  \"10\"", host.Show());
+                Assert.True(host.Click("Canvas/Popup_MiniGameResult/confirmButton"), host.Show());
+                host.Wait(2f);
+                Assert.Contains("Canvas/Room_Main/woodText  \"10\"", host.Show());
+                Assert.Equal("1001", (string)Self().State["house/get_me_house"]["interacted_units"][0]);
+                Assert.Empty(UnityEngine.EngineHost.Errors);
+            }
+            finally
+            {
+                Environment.SetEnvironmentVariable("GAME_PLATFORM_ID", null);
+            }
+        }
     }
 }
