@@ -95,7 +95,7 @@ namespace Game.Tests
                 Newtonsoft.Json.Linq.JToken myth = GameServer.Guild.Of(player).Myths["Myth001"];
                 Assert.True((bool)myth["unlock"]);
                 Assert.Equal(10, (int)myth["lv"]);
-                Assert.Equal(3, (int)player.State["player/item"]["item_data"]["70001"]);
+                Assert.Equal(3, (int)player.State["player/item"]["item_data"]["71001"]);
             }
             finally
             {
