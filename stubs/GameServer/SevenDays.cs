@@ -7,6 +7,8 @@
 // A task of the buy tab (041000181) of type 1 under way is bought with its finish_values of quartz and claimed at once.
 // The cumulative reward boxes (stage_reward) count the bought tasks (now_values), as the client adds one a purchase;
 // the same action with a box's key (aid) opens a box whose count is reached: its reward_list given, kept claimed.
+// Seven days part 2 is a second such event, "event/get_activity_sevenday_part2_list" (from its template), with
+// event/activity_sevenday_part2_receive; it runs seven days from the player's first look at it too.
 using System;
 using System.Linq;
 using Newtonsoft.Json.Linq;
@@ -21,9 +23,12 @@ namespace GameServer
         const int STATUS_CLAIMED = 3;
         const int DAYS = 7;
 
-        static JObject Event(Player player)
+        const string LIST = "event/get_activity_sevenday_list";
+        const string PART2_LIST = "event/get_activity_sevenday_part2_list";
+
+        static JObject Event(Player player, string list)
         {
-            JObject data = (JObject)player.State["event/get_activity_sevenday_list"];
+            JObject data = (JObject)player.State[list];
             long now = DateTimeOffset.UtcNow.ToUnixTimeSeconds();
             if ((int)data["activity_end_at"] == 0)
             {
@@ -43,16 +48,34 @@ namespace GameServer
         [Action("event/get_activity_sevenday_list")]
         static object GetList(Request request)
         {
-            return Event(request.NeedPlayer());
+            return Event(request.NeedPlayer(), LIST);
+        }
+
+        [Action("event/get_activity_sevenday_part2_list")]
+        static object GetPart2List(Request request)
+        {
+            return Event(request.NeedPlayer(), PART2_LIST);
         }
 
         // body: aid.
         [Action("event/activity_sevenday_receive")]
         static object Receive(Request request)
         {
+            return Receive(request, LIST);
+        }
+
+        // body: aid.
+        [Action("event/activity_sevenday_part2_receive")]
+        static object ReceivePart2(Request request)
+        {
+            return Receive(request, PART2_LIST);
+        }
+
+        static object Receive(Request request, string list)
+        {
             Player player = request.NeedPlayer();
             string aid = request.Get("aid");
-            JObject data = Event(player);
+            JObject data = Event(player, list);
             if (((int)data["activity_receiving_end_at"]) < DateTimeOffset.UtcNow.ToUnixTimeSeconds())
                 throw new ApiError(Server.STATUS_SERVER_ERROR, "the seven-day event is over");
             JToken buy = BuyTasks(data, true).FirstOrDefault(task => (string)task["id"] == aid);

@@ -1,5 +1,6 @@
 // The player claims a done seven-day task from the lobby: seven days -> day 1's done task -> its reward obtained;
-// a locked day's tab previews its rewards; a pack bought with quartz fills the reward box, which then opens and pays.
+// a locked day's tab previews its rewards; a pack bought with quartz fills the reward box, which then opens and pays;
+// seven days part 2 opens from its lobby icon and its done task is claimed.
 using System;
 using ElneRo;
 using Player;
@@ -84,6 +85,34 @@ namespace Game.Tests
                 Assert.Contains("Popup_CommonObtain/item_grid_layout_obj/10002/countText  \"5\"", host.Show());
                 Assert.Equal(3, (int)player.State["event/get_activity_sevenday_list"]["stage_reward"]["1"]["receiving_status"]);
                 Assert.Equal(3 + 3 + 5, (int)player.State["player/item"]["item_data"]["10002"]);
+                Assert.Empty(UnityEngine.EngineHost.Errors);
+            }
+            finally
+            {
+                Environment.SetEnvironmentVariable("GAME_PLATFORM_ID", null);
+            }
+        }
+
+        [Fact]
+        public void PartTwosDoneTaskIsClaimedFromItsLobbyIcon()
+        {
+            Environment.SetEnvironmentVariable("GAME_PLATFORM_ID", "sevendays2-test-" + Guid.NewGuid().ToString("N"));
+            try
+            {
+                PlayerHost host = GameBoot.Start();
+                GameBoot.EnterLobby(host);
+                GameServer.Player player = GameServer.Players.Find("S1", Environment.GetEnvironmentVariable("GAME_PLATFORM_ID"));
+                int gold = (int)player.UserData["gold"];
+                Assert.True(host.Click("MainCamera/Canvas/GameLobby_Top/eventSevenDays2Btn"), host.Show());
+                host.Wait(3f);
+                Assert.Contains("SevenDaysExtended_Main/missionObj(Clone)/titleText  \"Log in on day 8\"", host.Show());
+                Assert.True(host.Click("MainCamera/Canvas/SevenDaysExtended_Main/missionObj(Clone)/confirmObj"), host.Show());
+                host.Wait(3f);
+
+                Assert.Equal(gold + 800, (int)player.UserData["gold"]);
+                Assert.Equal(3, (int)player.State["event/get_activity_sevenday_part2_list"]["activity_reward_list"]["1"]["type_list"]["041000180"]["sd2_1_1"]["receiving_status"]);
+                Assert.Contains("Popup_CommonObtain/item_grid_layout_obj/1/countText  \"800\"", host.Show());
+                Assert.Contains("SevenDaysExtended_Main/missionObj(Clone)/confirmObj/Text  \"" + Localization.GetString("005000042") + "\"", host.Show());
                 Assert.Empty(UnityEngine.EngineHost.Errors);
             }
             finally
