@@ -110,7 +110,7 @@ namespace Game.Tests
             BuySalePack();
             Click("5_105");
             Assert.Contains("AccumulationConsumption/accumulateQuartzCostValueText  \"50\"", m_Host.Show());
-            Assert.Contains("AccumulationConsumption/eventAccumulationConsumptionOneSlotObj(Clone)/confirmBtnObj/Text  \"Claim\"", m_Host.Show());
+            Assert.Contains("AccumulationConsumption/eventAccumulationConsumptionOneSlotObj(Clone)/confirmBtnObj/Text  \"Receive\"", m_Host.Show());
             Click("AccumulationConsumption/eventAccumulationConsumptionOneSlotObj(Clone)/confirmBtnObj");
             CloseObtain();
             Assert.Equal(5000 + 2000, (int)m_Player.UserData["gold"]);
@@ -144,6 +144,117 @@ namespace Game.Tests
             Assert.Equal(2, (int)m_Player.State["event/get_cost_reward_list"]["single_cost_activity_data"]["activity_reward_list"]["1"]["receiving_status"]);
             Assert.Equal(5, Item("10001"));
             Assert.Contains("OneTimesPurchase/eventOneTimesPurchaseOneSlotObj(Clone)/confirmBtnObj/Text  \"Buy\"", m_Host.Show());
+            NoErrors();
+        }
+            [Fact]
+        public void TheFirstLoginDayIsClaimedOnce()
+        {
+            Click("11_111");
+            Assert.Contains("TimeLimitLogin/eventTimeLimitLoginOneSlotObj(Clone)/dayText  \"Day 1\"", m_Host.Show());
+            Click("TimeLimitLogin/eventTimeLimitLoginOneSlotObj(Clone)/confirmBtnObj");
+            CloseObtain();
+            Assert.Equal(5 + 3, Item("10001"));
+            JToken days = m_Player.State["event/get_dau_reward_list"]["dau_activity_data"]["activity_reward_list"];
+            Assert.Equal(3, (int)days["1"]["receiving_status"]);
+            Assert.Equal(2, (int)days["2"]["receiving_status"]);
+            Assert.Contains("TimeLimitLogin/eventTimeLimitLoginOneSlotObj(Clone)/confirmBtnObj/Text  \"Claimed\"", m_Host.Show());
+            NoErrors();
+        }
+
+        [Fact]
+        public void AUnitTrialReachedByTheUnitsLevelPaysItsReward()
+        {
+            Click("12_112");
+            Assert.Contains("TimeLimitMission/missionOneSlot_obj(Clone)/title_text  \"Raise Bran to level 1\"", m_Host.Show());
+            Assert.Contains("TimeLimitMission/missionOneSlot_obj(Clone)/progress_text  \"1 / 10\"", m_Host.Show());
+            Click("TimeLimitMission/missionOneSlot_obj(Clone)/confirm_btn");
+            CloseObtain();
+            Assert.Equal(5000 + 500, (int)m_Player.UserData["gold"]);
+            Assert.Equal(3, (int)m_Player.State["event/get_unit_mission_list"]["mission_data"]["um_1"]["status"]);
+            Assert.Equal(0, (int)m_Player.State["event/get_unit_mission_list"]["mission_data"]["um_2"]["status"]);
+            NoErrors();
+        }
+
+        [Fact]
+        public void TheMealOfTheHourGivesItsAp()
+        {
+            int hour = DateTime.Now.Hour;
+            string meal = hour < 12 ? "0" : hour < 18 ? "1" : "2";
+            Click("13_113");
+            Assert.Contains("ReceiveAP/Meal_" + meal + "/ConfirmButton/Text  \"Eat\"", m_Host.Show());
+            Click("ReceiveAP/Meal_" + meal + "/ConfirmButton");
+            Assert.Equal(60 + 30, (int)m_Player.UserData["ap"]);
+            Assert.Equal(3, (int)m_Player.State["event/get_ap_list"]["reward_list"][meal]["status"]);
+            Assert.Contains("ReceiveAP/Meal_" + meal + "/ConfirmButton/Text  \"Taken\"", m_Host.Show());
+            NoErrors();
+        }
+
+        [Fact]
+        public void ThePowerReachedIsClaimedFromTheNewServerRanking()
+        {
+            Click("15_115");
+            Assert.Contains("NewServerCompetition/nowPowarText  \"3300\"", m_Host.Show());
+            Click("NewServerCompetition/eventNewServerCompetitionOneSlotObj(Clone)/confirmBtnObj");
+            CloseObtain();
+            Assert.Equal(5 + 2, Item("10001"));
+            JToken rows = m_Player.State["event/get_activity_ranking_list"]["activity_reward_list"];
+            Assert.Equal(3, (int)rows["1"]["receiving_status"]);
+            Assert.Equal(2, (int)rows["2"]["receiving_status"]);
+            NoErrors();
+        }
+            [Fact]
+        public void ADayOfTheTopUpRunIsLeftUnpaidAndLeadsToTheTopUpPage()
+        {
+            Click("7_107");
+            Assert.Contains("ContinuousPurchase/Tabs/30/Text  \"30 quartz\"", m_Host.Show());
+            Assert.Contains("ContinuousPurchase/eventContinuousPurchaseOneSlotObj(Clone)/confirmBtnObj/Text  \"Top up\"", m_Host.Show());
+            Click("ContinuousPurchase/eventContinuousPurchaseOneSlotObj(Clone)/confirmBtnObj");
+            Assert.Contains("IAP_Main/iapPage_Obj/1/name_Text  \"60 Quartz\"", m_Host.Show());
+            Assert.Equal(2, (int)m_Player.State["event/get_continuous_trade_list"]["list"]["30"]["day"]["1"]["receiving_status"]);
+            Assert.Equal(5, Item("10001"));
+            NoErrors();
+        }
+
+        [Fact]
+        public void TheGrowthFundBoughtWithQuartzPaysTheLevelReached()
+        {
+            Click("8_108");
+            Click("GrowFunds/bannerConfirmBtnObj");
+            Assert.Contains("Popup_CommonMessage/message_Text  \"Buy the fund for 100 quartz?\"", m_Host.Show());
+            Assert.True(m_Host.Click("MainCamera/Canvas/Popup_CommonMessage/right_Button"), m_Host.Show());
+            Assert.Contains("GrowFunds/bannerConfirmBtnObj/Text  \"Bought\"", m_Host.Show());
+            Click("GrowFunds/eventGrowFundsOneSlotObj(Clone)/confirmBtnObj");
+            CloseObtain();
+            Assert.Equal(300 - 100 + 150, Quartz());
+            JToken levels = m_Player.State["event/get_activity_vip_lv_list"]["list"];
+            Assert.Equal(3, (int)levels["1"]["receiving_status"]);
+            Assert.Equal(2, (int)levels["2"]["receiving_status"]);
+            NoErrors();
+        }
+
+        [Fact]
+        public void TheLevelGiftOfTheLevelReachedIsClaimed()
+        {
+            Click("9_109");
+            Assert.Contains("LevelIAP/eventLevelIAPOneSlotObj(Clone)/confirmBtnObj/Text  \"Level up\"", m_Host.Show());
+            Click("LevelIAP/eventLevelIAPOneSlotObj(Clone)/confirmBtnObj");
+            CloseObtain();
+            Assert.Equal(3 + 2, Item("10002"));
+            Assert.Equal(3, (int)m_Player.State["event/get_activity_lv_list"]["list"]["1"]["receiving_status"]);
+            Assert.Equal(4, (int)m_Player.State["event/get_activity_lv_list"]["list"]["2"]["receiving_status"]);
+            NoErrors();
+        }
+
+        [Fact]
+        public void TheFirstTopUpRewardsWaitForAPaymentAndLeadToTheTopUpPage()
+        {
+            Click("10_110");
+            Assert.Contains("FirstPurchase/rightTopTitleText  \"First top-up\"", m_Host.Show());
+            Assert.Contains("FirstPurchase/rightTopConfirmBtnObj/Text  \"Top up\"", m_Host.Show());
+            Click("FirstPurchase/rightTopConfirmBtnObj");
+            Assert.Contains("IAP_Main/iapPage_Obj/1/name_Text  \"60 Quartz\"", m_Host.Show());
+            Assert.Equal(2, (int)m_Player.State["event/first_reward_list"]["first_activity_data"]["1"]["receiving_status"]);
+            Assert.Null(m_Player.State["player/item"]["item_data"]["frag_1002"]);
             NoErrors();
         }
     }
