@@ -1,0 +1,153 @@
+// The house from the lobby: its floors and resources, collecting them (a level-up), buying, placing, moving, rotating and
+// removing furniture, placing a character, and a mini-game played from a character's button.
+using System;
+using Player;
+using Xunit;
+
+namespace Game.Tests
+{
+    public class HouseTests
+    {
+        static PlayerHost EnterHouse(string name)
+        {
+            Environment.SetEnvironmentVariable("GAME_PLATFORM_ID", name + "-" + Guid.NewGuid().ToString("N"));
+            PlayerHost host = GameBoot.Start();
+            GameBoot.EnterLobby(host);
+            Assert.True(host.Click("MainCamera/Canvas/GameLobby_Bottom/house_btn"), host.Show());
+            host.Wait(2f);
+            return host;
+        }
+
+        static GameServer.Player Self()
+        {
+            return GameServer.Players.Find("S1", Environment.GetEnvironmentVariable("GAME_PLATFORM_ID"));
+        }
+
+        [Fact]
+        public void CollectingTheResourcesRaisesTheHouseALevel()
+        {
+            try
+            {
+                PlayerHost host = EnterHouse("house-collect");
+                string show = host.Show();
+                Assert.Contains("Canvas/Room_Main/floorButtons[0]/Info/FloorText", show);
+                Assert.Contains("Room/Anchor/Placed/1001/bubbleObj/Bubble_2  tap", show);
+                Assert.Contains("Canvas/Room_Main/levelText  \"1\"", show);
+
+                Assert.True(host.Click("Canvas/Room_Main/botGroupObj/receivedAllButton"), host.Show());
+                host.Wait(3f);
+                Assert.True(host.Click("Canvas/Popup_CommonObtain/confirm_Obj"), host.Show());
+                host.Wait(3f);
+                show = host.Show();
+                Assert.Contains("Canvas/Room_Main/woodText  \"20\"", show);
+                Assert.Contains("Canvas/Popup_RoomLevelUp/levelText  \"2\"", show);
+                Assert.Equal(2, (int)Self().State["house/get_me_house"]["level"]);
+                Assert.Empty(UnityEngine.EngineHost.Errors);
+            }
+            finally
+            {
+                Environment.SetEnvironmentVariable("GAME_PLATFORM_ID", null);
+            }
+        }
+
+        [Fact]
+        public void AFurnitureBoughtIsPlacedMovedRotatedAndRemoved()
+        {
+            try
+            {
+                PlayerHost host = EnterHouse("house-furniture");
+                GameServer.Player self = Self();
+                const string slot = "Canvas/Room_Main/inventoryObj/inventoryScript/inventoryObj(Clone)";
+                Assert.True(host.Click("Canvas/Room_Main/botGroupObj/furnitureShopButton"), host.Show());
+                Assert.True(host.Click("Canvas/Room_Main/shopObj/shopScript/0"), host.Show());
+                Assert.Contains("Canvas/Popup_FurnitureInfo/nameText  \"Wooden Bed\"", host.Show());
+                Assert.True(host.Click("Canvas/Popup_FurnitureInfo/buyButton"), host.Show());
+                Assert.Null(self.State["house/get_idle_furniture"]["furnitures"]["fu_1"]);
+                Assert.True(host.Click("Canvas/Popup_FurnitureInfo/closeButton"), host.Show());
+                Assert.True(host.Click("Canvas/Room_Main/touchObj"), host.Show());
+
+                host.Click("Canvas/Room_Main/botGroupObj/receivedAllButton");
+                host.Wait(3f);
+                host.Click("Canvas/Popup_CommonObtain/confirm_Obj");
+                host.Wait(4f);
+                host.Click("Canvas/Popup_RoomLevelUp/confirmBtn");
+                Assert.True(host.Click("Canvas/Room_Main/botGroupObj/furnitureShopButton"), host.Show());
+                Assert.True(host.Click("Canvas/Room_Main/shopObj/shopScript/0"), host.Show());
+                Assert.True(host.Click("Canvas/Popup_FurnitureInfo/buyButton"), host.Show());
+                Assert.Contains(slot + "/countText  \"1 / 3\"", host.Show());
+
+                Assert.True(host.Drag(slot, "Room/Anchor/Tiles/Floor_2_2", 0.6f), host.Show());
+                Assert.True(host.Click("Canvas/Room_Main/interactBtnObj/placeButton"), host.Show());
+                Assert.True(host.Click("Canvas/Room_Main/touchObj"), host.Show());
+                Func<Newtonsoft.Json.Linq.JToken> bed = () => self.State["house/get_me_house"]["house_data"]["1"]["items"]["4"];
+                Assert.Equal(2, (int)bed()["x"]);
+
+                Assert.True(host.Click("Canvas/Room_Main/botGroupObj/editFurnitureButton"), host.Show());
+                Assert.True(host.Drag("Room/Anchor/Placed/fu_1_4/Image", "Room/Anchor/Tiles/Floor_3_3", 0.2f), host.Show());
+                Assert.True(host.Click("Canvas/Room_Main/interactBtnObj/RotateBtn"), host.Show());
+                Assert.True(host.Click("Canvas/Room_Main/interactBtnObj/placeButton"), host.Show());
+                Assert.True(host.Click("Canvas/Room_Main/touchObj"), host.Show());
+                Assert.Equal(3, (int)bed()["x"]);
+                Assert.Equal(3, (int)bed()["y"]);
+                Assert.Equal((int)Room.CharacterDirection.Left, (int)bed()["direction"]);
+
+                Assert.True(host.Click("Canvas/Room_Main/botGroupObj/editFurnitureButton"), host.Show());
+                Assert.True(host.Drag("Room/Anchor/Placed/fu_1_4/Image", slot, 0.2f), host.Show());
+                Assert.True(host.Click("Canvas/Room_Main/touchObj"), host.Show());
+                Assert.Null(bed());
+                Assert.Equal("4", (string)self.State["house/get_idle_furniture"]["furnitures"]["fu_1"][0]);
+                Assert.DoesNotContain("fu_1_4", host.Show());
+                Assert.Empty(UnityEngine.EngineHost.Errors);
+            }
+            finally
+            {
+                Environment.SetEnvironmentVariable("GAME_PLATFORM_ID", null);
+            }
+        }
+
+        [Fact]
+        public void ACharacterDraggedFromTheListStaysInTheHouse()
+        {
+            try
+            {
+                PlayerHost host = EnterHouse("house-character");
+                Assert.True(host.Click("Canvas/Room_Main/botGroupObj/editCharacterButton"), host.Show());
+                Assert.True(host.Drag("Canvas/Room_Main/characterObj/characterScript/1002", "Room/Anchor/Tiles/Floor_2_2", 0.6f), host.Show());
+                Assert.True(host.Click("Canvas/Room_Main/touchObj"), host.Show());
+                Assert.Contains("Room/Anchor/Placed/1002  tap", host.Show());
+                Assert.NotNull(Self().State["house/get_me_house"]["house_data"]["1"]["units"]["1002"]);
+                Assert.Empty(UnityEngine.EngineHost.Errors);
+            }
+            finally
+            {
+                Environment.SetEnvironmentVariable("GAME_PLATFORM_ID", null);
+            }
+        }
+
+        [Fact]
+        public void AMiniGamePlayedFromACharactersButtonEndsInItsResult()
+        {
+            try
+            {
+                PlayerHost host = EnterHouse("house-minigame");
+                Assert.True(host.Tap("Room/Anchor/Placed/1001"), host.Show());
+                Assert.True(host.Tap("Room/Anchor/Placed/1001/interactiveObj/Interact_Btn"), host.Show());
+                host.Wait(3f);
+                string game = host.Show().Contains("Canvas/Game_1_Main/") ? "Game_1_Main" : "Game_2_Main";
+                Assert.True(host.Click("Canvas/Popup_MiniGameRule/closeButton"), host.Show());
+                Assert.True(host.Click("Canvas/" + game + "/touchObj"), host.Show());
+                host.Wait(70f);
+                Assert.Contains("Canvas/Popup_MiniGameResult/rewardText  \"10\"", host.Show());
+                Assert.True(host.Click("Canvas/Popup_MiniGameResult/confirmButton"), host.Show());
+                host.Wait(2f);
+                Assert.Contains("Canvas/Room_Main/woodText  \"10\"", host.Show());
+                Assert.Equal("1001", (string)Self().State["house/get_me_house"]["interacted_units"][0]);
+                Assert.Empty(UnityEngine.EngineHost.Errors);
+            }
+            finally
+            {
+                Environment.SetEnvironmentVariable("GAME_PLATFORM_ID", null);
+            }
+        }
+    }
+}
