@@ -41,12 +41,12 @@ namespace Game.Tests
                 // The honor shop sells its goods for the honor.
                 Assert.True(host.Click("MainCamera/Canvas/Popup_ArenaChallengeReward/closeBtnObj"), host.Show());
                 Assert.True(host.Click("MainCamera/Canvas/Arena_Main/shopBtnObj"), host.Show());
-                int pouches = (int?)self.State["player/item"]["item_data"]["10002"] ?? 0;
-                Assert.Contains("Shop_Main/shopItemLayoutObj(Clone)/10002/costObj/Value_Text  \"50\"", host.Show());
-                Assert.True(host.Click("MainCamera/Canvas/Shop_Main/shopItemLayoutObj(Clone)/10002"), host.Show());
+                int potions = (int?)self.State["player/item"]["item_data"]["10001"] ?? 0;
+                Assert.Contains("Shop_Main/shopItemLayoutObj(Clone)/10001/costObj/Value_Text  \"20\"", host.Show());
+                Assert.True(host.Click("MainCamera/Canvas/Shop_Main/shopItemLayoutObj(Clone)/10001"), host.Show());
                 Assert.True(host.Click("MainCamera/Canvas/Popup_ShopBuy/buyBtn"), host.Show());
-                Assert.Equal(250, (int)self.UserData["honor_gold"]);
-                Assert.Equal(pouches + 1, (int)self.State["player/item"]["item_data"]["10002"]);
+                Assert.Equal(280, (int)self.UserData["honor_gold"]);
+                Assert.Equal(potions + 1, (int)self.State["player/item"]["item_data"]["10001"]);
                 Assert.True(UnityEngine.EngineHost.Errors.Count == 0, string.Join("\n", UnityEngine.EngineHost.Errors));
             }
             finally
