@@ -257,5 +257,23 @@ namespace Game.Tests
             Assert.Null(m_Player.State["player/item"]["item_data"]["frag_1002"]);
             NoErrors();
         }
+            [Fact]
+        public void ASpinOfTheWheelIsPaidInQuartzAndItsSpinRewardClaimed()
+        {
+            Click("16_116");
+            Assert.Contains("Turntable/Spin_1/Message_Text  \"20 quartz\"", m_Host.Show());
+            Click("Turntable/Spin_1");
+            m_Host.Wait(10f);
+            Assert.True(m_Host.Click("MainCamera/Canvas/Popup_CommonObtain/confirm_Obj"), m_Host.Show());
+            Assert.Equal(300 - 20, Quartz());
+            int gold = (int)m_Player.UserData["gold"];
+            Click("Turntable/reward_btn");
+            Assert.True(m_Host.Click("MainCamera/Canvas/Popup_TurntableReward/rewardOneSlot_obj(Clone)/Bg_Image/Get_Btn"), m_Host.Show());
+            Assert.Equal(gold + 800, (int)m_Player.UserData["gold"]);
+            JToken steps = m_Player.State["event/get_turntable_list"]["activity_reward_list"];
+            Assert.Equal(3, (int)steps["1"]["receiving_status"]);
+            Assert.Equal(0, (int)steps["2"]["receiving_status"]);
+            NoErrors();
+        }
     }
 }
