@@ -70,7 +70,10 @@ public class Gameplay_Main : GamePanel
         APIClass.Player_Party party = MonoBehaviourSingleton<GameAPI>.Instance.GetPlayer_Party();
         Dictionary<string, APIClass.Player_Unit.Unit_Data> unitData = MonoBehaviourSingleton<GameAPI>.Instance.GetPlayer_Unit().unit_data;
         List<CharacterStatManager.Data> partyData = new List<CharacterStatManager.Data>();
-        foreach (int id in party.party_data[party.use_party.ToString()])
+        // 活動Boss以隊伍9, 活動PvP以隊伍8出戰
+        ENUM.StageType stageType = (ENUM.StageType)gameplay.StageData.type;
+        string partyKey = stageType == ENUM.StageType.EventBoss ? "9" : stageType == ENUM.StageType.EventPvp ? "8" : party.use_party.ToString();
+        foreach (int id in party.party_data[partyKey])
         {
             if (id != 0)
             {
@@ -84,8 +87,8 @@ public class Gameplay_Main : GamePanel
 
         aiManager.GenerateParty(partyData.ToArray(), parent, PARTY_STARTING_X, () =>
         {
-            // 競技場: 敵方為挑戰對象的隊伍 (player/user_teaminfo)
-            if ((ENUM.StageType)gameplay.StageData.type == ENUM.StageType.Arena)
+            // 競技場與活動PvP: 敵方為挑戰對象的隊伍 (player/user_teaminfo)
+            if ((ENUM.StageType)gameplay.StageData.type == ENUM.StageType.Arena || (ENUM.StageType)gameplay.StageData.type == ENUM.StageType.EventPvp)
             {
                 List<CharacterStatManager.Data> arenaData = new List<CharacterStatManager.Data>();
                 foreach (APIClass.Player_User_Teaminfo.Teaminfo_Data unit in MonoBehaviourSingleton<GameAPI>.Instance.GetPlayer_User_Teaminfo().teaminfo_data)
@@ -95,6 +98,18 @@ public class Gameplay_Main : GamePanel
                 aiManager.GenerateArena(arenaData.ToArray(), parent, ENEMY_STARTING_X, () =>
                 {
                     aiManager.SetReady();
+                    // 活動PvP: 對戰介紹結束後開始戰鬥
+                    if ((ENUM.StageType)gameplay.StageData.type == ENUM.StageType.EventPvp)
+                    {
+                        UnityEngine.Events.UnityAction startAction = () =>
+                        {
+                            gameplay.StartGame();
+                            aiManager.StartCD();
+                        };
+                        MonoBehaviourSingleton<PanelManager>.Instance.SetPopPanelInfo(ENUM.PopPanelType.EventPvpEntry, startAction);
+                        MonoBehaviourSingleton<PanelManager>.Instance.ShowPopPanel(ENUM.PopPanelType.EventPvpEntry);
+                        return;
+                    }
                     gameplay.StartGame();
                     aiManager.StartCD();
                 });
@@ -102,6 +117,25 @@ public class Gameplay_Main : GamePanel
             }
 
             int count = 0;
+            // 活動Boss: 各階段的Boss (第一階段先出場)
+            if ((ENUM.StageType)gameplay.StageData.type == ENUM.StageType.EventBoss)
+            {
+                for (int wave = 1; wave <= enemyGroups.Length; wave++)
+                {
+                    aiManager.GenerateWorldBoss(enemyGroupData[enemyGroups[wave - 1]].enemy_list, wave, parent, ENEMY_STARTING_X, () =>
+                    {
+                        count++;
+                        if (count == enemyGroups.Length)
+                        {
+                            aiManager.SetReady();
+                            gameplay.StartGame();
+                            aiManager.StartCD();
+                        }
+                    });
+                }
+                return;
+            }
+
             for (int wave = 1; wave <= enemyGroups.Length; wave++)
             {
                 aiManager.GenerateEnemy(enemyGroupData[enemyGroups[wave - 1]].enemy_list, wave, parent, ENEMY_STARTING_X, () =>
@@ -143,6 +177,34 @@ public class Gameplay_Main : GamePanel
                 MonoBehaviourSingleton<PanelManager>.Instance.ShowPopPanel(ENUM.PopPanelType.ArenaBattleResult);
             });
         }
+        else if ((state == GameplayManager.State.Clear || state == GameplayManager.State.End) && (ENUM.StageType)gameplay.StageData.type == ENUM.StageType.EventBoss)
+        {
+            // 活動Boss: 回報戰鬥時間與造成的傷害後開啟活動Boss結算 (分數由伺服器計算)
+            gameplay.onState -= OnState;
+            bool isWin = state == GameplayManager.State.Clear;
+            int fightTime = Mathf.CeilToInt(gameplay.GameTimer);
+            MonoBehaviourSingleton<GameAPI>.Instance.Event_Boss_Fight_End(fightTime, gameplay.EventBossDamage, (isSuccess, errorCode, userData) =>
+            {
+                if (!isSuccess)
+                {
+                    return;
+                }
+                MonoBehaviourSingleton<PanelManager>.Instance.SetPopPanelInfo(ENUM.PopPanelType.EventBossFinish, isWin, fightTime);
+                MonoBehaviourSingleton<PanelManager>.Instance.ShowPopPanel(ENUM.PopPanelType.EventBossFinish);
+            });
+        }
+        else if ((state == GameplayManager.State.Clear || state == GameplayManager.State.End) && (ENUM.StageType)gameplay.StageData.type == ENUM.StageType.EventPvp)
+        {
+            // 活動PvP: 回報勝負後回到活動PvP (分數與名次由伺服器更新)
+            gameplay.onState -= OnState;
+            MonoBehaviourSingleton<GameAPI>.Instance.Event_Pvp_Fight_End(state == GameplayManager.State.Clear ? 1 : 0, (isSuccess, errorCode, userData) =>
+            {
+                if (isSuccess)
+                {
+                    MonoBehaviourSingleton<GameManager>.Instance.LoadScenes("Menu");
+                }
+            });
+        }
         else if (state == GameplayManager.State.Clear)
         {
             gameplay.onState -= OnState;
@@ -154,7 +216,7 @@ public class Gameplay_Main : GamePanel
             int score = MonoBehaviourSingleton<DataManager>.Instance.CalculateStageScore(evaluate, clearTime);
             Dictionary<string, bool> playerState = MonoBehaviourSingleton<AIManager>.Instance.GetPlayerState();
 
-            MonoBehaviourSingleton<GameAPI>.Instance.Player_Stage_Victory(evaluate, score, (isSuccess, errorCode, userData) =>
+            GameAPI.OnCallback onVictory = (isSuccess, errorCode, userData) =>
             {
                 if (!isSuccess)
                 {
@@ -167,7 +229,16 @@ public class Gameplay_Main : GamePanel
                     MonoBehaviourSingleton<PanelManager>.Instance.SetPopPanelInfo(ENUM.PopPanelType.BattleWin, playerState, clearTime, evaluate);
                     MonoBehaviourSingleton<PanelManager>.Instance.ShowPopPanel(ENUM.PopPanelType.BattleWin);
                 });
-            });
+            };
+            // 洞窟: 過關的樓層回報 cave/fight_end (獲得的增益)
+            if ((ENUM.StageType)gameplay.StageData.type == ENUM.StageType.Cave)
+            {
+                MonoBehaviourSingleton<GameAPI>.Instance.Cave_Fight_End(onVictory);
+            }
+            else
+            {
+                MonoBehaviourSingleton<GameAPI>.Instance.Player_Stage_Victory(evaluate, score, onVictory);
+            }
         }
         else if (state == GameplayManager.State.End)
         {
