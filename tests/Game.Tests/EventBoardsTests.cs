@@ -53,6 +53,12 @@ namespace Game.Tests
             Assert.True(m_Host.Click("MainCamera/Canvas/Popup_CommonObtain/confirm_Obj"), m_Host.Show());
         }
 
+        // a text of the string table as show prints it
+        static string Text(string id)
+        {
+            return "\"" + ElneRo.Localization.GetString(id) + "\"";
+        }
+
         void NoErrors()
         {
             Assert.True(UnityEngine.EngineHost.Errors.Count == 0, string.Join("\n", UnityEngine.EngineHost.Errors));
@@ -110,14 +116,14 @@ namespace Game.Tests
             BuySalePack();
             Click("5_105");
             Assert.Contains("AccumulationConsumption/accumulateQuartzCostValueText  \"50\"", m_Host.Show());
-            Assert.Contains("AccumulationConsumption/eventAccumulationConsumptionOneSlotObj(Clone)/confirmBtnObj/Text  \"Receive\"", m_Host.Show());
+            Assert.Contains("AccumulationConsumption/eventAccumulationConsumptionOneSlotObj(Clone)/confirmBtnObj/Text  " + Text("005000026"), m_Host.Show());
             Click("AccumulationConsumption/eventAccumulationConsumptionOneSlotObj(Clone)/confirmBtnObj");
             CloseObtain();
             Assert.Equal(5000 + 2000, (int)m_Player.UserData["gold"]);
             JToken tiers = m_Player.State["event/get_grand_total_comsume_reward_list"]["grand_total_comsume_activity_data"]["activity_reward_list"];
             Assert.Equal(3, (int)tiers["1"]["receiving_status"]);
             Assert.Equal(2, (int)tiers["2"]["receiving_status"]);
-            Assert.Contains("confirmBtnObj/Text  \"Claimed\"", m_Host.Show());
+            Assert.Contains("confirmBtnObj/Text  " + Text("005000042"), m_Host.Show());
             NoErrors();
         }
 
@@ -125,7 +131,7 @@ namespace Game.Tests
         public void ATopUpRewardNotReachedLeadsToTheTopUpPage()
         {
             Click("4_104");
-            Assert.Contains("AccumulationPurchase/eventAccumulationPurchaseOneSlotObj(Clone)/confirmBtnObj/Text  \"Buy\"", m_Host.Show());
+            Assert.Contains("AccumulationPurchase/eventAccumulationPurchaseOneSlotObj(Clone)/confirmBtnObj/Text  " + Text("003000004"), m_Host.Show());
             Click("AccumulationPurchase/eventAccumulationPurchaseOneSlotObj(Clone)/confirmBtnObj");
             Assert.Contains("IAP_Main/iapPage_Obj/1/name_Text  \"60 Quartz\"", m_Host.Show());
             Assert.Equal(3, Item("10002"));
@@ -143,7 +149,7 @@ namespace Game.Tests
             Assert.False((bool)order.Value["paid"]);
             Assert.Equal(2, (int)m_Player.State["event/get_cost_reward_list"]["single_cost_activity_data"]["activity_reward_list"]["1"]["receiving_status"]);
             Assert.Equal(5, Item("10001"));
-            Assert.Contains("OneTimesPurchase/eventOneTimesPurchaseOneSlotObj(Clone)/confirmBtnObj/Text  \"Buy\"", m_Host.Show());
+            Assert.Contains("OneTimesPurchase/eventOneTimesPurchaseOneSlotObj(Clone)/confirmBtnObj/Text  " + Text("003000004"), m_Host.Show());
             NoErrors();
         }
             [Fact]
@@ -157,7 +163,7 @@ namespace Game.Tests
             JToken days = m_Player.State["event/get_dau_reward_list"]["dau_activity_data"]["activity_reward_list"];
             Assert.Equal(3, (int)days["1"]["receiving_status"]);
             Assert.Equal(2, (int)days["2"]["receiving_status"]);
-            Assert.Contains("TimeLimitLogin/eventTimeLimitLoginOneSlotObj(Clone)/confirmBtnObj/Text  \"Claimed\"", m_Host.Show());
+            Assert.Contains("TimeLimitLogin/eventTimeLimitLoginOneSlotObj(Clone)/confirmBtnObj/Text  " + Text("005000042"), m_Host.Show());
             NoErrors();
         }
 
@@ -207,7 +213,7 @@ namespace Game.Tests
         {
             Click("7_107");
             Assert.Contains("ContinuousPurchase/Tabs/30/Text  \"30 quartz\"", m_Host.Show());
-            Assert.Contains("ContinuousPurchase/eventContinuousPurchaseOneSlotObj(Clone)/confirmBtnObj/Text  \"Top up\"", m_Host.Show());
+            Assert.Contains("ContinuousPurchase/eventContinuousPurchaseOneSlotObj(Clone)/confirmBtnObj/Text  " + Text("041000068"), m_Host.Show());
             Click("ContinuousPurchase/eventContinuousPurchaseOneSlotObj(Clone)/confirmBtnObj");
             Assert.Contains("IAP_Main/iapPage_Obj/1/name_Text  \"60 Quartz\"", m_Host.Show());
             Assert.Equal(2, (int)m_Player.State["event/get_continuous_trade_list"]["list"]["30"]["day"]["1"]["receiving_status"]);
@@ -250,7 +256,7 @@ namespace Game.Tests
         {
             Click("10_110");
             Assert.Contains("FirstPurchase/rightTopTitleText  \"First top-up\"", m_Host.Show());
-            Assert.Contains("FirstPurchase/rightTopConfirmBtnObj/Text  \"Top up\"", m_Host.Show());
+            Assert.Contains("FirstPurchase/rightTopConfirmBtnObj/Text  " + Text("041000014"), m_Host.Show());
             Click("FirstPurchase/rightTopConfirmBtnObj");
             Assert.Contains("IAP_Main/iapPage_Obj/1/name_Text  \"60 Quartz\"", m_Host.Show());
             Assert.Equal(2, (int)m_Player.State["event/first_reward_list"]["first_activity_data"]["1"]["receiving_status"]);
@@ -273,6 +279,22 @@ namespace Game.Tests
             JToken steps = m_Player.State["event/get_turntable_list"]["activity_reward_list"];
             Assert.Equal(3, (int)steps["1"]["receiving_status"]);
             Assert.Equal(0, (int)steps["2"]["receiving_status"]);
+            NoErrors();
+        }
+            [Fact]
+        public void AFlowerCardIsTurnedForGoldAndTheNextCostsMore()
+        {
+            Click("17_117");
+            Assert.Contains("FlowerCard/drawCardCostText  \"500\"", m_Host.Show());
+            Click("FlowerCard/0");
+            Assert.True(m_Host.Click("MainCamera/Canvas/Popup_EventFlowerCardDrawConfirm/confirmBtnObj"), m_Host.Show());
+            CloseObtain();
+            JToken cards = m_Player.State["event/get_activity_flowercard_sequence"];
+            Assert.Equal(1, (int)cards["draw_count_total"]);
+            Assert.NotNull(cards["cards"]["0"]);
+            Assert.Contains((int)m_Player.UserData["gold"], new[] { 5000 - 500, 5000 - 500 + 800 });
+            Assert.Contains("FlowerCard/drawCardCostText  \"1000\"", m_Host.Show());
+            Assert.Contains("FlowerCard/4/Condition_Text  \"1/4\"", m_Host.Show());
             NoErrors();
         }
     }
