@@ -765,13 +765,13 @@ namespace ENUM
     {
         Normal = 1,
         Elite = 2,
-        Daily_Monday = 3,
-        Daily_Tuesday = 4,
-        Daily_Wednesday = 5,
-        Daily_Thursday = 6,
-        Daily_Friday = 7,
-        Daily_Saturday = 8,
-        Daily_Sunday = 9,
+        Daily_Monday = 31,
+        Daily_Tuesday = 32,
+        Daily_Wednesday = 33,
+        Daily_Thursday = 34,
+        Daily_Friday = 35,
+        Daily_Saturday = 36,
+        Daily_Sunday = 37,
     }
 
     public enum StageRank

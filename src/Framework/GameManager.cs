@@ -170,8 +170,9 @@ public partial class GameManager : MonoBehaviourSingleton<GameManager>
         m_SceneAction = null;
         m_SceneTargetPanel = ENUM.GamePanelType.GameLobby;
 
-        // 面板在顯示前先取用的面板 (Party_Main, Popup_BattleLose -> Equip), 同Title_Main; 動作在載入後執行
+        // 面板在顯示前先取用的面板 (Party_Main, Popup_BattleLose -> Equip, DailyStage_Main -> Stage_Bottom), 同Title_Main; 動作在載入後執行
         MonoBehaviourSingleton<PanelManager>.Instance.LoadPanelOnly(ENUM.GamePanelType.Equip);
+        MonoBehaviourSingleton<PanelManager>.Instance.LoadPanelOnly(ENUM.GamePanelType.Stage);
         MonoBehaviourSingleton<PanelManager>.Instance.LoadPanelOnly(ENUM.GamePanelType.Forging, () =>
         {
             if (action != null)

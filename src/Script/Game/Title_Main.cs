@@ -206,9 +206,10 @@ public class Title_Main : GamePanel
     {
         if (isSuccess)
         {
-            // 大廳按鈕在顯示前先取用的面板 (Party_Main -> Equip)
+            // 大廳按鈕在顯示前先取用的面板 (Party_Main -> Equip, DailyStage_Main -> Stage_Bottom)
             MonoBehaviourSingleton<PanelManager>.Instance.LoadPanelOnly(GamePanelType.Equip);
             MonoBehaviourSingleton<PanelManager>.Instance.LoadPanelOnly(GamePanelType.Forging);
+            MonoBehaviourSingleton<PanelManager>.Instance.LoadPanelOnly(GamePanelType.Stage);
             MonoBehaviourSingleton<PanelManager>.Instance.ShowPanel(GamePanelType.GameLobby);
         }
     }

@@ -14,9 +14,13 @@ public class GameLobby_Main : GamePanel
     // 主線關卡 (關卡地圖)
     public GameObject stage_btn;
 
+    // 修練 (每日/角色/金幣經驗關卡等挑戰的選單)
+    public GameObject improve_btn;
+
     void Awake()
     {
         EventListener.Get(stage_btn).onClick = OnClickFunction;
+        EventListener.Get(improve_btn).onClick = OnClickFunction;
     }
 
     private void OnClickFunction(GameObject btn)
@@ -24,6 +28,8 @@ public class GameLobby_Main : GamePanel
         MonoBehaviourSingleton<AudioManager>.Instance.PlayEffect(CONST.SE_Common);
         if (btn == stage_btn)
             MonoBehaviourSingleton<PanelManager>.Instance.ShowPanel(GamePanelType.Stage);
+        else if (btn == improve_btn)
+            MonoBehaviourSingleton<PanelManager>.Instance.ShowPanel(GamePanelType.Improve);
     }
 
     public override void In()
