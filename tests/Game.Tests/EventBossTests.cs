@@ -1,5 +1,6 @@
-// The player takes on the event boss from the lobby: event boss -> its challenges left and ranking -> its missions ->
-// the done mission's reward claimed -> a challenge started, the battle scene loaded; the server keeps both.
+// The player takes on the event boss from the lobby: event boss -> its challenges left and ranking -> its rank rewards ->
+// its missions -> the done mission's reward claimed -> a challenge started, the battle scene loaded, fought to its end: the finish pop-up
+// shows the score of the damage dealt, which the server keeps as the best and counts for the team's units.
 using System;
 using Player;
 using UnityEngine;
@@ -26,6 +27,10 @@ namespace Game.Tests
                 Assert.Contains("EventBoss_Main/energyText  \"3/3\"", host.Show());
                 Assert.Contains("EventBoss_Main/content/rankObj(Clone)/nameText  \"" + player.UserData["nickname"]["str"] + "\"", host.Show());
 
+                Assert.True(host.Click("MainCamera/Canvas/EventBoss_Main/rankRewardBtn"), host.Show());
+                Assert.Contains("Popup_EventBossReward/rankObj(Clone)/rankNoText  \"No. 1 - 10\"", host.Show());
+                Assert.True(host.Click("MainCamera/Canvas/Popup_EventBossReward/closeBtn"), host.Show());
+
                 Assert.True(host.Click("MainCamera/Canvas/EventBoss_Main/missionBtn"), host.Show());
                 Assert.True(host.Click("MainCamera/Canvas/Popup_EventBossMission/missionObj(Clone)/receiveBtn"), host.Show());
                 host.Wait(2f);
@@ -37,7 +42,61 @@ namespace Game.Tests
                 host.Wait(2f);
                 Assert.Equal(2, (int)player.State["event/boss_info"]["boss_data"]["daily_last_fight_count"]);
                 Assert.Equal("Gameplay", SceneManager.GetActiveScene().name);
-                Assert.Equal("main_0103", ElneRo.MonoBehaviourSingleton<DataManager>.Instance.CurrentStageID);
+                Assert.Equal("eb_0101", ElneRo.MonoBehaviourSingleton<DataManager>.Instance.CurrentStageID);
+
+                // The fight runs to its time limit; the damage dealt is sent, scored and kept as the best score.
+                host.Wait(45f);
+                long score = (long)player.State["event/boss_info"]["boss_data"]["max_score"];
+                Assert.True(ElneRo.MonoBehaviourSingleton<GameplayManager>.Instance.EventBossDamage > 0);
+                Assert.True(host.Click("MainCamera/Canvas/Popup_EventBossFinish/skipObj"), host.Show());
+                Assert.Contains("Popup_EventBossFinish/finalScoreText  \"" + score + "\"", host.Show());
+                Assert.True(host.Click("MainCamera/Canvas/Popup_EventBossFinish/closeBtn"), host.Show());
+                host.Wait(3f);
+                Assert.Contains("EventBoss_Main/content/rankObj(Clone)/scoreText  \"" + score + "\"", host.Show());
+                // The unit ranking counts the team's units with that score.
+                APIClass.Event_Boss_Unit_Ranking.Rank_List_Data[] units = ElneRo.MonoBehaviourSingleton<GameAPI>.Instance.GetEvent_Boss_Unit_Ranking().rank_list_data;
+                Assert.Contains(units, u => u.unit_id == "1001" && u.score >= score);
+                Assert.True(EngineHost.Errors.Count == 0, string.Join("\n", EngineHost.Errors));
+            }
+            finally
+            {
+                Environment.SetEnvironmentVariable("GAME_PLATFORM_ID", null);
+            }
+        }
+
+        // With the day's challenges spent, the start button offers challenges for quartz: bought with 50 quartz, then
+        // refused once the quartz left is too little.
+        [Fact]
+        public void EventBossChallengesAreBoughtWithQuartzAndRefusedWithoutIt()
+        {
+            string platformId = "eventbossbuy-test-" + Guid.NewGuid().ToString("N");
+            Environment.SetEnvironmentVariable("GAME_PLATFORM_ID", platformId);
+            try
+            {
+                PlayerHost host = GameBoot.Start();
+                GameBoot.EnterLobby(host);
+                GameServer.Player player = GameServer.Players.Find("S1", platformId);
+                player.State["player/query_quartz"]["quartz_data"]["free"] = 60;
+                Assert.True(host.Click("MainCamera/Canvas/GameLobby_Top/eventBossBtn"), host.Show());
+                player.State["event/boss_info"]["boss_data"]["daily_last_fight_count"] = 0;
+                Assert.True(host.Click("MainCamera/Canvas/Member_Top/Back_Btn"), host.Show());
+                Assert.True(host.Click("MainCamera/Canvas/GameLobby_Top/eventBossBtn"), host.Show());
+
+                Assert.True(host.Click("MainCamera/Canvas/EventBoss_Main/startBtn"), host.Show());
+                Assert.Contains("Popup_BuyEventBossEnergy/quartzText  \"50\"", host.Show());
+                Assert.True(host.Click("MainCamera/Canvas/Popup_BuyEventBossEnergy/buyBtn"), host.Show());
+                Assert.Equal(5, (int)player.State["event/boss_info"]["boss_data"]["daily_last_fight_count"]);
+                Assert.Equal(10, (int)player.State["player/query_quartz"]["quartz_data"]["free"]);
+                Assert.Contains("EventBoss_Main/energyText  \"5/3\"", host.Show());
+
+                player.State["event/boss_info"]["boss_data"]["daily_last_fight_count"] = 0;
+                Assert.True(host.Click("MainCamera/Canvas/Member_Top/Back_Btn"), host.Show());
+                Assert.True(host.Click("MainCamera/Canvas/GameLobby_Top/eventBossBtn"), host.Show());
+                Assert.True(host.Click("MainCamera/Canvas/EventBoss_Main/startBtn"), host.Show());
+                Assert.True(host.Click("MainCamera/Canvas/Popup_BuyEventBossEnergy/buyBtn"), host.Show());
+                Assert.Contains("Popup_CommonMessage/message_Text  \"Not enough quartz.\"", host.Show());
+                Assert.Equal(0, (int)player.State["event/boss_info"]["boss_data"]["daily_last_fight_count"]);
+                Assert.Equal(10, (int)player.State["player/query_quartz"]["quartz_data"]["free"]);
                 Assert.True(EngineHost.Errors.Count == 0, string.Join("\n", EngineHost.Errors));
             }
             finally
