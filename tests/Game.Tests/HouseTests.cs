@@ -149,5 +149,42 @@ namespace Game.Tests
                 Environment.SetEnvironmentVariable("GAME_PLATFORM_ID", null);
             }
         }
+
+        [Fact]
+        public void AFriendsRoomIsVisitedAndLiked()
+        {
+            try
+            {
+                Environment.SetEnvironmentVariable("GAME_PLATFORM_ID", "house-friend-" + Guid.NewGuid().ToString("N"));
+                PlayerHost host = GameBoot.Start();
+                GameBoot.EnterLobby(host);
+                Assert.True(host.Click("MainCamera/Canvas/GameLobby_Bottom/email_btn"), host.Show());
+                Assert.True(host.Click("MainCamera/Canvas/Mail_Main/rightFriendTabObj"), host.Show());
+                Assert.True(host.Click("MainCamera/Canvas/Mail_Main/recommendTabObj"), host.Show());
+                Assert.True(host.Type("MainCamera/Canvas/Mail_Main/mainObj/Info/Friend/SearchPlayer/Search_InputField", "Cleo"), host.Show());
+                Assert.True(host.Click("MainCamera/Canvas/Mail_Main/searchPlayerBtn"), host.Show());
+                Assert.True(host.Click("MainCamera/Canvas/Mail_Main/900003/applyBtn"), host.Show());
+                Assert.True(host.Click("MainCamera/Canvas/Popup_CommonMessage/middle_Button"), host.Show());
+                Assert.True(host.Click("MainCamera/Canvas/Member_Top/Back_Btn"), host.Show());
+                Assert.True(host.Click("MainCamera/Canvas/GameLobby_Bottom/house_btn"), host.Show());
+                host.Wait(2f);
+
+                Assert.True(host.Click("Canvas/Room_Main/botGroupObj/visitButton"), host.Show());
+                Assert.Contains("Canvas/Popup_VisitFriend/friendObj(Clone)/nameText  \"Cleo\"", host.Show());
+                Assert.True(host.Click("Canvas/Popup_VisitFriend/friendObj(Clone)/visitButton"), host.Show());
+                host.Wait(2f);
+                Assert.Contains("Canvas/RoomFriend_Main/nameText  \"Cleo\"", host.Show());
+                Assert.Contains("Room/Anchor/Placed/1001  tap", host.Show());
+                Assert.True(host.Click("Canvas/RoomFriend_Main/likeButton"), host.Show());
+                Assert.Contains("Canvas/RoomFriend_Main/likeText  \"1\"", host.Show());
+                GameServer.Player friend = GameServer.Players.Find("S1", "other-900003");
+                Assert.Equal(1, (int)friend.State["house/get_me_house"]["pressed_like_count"]);
+                Assert.Empty(UnityEngine.EngineHost.Errors);
+            }
+            finally
+            {
+                Environment.SetEnvironmentVariable("GAME_PLATFORM_ID", null);
+            }
+        }
     }
 }
