@@ -178,7 +178,8 @@ public partial class GameManager : MonoBehaviourSingleton<GameManager>
     }
 
     /// <summary>
-    /// 房間場景: 取得房子(小遊戲等回來時已變)、倉庫的家具與家具商品後顯示房間; 朋友房間場景: 顯示朋友房間; 小遊戲場景: 場景裡的小遊戲面板進場
+    /// 房間場景: 取得房子(小遊戲等回來時已變)、倉庫的家具與家具商品後顯示房間; 朋友房間場景: 顯示朋友房間;
+    /// 重新開始的開始場景: 舊場景的面板都已不在; 小遊戲場景: 場景裡的小遊戲面板進場
     /// </summary>
     private void ShowScenePanel(string sceneName)
     {
@@ -209,6 +210,10 @@ public partial class GameManager : MonoBehaviourSingleton<GameManager>
         else if (sceneName == "RoomFriend")
         {
             MonoBehaviourSingleton<PanelManager>.Instance.ShowPanel(ENUM.GamePanelType.RoomFriend, 0f);
+        }
+        else if (sceneName == "GalleTecLogo")
+        {
+            MonoBehaviourSingleton<PanelManager>.Instance.Clear();
         }
         else
         {
