@@ -140,8 +140,8 @@ namespace Player
         }
 
         // A mini-game's screen on the top canvas: Game_1_Main or Game_2_Main, the game that MiniGameManager plays
-        // (GameManager shows it); Game_3 holds its pieces (Game_3_AI, Game_3_Arrow, Game_3_CharacterControl) and no
-        // screen that plays them.
+        // (GameManager shows it); Game_3 holds its pieces (Game_3_AI, Game_3_Arrow, Game_3_CharacterControl), inactive as
+        // templates are, and no screen that plays them.
         static void LayMiniGame(string sceneName)
         {
             Transform canvas = GameObject.Find("Canvas").transform;
@@ -150,6 +150,7 @@ namespace Player
             {
                 GameObject go = (GameObject)UnityEngine.Object.Instantiate(Resources.Load("Scenes/" + part), canvas);
                 go.name = part;
+                go.SetActive(sceneName != "Game_3");
             }
         }
 

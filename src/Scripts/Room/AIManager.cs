@@ -39,6 +39,19 @@ namespace Room
 			get { return m_CachedCharacterList; }
 		}
 
+		/// <summary>
+		/// 離開房間場景: 角色們的動作不再繼續
+		/// </summary>
+		protected override void OnDestroy()
+		{
+			foreach (Character character in m_CharacterDict.Values)
+			{
+				character.Dispose();
+			}
+
+			base.OnDestroy();
+		}
+
 		public Character Spawn(string id, Vector3 position)
 		{
 			Despawn(id);
