@@ -2,6 +2,7 @@
 // button -> the event hub) and its tab: one job of each board, with what the screen shows and what the server keeps.
 // A reward that needs a payment opens an order that billing (the stand-in) leaves unpaid: nothing is given.
 using System;
+using System.Linq;
 using Newtonsoft.Json.Linq;
 using Player;
 using Xunit;
@@ -295,6 +296,34 @@ namespace Game.Tests
             Assert.Contains((int)m_Player.UserData["gold"], new[] { 5000 - 500, 5000 - 500 + 800 });
             Assert.Contains("FlowerCard/drawCardCostText  \"1000\"", m_Host.Show());
             Assert.Contains("FlowerCard/4/Condition_Text  \"1/4\"", m_Host.Show());
+            NoErrors();
+        }
+            [Fact]
+        public void ALotIsDrawnForGoldThenRefusedAndTheBottleResetWithTheTicket()
+        {
+            Click("18_118");
+            Click("DrawLots/draw_action_btn");
+            m_Host.Wait(3f);
+            Assert.Contains("show_draw_reward_obj(Clone)/quantity_text  \"x20\"", m_Host.Show());
+            Click("DrawLots/draw_action_btn");
+            m_Host.Wait(4f);
+            Click("DrawLots/in_bottle_draw_lots_group/Draws_Obj_1");
+            CloseObtain();
+            JToken lots = m_Player.State["event/get_activity_draw_list"];
+            Assert.Equal(1, (int)lots["total_draw_count"]);
+            Assert.Equal(5000 - 3000, (int)m_Player.UserData["gold"]);
+            Assert.Contains("DrawLots/drawlots_info_obj/DrawsQuantity_Text  \"" + ElneRo.Localization.GetString("041000389") + "3\"", m_Host.Show());
+            Click("DrawLots/in_bottle_draw_lots_group/Draws_Obj_1");
+            Assert.Contains("Popup_CommonMessage/message_Text  " + Text("001000031"), m_Host.Show());
+            Assert.True(m_Host.Click("MainCamera/Canvas/Popup_CommonMessage/middle_Button"), m_Host.Show());
+            Assert.Equal(1, (int)lots["total_draw_count"]);
+            Click("DrawLots/reset_btn");
+            Assert.True(m_Host.Click("MainCamera/Canvas/Popup_DrawLotsItemConfirm/confirmBtnObj"), m_Host.Show());
+            Assert.Equal(0, Item("event_sign_reset"));
+            Assert.Equal(1, (int)lots["reset_count"]);
+            Assert.Equal(4, ((JObject)lots["reward_list"]).Properties().Count(l => (int)l.Value["receiving_status"] == 1));
+            m_Host.Wait(3f);
+            Assert.Contains("DrawLots/draw_action_btn/Text  " + Text("041000613"), m_Host.Show());
             NoErrors();
         }
     }
