@@ -159,6 +159,8 @@ public partial class GameManager : MonoBehaviourSingleton<GameManager>
 
     private void OnSceneLoaded(Scene scene, LoadSceneMode mode)
     {
+        // 舊場景面板的返回動作 (Popup_StageFinish, Popup_BattleLose...) 隨場景結束
+        onBack = null;
         if (scene.name != MENU_SCENE)
         {
             ShowScenePanel(scene.name);
@@ -171,6 +173,7 @@ public partial class GameManager : MonoBehaviourSingleton<GameManager>
         m_SceneTargetPanel = ENUM.GamePanelType.GameLobby;
 
         // 面板在顯示前先取用的面板 (Party_Main, Popup_BattleLose -> Equip, DailyStage_Main -> Stage_Bottom), 同Title_Main; 動作在載入後執行
+        MonoBehaviourSingleton<PanelManager>.Instance.LoadPanelOnly(ENUM.GamePanelType.GameLobby);
         MonoBehaviourSingleton<PanelManager>.Instance.LoadPanelOnly(ENUM.GamePanelType.Equip);
         MonoBehaviourSingleton<PanelManager>.Instance.LoadPanelOnly(ENUM.GamePanelType.Stage);
         MonoBehaviourSingleton<PanelManager>.Instance.LoadPanelOnly(ENUM.GamePanelType.Forging, () =>
@@ -178,6 +181,11 @@ public partial class GameManager : MonoBehaviourSingleton<GameManager>
             if (action != null)
             {
                 action();
+            }
+            // 回到的面板 (關卡, 競技場...) 按返回回到大廳
+            if (type != ENUM.GamePanelType.GameLobby)
+            {
+                MonoBehaviourSingleton<PanelManager>.Instance.AddPastPanel(ENUM.GamePanelType.GameLobby);
             }
             MonoBehaviourSingleton<PanelManager>.Instance.ShowPanel(type, 0f);
         });
