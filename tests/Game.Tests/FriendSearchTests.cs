@@ -1,5 +1,6 @@
 // A new player finds one of the server's other players (Data/Others) by name in the mailbox, asks them to be friends and
-// is accepted at once; the friend's AP gift is received, AP is sent back, and the friend is removed again.
+// is accepted at once; the friend's AP gift is received, AP is sent back, and the friend is removed again; the top bar's
+// back button stays at full AP.
 using System;
 using Player;
 using Xunit;
@@ -43,6 +44,7 @@ namespace Game.Tests
                 Assert.True(host.Click("MainCamera/Canvas/Popup_DeleteFriendConfirm/confirmBtn"), host.Show());
                 Assert.DoesNotContain("Mail_Main/900003/", host.Show());
                 Assert.Null(self.State["friend/list"]["friend_list_data"]["900003"]);
+                Assert.True(host.Click("MainCamera/Canvas/Member_Top/Back_Btn"), host.Show());
             }
             finally
             {

@@ -1,6 +1,7 @@
 // A new player applies to the server's approving guild (Moonlight of Data/Others) and quick-joins its free guild (Sunrise, holding castle_04 in its siege with a damaged
 // tower and attacking Moonlight's castle_02): the tower is mended from the war screen, and a door of the attacked castle
-// is attacked. The server keeps the mended hp, the damage and the day's battles.
+// is attacked: its battle is fought and the war screen comes back. The server keeps the mended hp, the damage and the
+// day's battles.
 using System;
 using Player;
 using Xunit;
@@ -53,6 +54,8 @@ namespace Game.Tests
                 Assert.True(host.Click("MainCamera/Canvas/GuildWar_Main/door_Obj"), host.Show());
                 Assert.True(host.Click("MainCamera/Canvas/GuildWar_Main/buildingMenu_Obj/buildingMenu_Btn"), host.Show());
                 Assert.True(host.Click("MainCamera/Canvas/Popup_AttackBuildingConfirm/confirm_Btn"), host.Show());
+                host.Wait(90f);
+                Assert.Contains("GuildWar_Main/door_Obj/hp_Text  \"98%\"", host.Show());
                 GameServer.Corps moonlight = GameServer.GuildWar.HolderOf("S1", "castle_02");
                 Assert.True((long)GameServer.GuildWar.Building(moonlight, "castle_02", "war_door")["hp"] < 5000000L);
                 Assert.Equal(1, GameServer.GuildWarFight.RemainingCount(player));

@@ -205,6 +205,18 @@ public class Gameplay_Main : GamePanel
                 }
             });
         }
+        else if ((state == GameplayManager.State.Clear || state == GameplayManager.State.End) && (ENUM.StageType)gameplay.StageData.type == ENUM.StageType.GuildWar)
+        {
+            // 公會戰: 攻擊的傷害已由伺服器結算 (system/attack_building), 取得軍團攻戰戰績後回到公會戰畫面
+            gameplay.onState -= OnState;
+            MonoBehaviourSingleton<GameAPI>.Instance.System_Corps_War_Atk_Result((isSuccess, errorCode, userData) =>
+            {
+                if (isSuccess)
+                {
+                    MonoBehaviourSingleton<GameManager>.Instance.LoadScenes("Menu");
+                }
+            });
+        }
         else if (state == GameplayManager.State.Clear)
         {
             gameplay.onState -= OnState;
