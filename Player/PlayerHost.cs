@@ -52,8 +52,7 @@ namespace Player
         }
 
         // A scene the game loads: its canvases and, for the battle ("Gameplay"), the object that starts it and the
-        // battle's canvas under the camera, whose layers effects and loot are laid on (EffectManager, LootManager),
-        // with the scene's EffectManager.
+        // battle's canvas under the camera, whose layers effects and loot are laid on (EffectManager, LootManager).
         // The house ("Room", a friend's "RoomFriend") lays its panels on the top "Canvas" (EventManager looks there)
         // over the "Room" world; a mini-game ("Game_1".."Game_3") lays its screen there; "GalleTecLogo", the start
         // scene, is laid as at boot.
@@ -75,10 +74,6 @@ namespace Player
                 battleCanvas.transform.SetParent(camera.transform, false);
                 new GameObject("Effect").transform.SetParent(battleCanvas.transform, false);
                 new GameObject("Loot").transform.SetParent(battleCanvas.transform, false);
-                // the scene's EffectManager (not kept past the scene): the effect objects it makes go with the scene
-                GameObject effectManager = new GameObject("EffectManager");
-                effectManager.transform.SetParent(battleCanvas.transform, false);
-                effectManager.AddComponent<EffectManager>();
                 new GameObject("Gameplay_Test").AddComponent<Gameplay_Test>();
             }
             else if (isRoom)
@@ -157,7 +152,12 @@ namespace Player
         // pop-ups open under them.
         static GameObject LayCanvases(bool cameraCanvas = true)
         {
-            new GameObject("Canvas").AddComponent<Canvas>();
+            GameObject canvas = new GameObject("Canvas");
+            canvas.AddComponent<Canvas>();
+            // the scene's PoolManager (not kept past the scene): the objects it pools go with the scene
+            GameObject poolManager = new GameObject("PoolManager");
+            poolManager.transform.SetParent(canvas.transform, false);
+            poolManager.AddComponent<PoolManager>();
             GameObject camera = new GameObject("MainCamera");
             camera.tag = "MainCamera";
             camera.AddComponent<Camera>();

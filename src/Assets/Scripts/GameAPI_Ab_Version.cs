@@ -138,6 +138,20 @@ public sealed partial class GameAPI : MonoBehaviourSingleton<GameAPI>
         return mDungeon_Fight_Start;
     }
 
+    public void Dungeon_Fight_Victory(int dungeon_type, int difficult, OnCallback callback, bool lockButton = true, object userData = null)
+    {
+        ListenPack pack = createListenPack(new OnReceive(OnDungeon_Fight_Victory), callback, userData);
+        Dictionary<string, object> data = new Dictionary<string, object>();
+        data.Add("dungeon_type", dungeon_type);
+        data.Add("difficult", difficult);
+        HttpRequestToServer(ACTION_DUNGEON_FIGHT_VICTORY, data, RequestType.POST, pack, lockButton);
+    }
+
+    private void OnDungeon_Fight_Victory(DataPack pack)
+    {
+        mDungeon_Fight_Victory = MonoBehaviourSingleton<ApiGenerator>.Instance.JSONPopulate<APIClass.Dungeon_Fight_Victory>(pack.apiText, typeof(APIClass.Dungeon_Fight_Victory));
+    }
+
     public APIClass.Dungeon_Fight_Victory GetDungeon_Fight_Victory()
     {
         return mDungeon_Fight_Victory;

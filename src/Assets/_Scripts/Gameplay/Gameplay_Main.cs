@@ -1,4 +1,5 @@
 using System.Collections.Generic;
+using System.Linq;
 using UnityEngine;
 using UnityEngine.UI;
 using ElneRo;
@@ -203,6 +204,29 @@ public class Gameplay_Main : GamePanel
                 {
                     MonoBehaviourSingleton<GameManager>.Instance.LoadScenes("Menu");
                 }
+            });
+        }
+        else if (state == GameplayManager.State.Clear && ((ENUM.StageType)gameplay.StageData.type == ENUM.StageType.Coin || (ENUM.StageType)gameplay.StageData.type == ENUM.StageType.Exp))
+        {
+            // SP關卡(金幣/經驗): 回報 dungeon/fight_victory 後開啟SP結算
+            gameplay.onState -= OnState;
+            int clearTime = Mathf.CeilToInt(gameplay.GameTimer);
+            int[] evaluate = new int[] { 1, clearTime <= STAR_CLEAR_TIME ? 1 : 0, MonoBehaviourSingleton<AIManager>.Instance.IsAllAlive() ? 1 : 0 };
+            string stageId = MonoBehaviourSingleton<DataManager>.Instance.GetLastEnteredStageInfo().stageId;
+            string difficult = MonoBehaviourSingleton<GameAPI>.Instance.GetDungeon_List().stage_list.First(stage => stage.Value.stage_id == stageId).Key;
+            int dungeonType = (ENUM.StageType)gameplay.StageData.type == ENUM.StageType.Coin ? 1 : 2;
+            MonoBehaviourSingleton<GameAPI>.Instance.Dungeon_Fight_Victory(dungeonType, int.Parse(difficult), (isSuccess, errorCode, userData) =>
+            {
+                if (!isSuccess)
+                {
+                    return;
+                }
+                MonoBehaviourSingleton<GameAPI>.Instance.Player_Item(null);
+                MonoBehaviourSingleton<GameAPI>.Instance.Player_Me((isMeSuccess, meErrorCode, meData) =>
+                {
+                    MonoBehaviourSingleton<PanelManager>.Instance.SetPopPanelInfo(ENUM.PopPanelType.SPStageFinish, clearTime, evaluate);
+                    MonoBehaviourSingleton<PanelManager>.Instance.ShowPopPanel(ENUM.PopPanelType.SPStageFinish);
+                });
             });
         }
         else if (state == GameplayManager.State.Clear)
