@@ -749,13 +749,14 @@ namespace ENUM
         Challenge = 4,
         Cave = 5,
         Arena = 6,
-        CharMain = 7,
-        CharLove = 8,
-        CharSecret = 9,
+        Prologue = 7,
         GuildWar = 10,
         EventBoss = 11,
         EventPvp = 12,
-        Prologue = 13,
+        // 角色關卡: player/unit_stage 的 stage_data 以此為鍵 (CharStage_Main 以 type - 12 對應三個分頁)
+        CharMain = 13,
+        CharLove = 14,
+        CharSecret = 15,
     }
 
     /// <summary>
