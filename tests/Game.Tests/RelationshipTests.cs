@@ -1,7 +1,9 @@
 // The player gives a unit gifts from the lobby: units -> a unit's card -> relationship -> the Flower Bouquet gift twice;
 // the unit's intimacy level shown rises and the server keeps the level and the gifts spent. One-click gifts give all the
-// gifts held at once, and the grade reached is shown.
+// gifts held at once, and the grade reached is shown. The exceed tabs of a unit at relationship level 20 list its exceed
+// skills, and one exceed grade up spends the materials shown, kept by the server.
 using System;
+using System.Linq;
 using Player;
 using UnityEngine;
 using Xunit;
@@ -68,6 +70,43 @@ namespace Game.Tests
                 GameServer.Player player = GameServer.Players.Find("S1", Environment.GetEnvironmentVariable("GAME_PLATFORM_ID"));
                 Assert.Equal(3, (int)player.State["player/unit"]["unit_data"]["1001"]["favorite_lv"]);
                 Assert.Equal(0, (int)player.State["player/item"]["item_data"]["90002"]);
+                Assert.Empty(EngineHost.Errors);
+            }
+            finally
+            {
+                Environment.SetEnvironmentVariable("GAME_PLATFORM_ID", null);
+            }
+        }
+
+        [Fact]
+        public void TheExceedTabListsTheSkillsAndAGradeUpIsKeptByTheServer()
+        {
+            Environment.SetEnvironmentVariable("GAME_PLATFORM_ID", "relationship-test-" + Guid.NewGuid().ToString("N"));
+            try
+            {
+                PlayerHost host = GameBoot.Start();
+                GameBoot.EnterLobby(host);
+                Assert.True(host.Click("MainCamera/Canvas/GameLobby_Bottom/member_btn"), host.Show());
+                host.Wait(1f);
+                Assert.True(host.Click("MainCamera/Canvas/PartyUnitSelect_Main/2/character_Obj/charDetail_Btn"), host.Show());
+                Assert.True(host.Click("MainCamera/Canvas/PartyUnitSelect_Main/relationship_Btn"), host.Show());
+                Assert.True(host.Click("MainCamera/Canvas/Popup_Relationship/exceed_tab"), host.Show());
+                Assert.Contains("Popup_Relationship/exceed_panel/group_1/layer_1/x_1/point_Text  \"0\"", host.Show());
+                Assert.True(host.Click("MainCamera/Canvas/Popup_Relationship/exceed_skill_info_btn"), host.Show());
+                Assert.Contains("Popup_ExceedSkill_List/x_2/Name_Text  \"Awakened Blade\"", host.Show());
+                Assert.True(host.Click("MainCamera/Canvas/Popup_ExceedSkill_List/close_btn"), host.Show());
+
+                Assert.True(host.Click("MainCamera/Canvas/Popup_Relationship/exceed_levelup_tab"), host.Show());
+                Assert.True(host.Click("MainCamera/Canvas/Popup_Relationship/exceedGradeUp_btn"), host.Show());
+                Assert.Contains("Popup_ExceedGradeUp/breath/Item_Amount_Text  \"10/5\"", host.Show());
+                Assert.True(host.Click("MainCamera/Canvas/Popup_ExceedGradeUp/confirm_btn"), host.Show());
+                Assert.DoesNotContain("Popup_ExceedGradeUp", host.Show());
+                Assert.Contains("Popup_Relationship/exceedGrade_text  \"1\"", host.Show());
+
+                GameServer.Player player = GameServer.Players.Find("S1", Environment.GetEnvironmentVariable("GAME_PLATFORM_ID"));
+                Assert.Equal(1, (int)player.State["player/unit"]["unit_data"]["1003"]["exceed_lv"]);
+                Assert.Equal(1, (int)player.State["player/unit"]["unit_data"]["1003"]["exceed_point"]);
+                Assert.Equal(5, (int)player.State["player/item"]["item_data"]["breath"]);
                 Assert.Empty(EngineHost.Errors);
             }
             finally
