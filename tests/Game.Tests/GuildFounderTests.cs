@@ -1,5 +1,5 @@
-// A new player may not found a guild below the level rule; the welcome mail's exp reaches it, and after the game is
-// started again the player founds one with a chosen icon, sets its join rule, and unlocks, donates to and upgrades its
+// A new player may not found a guild below the level rule; the welcome mail's exp reaches it, and in the same run
+// the player founds one with a chosen icon, sets its join rule, and unlocks, donates to and upgrades its
 // myth equipment with the mail's tokens. The server keeps the guild, its rule and its myth equipment.
 using System;
 using Player;
@@ -16,14 +16,13 @@ namespace Game.Tests
             Assert.True(host.Click("MainCamera/Canvas/GameLobby_Bottom/guild_btn"), host.Show());
             Assert.True(host.Click("MainCamera/Canvas/Popup_ALLGuildList/createGuild_tabBtn"), host.Show());
             Assert.True(host.Click("MainCamera/Canvas/Popup_ALLGuildList/create_btn"), host.Show());
-            Assert.Contains("Popup_CommonMessage/message_Text  \"024000027\"", host.Show());
+            Assert.Contains("Popup_CommonMessage/message_Text  \"" + ElneRo.Localization.GetString("024000027", 10) + "\"", host.Show());
             Assert.True(host.Click("MainCamera/Canvas/Popup_CommonMessage/middle_Button"), host.Show());
             Assert.True(host.Click("MainCamera/Canvas/Popup_ALLGuildList/close_btn"), host.Show());
             Assert.True(host.Click("MainCamera/Canvas/GameLobby_Bottom/email_btn"), host.Show());
             Assert.True(host.Click("MainCamera/Canvas/Mail_Main/receiveAllBtn"), host.Show());
-
-            host = GameBoot.Start();
-            GameBoot.EnterLobby(host);
+            Assert.True(host.Click("MainCamera/Canvas/Popup_CommonMessage/middle_Button"), host.Show());
+            Assert.True(host.Click("MainCamera/Canvas/Member_Top/Back_Btn"), host.Show());
             Assert.True(host.Click("MainCamera/Canvas/GameLobby_Bottom/guild_btn"), host.Show());
             Assert.True(host.Click("MainCamera/Canvas/Popup_ALLGuildList/createGuild_tabBtn"), host.Show());
             Assert.True(host.Click("MainCamera/Canvas/Popup_ALLGuildList/IconSelect_btn"), host.Show());
