@@ -11,6 +11,9 @@ namespace GameServer
 {
     public static class SoulStar
     {
+        // The refusal when too few spare copies are held: its status, and as its message the client's text id for it (2803).
+        const int NOT_ENOUGH_COPIES = 2803;
+
         const int RATE = 2;
 
         // body: item_id, number (copies used, RATE per new soul), star (of the copies).
@@ -33,7 +36,7 @@ namespace GameServer
             JObject souls = (JObject)player.State["player/get_soul_list"]["soul_data"];
             List<JProperty> copies = souls.Properties().Where(s => (string)s.Value["item_id"] == itemId && (int)s.Value["star"] == star && (int)s.Value["unit_id"] == 0).Take(number).ToList();
             if (copies.Count < number)
-                throw new ApiError(Server.STATUS_SERVER_ERROR, "not enough souls " + itemId + " at star " + star);
+                throw new ApiError(NOT_ENOUGH_COPIES, NOT_ENOUGH_COPIES.ToString());
             int made = number / RATE;
             int plusImg;
             int.TryParse((string)item["plus_img"], out plusImg);

@@ -1,7 +1,8 @@
 // The player raises a soul's star from the soul screen: training menu -> souls -> the worn soul on the board -> combine
 // -> combine; the server turns two spare copies into one soul a star higher and takes the gold the screen showed, and
-// the soul list sorted by star shows the new soul at the higher star. The combine pop-up's universal fragments trade all
-// the fragments held for souls at the exchange rate shown, kept by the server.
+// the soul list sorted by star shows the new soul at the higher star; with no spare copy left a combine is refused with
+// the game's message. The combine pop-up's universal fragments trade all the fragments held for souls at the exchange
+// rate shown, kept by the server.
 using System;
 using System.Linq;
 using Newtonsoft.Json.Linq;
@@ -31,6 +32,10 @@ namespace Game.Tests
                 Assert.True(host.Click("MainCamera/Canvas/Popup_SoulSelect/combine_Btn"), host.Show());
                 Assert.Contains("Popup_SoulCombine/needCoin_Text  \"100\"", host.Show());
                 Assert.True(host.Click("MainCamera/Canvas/Popup_SoulCombine/combine_Btn"), host.Show());
+                // no spare copy left: the server refuses and the game shows its message (a toast: clicked without settling)
+                Assert.True(EngineHost.Click(GameBoot.Find<Popup_SoulCombine>().combine_Btn));
+                EngineHost.RunFor(0.5f);
+                Assert.Contains("Popup_ToastMessage/message_Text  \"" + ElneRo.Localization.GetString("2803") + "\"", host.Show());
                 Assert.True(host.Click("MainCamera/Canvas/Popup_SoulCombine/close_Btn"), host.Show());
                 Assert.True(host.Click("MainCamera/Canvas/Popup_SoulSelect/starSort_Btn"), host.Show());
                 Assert.True(host.Click("MainCamera/Canvas/Popup_SoulSelect/soul_Obj(Clone)"), host.Show());

@@ -30,6 +30,7 @@ public class Title_Main : GamePanel
     public override void In()
     {
         MonoBehaviourSingleton<GameAPI>.Instance.RegisterErrorMessage(OnError);
+        MonoBehaviourSingleton<GameAPI>.Instance.onNotification = OnNotification;
         start_btn.SetActive(false);
         MonoBehaviourSingleton<API>.Instance.GalleTecAuth(MonoBehaviourSingleton<API>.Instance.GetLocale(), OnGalleTecAuth);
         base.In();
@@ -212,6 +213,14 @@ public class Title_Main : GamePanel
             MonoBehaviourSingleton<PanelManager>.Instance.LoadPanelOnly(GamePanelType.Stage);
             MonoBehaviourSingleton<PanelManager>.Instance.ShowPanel(GamePanelType.GameLobby);
         }
+    }
+
+    /// <summary>
+    /// 伺服器回應附帶的訊息 (例如拒絕的原因, 文字編號): 以提示訊息顯示
+    /// </summary>
+    private void OnNotification(string message)
+    {
+        MonoBehaviourSingleton<PanelManager>.Instance.ShowToastMessage(Localization.GetString(message));
     }
 
     /// <summary>
