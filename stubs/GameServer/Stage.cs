@@ -1,6 +1,6 @@
 // Stand-in of the game server's main stage actions (not rebuilt): player/enter_stage takes the stage's AP
 // (stage_data.ap_cost) from "player/me" once the stage is open to the player (it stands in "player/stage", or for an
-// event stage in "player/event_stage") and
+// event stage in "player/event_stage", a character stage in "player/unit_stage") and
 // answers APIClass.Player_Enter_Stage: the drops the stage gives (stage_drop_data of its stage_drop_key_array) and
 // the chosen supporter's unit (from "player/stage_support"). player/stage_victory ends the entered stage won: marks it
 // finished in "player/stage" with its stars (evaluate) and best score, opens its next_stage, pays the stage's gold
@@ -27,7 +27,7 @@ namespace GameServer
             JToken stage = Server.ReadData(Path.Combine("Master", "stage_data.json"))[stageId];
             if (stage == null)
                 throw new ApiError(Server.STATUS_SERVER_ERROR, "no stage " + stageId);
-            JToken area = player.State["player/stage"]["stage_data"][(string)stage["type"]] ?? player.State["player/event_stage"]["stage_data"][(string)stage["type"]];
+            JToken area = player.State["player/stage"]["stage_data"][(string)stage["type"]] ?? player.State["player/event_stage"]["stage_data"][(string)stage["type"]] ?? UnitStage.Area(player, (string)stage["type"]);
             if (area == null || area["stage"][stageId] == null)
                 throw new ApiError(Server.STATUS_SERVER_ERROR, "stage " + stageId + " is not open");
             JObject user = player.UserData;
@@ -78,7 +78,7 @@ namespace GameServer
             string stageId = (string)entered;
             player.State.Remove(ENTERED_STAGE);
             JToken stage = Server.ReadData(Path.Combine("Master", "stage_data.json"))[stageId];
-            JObject area = (JObject)(player.State["player/stage"]["stage_data"][(string)stage["type"]] ?? player.State["player/event_stage"]["stage_data"][(string)stage["type"]])["stage"];
+            JObject area = (JObject)(player.State["player/stage"]["stage_data"][(string)stage["type"]] ?? player.State["player/event_stage"]["stage_data"][(string)stage["type"]] ?? UnitStage.Area(player, (string)stage["type"]))["stage"];
 
             JArray evaluate = (JArray)request.Body["evaluate"];
             int score = (int)request.Body["score"];
@@ -119,9 +119,10 @@ namespace GameServer
             JToken stage = Server.ReadData(Path.Combine("Master", "stage_data.json"))[stageId];
             if (stage == null || count < 1)
                 throw new ApiError(Server.STATUS_SERVER_ERROR, "no stage " + stageId);
-            JToken cleared = player.State["player/stage"]["stage_data"][(string)stage["type"]]?["stage"]?[stageId];
+            JToken cleared = (player.State["player/stage"]["stage_data"][(string)stage["type"]] ?? UnitStage.Area(player, (string)stage["type"]))?["stage"]?[stageId];
             if (cleared == null || !(bool)cleared["is_finished"] || ((JArray)cleared["evaluate"]).Any(star => (int)star == 0))
                 throw new ApiError(Server.STATUS_SERVER_ERROR, "stage " + stageId + " is not cleared with three stars");
+            UnitStage.Swept(player, (string)stage["type"], cleared);
             JObject user = player.UserData;
             int apCost = (int)stage["ap_cost"] * count;
             if ((int)user["ap"] < apCost)
