@@ -1,6 +1,7 @@
-// The player takes on the event boss from the lobby: event boss -> its challenges left and ranking -> its rank rewards ->
-// its missions -> the done mission's reward claimed -> a challenge started, the battle scene loaded, fought to its end: the finish pop-up
-// shows the score of the damage dealt, which the server keeps as the best and counts for the team's units.
+// The player takes on the event boss from the lobby: event boss -> its challenges left and ranking -> its rank rewards
+// -> its unit ranking -> its missions -> the done mission's reward claimed -> a challenge started, the battle scene
+// loaded, fought to its end: the finish pop-up shows the score of the damage dealt, which the server keeps as the best
+// and counts for the team's units.
 using System;
 using Player;
 using UnityEngine;
@@ -30,6 +31,12 @@ namespace Game.Tests
                 Assert.True(host.Click("MainCamera/Canvas/EventBoss_Main/rankRewardBtn"), host.Show());
                 Assert.Contains("Popup_EventBossReward/rankObj(Clone)/rankNoText  \"No. 1 - 10\"", host.Show());
                 Assert.True(host.Click("MainCamera/Canvas/Popup_EventBossReward/closeBtn"), host.Show());
+
+                // The unit ranking shows the nine units of the server's players' event teams, ranked.
+                Assert.True(host.Click("MainCamera/Canvas/EventBoss_Main/unitRankBtn"), host.Show());
+                Assert.Contains("Popup_EventBossUnitRanking/titleText  \"" + ElneRo.Localization.GetString("041000280", "") + "\"", host.Show());
+                Assert.Contains("Popup_EventBossUnitRanking/charObjs[8]/Rank/Rank_Text  \"9th\"", host.Show());
+                Assert.True(host.Click("MainCamera/Canvas/Popup_EventBossUnitRanking/closeBtn"), host.Show());
 
                 Assert.True(host.Click("MainCamera/Canvas/EventBoss_Main/missionBtn"), host.Show());
                 Assert.True(host.Click("MainCamera/Canvas/Popup_EventBossMission/missionObj(Clone)/receiveBtn"), host.Show());

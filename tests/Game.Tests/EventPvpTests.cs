@@ -1,6 +1,7 @@
 // The event PvP runs from the lobby's PvP button: its board shows the fights left and the server's players ranked by
-// score; with no fight left the start button buys fights with quartz; a fight against the nearest other player is fought
-// to its end and the server keeps its result; the fight mission's reward is claimed.
+// score, and the units of their event teams ranked; with no fight left the start button buys fights with quartz; a
+// fight against the nearest other player is fought to its end and the server keeps its result; the fight mission's
+// reward is claimed.
 using System;
 using Newtonsoft.Json.Linq;
 using Player;
@@ -27,6 +28,9 @@ namespace Game.Tests
                 pvp["fight_times"] = 0;
                 Assert.True(host.Click("MainCamera/Canvas/GameLobby_Top/pvpBtn"), host.Show());
                 Assert.Contains("EventPvp_Main/scrollRect/content/rankObj(Clone)/rankText  \"1st\"", host.Show());
+                Assert.True(host.Click("MainCamera/Canvas/EventPvp_Main/unitRankBtn"), host.Show());
+                Assert.Contains("Popup_EventPvpUnitRanking/charObjs[8]/Rank/Rank_Text  \"9th\"", host.Show());
+                Assert.True(host.Click("MainCamera/Canvas/Popup_EventPvpUnitRanking/closeBtn"), host.Show());
                 Assert.True(host.Click("MainCamera/Canvas/EventPvp_Main/startBtn"), host.Show());
                 Assert.True(host.Click("MainCamera/Canvas/Popup_BuyEventPvpEnergy/buyBtn"), host.Show());
                 Assert.Equal(5, (int)pvp["fight_times"]);
