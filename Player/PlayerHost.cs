@@ -253,15 +253,23 @@ namespace Player
             }
         }
 
-        // The active object at PATH ("Canvas/Title_Main(Clone)/m_StartButton"), or null.
+        // The active object at PATH ("Canvas/Title_Main(Clone)/m_StartButton"), or null; a segment "name#N" is the N-th
+        // (from 1) active object of that name there, where list rows share a name.
         public GameObject Find(string path)
         {
             string[] names = path.Split('/');
             IEnumerable<Transform> level = EngineHost.GetRootObjects().Select(o => o.transform);
             Transform found = null;
-            foreach (string name in names)
+            foreach (string segment in names)
             {
-                found = level.FirstOrDefault(c => c.name == name && c.gameObject.activeSelf);
+                string name = segment;
+                int hash = segment.LastIndexOf('#');
+                int nth;
+                if (hash > 0 && int.TryParse(segment.Substring(hash + 1), out nth))
+                    name = segment.Substring(0, hash);
+                else
+                    nth = 1;
+                found = level.Where(c => c.name == name && c.gameObject.activeSelf).Skip(nth - 1).FirstOrDefault();
                 if (found == null)
                     return null;
                 level = Enumerable.Range(0, found.childCount).Select(found.GetChild);

@@ -1,5 +1,6 @@
 // The player looks up where to get a unit's fragments: party -> unit info -> wiki tab -> get button lists the ways
-// (its stage, the shop, exploration), and the stage row's Go opens that stage's entry.
+// (its stage, the shop, exploration), and the stage row's Go opens that stage's entry; Bran's fragments also come from
+// the events, whose row opens the event hub.
 using System;
 using ElneRo;
 using Player;
@@ -28,6 +29,22 @@ namespace Game.Tests
 
             Assert.DoesNotContain("Popup_ItemGetWay", host.Show());
             Assert.Contains("Popup_EnterStageConfirm/stageNameLabel  \"Stage 1-1\"", host.Show());
+            Assert.Empty(UnityEngine.EngineHost.Errors);
+        }
+
+        [Fact]
+        public void TheEventRowOpensTheEventHub()
+        {
+            PlayerHost host = GameBoot.Start();
+            GameBoot.EnterLobby(host);
+            Assert.True(host.Click("MainCamera/Canvas/GameLobby_Bottom/party_btn"), host.Show());
+            Assert.True(host.Click("MainCamera/Canvas/Party_Bot/1"), host.Show());
+            Assert.True(host.Click("MainCamera/Canvas/Party_Main/charInfo_btn"), host.Show());
+            Assert.True(host.Click("MainCamera/Canvas/PartyUnitInfo_Main/tabs_obj[1]"), host.Show());
+            Assert.True(host.Click("MainCamera/Canvas/PartyUnitInfo_Main/unitWiki/get_btn"), host.Show());
+            Assert.True(host.Click("MainCamera/Canvas/Popup_ItemGetWay/getWay_obj(Clone)#4/go_btn"), host.Show());
+
+            Assert.Contains("Event_Main/14_1  click", host.Show());
             Assert.Empty(UnityEngine.EngineHost.Errors);
         }
     }
