@@ -1,7 +1,8 @@
-// A new player's unit grows on the forging screen (lobby -> party -> forging) once the player is level 2 (two stages
-// won): an EXP item and the one-key level-up raise it to the player's level (a second one-key is refused there), its
-// limit is broken and its star raised with the template's materials and fragments; skill points run out after a skill
-// level-up and are bought with quartz. The server keeps each change and takes each price.
+// A new player's unit grows on the forging screen (lobby -> party -> forging) once the player is level 2 (stages 1-1
+// and 1-2 won, then back to the lobby): an EXP item and the one-key level-up raise it to the player's level (a second
+// one-key is refused there), its limit is broken and its star raised with the template's materials and fragments;
+// skill points run out after a skill level-up and are bought with quartz. The server keeps each change and takes each
+// price.
 using System;
 using Newtonsoft.Json.Linq;
 using Player;
@@ -17,9 +18,21 @@ namespace Game.Tests
             string platformId = name + "-test-" + Guid.NewGuid().ToString("N");
             Environment.SetEnvironmentVariable("GAME_PLATFORM_ID", platformId);
             PlayerHost host = GameBoot.Start();
-            player = GameServer.Players.Create("S1", platformId);
-            player.UserData["level"] = 2;
             GameBoot.EnterLobby(host);
+            Assert.True(host.Click("MainCamera/Canvas/GameLobby_Main/stage_btn"), host.Show());
+            Assert.True(host.Click("MainCamera/Canvas/Popup_ChapterTip/closeBtnObj"), host.Show());
+            StageLevelUpTests.Fight(host, "main_0101");
+            Assert.True(host.Click("MainCamera/Canvas/Popup_StageFinish/continueObj"), host.Show());
+            host.Wait(5f);
+            StageLevelUpTests.Fight(host, "main_0102");
+            Assert.True(host.Click("MainCamera/Canvas/Popup_PlayerLevelUp/ok_btn"), host.Show());
+            Assert.True(host.Click("MainCamera/Canvas/Popup_StageFinish/continueObj"), host.Show());
+            host.Wait(5f);
+            Assert.True(host.Click("MainCamera/Canvas/Popup_NewFirstPurchase/closeBtnObj"), host.Show());
+            Assert.True(host.Click("MainCamera/Canvas/Member_Top/Back_Btn"), host.Show());
+            host.Wait(3f);
+            player = GameServer.Players.Find("S1", platformId);
+            Assert.Equal(2, (int)player.UserData["level"]);
             Assert.True(host.Click("MainCamera/Canvas/GameLobby_Bottom/party_btn"), host.Show());
             Assert.True(host.Click("MainCamera/Canvas/Party_Main/charForging_btn"), host.Show());
             host.Wait(1f);
@@ -67,7 +80,7 @@ namespace Game.Tests
                 Assert.True(host.Click("MainCamera/Canvas/Popup_StarUp/tab_btn"), host.Show());
                 Assert.Equal(2, (int)unit["star_lv"]);
                 Assert.Equal(0, (int)items["frag_1001"]);
-                Assert.Equal(5000 - 1000 - 2000, (int)player.UserData["gold"]);
+                Assert.Equal(5300 - 1000 - 2000, (int)player.UserData["gold"]);
                 Assert.True(host.Click("MainCamera/Canvas/Forging_Main/charStarUp/charFragment_btn"), host.Show());
                 Assert.Equal(2, (int)unit["star_lv"]);
                 Assert.Empty(EngineHost.Errors);

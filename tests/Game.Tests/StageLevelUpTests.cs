@@ -9,7 +9,7 @@ namespace Game.Tests
 {
     public class StageLevelUpTests
     {
-        static void Fight(PlayerHost host, string stage)
+        internal static void Fight(PlayerHost host, string stage)
         {
             Assert.True(host.Click("MainCamera/Canvas/Stage_Main/" + stage), host.Show());
             Assert.True(host.Click("MainCamera/Canvas/Popup_EnterStageConfirm/enterStageBtnObj"), host.Show());
