@@ -1,6 +1,7 @@
 // The gacha's pools from the lobby (member list -> collection -> a group -> its gacha button): the pool's reward list
 // sorts its rewards by tab; each machine tab offers its pool and draws from it for the pool's currency; a tapped egg
-// (not skipped) opens the new-unit pop-up that shows what it holds.
+// (not skipped) opens the new-unit pop-up that shows what it holds: Hero Summon draws Dara, whom a new player lacks, and
+// after the draw she stands in the member list (the gacha's Back leads back through the collection).
 using System;
 using System.Linq;
 using ElneRo;
@@ -40,9 +41,9 @@ namespace Game.Tests
                 GameServer.Player player = OpenGacha("gachapool", out host);
 
                 Assert.True(host.Click("MainCamera/Canvas/GachaInfo_Main/gachaView/rewardList_btn"), host.Show());
-                Assert.Equal(4, Listed());
+                Assert.Equal(5, Listed());
                 Assert.True(host.Click("MainCamera/Canvas/Popup_GachaInfo/tab_Objs[1]"), host.Show());
-                Assert.Equal(2, Listed());
+                Assert.Equal(3, Listed());
                 Assert.DoesNotContain("Popup_GachaInfo/item_ScrollRect/item_Obj(Clone)/10001", host.Show());
                 Assert.True(host.Click("MainCamera/Canvas/Popup_GachaInfo/tab_Objs[3]"), host.Show());
                 Assert.Equal(2, Listed());
@@ -80,12 +81,13 @@ namespace Game.Tests
         }
 
         [Fact]
-        public void AnEggTappedOpenShowsTheNewUnitPopup()
+        public void AnEggTappedOpenShowsTheNewUnitPopupAndTheUnitJoinsTheMembers()
         {
             try
             {
                 PlayerHost host;
                 GameServer.Player player = OpenGacha("newunit", out host);
+                Assert.Null(player.State["player/unit"]["unit_data"]["1004"]);
 
                 Assert.True(host.Click("MainCamera/Canvas/GachaInfo_Main/gachaView/Gacha_Slot1/gacha_btn"), host.Show());
                 Assert.True(host.Click("MainCamera/Canvas/Popup_CommonMessage/right_Button"), host.Show());
@@ -93,13 +95,18 @@ namespace Game.Tests
                 host.Wait(3f);
 
                 JToken draw = ((JArray)player.State["gacha/history"])[0]["draw_list"][0];
-                string rewardId = (string)draw["reward_id"];
-                string name = (int)draw["reward_type"] == (int)ENUM.GACHA_REWARD_TYPE.Unit ? MonoBehaviourSingleton<DataManager>.Instance.GetCharacterName(rewardId)
-                    : MonoBehaviourSingleton<DataManager>.Instance.GetItemName(rewardId);
-                Assert.Contains("Popup_GetNewUnit/unitName_Text  \"" + name + "\"", host.Show());
+                Assert.Equal((int)ENUM.GACHA_REWARD_TYPE.Unit, (int)draw["reward_type"]);
+                Assert.Equal("1004", (string)draw["reward_id"]);
+                Assert.Contains("Popup_GetNewUnit/unitName_Text  \"Dara\"", host.Show());
                 Assert.True(host.Click("MainCamera/Canvas/Popup_GetNewUnit/confirm_Btn"), host.Show());
                 Assert.DoesNotContain("Popup_GetNewUnit", host.Show());
-                Assert.Contains("GachaShow_Main/close_btn", host.Show());
+                Assert.NotNull(player.State["player/unit"]["unit_data"]["1004"]);
+
+                Assert.True(host.Click("MainCamera/Canvas/GachaShow_Main/close_btn"), host.Show());
+                host.Wait(3f);
+                Assert.True(host.Click("MainCamera/Canvas/Member_Top/Back_Btn"), host.Show());
+                Assert.True(host.Click("MainCamera/Canvas/Collection_Main/back_Btn"), host.Show());
+                Assert.Contains("PartyUnitSelect_Main/3/name_Text  \"Dara+0\"", host.Show());
                 Assert.Empty(EngineHost.Errors);
             }
             finally

@@ -112,12 +112,12 @@ public class GachaShow_Main : GamePanel
             {
                 GameAPI.Instance.Player_Unit((isSuccess, errorCode, userData) =>
                 {
-                    PanelManager.Instance.ShowPanel(GamePanelType.GachaInfo);
+                    PanelManager.Instance.ShowPreviousPanel();
                 });
             }
             else
             {
-                PanelManager.Instance.ShowPanel(GamePanelType.GachaInfo);
+                PanelManager.Instance.ShowPreviousPanel();
             }
         }
     }
