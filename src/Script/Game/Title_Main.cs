@@ -216,11 +216,15 @@ public class Title_Main : GamePanel
     }
 
     /// <summary>
-    /// 伺服器回應附帶的訊息 (例如拒絕的原因, 文字編號): 以提示訊息顯示
+    /// 伺服器回應附帶的訊息為文字編號時 (例如拒絕的原因): 以提示訊息顯示
     /// </summary>
     private void OnNotification(string message)
     {
-        MonoBehaviourSingleton<PanelManager>.Instance.ShowToastMessage(Localization.GetString(message));
+        string text = Localization.GetString(message);
+        if (text != message)
+        {
+            MonoBehaviourSingleton<PanelManager>.Instance.ShowToastMessage(text);
+        }
     }
 
     /// <summary>
