@@ -17,17 +17,12 @@ namespace GameServer
             Player player = request.NeedPlayer();
             string itemId = request.Get("item_id");
             int quantity = int.Parse(request.Get("quantity"));
-            JObject items = (JObject)player.State["player/item"]["item_data"];
-            int count = (int?)items[itemId] ?? 0;
-            if (quantity <= 0 || count < quantity)
-                throw new ApiError(Server.STATUS_SERVER_ERROR, "not enough of item " + itemId);
-
             JToken itemData = Server.ReadData(Path.Combine(MasterData.FOLDER, "item_data.json"))[itemId];
             if (itemData == null || (int)itemData["abandon"] != ABANDON_SELL)
                 throw new ApiError(Server.STATUS_SERVER_ERROR, "item " + itemId + " can not be sold");
 
             int gold = (int)itemData["sale_price"] * quantity;
-            items[itemId] = count - quantity;
+            Wallet.TakeItem(player, itemId, quantity);
             Wallet.Give(player, Wallet.REWARD_CURRENCY, Wallet.GOLD.ToString(), gold);
 
             JObject answer = new JObject();

@@ -23,6 +23,16 @@ namespace GameServer
             items[id] = ((int?)items[id] ?? 0) + count;
         }
 
+        // Takes count of the item out of the player's bag; refused when fewer are held.
+        public static void TakeItem(Player player, string id, int count)
+        {
+            JObject items = (JObject)player.State["player/item"]["item_data"];
+            int held = (int?)items[id] ?? 0;
+            if (count <= 0 || held < count)
+                throw new ApiError(Server.STATUS_SERVER_ERROR, "not enough of item " + id);
+            items[id] = held - count;
+        }
+
         // A reward of ENUM.ItemOneSlotType type: an item, or a currency by its ENUM.Currency id.
         public static void Give(Player player, int type, string id, int count)
         {

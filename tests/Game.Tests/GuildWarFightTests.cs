@@ -3,6 +3,7 @@
 // is attacked: its battle is fought and the war screen comes back. The server keeps the mended hp, the damage and the
 // day's battles.
 using System;
+using System.Text.RegularExpressions;
 using Player;
 using Xunit;
 
@@ -10,6 +11,14 @@ namespace Game.Tests
 {
     public class GuildWarFightTests
     {
+        // The guild list's row of the guild of that name (guilds that other tests founded on the server are listed too).
+        static string Row(PlayerHost host, string name)
+        {
+            Match row = Regex.Match(host.Show(), "Popup_ALLGuildList/(\\d+)/name_text  \"" + name + "\"");
+            Assert.True(row.Success, host.Show());
+            return "MainCamera/Canvas/Popup_ALLGuildList/" + row.Groups[1].Value;
+        }
+
         [Fact]
         public void AHeldTowerIsMendedAndTheTargetsDoorAttacked()
         {
@@ -20,12 +29,11 @@ namespace Game.Tests
                 PlayerHost host = GameBoot.Start();
                 GameBoot.EnterLobby(host);
                 Assert.True(host.Click("MainCamera/Canvas/GameLobby_Bottom/guild_btn"), host.Show());
-                Assert.Contains("Popup_ALLGuildList/0/name_text  \"Moonlight\"", host.Show());
-                Assert.True(host.Click("MainCamera/Canvas/Popup_ALLGuildList/0"), host.Show());
+                Assert.True(host.Click(Row(host, "Moonlight")), host.Show());
                 Assert.True(host.Click("MainCamera/Canvas/Popup_ALLGuildList/guild_view/join_btn"), host.Show());
                 Assert.True(host.Click("MainCamera/Canvas/Popup_CommonMessage/middle_Button"), host.Show());
                 Assert.Contains(GameServer.Players.Find("S1", platformId), GameServer.GuildWar.HolderOf("S1", "castle_02").Applications);
-                Assert.True(host.Click("MainCamera/Canvas/Popup_ALLGuildList/1"), host.Show());
+                Assert.True(host.Click(Row(host, "Sunrise")), host.Show());
                 Assert.True(host.Click("MainCamera/Canvas/Popup_ALLGuildList/guild_view/fastJoin_btn"), host.Show());
                 Assert.True(host.Click("MainCamera/Canvas/Popup_CommonMessage/middle_Button"), host.Show());
                 host.Wait(8f);

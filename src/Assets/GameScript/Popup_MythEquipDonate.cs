@@ -15,9 +15,9 @@ public class Popup_MythEquipDonate : GamePanel
     public Item_OneSlot tokenItemScript;
     public Text countText;
 
-    private string tokenId;
+    protected string tokenId;
     private string mythEquipKey;
-    private int count;
+    protected int count;
 
     private void Awake()
     {
@@ -68,27 +68,41 @@ public class Popup_MythEquipDonate : GamePanel
         }
         else if (clickedObj == confirmBtnObj)
         {
-            GameAPI.Instance.System_Myth_Upgrade(mythEquipKey, count, (isSuccess, errorCode, userData) =>
-            {
-                if (isSuccess)
-                {
-                    APIClass.System_Myth_Upgrade upgrade = GameAPI.Instance.GetSystem_Myth_Upgrade();
-                    APIClass.System_Myth_List.Myth_List myth = GameAPI.Instance.GetSystem_Myth_List().myth_list[mythEquipKey];
-                    myth.lv = upgrade.lv;
-                    myth.exp = upgrade.exp;
-                    myth.token_values = upgrade.token_values;
-                    myth.effect_values = upgrade.effect_values;
-                    myth.next_effect_values = upgrade.next_effect_values;
-                    DataManager.Instance.DeductPlayerItem(tokenId, upgrade.actual_amount);
-
-                    PanelManager.Instance.ClosePopPanel(ENUM.PopPanelType.MythEquipDonate);
-                    PanelManager.Instance.GetPanelScript<MythEquip_Main>(ENUM.GamePanelType.MythEquip, ENUM.PanelType.Main).CheckPlayLvUpAnimation();
-                }
-            }, true);
+            Donate();
         }
         else if (clickedObj == closeBtnObj)
         {
-            PanelManager.Instance.ClosePopPanel(ENUM.PopPanelType.MythEquipDonate);
+            PanelManager.Instance.ClosePopPanel(PopPanelType);
         }
+    }
+
+    protected virtual ENUM.PopPanelType PopPanelType
+    {
+        get { return ENUM.PopPanelType.MythEquipDonate; }
+    }
+
+    /// <summary>
+    /// 捐出選擇的代幣數量
+    /// </summary>
+    protected virtual void Donate()
+    {
+        GameAPI.Instance.System_Myth_Upgrade(mythEquipKey, count, (isSuccess, errorCode, userData) =>
+        {
+            if (isSuccess)
+            {
+                APIClass.System_Myth_Upgrade upgrade = GameAPI.Instance.GetSystem_Myth_Upgrade();
+                APIClass.System_Myth_List.Myth_List myth = GameAPI.Instance.GetSystem_Myth_List().myth_list[mythEquipKey];
+                myth.lv = upgrade.lv;
+                myth.exp = upgrade.exp;
+                myth.token_values = upgrade.token_values;
+                myth.effect_values = upgrade.effect_values;
+                myth.next_effect_values = upgrade.next_effect_values;
+                DataManager.Instance.DeductPlayerItem(tokenId, upgrade.actual_amount);
+
+                PanelManager.Instance.ClosePopPanel(ENUM.PopPanelType.MythEquipDonate);
+                PanelManager.Instance.GetPanelScript<MythEquip_Main>(ENUM.GamePanelType.MythEquip, ENUM.PanelType.Main).CheckPlayLvUpAnimation();
+            }
+        }, true);
+    
     }
 }
