@@ -13,7 +13,7 @@ public class Popup_StageSweepResult : GamePanel
     public GameObject itemOneSlot_obj;      //道具slot模板
     public GameObject close_btn;            //關閉按鈕
 
-    private readonly string ITEM_TAG = "StageSweepResult_ITEM_TAG";
+    protected virtual string ITEM_TAG { get { return "StageSweepResult_ITEM_TAG"; } }
     private List<GameObject> m_ItemList = new List<GameObject>();
 
     private void Start()
@@ -80,6 +80,11 @@ public class Popup_StageSweepResult : GamePanel
     void OnClickFunction(GameObject btn)
     {
         AudioManager.Instance.PlayEffect(CONST.SE_Close);
+        Close();
+    }
+
+    protected virtual void Close()
+    {
         PanelManager.Instance.ClosePopPanel(ENUM.PopPanelType.StageSweepResult);
     }
 }
