@@ -58,7 +58,7 @@ public class EventBossMission_OneSlot : MonoBehaviour, IReset
         m_Status = data.status;
 
         Text buttonText = Utility.GetComponent<Text>(receiveBtn, "Btn_Text");
-        buttonText.text = m_Status == 1 ? Localization.GetString("019000053") : Localization.GetString("041000061");
+        buttonText.text = m_Status == 1 ? Localization.GetString("005000026") : Localization.GetString("019000053");
         Color buttonTextColor = m_Status == 1 ? Color.white : Color.grey;
         Utility.SetColor(receiveBtn.transform, buttonTextColor);
 

@@ -62,7 +62,7 @@ public class EventPvpMission_OneSlot : MonoBehaviour, IReset
         m_Status = data.status;
         
         Text btnText = Utility.GetComponent<Text>(receiveBtn, "Btn_Text");
-        btnText.text = m_Status == 1 ? Localization.GetString("019000053") : Localization.GetString("041000061");
+        btnText.text = m_Status == 1 ? Localization.GetString("005000026") : Localization.GetString("019000053");
 
         Color btnColor = m_Status == 1 ? Color.white : Color.grey;
         Utility.SetColor(receiveBtn.transform, btnColor);
