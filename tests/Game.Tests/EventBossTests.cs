@@ -34,13 +34,18 @@ namespace Game.Tests
 
                 // The unit ranking shows the nine units of the server's players' event teams, ranked.
                 Assert.True(host.Click("MainCamera/Canvas/EventBoss_Main/unitRankBtn"), host.Show());
-                Assert.Contains("Popup_EventBossUnitRanking/titleText  \"" + ElneRo.Localization.GetString("041000280", "") + "\"", host.Show());
+                Assert.Contains("Popup_EventBossUnitRanking/titleText  \"Event boss unit ranking\"", host.Show());
                 Assert.Contains("Popup_EventBossUnitRanking/charObjs[8]/Rank/Rank_Text  \"9th\"", host.Show());
                 Assert.True(host.Click("MainCamera/Canvas/Popup_EventBossUnitRanking/closeBtn"), host.Show());
 
+                // The done mission reads with the event's name, its progress and a button to receive, then received.
                 Assert.True(host.Click("MainCamera/Canvas/EventBoss_Main/missionBtn"), host.Show());
+                string mission = "MainCamera/Canvas/Popup_EventBossMission/missionObj(Clone)/";
+                Assert.Contains(mission + "nameText  \"Event boss: challenge 1 time(s)\"\n" + mission + "receiveBtn  click\n" + mission
+                    + "receiveBtn/Btn_Text  \"Receive\"\n" + mission + "expObj/progressText  \"Progress: 1/1 (done)\"", host.Show());
                 Assert.True(host.Click("MainCamera/Canvas/Popup_EventBossMission/missionObj(Clone)/receiveBtn"), host.Show());
                 host.Wait(2f);
+                Assert.Contains(mission + "receiveBtn/Btn_Text  \"Received\"\n" + mission + "expObj/progressText  \"Progress: 1/1 (done)\"", host.Show());
                 Assert.Equal(gold + 500, (int)player.UserData["gold"]);
                 Assert.Equal(3, (int)player.State["event/boss_mission_list"]["refresh_type"]["1"]["mission_data"]["eb_1"]["status"]);
                 Assert.Contains("Popup_CommonObtain/item_grid_layout_obj/1/countText  \"500\"", host.Show());
@@ -60,6 +65,7 @@ namespace Game.Tests
                 Assert.True(host.Click("MainCamera/Canvas/Popup_EventBossFinish/closeBtn"), host.Show());
                 host.Wait(3f);
                 Assert.Contains("EventBoss_Main/content/rankObj(Clone)/scoreText  \"" + score + "\"", host.Show());
+                Assert.Contains("EventBoss_Main/playerInfoObj/Score_Text  \"Score: " + score + "\"", host.Show());
                 // The unit ranking counts the team's units with that score.
                 APIClass.Event_Boss_Unit_Ranking.Rank_List_Data[] units = ElneRo.MonoBehaviourSingleton<GameAPI>.Instance.GetEvent_Boss_Unit_Ranking().rank_list_data;
                 Assert.Contains(units, u => u.unit_id == "1001" && u.score >= score);

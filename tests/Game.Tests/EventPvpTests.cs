@@ -45,8 +45,11 @@ namespace Game.Tests
                 Assert.Contains("EventPvp_Main/playerInfoObj/Score_Text  \"" + pvp["score"] + "\"", host.Show());
 
                 Assert.True(host.Click("MainCamera/Canvas/EventPvp_Main/missionBtn"), host.Show());
+                Assert.Contains("missionObj(Clone)/nameText  \"Event PvP: fight 1 time(s)\"", host.Show());
+                Assert.Contains("missionObj(Clone)/receiveBtn/Btn_Text  \"Receive\"", host.Show());
                 Assert.True(host.Click("MainCamera/Canvas/Popup_EventPvpMission/missionObj(Clone)/receiveBtn"), host.Show());
                 Assert.Equal(gold + 500, (int)player.UserData["gold"]);
+                Assert.Contains("missionObj(Clone)/receiveBtn/Btn_Text  \"Received\"", host.Show());
                 Assert.Equal("ep_1", (string)player.State["event/pvp"]["claimed"][0]);
                 Assert.True(UnityEngine.EngineHost.Errors.Count == 0, string.Join("\n", UnityEngine.EngineHost.Errors));
             }
