@@ -41,6 +41,7 @@ namespace Game.Tests
                 string shown = host.Show();
                 Assert.Contains("Popup_PlayerLevelUp/level_text  \"2\"", shown);
                 Assert.Contains("Popup_PlayerLevelUp/afterStamina_text  \"62\"", shown);
+                Assert.Contains("Popup_PlayerLevelUp/tip_text  \"AP +10\"", shown);
                 Assert.True(host.Click("MainCamera/Canvas/Popup_PlayerLevelUp/ok_btn"), shown);
                 Assert.DoesNotContain("Popup_PlayerLevelUp", host.Show());
                 Assert.True(host.Click("MainCamera/Canvas/Popup_StageFinish/continueObj"), host.Show());
