@@ -1,6 +1,6 @@
 // In the arena the hall of fame lists the server's best ranks, and the rewards pop-up lists the arena missions: a
 // reached-rank mission is claimed by its button, then receive-all claims the other done one and leaves the undone one;
-// the server pays the honor and keeps them claimed; the honor shop sells its goods for that honor.
+// the server pays the honor and keeps them claimed; the honor shop sells its goods for that honor, its line showing what is left.
 using System;
 using System.Linq;
 using Newtonsoft.Json.Linq;
@@ -43,9 +43,11 @@ namespace Game.Tests
                 Assert.True(host.Click("MainCamera/Canvas/Arena_Main/shopBtnObj"), host.Show());
                 int potions = (int?)self.State["player/item"]["item_data"]["10001"] ?? 0;
                 Assert.Contains("Shop_Main/shopItemLayoutObj(Clone)/10001/costObj/Value_Text  \"20\"", host.Show());
+                Assert.Contains("storeMainCurrencyObj/storeMainCurrencyPlayerHaveAmountText  \"300\"", host.Show());
                 Assert.True(host.Click("MainCamera/Canvas/Shop_Main/shopItemLayoutObj(Clone)/10001"), host.Show());
                 Assert.True(host.Click("MainCamera/Canvas/Popup_ShopBuy/buyBtn"), host.Show());
                 Assert.Equal(280, (int)self.UserData["honor_gold"]);
+                Assert.Contains("storeMainCurrencyObj/storeMainCurrencyPlayerHaveAmountText  \"280\"", host.Show());
                 Assert.Equal(potions + 1, (int)self.State["player/item"]["item_data"]["10001"]);
                 Assert.True(UnityEngine.EngineHost.Errors.Count == 0, string.Join("\n", UnityEngine.EngineHost.Errors));
             }

@@ -27,6 +27,7 @@ namespace Game.Tests
                 Assert.True(host.Click("MainCamera/Canvas/MythMonster_Main/guildShopBtnObj"), host.Show());
                 host.Wait(1f);
                 Assert.True(host.Click("MainCamera/Canvas/Shop_Main/Tabs/normalStoreTabObj"), host.Show());
+                Assert.DoesNotContain("storeMainCurrency", host.Show());
 
                 GameServer.Player player = GameServer.Players.Find("S1", Environment.GetEnvironmentVariable("GAME_PLATFORM_ID"));
                 JArray goods = (JArray)player.State["shop"]["1"]["goods"];

@@ -177,6 +177,13 @@ public sealed partial class GameAPI : MonoBehaviourSingleton<GameAPI>
         if (onNotification != null && !string.IsNullOrEmpty(message))
             onNotification(message);
 
+        // 動作可能改變玩家持有的數值 (金幣, 花晶, 體力, 經驗...): 更新 player/me 與 query_quartz, 讓回呼 (商店的貨幣...),
+        // 各介面 (GameManager.onGoldRefresh...) 與客戶端的檢查看到伺服器的數值; 回呼自己把數值記入快取的動作則在回呼之後更新
+        bool readPlayer = status == ERROR_CODE_NONE && mPlayer_Me != null && action != ACTION_PLAYER_ME && action != ACTION_PLAYER_QUERY_QUARTZ;
+        bool booked = IsBookedByCallback(action);
+        if (readPlayer && !booked)
+            yield return ReadPlayerValues(timestamp);
+
         // 佇列中的請求完成: 先讓出佇列, 回呼之後再執行下一個 (回呼中可再加入新的佇列)
         bool current = m_CurrentQueueInfo != null && key == m_CurrentQueueKey;
         if (current)
@@ -187,16 +194,26 @@ public sealed partial class GameAPI : MonoBehaviourSingleton<GameAPI>
         if (pack.callback != null)
             pack.callback(status == ERROR_CODE_NONE, status, pack.userData);
 
-        // 動作可能改變玩家持有的數值 (金幣, 花晶, 體力, 經驗...): 回呼之後更新 player/me 與 query_quartz,
-        // 讓各介面 (GameManager.onGoldRefresh...) 與客戶端的檢查看到伺服器的數值
-        if (status == ERROR_CODE_NONE && mPlayer_Me != null && action != ACTION_PLAYER_ME && action != ACTION_PLAYER_QUERY_QUARTZ)
-        {
-            yield return OnHttpRequestReceive(GenerateURL(ACTION_PLAYER_ME), string.Empty, RequestType.GET, createListenPack(OnPlayer_Me, null), ACTION_PLAYER_ME, timestamp, false);
-            yield return OnHttpRequestReceive(GenerateURL(ACTION_PLAYER_QUERY_QUARTZ), string.Empty, RequestType.GET, createListenPack(OnPlayer_Query_Quartz, null), ACTION_PLAYER_QUERY_QUARTZ, timestamp, false);
-        }
+        if (readPlayer && booked)
+            yield return ReadPlayerValues(timestamp);
 
         if (current)
             NextActionQueue();
+    }
+
+    private IEnumerator ReadPlayerValues(string timestamp)
+    {
+        yield return OnHttpRequestReceive(GenerateURL(ACTION_PLAYER_ME), string.Empty, RequestType.GET, createListenPack(OnPlayer_Me, null), ACTION_PLAYER_ME, timestamp, false);
+        yield return OnHttpRequestReceive(GenerateURL(ACTION_PLAYER_QUERY_QUARTZ), string.Empty, RequestType.GET, createListenPack(OnPlayer_Query_Quartz, null), ACTION_PLAYER_QUERY_QUARTZ, timestamp, false);
+    }
+
+    /// <summary>
+    /// 回呼自己把所得/花費加進快取玩家的動作 (Popup_ItemInfo 的 AP, 技能升級的技能點, 守護者升級的金幣):
+    /// 回呼前就更新會讓它們算兩次
+    /// </summary>
+    private bool IsBookedByCallback(string action)
+    {
+        return action == ACTION_PLAYER_ITEM_USE || action == ACTION_PLAYER_UNIT_SKILL_UP || action == ACTION_PLAYER_GUARDIAN_LV_UP;
     }
 
     private JObject ReadAnswer(string text)
