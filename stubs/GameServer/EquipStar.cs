@@ -3,8 +3,8 @@
 // takes what equip_rarity_data asks for the new star from the player's items: stone_cost rarity stones, and of the
 // equipment's rarity_material (equip_data) w_material_cost for the weapon, ts_material_cost for the medal and seal,
 // stone_cost for the others (as the client counts them). player/equip_star_down takes a star off for the quartz_cost
-// of the star it had and gives back what equip_rarity_data asks for that star: its rarity stones and the equipment's
-// rarity material.
+// of the star it goes down to (the price the client shows) and gives back what equip_rarity_data asks for the star it
+// had: its rarity stones and the equipment's rarity material.
 using System.IO;
 using Newtonsoft.Json.Linq;
 
@@ -76,12 +76,13 @@ namespace GameServer
             int star = (int)equip[2];
             if (star < 1)
                 throw new ApiError(Server.STATUS_SERVER_ERROR, "the equipment has no star");
-            JToken rarity = Server.ReadData(Path.Combine("Master", "equip_rarity_data.json"))[star.ToString()];
+            JToken rarities = Server.ReadData(Path.Combine("Master", "equip_rarity_data.json"));
+            JToken rarity = rarities[star.ToString()];
             JToken charEquip = Server.ReadData(Path.Combine("Master", "char_equip_data.json"))[unitId];
             string equipName = (string)charEquip[s_EquipKeys[type] + "_awake"];
             string material = (string)Server.ReadData(Path.Combine("Master", "equip_data.json"))[equipName]["rarity_material"];
 
-            Wallet.SpendQuartz(player, (int)rarity["quartz_cost"]);
+            Wallet.SpendQuartz(player, (int)rarities[(star - 1).ToString()]["quartz_cost"]);
             Wallet.GiveItem(player, RARITY_STONE, (int)rarity["stone_cost"]);
             if (!string.IsNullOrEmpty(material) && material != "null")
                 Wallet.GiveItem(player, material, type == 0 ? (int)rarity["w_material_cost"] : type >= 4 ? (int)rarity["ts_material_cost"] : (int)rarity["stone_cost"]);

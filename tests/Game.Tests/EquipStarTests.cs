@@ -1,8 +1,8 @@
 // The player raises a unit's weapon by a star from the lobby: party -> the weapon slot -> the star-up tab -> star up;
 // the server takes the rarity stone and the weapon's material that equip_rarity_data asks and keeps the new star, the
 // star-up pop-up shows the weapon and, once tapped, the equipment screen shows the new star and the next star's cost.
-// The star taken down again (confirmed in its pop-up) costs quartz and gives the materials back; with no star left the
-// star-down is refused.
+// The star taken down again (confirmed in its pop-up) costs the quartz the pop-up shows (that of the star it goes down
+// to: none) and gives the materials back; with no star left the star-down is refused.
 using System;
 using Player;
 using UnityEngine;
@@ -67,13 +67,14 @@ namespace Game.Tests
 
                 Assert.True(host.Click("MainCamera/Canvas/Equip_Main/EquipUpgradeBoard/starDown_Btn"), host.Show());
                 Assert.Contains("Popup_EquipDowngradeConfirm/rarity_stone/countText  \"1\"", host.Show());
+                Assert.Contains("Popup_EquipDowngradeConfirm/cost_Text  \"Take the star down to 0 for 0 quartz?", host.Show());
                 Assert.True(host.Click("MainCamera/Canvas/Popup_EquipDowngradeConfirm/confirmBtn"), host.Show());
                 Assert.Contains("EquipUpgradeBoard/rarity_stone/countText  \"1/1\"", host.Show());
                 Assert.Equal(0, (int)player.State["player/unit"]["unit_data"]["1001"]["equip_info"][0][2]);
                 Assert.Equal(1, (int)player.State["player/item"]["item_data"]["rarity_stone"]);
                 Assert.Equal(1, (int)player.State["player/item"]["item_data"]["equip_fragment"]);
                 Newtonsoft.Json.Linq.JToken quartz = player.State["player/query_quartz"]["quartz_data"];
-                Assert.Equal(300 - 10, (int)quartz["free"] + (int)quartz["paid"]);
+                Assert.Equal(300 - 0, (int)quartz["free"] + (int)quartz["paid"]);
 
                 Assert.True(host.Click("MainCamera/Canvas/Equip_Main/EquipUpgradeBoard/starDown_Btn"), host.Show());
                 Assert.DoesNotContain("Popup_EquipDowngradeConfirm", host.Show());
