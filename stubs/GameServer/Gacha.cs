@@ -2,8 +2,8 @@
 // (APIClass.Gacha_List; each reward of a pool carries a "weight" the server keeps to itself), one or more for each tab of
 // the gacha screen (machine_type). gacha/draw takes the cost of one draw in the pool's consumption currency of
 // ENUM.Currency (Wallet.Pay: quartz from "player/query_quartz", free quartz first), picks a reward of the pool by
-// weight, hands it to the player ("player/unit" for a unit not held yet, else its fragments; "player/item" for an
-// item) and keeps the draw in the player's "gacha/history".
+// weight, hands it to the player ("player/unit" and a practice line for a unit not held yet, else its fragments;
+// "player/item" for an item) and keeps the draw in the player's "gacha/history".
 using System;
 using System.IO;
 using System.Linq;
@@ -94,6 +94,8 @@ namespace GameServer
             if ((int)reward["type"] == REWARD_TYPE_UNIT && units[id] == null)
             {
                 units[id] = NewUnit((int)reward["lv"]);
+                // every unit held has its practice line (the client reads it for each unit)
+                ((JObject)player.State["player/practice_query"]["practice_data"])[id] = new JObject();
                 return draw;
             }
             if ((int)reward["type"] == REWARD_TYPE_UNIT)

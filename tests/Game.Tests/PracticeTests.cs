@@ -1,4 +1,5 @@
-// The player trains a unit from the lobby: practice -> practice -> a stat's level-up, paid in soul ore.
+// The player trains a unit from the lobby: practice -> practice -> a stat's level-up, paid in soul ore; then another
+// unit picked in the bottom bar.
 using System;
 using Player;
 using Xunit;
@@ -26,6 +27,14 @@ namespace Game.Tests
                 Assert.Equal(20, (int)player.State["player/item"]["item_data"]["soul_mine"]);
                 Assert.Contains("Practice_Main/1/Lv_Text  \"Lv.1 / 5\"", host.Show());
                 Assert.Contains("Practice_Main/1/Cost_Text  \"20 / 20\"", host.Show());
+
+                // another unit (Bran) picked in the bottom bar and levelled
+                Assert.True(host.Click("MainCamera/Canvas/Member_Bot/1002"), host.Show());
+                Assert.Contains("Practice_Main/1/Lv_Text  \"Lv.0 / 5\"", host.Show());
+                Assert.True(host.Click("MainCamera/Canvas/Practice_Main/1/lvUp_Btn"), host.Show());
+                Assert.Equal(1, (int)player.State["player/practice_query"]["practice_data"]["1002"]["1"]);
+                Assert.Contains("Practice_Main/1/Lv_Text  \"Lv.1 / 5\"", host.Show());
+                Assert.Empty(UnityEngine.EngineHost.Errors);
             }
             finally
             {

@@ -566,7 +566,7 @@ public class Member_Bot : GamePanel
             int nPlayerBag = MonoBehaviourSingleton<DataManager>.Instance.GetPlayerItem(CONST.SOUL_MINE_ITME_KEY);
 
             // 有素材才來跑判斷。
-            if (nPlayerBag > 0)
+            if (nPlayerBag > 0 && MonoBehaviourSingleton<GameAPI>.Instance.GetPlayer_Practice_Query().practice_data.ContainsKey(unit_ID))
             {
                 foreach (string key in MonoBehaviourSingleton<GameAPI>.Instance.GetPlayer_Practice_Query().practice_data[unit_ID].Keys)
                 {
