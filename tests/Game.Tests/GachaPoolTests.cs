@@ -1,7 +1,8 @@
 // The gacha's pools from the lobby (member list -> collection -> a group -> its gacha button): the pool's reward list
-// sorts its rewards by tab; each machine tab offers its pool and draws from it for the pool's currency; a tapped egg
-// (not skipped) opens the new-unit pop-up that shows what it holds: Hero Summon draws Dara, whom a new player lacks, and
-// after the draw she stands in the member list (the gacha's Back leads back through the collection).
+// sorts its rewards by tab (one tab on); each machine tab offers its pool and draws from it for the pool's currency,
+// closing the draw shows that pool again; a tapped egg (not skipped) opens the new-unit pop-up that shows what it
+// holds: Hero Summon draws Dara, whom a new player lacks, and after the draw she stands in the member list, with her
+// practice line (the gacha's Back leads back through the collection).
 using System;
 using System.Linq;
 using ElneRo;
@@ -42,8 +43,11 @@ namespace Game.Tests
 
                 Assert.True(host.Click("MainCamera/Canvas/GachaInfo_Main/gachaView/rewardList_btn"), host.Show());
                 Assert.Equal(5, Listed());
+                Assert.Contains("Popup_GachaInfo/tab_Objs[0]  toggle on", host.Show());
                 Assert.True(host.Click("MainCamera/Canvas/Popup_GachaInfo/tab_Objs[1]"), host.Show());
                 Assert.Equal(3, Listed());
+                Assert.Contains("Popup_GachaInfo/tab_Objs[0]  toggle off", host.Show());
+                Assert.Contains("Popup_GachaInfo/tab_Objs[1]  toggle on", host.Show());
                 Assert.DoesNotContain("Popup_GachaInfo/item_ScrollRect/item_Obj(Clone)/10001", host.Show());
                 Assert.True(host.Click("MainCamera/Canvas/Popup_GachaInfo/tab_Objs[3]"), host.Show());
                 Assert.Equal(2, Listed());
@@ -67,6 +71,7 @@ namespace Game.Tests
                     Assert.Contains("eggName_text  \"" + MonoBehaviourSingleton<DataManager>.Instance.GetItemName(rewardId) + "\"", host.Show());
                     Assert.True(host.Click("MainCamera/Canvas/GachaShow_Main/close_btn"), host.Show());
                     host.Wait(3f);
+                    Assert.Contains("gachaView/title_text  \"" + titles[i] + "\"", host.Show());
                 }
                 Assert.Equal(20 - 10, (int)player.UserData["friend_point"]);
                 Assert.Equal(gold - 500 - 500, (int)player.UserData["gold"]);
@@ -101,6 +106,7 @@ namespace Game.Tests
                 Assert.True(host.Click("MainCamera/Canvas/Popup_GetNewUnit/confirm_Btn"), host.Show());
                 Assert.DoesNotContain("Popup_GetNewUnit", host.Show());
                 Assert.NotNull(player.State["player/unit"]["unit_data"]["1004"]);
+                Assert.NotNull(player.State["player/practice_query"]["practice_data"]["1004"]);
 
                 Assert.True(host.Click("MainCamera/Canvas/GachaShow_Main/close_btn"), host.Show());
                 host.Wait(3f);

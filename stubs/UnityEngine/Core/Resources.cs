@@ -212,7 +212,7 @@ namespace UnityEngine
         // (e.g. a field's template) under parent/path, as a prefab holds a list's template inside the scroll content;
         // "path as Name" names the object at path (e.g. an array element the code tells by its name); "path = Component.member
         // value" sets a value the prefab holds (a collider's size, an object's localPosition: numbers, "x,y,z", true, an enum name,
-        // an array "1,2,3").
+        // an array "1,2,3", or the component of that type at a view path: a toggle's group).
         static void ApplyView(GameObject root, string path)
         {
             string file = string.IsNullOrEmpty(EngineHost.ResourcesPath) ? null : Path.Combine(EngineHost.ResourcesPath, path + ".prefab.txt");
@@ -236,7 +236,7 @@ namespace UnityEngine
                 int assign = line.StartsWith("= ") ? 0 : line.IndexOf(" = ");
                 if (assign >= 0)
                 {
-                    SetValue(ViewPath(root, line.Substring(0, assign)), line.Substring(assign + 2).Trim(), file);
+                    SetValue(root, ViewPath(root, line.Substring(0, assign)), line.Substring(assign + 2).Trim(), file);
                     continue;
                 }
                 int arrow = line.IndexOf(" -> ");
@@ -265,7 +265,7 @@ namespace UnityEngine
         }
 
         // "Component.member value" on the object at t: a field or property of that component set to the value.
-        static void SetValue(Transform t, string text, string file)
+        static void SetValue(GameObject root, Transform t, string text, string file)
         {
             int space = text.IndexOf(' ');
             int dot = text.LastIndexOf('.', space < 0 ? text.Length - 1 : space);
@@ -284,6 +284,7 @@ namespace UnityEngine
             float[] n = vt == typeof(Vector3) || vt == typeof(Vector2) ? raw.Split(',').Select(x => float.Parse(x, System.Globalization.CultureInfo.InvariantCulture)).ToArray() : null;
             object value = vt == typeof(Vector3) ? new Vector3(n[0], n[1], n.Length > 2 ? n[2] : 0f) : vt == typeof(Vector2) ? new Vector2(n[0], n[1])
                 : vt.IsEnum ? Enum.Parse(vt, raw) : vt.IsArray ? ToArray(raw.Split(','), vt.GetElementType())
+                : typeof(Component).IsAssignableFrom(vt) ? ViewPath(root, raw).gameObject.GetComponent(vt)
                 : Convert.ChangeType(raw, vt, System.Globalization.CultureInfo.InvariantCulture);
             if (f != null)
                 f.SetValue(c, value);
@@ -373,7 +374,8 @@ namespace UnityEngine
                 }
                 else if (typeof(Component).IsAssignableFrom(ft))
                 {
-                    if (value != null || ft.IsAbstract || depth >= MaxDepth)
+                    // a toggle's group: none unless the view sets one ("tab = Toggle.group path")
+                    if (value != null || ft.IsAbstract || depth >= MaxDepth || ft == typeof(UI.ToggleGroup))
                         continue;
                     // a part's reference to the game panel above it (e.g. "main") is that panel, as the prefab holds it
                     Component above = ft.Assembly == typeof(Object).Assembly || component.transform.parent == null ? null : component.transform.parent.gameObject.GetComponentInParent(ft, true);

@@ -12,8 +12,8 @@ namespace UnityEngine.UI
         public class ToggleEvent : UnityEvent<bool> { }
 
         [SerializeField] bool m_IsOn;
-        // Not serialized here: a made-up prefab would otherwise give each toggle a group of its own.
-        ToggleGroup m_Group;
+        // Serialized (an instance keeps its prefab's group); a made-up prefab leaves it empty unless its view sets it.
+        [SerializeField] ToggleGroup m_Group;
         ToggleEvent m_OnValueChanged = new ToggleEvent();
 
         public ToggleEvent onValueChanged { get { return m_OnValueChanged; } set { m_OnValueChanged = value; } }

@@ -16,6 +16,7 @@ public class GachaShow_Main : GamePanel
     private const string EGG_OBJ_NAME = "GACHASHOW_EGG_OBJ";
 
     private APIClass.Gacha_Draw.Draw_List[] m_DrawList;
+    private APIClass.Gacha_List.Gacha_List_Data m_GachaData;
     private List<GameObject> m_EggObjList = new List<GameObject>();
     private List<GameObject> m_ClosedEggObjList = new List<GameObject>();
     private bool m_IsUpdateUnit;
@@ -30,6 +31,7 @@ public class GachaShow_Main : GamePanel
     public override void SetInfo(params object[] _data)
     {
         m_DrawList = (APIClass.Gacha_Draw.Draw_List[])_data[0];
+        m_GachaData = (APIClass.Gacha_List.Gacha_List_Data)_data[1];
     }
 
     public override void In()
@@ -108,6 +110,8 @@ public class GachaShow_Main : GamePanel
         else if (btn == close_btn)
         {
             AudioManager.Instance.PlayEffect(CONST.SE_Close);
+            // 回到抽的那個轉蛋機
+            PanelManager.Instance.SetPanelInfo(GamePanelType.GachaInfo, PanelType.Main, m_GachaData.gacha_series_id);
             if (m_IsUpdateUnit)
             {
                 GameAPI.Instance.Player_Unit((isSuccess, errorCode, userData) =>
