@@ -3,8 +3,9 @@
 // event stage in "player/event_stage", a character stage in "player/unit_stage") and
 // answers APIClass.Player_Enter_Stage: the drops the stage gives (stage_drop_data of its stage_drop_key_array) and
 // the chosen supporter's unit (from "player/stage_support"). player/stage_victory ends the entered stage won: marks it
-// finished in "player/stage" with its stars (evaluate) and best score, opens its next_stage, pays the stage's gold
-// and exp (levels from user_level_data) into "player/me" and its drops into "player/item", and answers
+// finished in "player/stage" with its stars (evaluate) and best score, opens its next_stage, counts a character stage's
+// fight (UnitStage.Won), pays the stage's gold and exp (levels and their AP from user_level_data: Wallet.GiveExp) into
+// "player/me" and its drops into "player/item", and answers
 // APIClass.Player_Stage_Victory. player/stage_sweep sweeps a stage cleared with three stars: takes its AP, pays it
 // as a victory does and counts the sweep in "player/stage", answering APIClass.Player_Stage_Sweep.
 using System.IO;
@@ -152,16 +153,13 @@ namespace GameServer
             return answer;
         }
 
-        // Pays a won or swept stage: its gold and exp (levels from user_level_data) into "player/me", its drops
+        // Pays a won or swept stage: its gold and exp (levels from user_level_data, Wallet.GiveExp) into "player/me", its drops
         // (stage_drop_data of its stage_drop_key_array) into "player/item".
         static void Pay(Player player, JToken stage)
         {
             JObject user = player.UserData;
             user["gold"] = (long)user["gold"] + (int)stage["gold"];
-            user["exp"] = (int)user["exp"] + (int)stage["exp"];
-            JToken levels = Server.ReadData(Path.Combine("Master", "user_level_data.json"));
-            while (levels[((int)user["level"] + 1).ToString()] != null && (int)user["exp"] >= (int)levels[((int)user["level"] + 1).ToString()]["exp"])
-                user["level"] = (int)user["level"] + 1;
+            Wallet.GiveExp(player, (int)stage["exp"]);
 
             JObject items = (JObject)player.State["player/item"]["item_data"];
             JToken drops = Server.ReadData(Path.Combine("Master", "stage_drop_data.json"));

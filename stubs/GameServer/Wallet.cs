@@ -48,14 +48,20 @@ namespace GameServer
                 throw new ApiError(Server.STATUS_SERVER_ERROR, "no such reward: type " + type + " id " + id);
         }
 
-        // The player's exp, levelled up as far as master user_level_data's exp allows.
+        // The player's exp, levelled up as far as master user_level_data's exp allows: each new level's row gives
+        // its ap_max as the AP's maximum and its ap_gift as AP (as Popup_PlayerLevelUp states them).
         public static void GiveExp(Player player, int count)
         {
             JObject user = player.UserData;
             user["exp"] = (int)user["exp"] + count;
             JToken levels = Server.ReadData(Path.Combine(MasterData.FOLDER, "user_level_data.json"));
-            while (levels[((int)user["level"] + 1).ToString()] != null && (int)user["exp"] >= (int)levels[((int)user["level"] + 1).ToString()]["exp"])
+            JToken next;
+            while ((next = levels[((int)user["level"] + 1).ToString()]) != null && (int)user["exp"] >= (int)next["exp"])
+            {
                 user["level"] = (int)user["level"] + 1;
+                user["ap_max"] = next["ap_max"];
+                user["ap"] = (int)user["ap"] + (int)next["ap_gift"];
+            }
         }
 
         // A reward of cmn_reward_data: each of its rewards given, and added to received as the client's receive_list holds it.

@@ -1,4 +1,5 @@
-// The player runs out of AP and recovers it with an AP item: stage 1-1 won, then swept until no AP is left; entering
+// The player runs out of AP and recovers it with an AP item: stage 1-1 won, then swept until less AP than its cost is
+// left (the level-ups on the way give theirs); entering
 // it again opens the AP recovery pop-up, which lists the held AP Potion, and its use gives the potion's AP.
 using System;
 using ElneRo;
@@ -30,21 +31,22 @@ namespace Game.Tests
                 host.Wait(5f);
                 Assert.True(host.Click("MainCamera/Canvas/Popup_NewFirstPurchase/closeBtnObj"), host.Show());
                 Assert.True(host.Click("MainCamera/Canvas/Stage_Main/main_0101"), host.Show());
-                while ((int)player.UserData["ap"] > 0)
+                while ((int)player.UserData["ap"] >= 6)
                 {
                     Assert.True(host.Click("MainCamera/Canvas/Popup_EnterStageConfirm/sweepOnceBtnObj"), host.Show());
                     Assert.True(host.Click("MainCamera/Canvas/Popup_StageSweepResult/close_btn"), host.Show());
                 }
                 int potions = (int)player.State["player/item"]["item_data"]["10001"];
+                int ap = (int)player.UserData["ap"];
 
                 Assert.True(host.Click("MainCamera/Canvas/Popup_EnterStageConfirm/enterStageBtnObj"), host.Show());
                 Assert.Contains("Popup_RecoverStamina/10001/itemName_text  \"AP Potion\"", host.Show());
                 Assert.True(host.Click("MainCamera/Canvas/Popup_RecoverStamina/10001/use_btn"), host.Show());
 
-                Assert.Equal(30, (int)player.UserData["ap"]);
+                Assert.Equal(ap + 30, (int)player.UserData["ap"]);
                 Assert.Equal(potions - 1, (int)player.State["player/item"]["item_data"]["10001"]);
                 Assert.Contains("Popup_RecoverStamina/10001/10001/countText  \"" + (potions - 1) + "\"", host.Show());
-                Assert.Contains("Member_Top/SushiAmount_Text  \"30\"", host.Show());
+                Assert.Contains("Member_Top/SushiAmount_Text  \"" + (ap + 30) + "\"", host.Show());
                 Assert.Empty(UnityEngine.EngineHost.Errors);
             }
             finally

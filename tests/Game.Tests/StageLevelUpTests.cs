@@ -1,5 +1,6 @@
 // A new player fights stages 1-1 and 1-2 in a row from the stage map (the second battle's effects are made afresh);
-// stage 1-2's exp reaches player level 2, and the finish pop-up shows the level-up pop-up, closed with its ok button.
+// stage 1-2's exp reaches player level 2, and the finish pop-up shows the level-up pop-up, closed with its ok button;
+// the top bar then shows the AP that level 2 gives (its ap_gift added, its ap_max the new maximum).
 using System;
 using Player;
 using UnityEngine;
@@ -44,6 +45,9 @@ namespace Game.Tests
                 Assert.True(host.Click("MainCamera/Canvas/Popup_PlayerLevelUp/ok_btn"), shown);
                 Assert.DoesNotContain("Popup_PlayerLevelUp", host.Show());
                 Assert.True(host.Click("MainCamera/Canvas/Popup_StageFinish/continueObj"), host.Show());
+                shown = host.Show();
+                Assert.Contains("Member_Top/SushiAmount_Text  \"58\"", shown);
+                Assert.Contains("Member_Top/SushiMax_Text  \" / 62\"", shown);
                 Assert.True(EngineHost.Errors.Count == 0, string.Join("\n", EngineHost.Errors));
             }
             finally
