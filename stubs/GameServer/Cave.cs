@@ -6,7 +6,10 @@
 // cleared) gives that loot, gives back the fight (only lost fights use up the day's fights), adds a buff of master
 // cave_buff_data (taken in turn by floor) and answers it as APIClass.Cave_Fight_End, takes the player a floor up (to
 // cave_floor_max at most) and, where cave_data holds a strong enemy for the floor (key 1000 + floor), lets it come for
-// cave_comestage_fight_time minutes with cave_comestage_fight_max fights; cave/reset spends a reset and takes the
+// cave_comestage_fight_time minutes with cave_comestage_fight_max fights; cave/special_fight_start (body: enemy_id, a
+// key of enemy_list) spends one of a strong enemy's fights (it leaves with its last) and answers its loot (cave_data of
+// the enemy) as APIClass.Cave_Special_Fight_Start, which cave/fight_end then gives, the floor and buffs left as they
+// were (no buff answered); cave/reset spends a reset and takes the
 // player back to floor 1 without the buffs; cave/buy_reset_count buys a reset for cave_restart_cost quartz, as many a
 // day as the VIP level's cave_count (vip_data); cave/sweep clears at once the floors from the one reached up to five
 // under the best cleared one's multiple of five (as the client allows it) and answers each floor's loot as
@@ -71,6 +74,28 @@ namespace GameServer
             return answer;
         }
 
+        [Action("cave/special_fight_start")]
+        static object SpecialFightStart(Request request)
+        {
+            Player player = request.NeedPlayer();
+            JObject data = Data(player);
+            string enemyId = request.Get("enemy_id") ?? "";
+            JToken enemy = data["enemy_list"][enemyId];
+            if (enemy == null || (long)enemy["expired_at"] < DateTimeOffset.UtcNow.ToUnixTimeSeconds())
+                throw new ApiError(Server.STATUS_SERVER_ERROR, "no strong enemy " + enemyId);
+            enemy["last_fight_count"] = (int)enemy["last_fight_count"] - 1;
+            if ((int)enemy["last_fight_count"] <= 0)
+                ((JObject)data["enemy_list"]).Remove(enemyId);
+
+            JToken cave = Master("cave_data")[enemyId];
+            JObject answer = new JObject();
+            answer["cave_loot"] = Loot((string)cave["reward_id"]);
+            answer["cave_special_loot"] = Loot((string)cave["special_reward_id"]);
+            data["fight"] = answer.DeepClone();
+            data["fight"]["enemy_id"] = enemyId;
+            return answer;
+        }
+
         [Action("cave/fight_end")]
         static object FightEnd(Request request)
         {
@@ -80,7 +105,10 @@ namespace GameServer
                 throw new ApiError(Server.STATUS_SERVER_ERROR, "no cave fight started");
             foreach (JToken loot in ((JArray)data["fight"]["cave_loot"]).Concat((JArray)data["fight"]["cave_special_loot"]))
                 Wallet.Give(player, (int)loot["reward_type"], (string)loot["reward_id"], (int)loot["quantity"]);
+            bool strongEnemy = data["fight"]["enemy_id"] != null;
             data.Remove("fight");
+            if (strongEnemy)
+                return new JObject(new JProperty("get_buff_list", new JObject()));
             data["today_last_fight_count"] = (int)data["today_last_fight_count"] + 1;
 
             int floor = (int)data["today_floor"];

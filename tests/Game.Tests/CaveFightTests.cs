@@ -1,5 +1,6 @@
-// The cave from a new player: a floor fought and cleared, its buff taken from the buff boxes and the next floor reached
-// (the buff list and the strong enemy that came show); ten floors cleared and swept after a reset; the floor's drops,
+// The cave from a new player: a floor fought and cleared (CaveFinish lists its loot and bonus), its buff taken from the
+// buff boxes and the next floor reached (the buff list and the strong enemy that came show), the strong enemy fought to
+// its CaveFinish with its bonus and its fights lowered; ten floors cleared and swept after a reset; the floor's drops,
 // the floor rewards and a bought reset.
 using System;
 using ElneRo;
@@ -35,6 +36,9 @@ namespace Game.Tests
                 Assert.True(host.Click(CAVE + "start_Btn"), host.Show());
                 host.Wait(40f);
                 Assert.True(host.Click("MainCamera/Canvas/Popup_BattleWin/continueObj"), host.Show());
+                string finish = host.Show();
+                Assert.Contains("Popup_CaveFinish/itemLayoutObj(Clone)/40001/countText  \"3\"", finish);
+                Assert.Contains("Popup_CaveFinish/bonusReward_Obj/equip_fragment/countText  \"1\"", finish);
                 Assert.True(host.Click("MainCamera/Canvas/Popup_CaveFinish/skipObj"), host.Show());
                 host.Wait(4f);
                 Assert.True(host.Click("MainCamera/Canvas/Popup_CaveBuffSelect/Box_Btn[0]"), host.Show());
@@ -53,6 +57,19 @@ namespace Game.Tests
                 string shown = host.Show();
                 Assert.Contains("Popup_CaveStrongEnemy/1001/name_Text  \"Strong Enemy 1\"", shown);
                 Assert.Contains("Popup_CaveStrongEnemy/1001/count_Text  \"3\"", shown);
+
+                Assert.True(host.Click("MainCamera/Canvas/Popup_CaveStrongEnemy/1001"), shown);
+                host.Wait(40f);
+                Assert.True(host.Click("MainCamera/Canvas/Popup_BattleWin/continueObj"), host.Show());
+                finish = host.Show();
+                Assert.Contains("Popup_CaveFinish/itemLayoutObj(Clone)/40001/countText  \"10\"", finish);
+                Assert.Contains("Popup_CaveFinish/bonusReward_Obj/equip_fragment/countText  \"5\"", finish);
+                Assert.True(host.Click("MainCamera/Canvas/Popup_CaveFinish/skipObj"), finish);
+                host.Wait(4f);
+                Assert.DoesNotContain("Popup_CaveBuffSelect", host.Show());
+                Assert.True(host.Click(CAVE + "enemy_Btn"), host.Show());
+                Assert.Contains("Popup_CaveStrongEnemy/1001/count_Text  \"2\"", host.Show());
+                Assert.Equal(2, (int)cave["today_floor"]);
                 Assert.Empty(UnityEngine.EngineHost.Errors);
             }
             finally

@@ -80,6 +80,19 @@ public sealed partial class GameAPI : MonoBehaviourSingleton<GameAPI>
         HttpRequestToServer(ACTION_CAVE_RESET, null, RequestType.POST, pack, lockButton);
     }
 
+    public void Cave_Special_Fight_Start(string enemy_id, OnCallback callback, bool lockButton = true, object userData = null)
+    {
+        ListenPack pack = createListenPack(new OnReceive(OnCave_Special_Fight_Start), callback, userData);
+        Dictionary<string, object> data = new Dictionary<string, object>();
+        data.Add("enemy_id", enemy_id);
+        HttpRequestToServer(ACTION_CAVE_SPECIAL_FIGHT_START, data, RequestType.POST, pack, lockButton);
+    }
+
+    private void OnCave_Special_Fight_Start(DataPack pack)
+    {
+        mCave_Special_Fight_Start = MonoBehaviourSingleton<ApiGenerator>.Instance.JSONPopulate<APIClass.Cave_Special_Fight_Start>(pack.apiText, typeof(APIClass.Cave_Special_Fight_Start));
+    }
+
     public APIClass.Cave_Special_Fight_Start GetCave_Special_Fight_Start()
     {
         return mCave_Special_Fight_Start;

@@ -5,7 +5,8 @@ using UnityEngine;
 using UnityEngine.UI;
 
 /// <summary>
-/// 洞窟強敵 (Cave_Main強敵按鈕): 列出出現的強敵 (Cave_Current.enemy_list): 名稱, 戰鬥力, 剩餘挑戰次數與剩餘時間
+/// 洞窟強敵 (Cave_Main強敵按鈕): 列出出現的強敵 (Cave_Current.enemy_list): 名稱, 戰鬥力, 剩餘挑戰次數與剩餘時間;
+/// 點選強敵開始挑戰 (cave/special_fight_start), 進入其關卡 ("cave_" + 強敵id)
 /// </summary>
 public class Popup_CaveStrongEnemy : GamePanel
 {
@@ -15,6 +16,7 @@ public class Popup_CaveStrongEnemy : GamePanel
 
     private const string ENEMYLIST = "strongEnemyList";
     private List<GameObject> enemyList = new List<GameObject>();
+    private string enemyId;
 
     private List<ENUM.MasterData> resetList = new List<ENUM.MasterData>();
 
@@ -57,6 +59,7 @@ public class Popup_CaveStrongEnemy : GamePanel
             Utility.GetComponent<Text>(obj, "power_Text").text = master_Enemygroup[stage.ene_group[0]].battle_value.ToString();
             Utility.GetComponent<Text>(obj, "count_Text").text = enemy.Value.last_fight_count.ToString();
             Utility.GetComponent<Text>(obj, "time_Text").text = GameManager.Instance.CheckTimeLeft(enemy.Value.expired_at).displayString;
+            EventListener.Get(obj).onClick = OnClickEnemy;
             obj.SetActive(true);
         }
     }
@@ -65,5 +68,21 @@ public class Popup_CaveStrongEnemy : GamePanel
     {
         AudioManager.Instance.PlayEffect(CONST.SE_Close);
         PanelManager.Instance.ClosePopPanel(ENUM.PopPanelType.CaveStrongEnemy);
+    }
+
+    void OnClickEnemy(GameObject enemy)
+    {
+        AudioManager.Instance.PlayEffect(CONST.SE_Common);
+        enemyId = enemy.name;
+        GameAPI.Instance.Cave_Special_Fight_Start(enemyId, OnSpecialFightStart);
+    }
+
+    void OnSpecialFightStart(bool isSuccess, int errorCode, System.Object mobj)
+    {
+        if (isSuccess)
+        {
+            PanelManager.Instance.ClosePopPanel(ENUM.PopPanelType.CaveStrongEnemy);
+            PanelManager.Instance.GetPanelScript<Cave_Main>(ENUM.GamePanelType.Cave, ENUM.PanelType.Main).LoadFight("cave_" + enemyId);
+        }
     }
 }

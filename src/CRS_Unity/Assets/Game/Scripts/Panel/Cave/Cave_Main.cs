@@ -458,13 +458,19 @@ public class Cave_Main : GamePanel
     {
         if (isSuccess)
         {
-            DOTween.KillAll(false);
-            DataManager.Instance.SetStageID("cave_" + GameAPI.Instance.GetCave_Current().today_floor.ToString("000"));
-            DataManager.Instance.SetLastEnteredStageInfo("cave_" + GameAPI.Instance.GetCave_Current().today_floor.ToString("000"), ENUM.StageType.Cave);
-            GameManager.Instance.SetSceneAction(null, ENUM.GamePanelType.Cave);
             DataManager.Instance.SetCaveFloor(GameAPI.Instance.GetCave_Current().today_floor);
-            StartCoroutine(LoadScene());
+            LoadFight("cave_" + GameAPI.Instance.GetCave_Current().today_floor.ToString("000"));
         }
+    }
+
+    //CM: 進入洞窟的戰鬥 (樓層或強敵的關卡), 戰鬥結束後回到洞窟
+    public void LoadFight(string stageId)
+    {
+        DOTween.KillAll(false);
+        DataManager.Instance.SetStageID(stageId);
+        DataManager.Instance.SetLastEnteredStageInfo(stageId, ENUM.StageType.Cave);
+        GameManager.Instance.SetSceneAction(null, ENUM.GamePanelType.Cave);
+        StartCoroutine(LoadScene());
     }
 
     IEnumerator LoadScene()
