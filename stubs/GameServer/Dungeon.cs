@@ -1,5 +1,6 @@
-// Stand-in of the game server's SP stages (the gold and exp challenges, not rebuilt): a dungeon type (1 gold, 2 exp)
-// holds the stages of stage_data of the next stage type (2 Coin, 3 Exp), one a difficulty by their sequence. Kept in
+// Stand-in of the game server's SP stages (the gold, exp and fragment challenges, not rebuilt): a dungeon type (1 gold,
+// 2 exp, 3 fragments) holds the stages of stage_data of the next stage type (2 Coin, 3 Exp, 4 Challenge, whose
+// boss_tag_img names the unit whose fragments it gives), one a difficulty by their sequence. Kept in
 // State["dungeon"]: each difficulty's state (0 locked, 1 open, 2 cleared and sweepable; the first one opens open) and
 // the fights left today (gold: vip_data's gold_stage_count, exp: game_settings' challenge_count).
 // dungeon/list answers APIClass.Dungeon_List; dungeon/fight_start enters an open difficulty with a fight left and

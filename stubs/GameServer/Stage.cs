@@ -31,6 +31,7 @@ namespace GameServer
             JToken area = player.State["player/stage"]["stage_data"][(string)stage["type"]] ?? player.State["player/event_stage"]["stage_data"][(string)stage["type"]] ?? UnitStage.Area(player, (string)stage["type"]);
             if (area == null || area["stage"][stageId] == null)
                 throw new ApiError(Server.STATUS_SERVER_ERROR, "stage " + stageId + " is not open");
+            UnitStage.Left(player, (string)stage["type"]);
             JObject user = player.UserData;
             int apCost = (int)stage["ap_cost"];
             if ((int)user["ap"] < apCost)
@@ -101,6 +102,7 @@ namespace GameServer
                 }
             }
 
+            UnitStage.Won(player, (string)stage["type"]);
             Pay(player, stage);
 
             JObject answer = new JObject();

@@ -4,8 +4,9 @@
 // APIClass.Player_Unit_Stage: that unit's stages the player has opened, by type, opening those whose conditions'
 // stage_clear are finished, and the stages fought or swept today (today_count a day, finish_count done). The player's
 // character stages are kept in "player/unit_stage" (all units, by type); they are entered, won and swept as the main
-// stages are (player/enter_stage, player/stage_victory, player/stage_sweep: Stage.cs finds them through Area), and a
-// sweep is once a day a stage (Swept).
+// stages are (player/enter_stage, player/stage_victory, player/stage_sweep: Stage.cs finds them through Area); a win
+// and a sweep each count one of the day's fights (Won, refused with none left: Left), and a sweep is once a day a
+// stage (Swept).
 using System.IO;
 using System.Linq;
 using Newtonsoft.Json.Linq;
@@ -68,16 +69,34 @@ namespace GameServer
             return player.State[STATE]["stage_data"][type];
         }
 
-        // A character stage swept: refused once swept today or with no fight left today, else kept as done today.
+        // The character stages kept, when the stage type is a character stage's: refused with no fight left today.
+        public static JObject Left(Player player, string type)
+        {
+            if (Area(player, type) == null)
+                return null;
+            JObject kept = (JObject)player.State[STATE];
+            if ((int)kept["finish_count"] >= (int)kept["today_count"])
+                throw new ApiError(Server.STATUS_SERVER_ERROR, "no character stage fight left today");
+            return kept;
+        }
+
+        // A character stage won: counted as one of the day's fights.
+        public static void Won(Player player, string type)
+        {
+            JObject kept = Left(player, type);
+            if (kept != null)
+                kept["finish_count"] = (int)kept["finish_count"] + 1;
+        }
+
+        // A character stage swept: refused once swept today, else kept as done today and counted as a win is.
         public static void Swept(Player player, string type, JToken cleared)
         {
             if (Area(player, type) == null)
                 return;
-            JObject kept = (JObject)player.State[STATE];
-            if ((bool?)cleared["today_finished"] == true || (int)kept["finish_count"] >= (int)kept["today_count"])
+            if ((bool?)cleared["today_finished"] == true)
                 throw new ApiError(Server.STATUS_SERVER_ERROR, "swept today");
+            Won(player, type);
             cleared["today_finished"] = true;
-            kept["finish_count"] = (int)kept["finish_count"] + 1;
         }
 
         static JProperty[] CharStages()

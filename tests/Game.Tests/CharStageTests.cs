@@ -1,5 +1,6 @@
 // A new player opens the character stages from the lobby's challenge menu: Eve's first story stage is fought and won,
-// then swept once (the server keeps it swept today), and her story is read in the novel reader.
+// then swept once (the server keeps it swept today), each lowering the fights left today, and her story is read in the
+// novel reader.
 using System;
 using ElneRo;
 using Player;
@@ -27,6 +28,8 @@ namespace Game.Tests
                 host.Wait(8f);
                 Assert.True(host.Click("MainCamera/Canvas/Popup_StageFinish/continueObj"), host.Show());
                 host.Wait(5f);
+                const string count = "CharStage_Main/counttime_text  \"";
+                Assert.Contains(count + Localization.GetString("018000006") + "2/3\"", host.Show());
 
                 Assert.True(host.Click("MainCamera/Canvas/CharStage_Main/stage_obj(Clone)/start_button"), host.Show());
                 host.Wait(3f);
@@ -34,6 +37,7 @@ namespace Game.Tests
                 GameServer.Player player = GameServer.Players.Find("S1", Environment.GetEnvironmentVariable("GAME_PLATFORM_ID"));
                 Assert.True((bool)player.State["player/unit_stage"]["stage_data"]["13"]["stage"]["char_main_10101"]["today_finished"]);
                 Assert.True(host.Click("MainCamera/Canvas/Popup_CharStageSweepResult/close_btn"), host.Show());
+                Assert.Contains(count + Localization.GetString("018000006") + "1/3\"", host.Show());
 
                 Assert.True(host.Click("MainCamera/Canvas/CharStage_Main/stroybtn"), host.Show());
                 host.Wait(5f);

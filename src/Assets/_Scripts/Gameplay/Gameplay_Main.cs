@@ -218,15 +218,15 @@ public class Gameplay_Main : GamePanel
                 }
             });
         }
-        else if (state == GameplayManager.State.Clear && ((ENUM.StageType)gameplay.StageData.type == ENUM.StageType.Coin || (ENUM.StageType)gameplay.StageData.type == ENUM.StageType.Exp))
+        else if (state == GameplayManager.State.Clear && ((ENUM.StageType)gameplay.StageData.type == ENUM.StageType.Coin || (ENUM.StageType)gameplay.StageData.type == ENUM.StageType.Exp || (ENUM.StageType)gameplay.StageData.type == ENUM.StageType.Challenge))
         {
-            // SP關卡(金幣/經驗): 回報 dungeon/fight_victory 後開啟SP結算
+            // SP關卡(金幣/經驗/碎片): 回報 dungeon/fight_victory 後開啟SP結算
             gameplay.onState -= OnState;
             int clearTime = Mathf.CeilToInt(gameplay.GameTimer);
             int[] evaluate = new int[] { 1, clearTime <= STAR_CLEAR_TIME ? 1 : 0, MonoBehaviourSingleton<AIManager>.Instance.IsAllAlive() ? 1 : 0 };
             string stageId = MonoBehaviourSingleton<DataManager>.Instance.GetLastEnteredStageInfo().stageId;
             string difficult = MonoBehaviourSingleton<GameAPI>.Instance.GetDungeon_List().stage_list.First(stage => stage.Value.stage_id == stageId).Key;
-            int dungeonType = (ENUM.StageType)gameplay.StageData.type == ENUM.StageType.Coin ? 1 : 2;
+            int dungeonType = (ENUM.StageType)gameplay.StageData.type == ENUM.StageType.Coin ? 1 : (ENUM.StageType)gameplay.StageData.type == ENUM.StageType.Exp ? 2 : 3;
             MonoBehaviourSingleton<GameAPI>.Instance.Dungeon_Fight_Victory(dungeonType, int.Parse(difficult), (isSuccess, errorCode, userData) =>
             {
                 if (!isSuccess)

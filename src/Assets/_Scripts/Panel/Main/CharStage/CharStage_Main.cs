@@ -277,6 +277,13 @@ public class CharStage_Main : GamePanel {
         {
             go.GetComponent<CharStage_OneSlot>().RefreshInfo();
         }
+        SetCountTime();
+    }
+
+    private void SetCountTime() // 本日剩餘次數
+    {
+        counttime_text.text = Localization.GetString("018000006") + (MonoBehaviourSingleton<GameAPI>.Instance.GetPlayer_Unit_Stage().today_count - MonoBehaviourSingleton<GameAPI>.Instance.GetPlayer_Unit_Stage().finish_count) +
+            "/<color=#a0d232>" + MonoBehaviourSingleton<GameAPI>.Instance.GetPlayer_Unit_Stage().today_count + "</color>";
     }
 
     #endregion
@@ -727,8 +734,7 @@ public class CharStage_Main : GamePanel {
         }
         stroybtn.transform.SetColor(show_novel ? Color.white : Color.gray);
 
-        counttime_text.text = Localization.GetString("018000006") + (MonoBehaviourSingleton<GameAPI>.Instance.GetPlayer_Unit_Stage().today_count - MonoBehaviourSingleton<GameAPI>.Instance.GetPlayer_Unit_Stage().finish_count) +
-            "/<color=#a0d232>" + MonoBehaviourSingleton<GameAPI>.Instance.GetPlayer_Unit_Stage().today_count + "</color>";
+        SetCountTime();
         SetProcessbyType();
         SetTabs();
     }
