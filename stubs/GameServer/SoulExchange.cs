@@ -1,6 +1,7 @@
 // Stand-in of the game server's soul exchange (not rebuilt): player/soul_frag_mixing turns a player's universal soul
 // fragments (item soul_universal in player/item) into souls: number fragments are used up and number / rate new souls
-// of item_id at star are added to their soul_data, rate being the client's 2^(star - 1) x item_data plus_img.
+// of item_id at star are added to their soul_data, rate being the client's 2^(star - 1) x item_data plus_img; too few
+// fragments are refused with the client's text for it.
 using System;
 using System.IO;
 using System.Linq;
@@ -11,6 +12,9 @@ namespace GameServer
     public static class SoulExchange
     {
         const string UNIVERSAL = "soul_universal";
+        // The refusal when fewer fragments are held than given (or none given): as its message and status the
+        // client's text id for it (015000043, not enough materials).
+        const string NOT_ENOUGH_FRAGMENTS = "015000043";
 
         // body: item_id (the soul got), number (fragments given), star (of the souls got).
         [Action("player/soul_frag_mixing")]
@@ -26,11 +30,11 @@ namespace GameServer
             int plusImg;
             int.TryParse((string)item["plus_img"], out plusImg);
             int rate = (int)Math.Pow(2, star - 1) * plusImg;
-            if (star < 1 || rate <= 0 || number <= 0 || number % rate != 0)
+            if (star < 1 || rate <= 0 || number % rate != 0)
                 throw new ApiError(Server.STATUS_SERVER_ERROR, "number " + number + " at star " + star);
             JObject items = (JObject)player.State["player/item"]["item_data"];
-            if (((int?)items[UNIVERSAL] ?? 0) < number)
-                throw new ApiError(Server.STATUS_SERVER_ERROR, "not enough " + UNIVERSAL);
+            if (number <= 0 || ((int?)items[UNIVERSAL] ?? 0) < number)
+                throw new ApiError(int.Parse(NOT_ENOUGH_FRAGMENTS), NOT_ENOUGH_FRAGMENTS);
 
             items[UNIVERSAL] = (int)items[UNIVERSAL] - number;
             JObject souls = (JObject)player.State["player/get_soul_list"]["soul_data"];

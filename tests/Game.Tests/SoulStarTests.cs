@@ -2,7 +2,8 @@
 // -> combine; the server turns two spare copies into one soul a star higher and takes the gold the screen showed, and
 // the soul list sorted by star shows the new soul at the higher star; with no spare copy left a combine is refused with
 // the game's message. The combine pop-up's universal fragments trade all the fragments held for souls at the exchange
-// rate shown, kept by the server.
+// rate shown, kept by the server and shown by the open pop-ups; with none left an exchange is refused with the game's
+// message.
 using System;
 using System.Linq;
 using Newtonsoft.Json.Linq;
@@ -74,6 +75,13 @@ namespace Game.Tests
                 Assert.True(host.Click("MainCamera/Canvas/Popup_SoulExchange/confirm_Btn"), host.Show());
                 Assert.True(host.Click("MainCamera/Canvas/Popup_ExchangeSoulConfirm/confirm_Btn"), host.Show());
                 Assert.DoesNotContain("Popup_ExchangeSoulConfirm", host.Show());
+                Assert.Contains("Popup_SoulExchange/soul_universal/countText  \"0\"", host.Show());
+                Assert.Contains("Popup_SoulCombine/ownCount_Text  \"" + ElneRo.Localization.GetString("030000033", 6) + "\"", host.Show());
+                // no fragment left: a second exchange is refused with the game's message
+                Assert.True(host.Click("MainCamera/Canvas/Popup_SoulExchange/confirm_Btn"), host.Show());
+                Assert.True(EngineHost.Click(GameBoot.Find<Popup_ExchangeSoulConfirm>().confirm_Btn));
+                EngineHost.RunFor(0.5f);
+                Assert.Contains("Popup_ToastMessage/message_Text  \"" + ElneRo.Localization.GetString("015000043") + "\"", host.Show());
 
                 GameServer.Player player = GameServer.Players.Find("S1", Environment.GetEnvironmentVariable("GAME_PLATFORM_ID"));
                 JObject souls = (JObject)player.State["player/get_soul_list"]["soul_data"];

@@ -83,6 +83,17 @@ public class Popup_ExchangeSoulConfirm : GamePanel
         if (isSuccess)
         {
             MonoBehaviourSingleton<PanelManager>.Instance.ClosePopPanel(ENUM.PopPanelType.ExchangeSoulConfirm);
+            MonoBehaviourSingleton<GameAPI>.Instance.Player_Item(OnPlayerItem);
+        }
+    }
+
+    // 交換後重新取得碎片與靈魂: 兌換與合成視窗顯示新的數量
+    void OnPlayerItem(bool isSuccess, int errorCode, object mobj)
+    {
+        if (isSuccess)
+        {
+            MonoBehaviourSingleton<PanelManager>.Instance.GetPopPanelScript<Popup_SoulExchange>(ENUM.PopPanelType.SoulExchange).ResetInfo();
+            MonoBehaviourSingleton<GameAPI>.Instance.Player_Get_Soul_List(MonoBehaviourSingleton<PanelManager>.Instance.GetPopPanelScript<Popup_SoulCombine>(ENUM.PopPanelType.SoulCombine).OnRefresh);
         }
     }
 }

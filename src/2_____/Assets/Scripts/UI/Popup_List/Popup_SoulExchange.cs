@@ -151,7 +151,7 @@ public class Popup_SoulExchange : GamePanel
 
         ExchangeAmountText.text = exchangeCount.ToString();
 
-        exchangeRate = (int)Math.Pow(2, targetStar);
+        exchangeRate = (int)Math.Pow(2, targetStar-1) * Utility.LoadInt(m_ItemData[mainSoulID].plus_img);
         exchangeRateText.text = exchangeRate + ":1";
     }
 

@@ -150,7 +150,7 @@ public class Popup_SoulCombine : GamePanel
 
     }
 
-    private void  OnRefresh(bool isSucess, int errorCode, object mobj)
+    public void  OnRefresh(bool isSucess, int errorCode, object mobj)
     {
         if(isSucess)
         {
