@@ -1,7 +1,8 @@
 // The player gives a unit gifts from the lobby: units -> a unit's card -> relationship -> the Flower Bouquet gift twice;
 // the unit's intimacy level shown rises and the server keeps the level and the gifts spent. One-click gifts give all the
 // gifts held at once, and the grade reached is shown. The exceed tabs of a unit at relationship level 20 list its exceed
-// skills, and one exceed grade up spends the materials shown, kept by the server.
+// skills, and one exceed grade up spends the materials shown, kept by the server; its point is put in a skill from the
+// skill's slot and given back by Reset. Each tab shows only its own buttons.
 using System;
 using System.Linq;
 using Player;
@@ -27,14 +28,14 @@ namespace Game.Tests
                 Assert.True(host.Click("MainCamera/Canvas/PartyUnitSelect_Main/relationship_Btn"), host.Show());
                 host.Wait(1f);
                 Assert.Contains("Popup_Relationship/level_text  \"1\"", host.Show());
-                Assert.Contains("Popup_Relationship/90001/countText  \"3\"", host.Show());
+                Assert.Contains("Popup_Relationship/relationship_panel/90001/countText  \"3\"", host.Show());
 
-                Assert.True(host.Click("MainCamera/Canvas/Popup_Relationship/90001"), host.Show());
+                Assert.True(host.Click("MainCamera/Canvas/Popup_Relationship/relationship_panel/90001"), host.Show());
                 host.Wait(1f);
-                Assert.True(host.Click("MainCamera/Canvas/Popup_Relationship/90001"), host.Show());
+                Assert.True(host.Click("MainCamera/Canvas/Popup_Relationship/relationship_panel/90001"), host.Show());
                 host.Wait(1f);
                 Assert.Contains("Popup_Relationship/level_text  \"2\"", host.Show());
-                Assert.Contains("Popup_Relationship/90001/countText  \"1\"", host.Show());
+                Assert.Contains("Popup_Relationship/relationship_panel/90001/countText  \"1\"", host.Show());
 
                 GameServer.Player player = GameServer.Players.Find("S1", Environment.GetEnvironmentVariable("GAME_PLATFORM_ID"));
                 Assert.Equal(2, (int)player.State["player/unit"]["unit_data"]["1001"]["favorite_lv"]);
@@ -60,7 +61,7 @@ namespace Game.Tests
                 host.Wait(1f);
                 Assert.True(host.Click("MainCamera/Canvas/PartyUnitSelect_Main/0/character_Obj/charDetail_Btn"), host.Show());
                 Assert.True(host.Click("MainCamera/Canvas/PartyUnitSelect_Main/relationship_Btn"), host.Show());
-                Assert.True(host.Click("MainCamera/Canvas/Popup_Relationship/one_click_obj"), host.Show());
+                Assert.True(host.Click("MainCamera/Canvas/Popup_Relationship/relationship_panel/one_click_obj"), host.Show());
                 Assert.Contains("Popup_RelationOneClick/after_lv_text  \"3\"", host.Show());
                 Assert.True(host.Click("MainCamera/Canvas/Popup_RelationOneClick/confirm_btn"), host.Show());
 
@@ -90,23 +91,33 @@ namespace Game.Tests
                 host.Wait(1f);
                 Assert.True(host.Click("MainCamera/Canvas/PartyUnitSelect_Main/2/character_Obj/charDetail_Btn"), host.Show());
                 Assert.True(host.Click("MainCamera/Canvas/PartyUnitSelect_Main/relationship_Btn"), host.Show());
+                Assert.DoesNotContain("exceed_skill_info_btn", host.Show());
                 Assert.True(host.Click("MainCamera/Canvas/Popup_Relationship/exceed_tab"), host.Show());
                 Assert.Contains("Popup_Relationship/exceed_panel/group_1/layer_1/x_1/point_Text  \"0\"", host.Show());
-                Assert.True(host.Click("MainCamera/Canvas/Popup_Relationship/exceed_skill_info_btn"), host.Show());
+                Assert.DoesNotContain("one_click_obj", host.Show());
+                Assert.True(host.Click("MainCamera/Canvas/Popup_Relationship/exceed_panel/exceed_skill_info_btn"), host.Show());
                 Assert.Contains("Popup_ExceedSkill_List/x_2/Name_Text  \"Awakened Blade\"", host.Show());
                 Assert.True(host.Click("MainCamera/Canvas/Popup_ExceedSkill_List/close_btn"), host.Show());
 
                 Assert.True(host.Click("MainCamera/Canvas/Popup_Relationship/exceed_levelup_tab"), host.Show());
-                Assert.True(host.Click("MainCamera/Canvas/Popup_Relationship/exceedGradeUp_btn"), host.Show());
+                Assert.True(host.Click("MainCamera/Canvas/Popup_Relationship/exceed_level_up_panel/exceedGradeUp_btn"), host.Show());
                 Assert.Contains("Popup_ExceedGradeUp/breath/Item_Amount_Text  \"10/5\"", host.Show());
                 Assert.True(host.Click("MainCamera/Canvas/Popup_ExceedGradeUp/confirm_btn"), host.Show());
                 Assert.DoesNotContain("Popup_ExceedGradeUp", host.Show());
                 Assert.Contains("Popup_Relationship/exceedGrade_text  \"1\"", host.Show());
+                // the grade's point spent on the first skill from its slot, then given back by Reset
+                Assert.True(host.Click("MainCamera/Canvas/Popup_Relationship/exceed_tab"), host.Show());
+                Assert.True(host.Click("MainCamera/Canvas/Popup_Relationship/exceed_panel/group_1/layer_1/x_1"), host.Show());
+                Assert.Contains("Popup_Relationship/exceed_panel/group_1/layer_1/x_1/point_Text  \"1\"", host.Show());
+                Assert.True(host.Click("MainCamera/Canvas/Popup_Relationship/exceed_panel/reset_point_btn"), host.Show());
+                Assert.True(host.Click("MainCamera/Canvas/Popup_ExceedSkill_Reset/confirm_btn"), host.Show());
+                Assert.Contains("Popup_Relationship/exceed_panel/group_1/layer_1/x_1/point_Text  \"0\"", host.Show());
 
                 GameServer.Player player = GameServer.Players.Find("S1", Environment.GetEnvironmentVariable("GAME_PLATFORM_ID"));
                 Assert.Equal(1, (int)player.State["player/unit"]["unit_data"]["1003"]["exceed_lv"]);
                 Assert.Equal(1, (int)player.State["player/unit"]["unit_data"]["1003"]["exceed_point"]);
                 Assert.Equal(5, (int)player.State["player/item"]["item_data"]["breath"]);
+                Assert.Empty(player.State["player/unit"]["unit_data"]["1003"]["exceed_info"]);
                 Assert.Empty(EngineHost.Errors);
             }
             finally

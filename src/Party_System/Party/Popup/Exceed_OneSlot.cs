@@ -1,11 +1,12 @@
 using System.Collections.Generic;
+using System.Linq;
 using ElneRo;
 using UnityEngine;
 using UnityEngine.UI;
 
 /// <summary>
 /// 界限突破技能格 (Popup_Relationship): 技能圖示、已投入點數, 前置技能點數未達時上鎖;
-/// 不是任何技能前置的格子 (最上層) 顯示端點圖
+/// 不是任何技能前置的格子 (最上層) 顯示端點圖; 點擊未上鎖的技能時投入一點
 /// </summary>
 public class Exceed_OneSlot : MonoBehaviour, IReset
 {
@@ -17,6 +18,11 @@ public class Exceed_OneSlot : MonoBehaviour, IReset
     private string m_UnitID;
     private string m_SkillID;
     private string[] m_GroupLayer;
+
+    private void Awake()
+    {
+        EventListener.Get(gameObject).onClick = OnClickSkill;
+    }
 
     public void Reset()
     {
@@ -51,6 +57,27 @@ public class Exceed_OneSlot : MonoBehaviour, IReset
         }
         lock_Obj.SetActive(!isUnlock);
         dot_Obj.SetActive(false);
+    }
+
+    private void OnClickSkill(GameObject clickedObj)
+    {
+        APIClass.Player_Unit.Unit_Data unitData = MonoBehaviourSingleton<DataManager>.Instance.GetUnitData(m_UnitID);
+        if (lock_Obj.activeSelf || unitData.exceed_point <= unitData.exceed_info.Values.Sum())
+        {
+            return;
+        }
+        MonoBehaviourSingleton<AudioManager>.Instance.PlayEffect(CONST.SE_Common);
+        MonoBehaviourSingleton<GameAPI>.Instance.Player_Unit_Exceed_Skill_Up(Utility.LoadInt(m_UnitID), m_SkillID, OnExceedSkillUp);
+    }
+
+    private void OnExceedSkillUp(bool isSuccess, int errorCode, object userData)
+    {
+        if (!isSuccess)
+            return;
+        MonoBehaviourSingleton<GameAPI>.Instance.Player_Unit((isUnitSuccess, unitErrorCode, unitUserData) =>
+        {
+            MonoBehaviourSingleton<PanelManager>.Instance.GetPopPanelScript<Popup_Relationship>(ENUM.PopPanelType.Relationship).RefreshExceedUI();
+        });
     }
 
     public void OpenDotImage()
