@@ -108,7 +108,7 @@ namespace GameServer
             return draw;
         }
 
-        static JObject NewUnit(int lv)
+        internal static JObject NewUnit(int lv)
         {
             return JObject.Parse("{\"lv\": " + Math.Max(lv, 1) + ", \"exp\": 0, \"power\": 1000, \"quality_lv\": 0, \"star_lv\": 1, \"favorite_lv\": 1, "
                 + "\"favorite_exp\": 0, \"fate\": [], \"skill_info\": [1, 1, 1, 1, 1], \"equip_info\": [[1, 0, 0, 0], [1, 0, 0, 0], [1, 0, 0, 0], "
