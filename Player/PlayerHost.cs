@@ -134,19 +134,18 @@ namespace Player
             go.SetActive(false);
         }
 
-        // A mini-game's screen on the top canvas: Game_1_Main or Game_2_Main, the game that MiniGameManager plays
-        // (GameManager shows it); Game_3 holds its pieces (Game_3_AI, Game_3_Arrow, Game_3_CharacterControl), inactive as
-        // templates are, and no screen that plays them.
+        // A mini-game's screen on the top canvas (Game_1_Main, Game_2_Main, Game_3_Main), the game that the scene's
+        // MiniGameManager plays (GameManager shows it; the manager goes with the scene, as the pool does). The canvas is a
+        // camera's: a pixel is 1/108 of the camera's world (the size 5 view's), where Game_3's arrows fly and its boxes meet.
         static void LayMiniGame(string sceneName)
         {
             Transform canvas = GameObject.Find("Canvas").transform;
-            string[] parts = sceneName == "Game_3" ? new[] { "Game_3_CharacterControl", "Game_3_AI", "Game_3_Arrow" } : new[] { sceneName + "_Main" };
-            foreach (string part in parts)
-            {
-                GameObject go = (GameObject)UnityEngine.Object.Instantiate(Resources.Load("Scenes/" + part), canvas);
-                go.name = part;
-                go.SetActive(sceneName != "Game_3");
-            }
+            canvas.localScale = Vector3.one * (10f / Screen.height);
+            GameObject manager = new GameObject("MiniGameManager");
+            manager.transform.SetParent(canvas, false);
+            manager.AddComponent<MiniGameManager>();
+            GameObject go = (GameObject)UnityEngine.Object.Instantiate(Resources.Load("Scenes/" + sceneName + "_Main"), canvas);
+            go.name = sceneName + "_Main";
         }
 
         // The canvases every scene of the game holds (the lobby's "Menu", the battle's "Gameplay"...): panels and
@@ -194,7 +193,8 @@ namespace Player
             }
         }
 
-        // The active UI under the canvases: a line for each object that shows a text or takes a touch.
+        // The active UI under the canvases: a line for each object that shows a text or takes a touch (a button, a click, or
+        // a tap on a mini-game's target, which holds a 2D box).
         public string Show()
         {
             StringBuilder sb = new StringBuilder();
@@ -243,6 +243,8 @@ namespace Player
                 parts.Add(button.interactable ? "button" : "button (off)");
             else if (toggle == null && go.GetComponents<Component>().Any(c => c is IPointerClickHandler || c is IPointerDownHandler))
                 parts.Add("click");
+            else if (go.GetComponents<Collider2D>().Any(c => c.enabled))
+                parts.Add("tap");
             if (parts.Count > 0)
                 sb.Append(path).Append("  ").Append(string.Join("  ", parts)).Append('\n');
             for (int i = 0; i < t.childCount; i++)
@@ -285,13 +287,16 @@ namespace Player
             return taken;
         }
 
-        // The screen point of an object: a UI object's canvas position from the screen's centre, a world object's
-        // point through the main camera.
+        // The screen point of an object: a UI object's canvas position (in its root canvas's pixels) from the screen's
+        // centre, a world object's point through the main camera.
         static Vector3 ScreenPoint(GameObject go)
         {
             Vector3 p = go.transform.position;
             if (go.GetComponentInParent<Canvas>() != null || Camera.main == null)
+            {
+                p = go.transform.root.InverseTransformPoint(p);
                 return new Vector3(Screen.width * 0.5f + p.x, Screen.height * 0.5f + p.y, 0f);
+            }
             Vector3 s = Camera.main.WorldToScreenPoint(p);
             return new Vector3(s.x, s.y, 0f);
         }

@@ -1,12 +1,13 @@
 namespace MiniGame
 {
     /// <summary>
-    /// 小遊戲編號
+    /// 小遊戲編號: 房間抽到的場景 "Game_" + N 為 N - 1 (House_Game_Start, House_Game_Result 的 game_type)
     /// </summary>
     public enum GameType
     {
-        Game_1 = 1,
-        Game_2 = 2,
+        Game_1 = 0,
+        Game_2 = 1,
+        Game_3 = 2,
     }
 
     /// <summary>

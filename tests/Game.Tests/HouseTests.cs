@@ -1,5 +1,5 @@
 // The house from the lobby: its floors and resources, collecting them (a level-up), buying, placing, moving, rotating and
-// removing furniture, placing a character, and a mini-game played from a character's button.
+// removing furniture, placing a character, and the mini-games played from a character's button (Game_1 twice, Game_3).
 using System;
 using Player;
 using Xunit;
@@ -124,24 +124,71 @@ namespace Game.Tests
             }
         }
 
+        // Taps a placed character and its play button: the house draws a mini-game (the draw follows the time waited in the
+        // room, as Random is seeded at start), whose screen opens under its rule; returns what shows then.
+        static string OpenMiniGame(PlayerHost host, string unit)
+        {
+            Assert.True(host.Tap("Room/Anchor/Placed/" + unit), host.Show());
+            Assert.True(host.Tap("Room/Anchor/Placed/" + unit + "/interactiveObj/Interact_Btn"), host.Show());
+            host.Wait(3f);
+            string show = host.Show();
+            Assert.True(host.Click("Canvas/Popup_MiniGameRule/closeButton"), show);
+            return show;
+        }
+
         [Fact]
-        public void AMiniGamePlayedFromACharactersButtonEndsInItsResult()
+        public void AMiniGamePlayedFromACharactersButtonEndsInItsResultAndKeepsItsTopScore()
         {
             try
             {
                 PlayerHost host = EnterHouse("house-minigame");
-                Assert.True(host.Tap("Room/Anchor/Placed/1001"), host.Show());
-                Assert.True(host.Tap("Room/Anchor/Placed/1001/interactiveObj/Interact_Btn"), host.Show());
-                host.Wait(3f);
-                string game = host.Show().Contains("Canvas/Game_1_Main/") ? "Game_1_Main" : "Game_2_Main";
-                Assert.True(host.Click("Canvas/Popup_MiniGameRule/closeButton"), host.Show());
-                Assert.True(host.Click("Canvas/" + game + "/touchObj"), host.Show());
-                host.Wait(70f);
+                host.Wait(18f);
+                Assert.Contains("Canvas/Game_1_Main/topScoreText  \"0\"", OpenMiniGame(host, "1001"));
+                Assert.True(host.Click("Canvas/Game_1_Main/touchObj"), host.Show());
+                host.Wait(4f);
+                Assert.True(host.Click("Canvas/Game_1_Main/directionTouchObj/leftTouchObj"), host.Show());
+                Assert.True(host.Click("Canvas/Game_1_Main/directionTouchObj/rightTouchObj"), host.Show());
+                host.Wait(60f);
+                Assert.Contains("Canvas/Popup_MiniGameResult/scoreText  \"2\"", host.Show());
                 Assert.Contains("Canvas/Popup_MiniGameResult/rewardText  \"10\"", host.Show());
                 Assert.True(host.Click("Canvas/Popup_MiniGameResult/confirmButton"), host.Show());
                 host.Wait(2f);
                 Assert.Contains("Canvas/Room_Main/woodText  \"10\"", host.Show());
                 Assert.Equal("1001", (string)Self().State["house/get_me_house"]["interacted_units"][0]);
+
+                // a second character draws Game_1 again: its top score is the first game's
+                Assert.True(host.Click("Canvas/Room_Main/botGroupObj/editCharacterButton"), host.Show());
+                Assert.True(host.Drag("Canvas/Room_Main/characterObj/characterScript/1002", "Room/Anchor/Tiles/Floor_2_2", 0.6f), host.Show());
+                Assert.True(host.Click("Canvas/Room_Main/touchObj"), host.Show());
+                host.Wait(15f);
+                Assert.Contains("Canvas/Game_1_Main/topScoreText  \"2\"", OpenMiniGame(host, "1002"));
+                Assert.Empty(UnityEngine.EngineHost.Errors);
+            }
+            finally
+            {
+                Environment.SetEnvironmentVariable("GAME_PLATFORM_ID", null);
+            }
+        }
+
+        [Fact]
+        public void TheArcheryGamesArrowsShotByTapsHitATargetThatScores()
+        {
+            try
+            {
+                PlayerHost host = EnterHouse("house-archery");
+                host.Wait(8f);
+                Assert.Contains("Canvas/Game_3_Main/touchObj", OpenMiniGame(host, "1001"));
+                Assert.True(host.Click("Canvas/Game_3_Main/touchObj"), host.Show());
+                host.Wait(8f);
+                foreach (string target in new[] { "", "", "#2", "", "#2", "", "", "" })
+                    Assert.True(host.Tap("Canvas/Game_3_Main/aiSkeleton(Clone)" + target), host.Show());
+                Assert.Contains("Canvas/Game_3_Main/scoreText  \"1\"", host.Show());
+                host.Wait(60f);
+                Assert.Contains("Canvas/Popup_MiniGameResult/rewardText  \"10\"", host.Show());
+                Assert.True(host.Click("Canvas/Popup_MiniGameResult/confirmButton"), host.Show());
+                host.Wait(2f);
+                Assert.Contains("Canvas/Room_Main/woodText  \"10\"", host.Show());
+                Assert.Equal(1, (int)Self().State["house_games"]["2"]);
                 Assert.Empty(UnityEngine.EngineHost.Errors);
             }
             finally

@@ -489,6 +489,7 @@ namespace UnityEngine
                     CallMessage(mb, "Start");
                 }
             }
+            Physics2D.Simulate();
             foreach (MonoBehaviour mb in LiveBehaviours())
             {
                 if (mb.m_Started && mb.m_Live && !mb.m_Destroyed)

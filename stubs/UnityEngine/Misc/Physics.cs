@@ -1,5 +1,7 @@
-// Part of the stand-in of the Unity engine: rays, colliders, Physics.RaycastAll (boxes tested against the ray) and layers.
+// Part of the stand-in of the Unity engine: rays, colliders, Physics.RaycastAll (boxes tested against the ray), the 2D boxes'
+// triggers (Physics2D) and layers.
 using System.Collections.Generic;
+using System.Linq;
 
 namespace UnityEngine
 {
@@ -81,7 +83,69 @@ namespace UnityEngine
 
     public class Collider2D : Behaviour { }
 
-    public class BoxCollider2D : Collider2D { }
+    public class BoxCollider2D : Collider2D
+    {
+        [SerializeField] Vector2 m_Size = Vector2.one;
+        [SerializeField] Vector2 m_Offset;
+
+        public Vector2 size { get { return m_Size; } set { m_Size = value; } }
+
+        public Vector2 offset { get { return m_Offset; } set { m_Offset = value; } }
+
+        void Awake() { Physics2D.s_Boxes.Add(this); }
+
+        // The two boxes meet (axis-aligned in the world, scaled as their transforms).
+        internal bool Overlaps(BoxCollider2D other)
+        {
+            for (int axis = 0; axis < 2; axis++)
+            {
+                if (Mathf.Abs(Centre(axis) - other.Centre(axis)) > HalfSize(axis) + other.HalfSize(axis))
+                    return false;
+            }
+            return true;
+        }
+
+        float Centre(int axis) { return transform.position[axis] + m_Offset[axis] * transform.lossyScale[axis]; }
+
+        float HalfSize(int axis) { return Mathf.Abs(m_Size[axis] * transform.lossyScale[axis]) * 0.5f; }
+    }
+
+    // Each frame, two enabled 2D boxes on active objects that have come to meet since the last frame tell each other's
+    // behaviours (OnTriggerEnter2D with the other's collider).
+    public static class Physics2D
+    {
+        internal static readonly List<BoxCollider2D> s_Boxes = new List<BoxCollider2D>();
+        static HashSet<(BoxCollider2D, BoxCollider2D)> s_Meeting = new HashSet<(BoxCollider2D, BoxCollider2D)>();
+
+        internal static void Simulate()
+        {
+            s_Boxes.RemoveAll(b => b.m_Destroyed);
+            BoxCollider2D[] boxes = s_Boxes.Where(b => b.isActiveAndEnabled).ToArray();
+            HashSet<(BoxCollider2D, BoxCollider2D)> meeting = new HashSet<(BoxCollider2D, BoxCollider2D)>();
+            for (int i = 0; i < boxes.Length; i++)
+            {
+                for (int j = i + 1; j < boxes.Length; j++)
+                {
+                    BoxCollider2D a = boxes[i], b = boxes[j];
+                    if (!a.isActiveAndEnabled || !b.isActiveAndEnabled || !a.Overlaps(b) || !meeting.Add((a, b)) || s_Meeting.Contains((a, b)))
+                        continue;
+                    Enter(a, b);
+                    Enter(b, a);
+                }
+            }
+            s_Meeting = meeting;
+        }
+
+        static void Enter(BoxCollider2D box, Collider2D other)
+        {
+            foreach (MonoBehaviour mb in box.GetComponents<MonoBehaviour>())
+            {
+                System.Reflection.MethodInfo m = Engine.FindMethod(mb.GetType(), "OnTriggerEnter2D");
+                if (m != null && m.GetParameters().Length == 1 && mb.isActiveAndEnabled)
+                    Engine.Call(mb, () => m.Invoke(mb, new object[] { other }));
+            }
+        }
+    }
 
     public static class Physics
     {

@@ -1,5 +1,5 @@
 /// <summary>
-/// 小遊戲面板 (Game_1_Main, Game_2_Main), 由MiniGameManager控制流程
+/// 小遊戲面板 (Game_1_Main, Game_2_Main, Game_3_Main), 由MiniGameManager控制流程
 /// </summary>
 public interface IMiniGame
 {
