@@ -14,6 +14,15 @@ namespace Game.Tests
     {
         static string s_ServerUrl;
 
+        // The in-process server starts, making the other players and guilds of its Data/Others, before any test runs:
+        // xunit orders the test classes anew each run, and a test that makes a player or founds a guild on the server
+        // directly would otherwise come before them when it runs first (its free guild then taking the quick join).
+        [System.Runtime.CompilerServices.ModuleInitializer]
+        internal static void StartServer()
+        {
+            Assert.NotNull(ServerUrl);
+        }
+
         public static string ServerUrl
         {
             get
