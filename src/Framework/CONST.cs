@@ -48,7 +48,7 @@ public static class CONST
         { ENUM.GamePanelType.Mission, new string[] { "Member_Top", "Mission_Main" } },
         { ENUM.GamePanelType.MythEquip, new string[] { "MythEquip_Main" } },
         { ENUM.GamePanelType.MythMonster, new string[] { "Member_Top", "MythMonster_Main" } },
-        { ENUM.GamePanelType.NewBag, new string[] { "NewBag_Main" } },
+        { ENUM.GamePanelType.NewBag, new string[] { "Member_Top", "NewBag_Main" } },
         { ENUM.GamePanelType.Novel, new string[] { "Novel_Main" } },
         { ENUM.GamePanelType.Party, new string[] { "Member_Top", "Party_Main", "Party_Bot" } },
         { ENUM.GamePanelType.PartyUnitInfo, new string[] { "Member_Top", "PartyUnitInfo_Main" } },

@@ -1,5 +1,6 @@
 // The player uses an AP Potion from the bag: bag -> the potion's item info -> use. The server spends it and gives the
-// AP that item_data names; the bag counts one less and the player's AP shows what the answer gave.
+// AP that item_data names; the bag counts one less and the player's AP shows what the answer gave. The bag's Back
+// (Member_Top, laid over the bag as over the other screens) returns to the lobby.
 using System;
 using ElneRo;
 using Player;
@@ -35,6 +36,9 @@ namespace Game.Tests
 
                 Assert.True(host.Click("MainCamera/Canvas/Popup_ItemInfo/closeBtnObj"), host.Show());
                 Assert.DoesNotContain("Popup_ItemInfo", host.Show());
+                Assert.True(host.Click("MainCamera/Canvas/Member_Top/Back_Btn"), host.Show());
+                Assert.Contains("GameLobby_Bottom/box_btn", host.Show());
+                Assert.DoesNotContain("NewBag_Main", host.Show());
                 Assert.Empty(UnityEngine.EngineHost.Errors);
             }
             finally
