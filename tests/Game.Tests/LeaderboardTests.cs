@@ -1,4 +1,5 @@
-// The player opens the leaderboard from the lobby: guild button -> a guild of the list -> ranking -> the top player's info.
+// The player opens the leaderboard from the lobby: guild button -> a guild of the list -> ranking -> the top player's info,
+// and asks that player to be friends from there (the friend list loaded at login).
 using System;
 using System.Linq;
 using Player;
@@ -48,6 +49,9 @@ namespace Game.Tests
                 shown = host.Show();
                 Assert.Contains("Popup_LeaderboardPlayerInfo/name_Text  \"" + names[0] + "\"", shown);
                 Assert.Contains("Popup_LeaderboardPlayerInfo/level_Text", shown);
+                Assert.True(host.Click("MainCamera/Canvas/Popup_LeaderboardPlayerInfo/addFriend_Obj"), host.Show());
+                Assert.Contains("Popup_CommonMessage/message_Text  \"Your friend request was sent.\"", host.Show());
+                Assert.NotNull(players[0].State["friend/agree_list"]["friend_list_data"][GameServer.Players.Find("S1", platformId).Uid]);
             }
             finally
             {
