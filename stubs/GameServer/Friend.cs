@@ -2,7 +2,8 @@
 // (answers "friend/list"), the requests they were sent their copy of Data/Player/friend/agree_list.json ("friend/agree_list").
 // friend/recommend_list answers the other players of the same server who are neither friends nor asked yet; friend/apply
 // puts the asking player into the other's requests; friend/agree makes both players friends of each other. One of the
-// server's other players (Data/Others) accepts a request at once and sends the new friend AP, as a player would.
+// server's other players (Data/Others) accepts a request at once and sends the new friend AP, as a player would; those
+// of them marked "asks_new_players" ask each new player to be friends, their request waiting in the new player's requests.
 // friend/search finds the server's players by nickname; friend/reject(_all) drops requests, friend/agree_all agrees
 // to every one; friend/remove ends a friendship on both sides.
 using System;
@@ -81,7 +82,22 @@ namespace GameServer
             return answer;
         }
 
-        // body: uid. The asking player's request is kept in that player's "friend/agree_list", new until seen.
+        // The asking player's request is kept in the asked player's "friend/agree_list", new until seen.
+        static void Ask(Player self, Player player)
+        {
+            JObject entry = Entry(self);
+            entry["is_new"] = true;
+            AgreeList(player)[self.Uid] = entry;
+        }
+
+        // A new player is asked by the server's other players who ask each new player (Data/Others "asks_new_players").
+        public static void AskedByOthers(Player player)
+        {
+            foreach (Player other in Players.All.Where(p => p.AsksNewPlayers && p.ServerNumber == player.ServerNumber))
+                Ask(other, player);
+        }
+
+        // body: uid.
         [Action("friend/apply")]
         static object Apply(Request request)
         {
@@ -89,9 +105,7 @@ namespace GameServer
             Player player = OtherPlayer(self, request.Get("uid"));
             if (FriendList(self)[player.Uid] != null)
                 throw new ApiError(Server.STATUS_SERVER_ERROR, "already friends");
-            JObject entry = Entry(self);
-            entry["is_new"] = true;
-            AgreeList(player)[self.Uid] = entry;
+            Ask(self, player);
             if (player.Other)
             {
                 MakeFriends(player, self);

@@ -3,7 +3,8 @@
 // A new player's data is a copy of the files under Data/Player/ ("player/me.json" answers "player/me"), with
 // "{uid}", "{platform_id}" and "{server}" filled in; actions that change the player change that copy.
 // The server's other players (Data/Others/players.json) are made when it starts: the same copy with the file's answers
-// merged over it (nickname, level, units, party); they answer at once what a player would (Friend, FriendGift).
+// merged over it (nickname, level, units, party); they answer at once what a player would (Friend, FriendGift), and
+// those marked "asks_new_players" ask each player made by player/create to be friends.
 using System;
 using System.Collections.Generic;
 using System.IO;
@@ -21,6 +22,7 @@ namespace GameServer
         public string Session;
         public DateTime LastLogin;
         public bool Other;          // one of Data/Others/players.json, never logged in
+        public bool AsksNewPlayers; // one of those who ask each new player to be friends (Friend.AskedByOthers)
 
         // The player's answers by action ("player/me" -> {"user_data": {...}}), copied from Data/Player/.
         public readonly Dictionary<string, JToken> State = new Dictionary<string, JToken>();
@@ -105,6 +107,7 @@ namespace GameServer
             {
                 Player player = Create((string)other["server"], (string)other["platform_id"], (string)other["uid"]);
                 player.Other = true;
+                player.AsksNewPlayers = (bool?)other["asks_new_players"] ?? false;
                 foreach (JProperty answer in other.Properties().Where(p => player.State.ContainsKey(p.Name)))
                     ((JObject)player.State[answer.Name]).Merge(answer.Value, new JsonMergeSettings { MergeArrayHandling = MergeArrayHandling.Replace });
             }
@@ -170,7 +173,12 @@ namespace GameServer
             string platformId = request.Get("platform_id");
             if (string.IsNullOrEmpty(platformId) || string.IsNullOrEmpty(serverNumber))
                 throw new ApiError(Server.STATUS_SERVER_ERROR, "platform_id and server_number are needed");
-            Player player = Find(serverNumber, platformId) ?? Create(serverNumber, platformId);
+            Player player = Find(serverNumber, platformId);
+            if (player == null)
+            {
+                player = Create(serverNumber, platformId);
+                Friend.AskedByOthers(player);
+            }
             JObject answer = new JObject();
             answer["uid"] = player.Uid;
             return answer;

@@ -29,19 +29,19 @@ namespace Game.Tests
                 GameBoot.EnterLobby(host);
                 Assert.True(host.Click("MainCamera/Canvas/GameLobby_Bottom/email_btn"), host.Show());
                 Assert.True(host.Click("MainCamera/Canvas/Mail_Main/rightFriendTabObj"), host.Show());
-                Assert.True(host.Click("MainCamera/Canvas/Mail_Main/" + friend.Uid + "/sentStrBtn"), host.Show());
+                Assert.True(host.Click("MainCamera/Canvas/Mail_Main/mainObj/Info/Friend/" + friend.Uid + "/FriendList/SentStr_Btn"), host.Show());
                 Assert.True(host.Click("MainCamera/Canvas/Popup_CommonMessage/middle_Button"), host.Show());
-                Assert.False(host.Find("MainCamera/Canvas/Mail_Main/" + friend.Uid + "/sentStrBtn/Image").GetComponent<Image>().raycastTarget);
+                Assert.False(host.Find("MainCamera/Canvas/Mail_Main/mainObj/Info/Friend/" + friend.Uid + "/FriendList/SentStr_Btn/Image").GetComponent<Image>().raycastTarget);
 
                 Environment.SetEnvironmentVariable("GAME_PLATFORM_ID", "gift-test-friend-" + id);
                 host = GameBoot.Start();
                 GameBoot.EnterLobby(host);
                 Assert.True(host.Click("MainCamera/Canvas/GameLobby_Bottom/email_btn"), host.Show());
                 Assert.True(host.Click("MainCamera/Canvas/Mail_Main/rightFriendTabObj"), host.Show());
-                Assert.True(host.Find("MainCamera/Canvas/Mail_Main/" + sender.Uid + "/receiveStrBtn/Image").GetComponent<Image>().raycastTarget);
-                Assert.True(host.Click("MainCamera/Canvas/Mail_Main/" + sender.Uid + "/receiveStrBtn"), host.Show());
+                Assert.True(host.Find("MainCamera/Canvas/Mail_Main/mainObj/Info/Friend/" + sender.Uid + "/FriendList/ReceiveStr_Btn/Image").GetComponent<Image>().raycastTarget);
+                Assert.True(host.Click("MainCamera/Canvas/Mail_Main/mainObj/Info/Friend/" + sender.Uid + "/FriendList/ReceiveStr_Btn"), host.Show());
                 Assert.True(host.Click("MainCamera/Canvas/Popup_CommonMessage/middle_Button"), host.Show());
-                Assert.False(host.Find("MainCamera/Canvas/Mail_Main/" + sender.Uid + "/receiveStrBtn/Image").GetComponent<Image>().raycastTarget);
+                Assert.False(host.Find("MainCamera/Canvas/Mail_Main/mainObj/Info/Friend/" + sender.Uid + "/FriendList/ReceiveStr_Btn/Image").GetComponent<Image>().raycastTarget);
 
                 Assert.Equal(ap + apPerGift, (int)friend.UserData["ap"]);
                 Assert.False((bool)sender.State["friend/list"]["friend_list_data"][friend.Uid]["is_can_ap_gift_today"]);

@@ -22,27 +22,27 @@ namespace Game.Tests
                 int ap = (int)self.UserData["ap"];
                 Assert.True(host.Click("MainCamera/Canvas/GameLobby_Bottom/email_btn"), host.Show());
                 Assert.True(host.Click("MainCamera/Canvas/Mail_Main/rightFriendTabObj"), host.Show());
-                Assert.True(host.Click("MainCamera/Canvas/Mail_Main/recommendTabObj"), host.Show());
+                Assert.True(host.Click("MainCamera/Canvas/Mail_Main/mainObj/Info/Friend/Tabs/recommendTabObj"), host.Show());
                 Assert.True(host.Type("MainCamera/Canvas/Mail_Main/mainObj/Info/Friend/SearchPlayer/Search_InputField", "Cleo"), host.Show());
-                Assert.True(host.Click("MainCamera/Canvas/Mail_Main/searchPlayerBtn"), host.Show());
-                Assert.DoesNotContain("Mail_Main/900001/", host.Show());
-                Assert.True(host.Click("MainCamera/Canvas/Mail_Main/900003/applyBtn"), host.Show());
+                Assert.True(host.Click("MainCamera/Canvas/Mail_Main/mainObj/Info/Friend/SearchPlayer/searchPlayerBtn"), host.Show());
+                Assert.DoesNotContain("Mail_Main/mainObj/Info/Friend/900001/", host.Show());
+                Assert.True(host.Click("MainCamera/Canvas/Mail_Main/mainObj/Info/Friend/900003/AddFriend/applyBtn"), host.Show());
                 Assert.True(host.Click("MainCamera/Canvas/Popup_CommonMessage/middle_Button"), host.Show());
 
                 Assert.True(host.Click("MainCamera/Canvas/Member_Top/Back_Btn"), host.Show());
                 Assert.True(host.Click("MainCamera/Canvas/GameLobby_Bottom/email_btn"), host.Show());
                 Assert.True(host.Click("MainCamera/Canvas/Mail_Main/rightFriendTabObj"), host.Show());
-                Assert.Contains("Mail_Main/900003/friendNameText  \"Cleo\"", host.Show());
-                Assert.True(host.Click("MainCamera/Canvas/Mail_Main/900003/receiveStrBtn"), host.Show());
+                Assert.Contains("Mail_Main/mainObj/Info/Friend/900003/friendNameText  \"Cleo\"", host.Show());
+                Assert.True(host.Click("MainCamera/Canvas/Mail_Main/mainObj/Info/Friend/900003/FriendList/ReceiveStr_Btn"), host.Show());
                 Assert.True(host.Click("MainCamera/Canvas/Popup_CommonMessage/middle_Button"), host.Show());
-                Assert.True(host.Click("MainCamera/Canvas/Mail_Main/900003/sentStrBtn"), host.Show());
+                Assert.True(host.Click("MainCamera/Canvas/Mail_Main/mainObj/Info/Friend/900003/FriendList/SentStr_Btn"), host.Show());
                 Assert.True(host.Click("MainCamera/Canvas/Popup_CommonMessage/middle_Button"), host.Show());
                 Assert.True(ap < (int)self.UserData["ap"]);
                 Assert.False((bool)self.State["friend/list"]["friend_list_data"]["900003"]["is_can_ap_gift_today"]);
 
-                Assert.True(host.Click("MainCamera/Canvas/Mail_Main/900003/deleteBtn"), host.Show());
+                Assert.True(host.Click("MainCamera/Canvas/Mail_Main/mainObj/Info/Friend/900003/FriendList/deleteBtn"), host.Show());
                 Assert.True(host.Click("MainCamera/Canvas/Popup_DeleteFriendConfirm/confirmBtn"), host.Show());
-                Assert.DoesNotContain("Mail_Main/900003/", host.Show());
+                Assert.DoesNotContain("Mail_Main/mainObj/Info/Friend/900003/", host.Show());
                 Assert.Null(self.State["friend/list"]["friend_list_data"]["900003"]);
                 Assert.True(host.Click("MainCamera/Canvas/Member_Top/Back_Btn"), host.Show());
             }

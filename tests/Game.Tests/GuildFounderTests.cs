@@ -20,7 +20,7 @@ namespace Game.Tests
             Assert.True(host.Click("MainCamera/Canvas/Popup_CommonMessage/middle_Button"), host.Show());
             Assert.True(host.Click("MainCamera/Canvas/Popup_ALLGuildList/close_btn"), host.Show());
             Assert.True(host.Click("MainCamera/Canvas/GameLobby_Bottom/email_btn"), host.Show());
-            Assert.True(host.Click("MainCamera/Canvas/Mail_Main/receiveAllBtn"), host.Show());
+            Assert.True(host.Click("MainCamera/Canvas/Mail_Main/bottomObj/Mail/ReceiveAll_Btn"), host.Show());
             Assert.True(host.Click("MainCamera/Canvas/Popup_CommonMessage/middle_Button"), host.Show());
             Assert.True(host.Click("MainCamera/Canvas/Member_Top/Back_Btn"), host.Show());
             Assert.True(host.Click("MainCamera/Canvas/GameLobby_Bottom/guild_btn"), host.Show());

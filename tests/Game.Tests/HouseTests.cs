@@ -160,10 +160,10 @@ namespace Game.Tests
                 GameBoot.EnterLobby(host);
                 Assert.True(host.Click("MainCamera/Canvas/GameLobby_Bottom/email_btn"), host.Show());
                 Assert.True(host.Click("MainCamera/Canvas/Mail_Main/rightFriendTabObj"), host.Show());
-                Assert.True(host.Click("MainCamera/Canvas/Mail_Main/recommendTabObj"), host.Show());
+                Assert.True(host.Click("MainCamera/Canvas/Mail_Main/mainObj/Info/Friend/Tabs/recommendTabObj"), host.Show());
                 Assert.True(host.Type("MainCamera/Canvas/Mail_Main/mainObj/Info/Friend/SearchPlayer/Search_InputField", "Cleo"), host.Show());
-                Assert.True(host.Click("MainCamera/Canvas/Mail_Main/searchPlayerBtn"), host.Show());
-                Assert.True(host.Click("MainCamera/Canvas/Mail_Main/900003/applyBtn"), host.Show());
+                Assert.True(host.Click("MainCamera/Canvas/Mail_Main/mainObj/Info/Friend/SearchPlayer/searchPlayerBtn"), host.Show());
+                Assert.True(host.Click("MainCamera/Canvas/Mail_Main/mainObj/Info/Friend/900003/AddFriend/applyBtn"), host.Show());
                 Assert.True(host.Click("MainCamera/Canvas/Popup_CommonMessage/middle_Button"), host.Show());
                 Assert.True(host.Click("MainCamera/Canvas/Member_Top/Back_Btn"), host.Show());
                 Assert.True(host.Click("MainCamera/Canvas/GameLobby_Bottom/house_btn"), host.Show());

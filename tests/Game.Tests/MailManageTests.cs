@@ -38,24 +38,24 @@ namespace Game.Tests
                 int before = MonoBehaviourSingleton<DataManager>.Instance.GetPlayerItem("10001");
 
                 Assert.True(host.Click("MainCamera/Canvas/GameLobby_Bottom/email_btn"), host.Show());
-                Assert.Contains("Mail_Main/3/titleText  \"Gift 3\"", host.Show());
-                Assert.True(host.Click("MainCamera/Canvas/Mail_Main/receiveAllBtn"), host.Show());
+                Assert.Contains("Mail_Main/mainObj/Info/Mail/3/titleText  \"Gift 3\"", host.Show());
+                Assert.True(host.Click("MainCamera/Canvas/Mail_Main/bottomObj/Mail/ReceiveAll_Btn"), host.Show());
                 Assert.True(host.Click("MainCamera/Canvas/Popup_CommonMessage/middle_Button"), host.Show());
 
                 Assert.Equal(before + 3 + 5 + 7, (int)player.State["player/item"]["item_data"]["10001"]);
                 Assert.Equal(before + 3 + 5 + 7, MonoBehaviourSingleton<DataManager>.Instance.GetPlayerItem("10001"));
-                Assert.Contains("Mail_Main/2/alreadyReceiveText", host.Show());
-                Assert.Contains("Mail_Main/3/alreadyReceiveText", host.Show());
+                Assert.Contains("Mail_Main/mainObj/Info/Mail/2/alreadyReceiveText", host.Show());
+                Assert.Contains("Mail_Main/mainObj/Info/Mail/3/alreadyReceiveText", host.Show());
 
-                Assert.True(host.Click("MainCamera/Canvas/Mail_Main/2/checkBoxObj"), host.Show());
-                Assert.True(host.Click("MainCamera/Canvas/Mail_Main/3/checkBoxObj"), host.Show());
-                Assert.True(host.Click("MainCamera/Canvas/Mail_Main/deleteBtn"), host.Show());
+                Assert.True(host.Click("MainCamera/Canvas/Mail_Main/mainObj/Info/Mail/2/checkBoxObj"), host.Show());
+                Assert.True(host.Click("MainCamera/Canvas/Mail_Main/mainObj/Info/Mail/3/checkBoxObj"), host.Show());
+                Assert.True(host.Click("MainCamera/Canvas/Mail_Main/bottomObj/Mail/Delete_Btn"), host.Show());
                 Assert.True(host.Click("MainCamera/Canvas/Popup_CommonMessage/middle_Button"), host.Show());
 
                 string show = host.Show();
-                Assert.DoesNotContain("Mail_Main/2/", show);
-                Assert.DoesNotContain("Mail_Main/3/", show);
-                Assert.Contains("Mail_Main/1/titleText", show);
+                Assert.DoesNotContain("Mail_Main/mainObj/Info/Mail/2/", show);
+                Assert.DoesNotContain("Mail_Main/mainObj/Info/Mail/3/", show);
+                Assert.Contains("Mail_Main/mainObj/Info/Mail/1/titleText", show);
                 Assert.Equal(3, (int)player.State["mail/list"]["mail_list_data"]["2"]["state"]);
                 Assert.Equal(3, (int)player.State["mail/list"]["mail_list_data"]["3"]["state"]);
                 Assert.Equal(before + 3 + 5 + 7, (int)player.State["player/item"]["item_data"]["10001"]);

@@ -19,8 +19,8 @@ namespace Game.Tests
                 int before = MonoBehaviourSingleton<DataManager>.Instance.GetPlayerItem("10001");
 
                 Assert.True(host.Click("MainCamera/Canvas/GameLobby_Bottom/email_btn"), host.Show());
-                Assert.Contains("Mail_Main/1/titleText  \"Welcome to the adventure!\"", host.Show());
-                Assert.True(host.Click("MainCamera/Canvas/Mail_Main/1/mailDetailBtn"), host.Show());
+                Assert.Contains("Mail_Main/mainObj/Info/Mail/1/titleText  \"Welcome to the adventure!\"", host.Show());
+                Assert.True(host.Click("MainCamera/Canvas/Mail_Main/mainObj/Info/Mail/1/mailDetailBtn"), host.Show());
                 Assert.Contains("Popup_MailDetail/itemLayoutObj(Clone)/10001/countText  \"3\"", host.Show());
                 Assert.True(host.Click("MainCamera/Canvas/Popup_MailDetail/confirmBtn"), host.Show());
                 Assert.True(host.Click("MainCamera/Canvas/Popup_CommonMessage/middle_Button"), host.Show());
@@ -29,7 +29,7 @@ namespace Game.Tests
                 Assert.Equal((int)ENUM.MailState.IsReceived, (int)player.State["mail/list"]["mail_list_data"]["1"]["state"]);
                 Assert.Equal(before + 3, (int)player.State["player/item"]["item_data"]["10001"]);
                 Assert.Equal(before + 3, MonoBehaviourSingleton<DataManager>.Instance.GetPlayerItem("10001"));
-                Assert.Contains("Mail_Main/1/alreadyReceiveText", host.Show());
+                Assert.Contains("Mail_Main/mainObj/Info/Mail/1/alreadyReceiveText", host.Show());
                 Assert.DoesNotContain("Popup_MailDetail", host.Show());
             }
             finally
