@@ -95,6 +95,8 @@ namespace GameServer
                 {
                     GuildWar.Hold(corps, castle.Name);
                     GuildWar.SetStage(server, castle.Name, (int)castle.Value["stage"]);
+                    if (castle.Value["results"] != null)
+                        GuildWar.SetResults(server, castle.Name, (JObject)castle.Value["results"]);
                     foreach (JProperty hp in ((JObject)castle.Value["hp"] ?? new JObject()).Properties())
                         GuildWar.Building(corps, castle.Name, hp.Name)["hp"] = (long)hp.Value;
                 }

@@ -5,7 +5,9 @@
 // defend it; 1: it may choose it as a target); system/corps_war_def_city_info a held castle's buildings;
 // system/corps_war_defense_jobs builds a building one level up for the castle's "defence" quartz (the hp kept at the
 // same share of its maximum). The war's stage is one for all (GuildWar.Stage, 1 = strategy: building time) but where a castle
-// of Data/Others/guilds.json keeps its own (StageOf); a guild's chosen target castle shows button_status 3.
+// of Data/Others/guilds.json keeps its own (StageOf); a guild's chosen target castle shows button_status 3. The city list
+// answers the stage of the asking guild's war (the furthest of the castles it holds); a castle at stage 4 (war over) of
+// Data/Others keeps its war's results (ResultOf), whose report a player reads once.
 using System;
 using System.Collections.Generic;
 using System.IO;
@@ -27,6 +29,10 @@ namespace GameServer
         static readonly Dictionary<string, JObject> s_Buildings = new Dictionary<string, JObject>();
         // server number + castle id -> the castle's own war stage, where it is not Stage (Data/Others/guilds.json)
         static readonly Dictionary<string, int> s_Stages = new Dictionary<string, int>();
+        // server number + castle id -> the results of its finished war: "atk" and "def" (APIClass.System_Corps_War_Atk_Result/Def_Result)
+        static readonly Dictionary<string, JObject> s_Results = new Dictionary<string, JObject>();
+        // the players who read their guild's war report
+        static readonly HashSet<Player> s_ReportsRead = new HashSet<Player>();
         // a guild -> the castle it chose to attack (system/select_attack_city)
         static readonly Dictionary<Corps, string> s_Targets = new Dictionary<Corps, string>();
 
@@ -39,6 +45,29 @@ namespace GameServer
         public static void SetStage(string serverNumber, string castleId, int stage)
         {
             s_Stages[serverNumber + "/" + castleId] = stage;
+        }
+
+        public static void SetResults(string serverNumber, string castleId, JObject results)
+        {
+            s_Results[serverNumber + "/" + castleId] = results;
+        }
+
+        // The castles the guild holds.
+        static IEnumerable<string> Held(Corps corps)
+        {
+            return CASTLES.Where(c => Holder(corps.ServerNumber, c) == corps);
+        }
+
+        // One side ("atk", "def") of the results of the guild's finished war (a castle it holds at stage 4), or null;
+        // the asking player has read the report.
+        public static JToken ResultOf(Corps corps, string side, Player player)
+        {
+            JObject results;
+            string castleId = Held(corps).FirstOrDefault(c => StageOf(corps.ServerNumber, c) == 4 && s_Results.ContainsKey(corps.ServerNumber + "/" + c));
+            if (castleId == null || (results = s_Results[corps.ServerNumber + "/" + castleId])[side] == null)
+                return null;
+            s_ReportsRead.Add(player);
+            return results[side];
         }
 
         public static void Target(Corps corps, string castleId)
@@ -175,8 +204,8 @@ namespace GameServer
                 list[CASTLES[i]] = city;
             }
             JObject answer = new JObject();
-            answer["stage"] = Stage;
-            answer["is_read_war_report"] = false;
+            answer["stage"] = Held(own).Select(c => StageOf(player.ServerNumber, c)).DefaultIfEmpty(Stage).Max();
+            answer["is_read_war_report"] = s_ReportsRead.Contains(player);
             answer["corps_war_apply_status"] = 0;
             answer["corps_city_list"] = list;
             return answer;

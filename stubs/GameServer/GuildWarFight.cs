@@ -4,7 +4,8 @@
 // vip_data battle_ap, takes hp off a building by the player's team power; hp 0 is isdamage), system/mend_building (one
 // of those battles brings a held castle's damaged building back to its full hp), system/corps_war_attack_embrave (one
 // more percent of attack for quartz), system/reset_corps_war_count (the day's battles again), system/setting_corps_war_type
-// (the guild's war type, kept), and the results system/corps_war_atk_result / def_result (none before the war's end).
+// (the guild's war type, kept), and the results system/corps_war_atk_result / def_result (none before the war's end: those
+// that a finished war of Data/Others keeps).
 using System;
 using System.Collections.Generic;
 using System.IO;
@@ -183,12 +184,16 @@ namespace GameServer
             return new JObject();
         }
 
-        // No war has ended: APIClass.System_Corps_War_Atk_Result / Def_Result with is_data off.
+        // The results of the asking guild's finished war (GuildWar.ResultOf); else, no war of the guild having ended,
+        // APIClass.System_Corps_War_Atk_Result / Def_Result with is_data off.
         [Action("system/corps_war_atk_result")]
         [Action("system/corps_war_def_result")]
         static object Result(Request request)
         {
-            NeedCorps(request.NeedPlayer());
+            Player player = request.NeedPlayer();
+            JToken result = GuildWar.ResultOf(NeedCorps(player), request.Action.EndsWith("atk_result") ? "atk" : "def", player);
+            if (result != null)
+                return result.DeepClone();
             JObject answer = new JObject();
             answer["is_data"] = false;
             answer["list"] = new JArray();
