@@ -2,10 +2,11 @@
 // player, from the template Data/Player/event/pvp_info.json: score, wins and losses, the fights left, which come back one
 // every fight_times_restore_seconds up to fight_times_max). The event runs seven days from the player's first look at
 // it; the player's rank is the place of the score among the server's players (as player/ranking_list type 8 ranks them).
-// event/pvp_fight_start takes one fight and picks the other player of the server nearest in score as the target (its
-// team is party 8, player/user_teaminfo); event/pvp_fight_end keeps the client's result: a win scores WIN_SCORE, a loss
-// takes LOSE_SCORE (not below 0). event/buy_pvp_fight sells event_pvp_get_count fights for event_pvp_quartz_cost quartz
-// (game_settings_table_data). The missions are the mission_data ids starting "ep_" (event/pvp_mission_list): named
+// event/pvp_fight_start takes one fight and picks, of the server's other players in the event (a score above 0, as the
+// unit ranking counts them), the one nearest in score as the target (its team is party 8, player/user_teaminfo);
+// event/pvp_fight_end keeps the client's result: a win scores WIN_SCORE, a loss takes LOSE_SCORE (not below 0).
+// event/buy_pvp_fight sells event_pvp_get_count fights for event_pvp_quartz_cost quartz (game_settings_table_data).
+// The missions are the mission_data ids starting "ep_" (event/pvp_mission_list): named
 // "019000266" the fights made, "019000267" the wins, "019000268" the class reached (done at the score_min of
 // event_pvp_class_data's class threshold); event/pvp_mission_complete claims one done mission and
 // event/pvp_mission_claim_all every done one, paying its reward (mission_data.reward_id -> cmn_reward_data).
@@ -112,7 +113,7 @@ namespace GameServer
             if ((int)pvp["fight_times"] <= 0)
                 throw new ApiError(Server.STATUS_SERVER_ERROR, "no fight left");
             long score = Score(player);
-            Player target = Players.All.Where(p => p.ServerNumber == player.ServerNumber && p != player)
+            Player target = Players.All.Where(p => p.ServerNumber == player.ServerNumber && p != player && Score(p) > 0)
                 .OrderBy(p => Math.Abs(Score(p) - score)).ThenBy(p => p.Uid, StringComparer.Ordinal).FirstOrDefault();
             if (target == null)
                 throw new ApiError(Server.STATUS_SERVER_ERROR, "no other player to fight");
