@@ -623,9 +623,12 @@ namespace ENUM
         Weapon,
     }
 
+    /// <summary>
+    /// 技能欄位 (skill_info): Exp 覺醒技, 其等級同技能 2 (SkillManager.AwakenSkill 的 "6")
+    /// </summary>
     public enum CharacterSkill
     {
-        Exp,
+        Exp = 6,
     }
 
     public enum CharDisplayType

@@ -93,9 +93,7 @@ namespace GameServer
             string id = (string)reward["id"];
             if ((int)reward["type"] == REWARD_TYPE_UNIT && units[id] == null)
             {
-                units[id] = NewUnit((int)reward["lv"]);
-                // every unit held has its practice line (the client reads it for each unit)
-                ((JObject)player.State["player/practice_query"]["practice_data"])[id] = new JObject();
+                AddUnit(player, id, (int)reward["lv"]);
                 return draw;
             }
             if ((int)reward["type"] == REWARD_TYPE_UNIT)
@@ -110,12 +108,14 @@ namespace GameServer
             return draw;
         }
 
-        internal static JObject NewUnit(int lv)
+        // A unit the player did not hold, added with its practice line (the client reads one for every unit held).
+        internal static void AddUnit(Player player, string id, int lv)
         {
-            return JObject.Parse("{\"lv\": " + Math.Max(lv, 1) + ", \"exp\": 0, \"power\": 1000, \"quality_lv\": 0, \"star_lv\": 1, \"favorite_lv\": 1, "
-                + "\"favorite_exp\": 0, \"fate\": [], \"skill_info\": [1, 1, 1, 1, 1], \"equip_info\": [[1, 0, 0, 0], [1, 0, 0, 0], [1, 0, 0, 0], "
+            ((JObject)player.State["player/unit"]["unit_data"])[id] = JObject.Parse("{\"lv\": " + Math.Max(lv, 1) + ", \"exp\": 0, \"power\": 1000, \"quality_lv\": 0, \"star_lv\": 1, \"favorite_lv\": 1, "
+                + "\"favorite_exp\": 0, \"fate\": [], \"skill_info\": [1, 1, 1, 1, 1, 0, 0], \"equip_info\": [[1, 0, 0, 0], [1, 0, 0, 0], [1, 0, 0, 0], "
                 + "[1, 0, 0, 0], [1, 0, 0, 0], [1, 0, 0, 0]], \"is_in_house\": false, \"exceed_point\": 0, \"exceed_lv\": 0, \"exceed_info\": {}, "
                 + "\"soul_info\": \"\", \"specific_ability_info\": \"\", \"share\": 0}");
+            ((JObject)player.State["player/practice_query"]["practice_data"])[id] = new JObject();
         }
     }
 }

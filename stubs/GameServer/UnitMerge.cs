@@ -19,7 +19,7 @@ namespace GameServer
             if (character == null || string.IsNullOrEmpty((string)character["frag"]) || units[unitId] != null)
                 throw new ApiError(Server.STATUS_SERVER_ERROR, "unit " + unitId + " cannot be merged");
             Wallet.TakeItem(player, (string)character["frag"], (int)character["frag_replace"]);
-            units[unitId] = Gacha.NewUnit(1);
+            Gacha.AddUnit(player, unitId, 1);
             return new JObject();
         }
     }

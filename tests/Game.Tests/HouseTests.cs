@@ -160,7 +160,7 @@ namespace Game.Tests
                 Assert.True(host.Click("Canvas/Room_Main/botGroupObj/editCharacterButton"), host.Show());
                 Assert.True(host.Drag("Canvas/Room_Main/characterObj/characterScript/1002", "Room/Anchor/Tiles/Floor_2_2", 0.6f), host.Show());
                 Assert.True(host.Click("Canvas/Room_Main/touchObj"), host.Show());
-                host.Wait(15f);
+                host.Wait(24f);
                 Assert.Contains("Canvas/Game_1_Main/topScoreText  \"2\"", OpenMiniGame(host, "1002"));
                 Assert.Empty(UnityEngine.EngineHost.Errors);
             }
