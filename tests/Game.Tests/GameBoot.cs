@@ -20,17 +20,12 @@ namespace Game.Tests
         [System.Runtime.CompilerServices.ModuleInitializer]
         internal static void StartServer()
         {
-            Assert.NotNull(ServerUrl);
+            s_ServerUrl = GameServer.Server.Start(0);
         }
 
         public static string ServerUrl
         {
-            get
-            {
-                if (s_ServerUrl == null)
-                    s_ServerUrl = GameServer.Server.Start(0);
-                return s_ServerUrl;
-            }
+            get { return s_ServerUrl; }
         }
 
         // A player's machine: the game pointed at serverUrl (the stand-in by default), its files in dataPath

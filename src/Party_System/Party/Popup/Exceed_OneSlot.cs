@@ -1,5 +1,4 @@
 using System.Collections.Generic;
-using System.Linq;
 using ElneRo;
 using UnityEngine;
 using UnityEngine.UI;
@@ -61,8 +60,7 @@ public class Exceed_OneSlot : MonoBehaviour, IReset
 
     private void OnClickSkill(GameObject clickedObj)
     {
-        APIClass.Player_Unit.Unit_Data unitData = MonoBehaviourSingleton<DataManager>.Instance.GetUnitData(m_UnitID);
-        if (lock_Obj.activeSelf || unitData.exceed_point <= unitData.exceed_info.Values.Sum())
+        if (lock_Obj.activeSelf || MonoBehaviourSingleton<PanelManager>.Instance.GetPopPanelScript<Popup_Relationship>(ENUM.PopPanelType.Relationship).CheckUnitExceedPoint() < 1)
         {
             return;
         }

@@ -1093,7 +1093,7 @@ public class Popup_Relationship : GamePanel
         UpdateResetButton();
     }
 
-    int CheckUnitExceedPoint()
+    public int CheckUnitExceedPoint()
     {
         int tmpTotalPoint = 0;
         foreach (var item in unit_data.exceed_info.Keys)
