@@ -2,11 +2,13 @@
 // the unit's intimacy level shown rises and the server keeps the level and the gifts spent. One-click gifts give all the
 // gifts held at once, and the grade reached is shown. The exceed tabs of a unit at relationship level 20 list its exceed
 // skills, and one exceed grade up spends the materials shown, kept by the server; its point is put in a skill from the
-// skill's slot and given back by Reset. Each tab shows only its own buttons.
+// skill's slot and given back by Reset. Each tab shows only its own buttons. The voices tab opens the lines of the grade
+// reached, and a tap on an open one shows it in the talk bubble.
 using System;
 using System.Linq;
 using Player;
 using UnityEngine;
+using UnityEngine.UI;
 using Xunit;
 
 namespace Game.Tests
@@ -118,6 +120,42 @@ namespace Game.Tests
                 Assert.Equal(1, (int)player.State["player/unit"]["unit_data"]["1003"]["exceed_point"]);
                 Assert.Equal(5, (int)player.State["player/item"]["item_data"]["breath"]);
                 Assert.Empty(player.State["player/unit"]["unit_data"]["1003"]["exceed_info"]);
+                Assert.Empty(EngineHost.Errors);
+            }
+            finally
+            {
+                Environment.SetEnvironmentVariable("GAME_PLATFORM_ID", null);
+            }
+        }
+
+        [Fact]
+        public void TheVoicesTabOpensTheLinesOfTheGradeReachedAndATapShowsItsLine()
+        {
+            Environment.SetEnvironmentVariable("GAME_PLATFORM_ID", "relationship-test-" + Guid.NewGuid().ToString("N"));
+            try
+            {
+                PlayerHost host = GameBoot.Start();
+                GameBoot.EnterLobby(host);
+                Assert.True(host.Click("MainCamera/Canvas/GameLobby_Bottom/member_btn"), host.Show());
+                host.Wait(1f);
+                Assert.True(host.Click("MainCamera/Canvas/PartyUnitSelect_Main/0/character_Obj/charDetail_Btn"), host.Show());
+                Assert.True(host.Click("MainCamera/Canvas/PartyUnitSelect_Main/relationship_Btn"), host.Show());
+                Assert.True(host.Click("MainCamera/Canvas/Popup_Relationship/sound_tab"), host.Show());
+                string row = "MainCamera/Canvas/Popup_Relationship/sound_panel/sound_obj(Clone)#";
+                Assert.Equal("Reach Grade 2 to unlock.", host.Find(row + "3/lockedObj/Locked_Text").GetComponent<Text>().text);
+                Assert.True(host.Click(row + "3"), host.Show());
+                Assert.DoesNotContain("Talk_Text", host.Show());
+                Assert.True(host.Click(row + "1"), host.Show());
+                Assert.Contains("Popup_Relationship/talking_obj/Talking_Image/Talk_Text  \"Let's go.\"", host.Show());
+
+                // one-click gifts reach grade 2: its lines open
+                Assert.True(host.Click("MainCamera/Canvas/Popup_Relationship/relation_tab"), host.Show());
+                Assert.True(host.Click("MainCamera/Canvas/Popup_Relationship/relationship_panel/one_click_obj"), host.Show());
+                Assert.True(host.Click("MainCamera/Canvas/Popup_RelationOneClick/confirm_btn"), host.Show());
+                Assert.True(host.Click("MainCamera/Canvas/Popup_RelationshipGradeUp/mask_image"), host.Show());
+                Assert.True(host.Click("MainCamera/Canvas/Popup_Relationship/sound_tab"), host.Show());
+                Assert.Null(host.Find(row + "3/lockedObj"));
+                Assert.NotNull(host.Find(row + "5/lockedObj"));
                 Assert.Empty(EngineHost.Errors);
             }
             finally
