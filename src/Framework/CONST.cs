@@ -201,7 +201,6 @@ public static class CONST
         { ENUM.Currency.room_exp_point, "common_icon_room_exp" },
         { ENUM.Currency.wood_point, "common_icon_wood" },
         { ENUM.Currency.stone_point, "common_icon_stone" },
-        { ENUM.Currency.CharFragment, "common_icon_char_fragment" },
     };
     #endregion
 
@@ -220,7 +219,6 @@ public static class CONST
         { ENUM.Currency.room_exp_point, new Color32(162, 255, 117, 255) },
         { ENUM.Currency.wood_point, new Color32(255, 255, 255, 255) },
         { ENUM.Currency.stone_point, new Color32(255, 255, 255, 255) },
-        { ENUM.Currency.CharFragment, new Color32(255, 255, 255, 255) },
     };
 
     // 品質顏色 (文字)

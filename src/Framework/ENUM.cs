@@ -481,10 +481,10 @@ namespace ENUM
         stone_point = 10,
         exp_point = 11,
         room_exp_point = 12,
-        CharFragment = 13,
 
         GOLD = gold,
         EXP = exp_point,
+        CharFragment = equip_frag_gold,   // 碎片幣: Item_OneSlot 的貨幣表只認得上列貨幣
     }
 
     public enum Game_Resource_Type
