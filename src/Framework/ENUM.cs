@@ -747,9 +747,10 @@ namespace ENUM
     {
         None = 0,
         Main = 1,
-        Coin = 2,
-        Exp = 3,
-        Challenge = 4,
+        // 2 是精英關卡 (AreaType.Elite, DataManager.GetStageAreaType 以同一個 type 讀取), SP關卡另外編號
+        Coin = 21,
+        Exp = 22,
+        Challenge = 23,
         Cave = 5,
         Arena = 6,
         Prologue = 7,

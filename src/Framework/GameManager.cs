@@ -879,26 +879,26 @@ public partial class GameManager : MonoBehaviourSingleton<GameManager>
     }
 
     /// <summary>
-    /// 掃蕩關卡count次, 成功後更新掃蕩次數與玩家資料, 再執行action
+    /// 掃蕩關卡count次: 掃蕩次數先行更新 (精英關卡的進入視窗送出後隨即 RefreshSweepUI), 成功後更新玩家資料, 再執行action
     /// </summary>
     public void Player_Stage_sweep(string stageId, int count, UnityAction action)
     {
+        APIClass.Player_Stage playerStage = MonoBehaviourSingleton<GameAPI>.Instance.GetPlayer_Stage();
+        if (playerStage != null && playerStage.stage_data != null)
+        {
+            foreach (APIClass.Player_Stage.Stage_Data areaStageData in playerStage.stage_data.Values)
+            {
+                if (areaStageData.stage != null && areaStageData.stage.ContainsKey(stageId))
+                {
+                    areaStageData.stage[stageId].sweep_count += count;
+                }
+            }
+        }
         MonoBehaviourSingleton<GameAPI>.Instance.Player_Stage_Sweep(stageId, count, (isSuccess, errorCode, userData) =>
         {
             if (!isSuccess)
             {
                 return;
-            }
-            APIClass.Player_Stage playerStage = MonoBehaviourSingleton<GameAPI>.Instance.GetPlayer_Stage();
-            if (playerStage != null && playerStage.stage_data != null)
-            {
-                foreach (APIClass.Player_Stage.Stage_Data areaStageData in playerStage.stage_data.Values)
-                {
-                    if (areaStageData.stage != null && areaStageData.stage.ContainsKey(stageId))
-                    {
-                        areaStageData.stage[stageId].sweep_count += count;
-                    }
-                }
             }
             MonoBehaviourSingleton<GameAPI>.Instance.Player_Me((isMeSuccess, meErrorCode, meData) =>
             {

@@ -19,6 +19,7 @@ namespace GameServer
         {
             Player player = request.NeedPlayer();
             JObject stage = (JObject)player.State["player/stage"];
+            Stage.EliteDay(player);
             DateTime now = DateTime.UtcNow;
             string deepId = (DAILY_MONDAY + ((int)now.DayOfWeek + 6) % 7).ToString();
             stage["deep_id"] = deepId;

@@ -1,5 +1,5 @@
 // Stand-in of the game server's SP stages (the gold, exp and fragment challenges, not rebuilt): a dungeon type (1 gold,
-// 2 exp, 3 fragments) holds the stages of stage_data of the next stage type (2 Coin, 3 Exp, 4 Challenge, whose
+// 2 exp, 3 fragments) holds the stages of stage_data of stage type 20 + the dungeon type (21 Coin, 22 Exp, 23 Challenge, whose
 // boss_tag_img names the unit whose fragments it gives), one a difficulty by their sequence. Kept in
 // State["dungeon"]: each difficulty's state (0 locked, 1 open, 2 cleared and sweepable; the first one opens open) and
 // the fights left today (gold: vip_data's gold_stage_count, exp: game_settings' challenge_count).
@@ -25,7 +25,7 @@ namespace GameServer
         // The stages of a dungeon type, keyed by difficulty ("1", "2"...).
         static JProperty[] Stages(int dungeonType)
         {
-            int stageType = dungeonType + 1;
+            int stageType = dungeonType + 20;
             return Master("stage_data").Children<JProperty>().Where(s => (int)s.Value["type"] == stageType)
                 .OrderBy(s => (int)s.Value["sequence"]).ToArray();
         }

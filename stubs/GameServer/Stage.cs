@@ -8,6 +8,11 @@
 // "player/me" and its drops into "player/item", and answers
 // APIClass.Player_Stage_Victory. player/stage_sweep sweeps a stage cleared with three stars: takes its AP, pays it
 // as a victory does and counts the sweep in "player/stage", answering APIClass.Player_Stage_Sweep.
+// The elite line (area_data group 2, kept under "player/stage" stage_data "2"): an area whose conditions' area_clear
+// areas are cleared opens its first stage (the elite chapter 1 once chapter 1 is); an elite stage is won or swept
+// MAX_ELITE_FIGHTS times a UTC day (sweep_count), and player/stage_charge_sweep_count gives those fights back for quartz
+// (charge_sweep_count), as many times a day as the VIP's max_buy_elite_stage_count ("player/vip_status").
+using System;
 using System.IO;
 using System.Linq;
 using Newtonsoft.Json.Linq;
@@ -18,6 +23,13 @@ namespace GameServer
     {
         // The stage the player entered last (player/enter_stage), ended by player/stage_victory.
         const string ENTERED_STAGE = "stage/entered";
+        const string NEW_STAGE = "{\"is_finished\": false, \"evaluate\": [0, 0, 0], \"max_score\": 0, \"sss_reward\": false, \"sweep_count\": 0, \"charge_sweep_count\": 0}";
+        // The elite stages: their area type (ENUM.AreaType.Elite), fights a day (CONST.MAX_ELITE_STAGE_SWEEP_COUNT), the
+        // price of giving them back (as Popup_EnterStageConfirm shows it) and the day they count.
+        const string ELITE = "2";
+        const int MAX_ELITE_FIGHTS = 3;
+        const int CHARGE_COST = 30, CHARGE_ADD_COST = 5;
+        const string ELITE_DAY = "stage/elite_day";
 
         // body: stage_id, party_num, support_uid.
         [Action("player/enter_stage")]
@@ -31,6 +43,7 @@ namespace GameServer
             JToken area = player.State["player/stage"]["stage_data"][(string)stage["type"]] ?? player.State["player/event_stage"]["stage_data"][(string)stage["type"]] ?? UnitStage.Area(player, (string)stage["type"]);
             if (area == null || area["stage"][stageId] == null)
                 throw new ApiError(Server.STATUS_SERVER_ERROR, "stage " + stageId + " is not open");
+            EliteFights(player, stage, area["stage"][stageId], 1);
             UnitStage.Left(player, (string)stage["type"]);
             JObject user = player.UserData;
             int apCost = (int)stage["ap_cost"];
@@ -98,9 +111,12 @@ namespace GameServer
             {
                 if (area[(string)next] == null)
                 {
-                    area[(string)next] = JObject.Parse("{\"is_finished\": false, \"evaluate\": [0, 0, 0], \"max_score\": 0, \"sss_reward\": false, \"sweep_count\": 0, \"charge_sweep_count\": 0}");
+                    area[(string)next] = JObject.Parse(NEW_STAGE);
                 }
             }
+            if ((string)stage["type"] == ELITE)
+                cleared["sweep_count"] = (int)cleared["sweep_count"] + 1;
+            OpenAreas(player);
 
             UnitStage.Won(player, (string)stage["type"]);
             Pay(player, stage);
@@ -125,6 +141,7 @@ namespace GameServer
             JToken cleared = (player.State["player/stage"]["stage_data"][(string)stage["type"]] ?? UnitStage.Area(player, (string)stage["type"]))?["stage"]?[stageId];
             if (cleared == null || !(bool)cleared["is_finished"] || ((JArray)cleared["evaluate"]).Any(star => (int)star == 0))
                 throw new ApiError(Server.STATUS_SERVER_ERROR, "stage " + stageId + " is not cleared with three stars");
+            EliteFights(player, stage, cleared, count);
             UnitStage.Swept(player, (string)stage["type"], cleared);
             JObject user = player.UserData;
             int apCost = (int)stage["ap_cost"] * count;
@@ -153,6 +170,80 @@ namespace GameServer
             answer["stage_loot"] = loots;
             answer["shop_mystic_is_active"] = false;
             return answer;
+        }
+
+        // body: stage_id. Gives an elite stage's fights of the day back for 30 quartz, 5 more for each charge before;
+        // refused while fights are left or past the VIP's max_buy_elite_stage_count. Answers
+        // APIClass.Player_Stage_Charge_Sweep_Count.
+        [Action("player/stage_charge_sweep_count")]
+        static object StageChargeSweepCount(Request request)
+        {
+            Player player = request.NeedPlayer();
+            EliteDay(player);
+            string stageId = request.Get("stage_id");
+            JToken kept = player.State["player/stage"]["stage_data"][ELITE]?["stage"]?[stageId];
+            if (kept == null || (int)kept["sweep_count"] < MAX_ELITE_FIGHTS)
+                throw new ApiError(Server.STATUS_SERVER_ERROR, "elite stage " + stageId + " has fights left");
+            int charges = (int)kept["charge_sweep_count"];
+            if (charges >= (int)player.State["player/vip_status"]["vip_status"]["max_buy_elite_stage_count"])
+                throw new ApiError(Server.STATUS_SERVER_ERROR, "015000066");
+            Wallet.SpendQuartz(player, CHARGE_COST + CHARGE_ADD_COST * charges);
+            kept["sweep_count"] = 0;
+            kept["charge_sweep_count"] = charges + 1;
+
+            JObject answer = new JObject();
+            answer["sweep_count"] = kept["sweep_count"];
+            answer["charge_sweep_count"] = kept["charge_sweep_count"];
+            return answer;
+        }
+
+        // The elite stages' fights and charges, begun anew each UTC day.
+        public static void EliteDay(Player player)
+        {
+            string day = DateTime.UtcNow.ToString("yyyy-MM-dd");
+            JToken kept;
+            if (player.State.TryGetValue(ELITE_DAY, out kept) && (string)kept == day)
+                return;
+            player.State[ELITE_DAY] = day;
+            foreach (JProperty stage in player.State["player/stage"]["stage_data"][ELITE]?["stage"]?.Children<JProperty>() ?? Enumerable.Empty<JProperty>())
+            {
+                stage.Value["sweep_count"] = 0;
+                stage.Value["charge_sweep_count"] = 0;
+            }
+        }
+
+        // An elite stage won or swept count more times today: refused past its fights (015000067 while a charge is left,
+        // else 015000066, the texts the client shows).
+        static void EliteFights(Player player, JToken stage, JToken kept, int count)
+        {
+            if ((string)stage["type"] != ELITE)
+                return;
+            EliteDay(player);
+            if ((int)kept["sweep_count"] + count > MAX_ELITE_FIGHTS)
+                throw new ApiError(Server.STATUS_SERVER_ERROR, (int)kept["charge_sweep_count"] < (int)player.State["player/vip_status"]["vip_status"]["max_buy_elite_stage_count"] ? "015000067" : "015000066");
+        }
+
+        // Opens the first stage of each area whose conditions' area_clear areas have all their stages finished, under
+        // its stage type in "player/stage".
+        static void OpenAreas(Player player)
+        {
+            JObject stageData = (JObject)player.State["player/stage"]["stage_data"];
+            JToken areas = Server.ReadData(Path.Combine("Master", "area_data.json"))["area"];
+            JToken stages = Server.ReadData(Path.Combine("Master", "stage_data.json"));
+            foreach (JProperty area in areas.Children<JProperty>().Where(a => a.Value["conditions"]["area_clear"] != null))
+            {
+                if (!area.Value["conditions"]["area_clear"].All(cleared => areas[(string)cleared]["stages"].Children<JProperty>()
+                        .All(s => stageData.Properties().Any(type => (bool?)type.Value["stage"][s.Name]?["is_finished"] == true))))
+                    continue;
+                foreach (JProperty first in area.Value["stages"].Children<JProperty>().Where(s => (int)s.Value["sequence"] == 1))
+                {
+                    string type = (string)stages[first.Name]["type"];
+                    if (stageData[type] == null)
+                        stageData[type] = new JObject(new JProperty("stage", new JObject()));
+                    if (stageData[type]["stage"][first.Name] == null)
+                        stageData[type]["stage"][first.Name] = JObject.Parse(NEW_STAGE);
+                }
+            }
         }
 
         // Pays a won or swept stage: its gold and exp (levels from user_level_data, Wallet.GiveExp) into "player/me", its drops

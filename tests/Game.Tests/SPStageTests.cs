@@ -1,6 +1,6 @@
 // A new player takes the gold challenge from the lobby's challenge menu: its first difficulty is fought and won
 // (SPStageFinish shows the gold), the server pays it and marks it cleared, and back on the list it is swept for one
-// more of the day's fights; the fragment challenge lists its stages (stage_data type 4), and its first is fought (the
+// more of the day's fights; the fragment challenge lists its stages (stage_data type 23), and its first is fought (the
 // win reported as a dungeon's, its unit's fragments shown and paid) and swept.
 using System;
 using Newtonsoft.Json.Linq;
