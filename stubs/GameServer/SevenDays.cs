@@ -7,6 +7,8 @@
 // A task of the buy tab (041000181) of type 1 under way is bought with its finish_values of quartz and claimed at once.
 // The cumulative reward boxes (stage_reward) count the bought tasks (now_values), as the client adds one a purchase;
 // the same action with a box's key (aid) opens a box whose count is reached: its reward_list given, kept claimed.
+// The event starts unchosen (is_choose false): event/activity_sevenday_choose (unit_id, one of its unit_list) keeps the
+// chosen unit as its unit_id, is_choose true.
 // Seven days part 2 is a second such event, "event/get_activity_sevenday_part2_list" (from its template), with
 // event/activity_sevenday_part2_receive; it runs seven days from the player's first look at it too.
 using System;
@@ -55,6 +57,19 @@ namespace GameServer
         static object GetPart2List(Request request)
         {
             return Event(request.NeedPlayer(), PART2_LIST);
+        }
+
+        // body: unit_id.
+        [Action("event/activity_sevenday_choose")]
+        static object Choose(Request request)
+        {
+            JObject data = Event(request.NeedPlayer(), LIST);
+            string unit = request.Get("unit_id");
+            if ((bool)data["is_choose"] || !data["unit_list"].Any(id => (string)id == unit))
+                throw new ApiError(Server.STATUS_SERVER_ERROR, "unit " + unit + " is not to be chosen");
+            data["unit_id"] = unit;
+            data["is_choose"] = true;
+            return new JObject();
         }
 
         // body: aid.

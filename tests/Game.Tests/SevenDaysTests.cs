@@ -1,4 +1,5 @@
-// The player claims a done seven-day task from the lobby: seven days -> day 1's done task -> its reward obtained;
+// The player chooses the seven-day event's unit among three turned cards, then the main panel shows (a tap on its
+// character, a line in the bubble); the player claims a done seven-day task: seven days -> day 1's done task -> its reward;
 // a locked day's tab previews its rewards; a pack bought with quartz fills the reward box, which then opens and pays;
 // seven days part 2 opens from its lobby icon and its done task is claimed.
 using System;
@@ -10,6 +11,47 @@ namespace Game.Tests
 {
     public class SevenDaysTests
     {
+        // A new player's seven days first asks for the event's unit: the front card is chosen.
+        static void OpenAndChoose(PlayerHost host)
+        {
+            Assert.True(host.Click("MainCamera/Canvas/GameLobby_Top/event_seven_days_btn"), host.Show());
+            host.Wait(3f);
+            Assert.True(host.Click("MainCamera/Canvas/SevenDays_Main/selectPenelObj/check_btn"), host.Show());
+            host.Wait(3f);
+        }
+
+        [Fact]
+        public void TheUnitIsChosenAmongTheTurnedCardsAndTheMainPanelThenShows()
+        {
+            Environment.SetEnvironmentVariable("GAME_PLATFORM_ID", "sevendays-choose-test-" + Guid.NewGuid().ToString("N"));
+            try
+            {
+                PlayerHost host = GameBoot.Start();
+                GameBoot.EnterLobby(host);
+                GameServer.Player player = GameServer.Players.Find("S1", Environment.GetEnvironmentVariable("GAME_PLATFORM_ID"));
+                Assert.True(host.Click("MainCamera/Canvas/GameLobby_Top/event_seven_days_btn"), host.Show());
+                host.Wait(3f);
+                Assert.Contains("SevenDays_Main/selectPenelObj/unit_title_obj/Unit_Name/UnitName_Text  \"Aria\"", host.Show());
+                Assert.DoesNotContain("missionObj(Clone)", host.Show());
+                Assert.True(host.Click("MainCamera/Canvas/SevenDays_Main/selectPenelObj/right_btn"), host.Show());
+                Assert.Contains("SevenDays_Main/selectPenelObj/s1002_4/SkillName_Text  \"Bran Skill 5\"", host.Show());
+
+                Assert.True(host.Click("MainCamera/Canvas/SevenDays_Main/selectPenelObj/check_btn"), host.Show());
+                host.Wait(3f);
+                Assert.Equal("1002", (string)player.State["event/get_activity_sevenday_list"]["unit_id"]);
+                Assert.DoesNotContain("selectPenelObj", host.Show());
+                Assert.Contains("SevenDays_Main/missionObj(Clone)/titleText  \"Log in on day 1\"", host.Show());
+                Assert.True(host.Click("MainCamera/Canvas/SevenDays_Main/charRawImage"), host.Show());
+                string bubble = host.Show();
+                Assert.True(bubble.Contains("TalkBubble_Text  \"" + Localization.GetString("041000158")) || bubble.Contains("TalkBubble_Text  \"" + Localization.GetString("041000159")), bubble);
+                Assert.Empty(UnityEngine.EngineHost.Errors);
+            }
+            finally
+            {
+                Environment.SetEnvironmentVariable("GAME_PLATFORM_ID", null);
+            }
+        }
+
         [Fact]
         public void ClaimingTheDoneTaskOfDayOneGivesItsRewardAndTheServerKeepsItClaimed()
         {
@@ -22,8 +64,7 @@ namespace Game.Tests
                 int gold = (int)player.UserData["gold"];
                 int potions = (int)player.State["player/item"]["item_data"]["10001"];
 
-                Assert.True(host.Click("MainCamera/Canvas/GameLobby_Top/event_seven_days_btn"), host.Show());
-                host.Wait(3f);
+                OpenAndChoose(host);
                 Assert.Contains("SevenDays_Main/missionObj(Clone)/titleText  \"Log in on day 1\"", host.Show());
                 Assert.True(host.Click("MainCamera/Canvas/SevenDays_Main/missionObj(Clone)/confirmBtnObj"), host.Show());
                 host.Wait(3f);
@@ -46,8 +87,7 @@ namespace Game.Tests
         {
             PlayerHost host = GameBoot.Start();
             GameBoot.EnterLobby(host);
-            Assert.True(host.Click("MainCamera/Canvas/GameLobby_Top/event_seven_days_btn"), host.Show());
-            host.Wait(3f);
+            OpenAndChoose(host);
             Assert.Contains("SevenDays_Main/tabScrollRect/content/2/Text  \"Day 2\"", host.Show());
             Assert.True(host.Click("MainCamera/Canvas/SevenDays_Main/tabScrollRect/content/2"), host.Show());
 
@@ -67,8 +107,7 @@ namespace Game.Tests
                 PlayerHost host = GameBoot.Start();
                 GameBoot.EnterLobby(host);
                 GameServer.Player player = GameServer.Players.Find("S1", Environment.GetEnvironmentVariable("GAME_PLATFORM_ID"));
-                Assert.True(host.Click("MainCamera/Canvas/GameLobby_Top/event_seven_days_btn"), host.Show());
-                host.Wait(3f);
+                OpenAndChoose(host);
                 Assert.Contains("SevenDays_Main/barImage/1/Condition_Text  \"0/1\"", host.Show());
                 Assert.True(host.Click("MainCamera/Canvas/SevenDays_Main/041000181"), host.Show());
                 Assert.Contains("SevenDays_Main/missionObj(Clone)/quartzNodeObj/Text  \"100\"", host.Show());
