@@ -32,7 +32,7 @@ namespace Game.Tests
                 Assert.True(host.Click("MainCamera/Canvas/GameLobby_Top/event_seven_days_btn"), host.Show());
                 host.Wait(3f);
                 Assert.Contains("SevenDays_Main/selectPenelObj/unit_title_obj/Unit_Name/UnitName_Text  \"Aria\"", host.Show());
-                Assert.DoesNotContain("missionObj(Clone)", host.Show());
+                Assert.DoesNotContain("mainPanelObj", host.Show());
                 Assert.True(host.Click("MainCamera/Canvas/SevenDays_Main/selectPenelObj/right_btn"), host.Show());
                 Assert.Contains("SevenDays_Main/selectPenelObj/s1002_4/SkillName_Text  \"Bran Skill 5\"", host.Show());
 
@@ -40,10 +40,19 @@ namespace Game.Tests
                 host.Wait(3f);
                 Assert.Equal("1002", (string)player.State["event/get_activity_sevenday_list"]["unit_id"]);
                 Assert.DoesNotContain("selectPenelObj", host.Show());
-                Assert.Contains("SevenDays_Main/missionObj(Clone)/titleText  \"Log in on day 1\"", host.Show());
-                Assert.True(host.Click("MainCamera/Canvas/SevenDays_Main/charRawImage"), host.Show());
+                Assert.Contains("SevenDays_Main/mainPanelObj/missionObj(Clone)/titleText  \"Log in on day 1\"", host.Show());
+                Assert.True(host.Click("MainCamera/Canvas/SevenDays_Main/mainPanelObj/charRawImage"), host.Show());
                 string bubble = host.Show();
                 Assert.True(bubble.Contains("TalkBubble_Text  \"" + Localization.GetString("041000158")) || bubble.Contains("TalkBubble_Text  \"" + Localization.GetString("041000159")), bubble);
+
+                // Back closes the screen (its Out clip fades the unit's name); opened again, it goes straight to the main panel.
+                Assert.True(host.Click("MainCamera/Canvas/SevenDays_Main/back_button"), host.Show());
+                host.Wait(3f);
+                Assert.DoesNotContain("SevenDays_Main", host.Show());
+                Assert.True(host.Click("MainCamera/Canvas/GameLobby_Top/event_seven_days_btn"), host.Show());
+                host.Wait(3f);
+                Assert.DoesNotContain("selectPenelObj", host.Show());
+                Assert.Contains("SevenDays_Main/mainPanelObj/missionObj(Clone)/titleText  \"Log in on day 1\"", host.Show());
                 Assert.Empty(UnityEngine.EngineHost.Errors);
             }
             finally
@@ -65,15 +74,15 @@ namespace Game.Tests
                 int potions = (int)player.State["player/item"]["item_data"]["10001"];
 
                 OpenAndChoose(host);
-                Assert.Contains("SevenDays_Main/missionObj(Clone)/titleText  \"Log in on day 1\"", host.Show());
-                Assert.True(host.Click("MainCamera/Canvas/SevenDays_Main/missionObj(Clone)/confirmBtnObj"), host.Show());
+                Assert.Contains("SevenDays_Main/mainPanelObj/missionObj(Clone)/titleText  \"Log in on day 1\"", host.Show());
+                Assert.True(host.Click("MainCamera/Canvas/SevenDays_Main/mainPanelObj/missionObj(Clone)/confirmBtnObj"), host.Show());
                 host.Wait(3f);
 
                 Assert.Equal(gold + 500, (int)player.UserData["gold"]);
                 Assert.Equal(potions + 2, (int)player.State["player/item"]["item_data"]["10001"]);
                 Assert.Equal(3, (int)player.State["event/get_activity_sevenday_list"]["activity_reward_list"]["1"]["type_list"]["041000180"]["sd_1_1"]["receiving_status"]);
                 Assert.Contains("Popup_CommonObtain/item_grid_layout_obj/10001/countText  \"2\"", host.Show());
-                Assert.Contains("SevenDays_Main/missionObj(Clone)/confirmBtnObj/Text  \"" + Localization.GetString("005000042") + "\"", host.Show());
+                Assert.Contains("SevenDays_Main/mainPanelObj/missionObj(Clone)/confirmBtnObj/Text  \"" + Localization.GetString("005000042") + "\"", host.Show());
                 Assert.Empty(UnityEngine.EngineHost.Errors);
             }
             finally
@@ -88,8 +97,8 @@ namespace Game.Tests
             PlayerHost host = GameBoot.Start();
             GameBoot.EnterLobby(host);
             OpenAndChoose(host);
-            Assert.Contains("SevenDays_Main/tabScrollRect/content/2/Text  \"Day 2\"", host.Show());
-            Assert.True(host.Click("MainCamera/Canvas/SevenDays_Main/tabScrollRect/content/2"), host.Show());
+            Assert.Contains("SevenDays_Main/mainPanelObj/tabScrollRect/content/2/Text  \"Day 2\"", host.Show());
+            Assert.True(host.Click("MainCamera/Canvas/SevenDays_Main/mainPanelObj/tabScrollRect/content/2"), host.Show());
 
             Assert.Contains("Popup_SevenDayReward/titleText  \"Day 2 rewards\"", host.Show());
             Assert.Contains("Popup_SevenDayReward/10001/countText  \"3\"", host.Show());
@@ -108,16 +117,16 @@ namespace Game.Tests
                 GameBoot.EnterLobby(host);
                 GameServer.Player player = GameServer.Players.Find("S1", Environment.GetEnvironmentVariable("GAME_PLATFORM_ID"));
                 OpenAndChoose(host);
-                Assert.Contains("SevenDays_Main/barImage/1/Condition_Text  \"0/1\"", host.Show());
-                Assert.True(host.Click("MainCamera/Canvas/SevenDays_Main/041000181"), host.Show());
-                Assert.Contains("SevenDays_Main/missionObj(Clone)/quartzNodeObj/Text  \"100\"", host.Show());
-                Assert.True(host.Click("MainCamera/Canvas/SevenDays_Main/missionObj(Clone)/confirmBtnObj"), host.Show());
+                Assert.Contains("SevenDays_Main/mainPanelObj/barImage/1/Condition_Text  \"0/1\"", host.Show());
+                Assert.True(host.Click("MainCamera/Canvas/SevenDays_Main/mainPanelObj/041000181"), host.Show());
+                Assert.Contains("SevenDays_Main/mainPanelObj/missionObj(Clone)/quartzNodeObj/Text  \"100\"", host.Show());
+                Assert.True(host.Click("MainCamera/Canvas/SevenDays_Main/mainPanelObj/missionObj(Clone)/confirmBtnObj"), host.Show());
                 host.Wait(3f);
                 Assert.Equal(200, (int)player.State["player/query_quartz"]["quartz_data"]["free"]);
                 Assert.True(host.Click("MainCamera/Canvas/Popup_CommonObtain/confirm_Obj"), host.Show());
-                Assert.Contains("SevenDays_Main/barImage/1/Condition_Text  \"1/1\"", host.Show());
+                Assert.Contains("SevenDays_Main/mainPanelObj/barImage/1/Condition_Text  \"1/1\"", host.Show());
 
-                Assert.True(host.Click("MainCamera/Canvas/SevenDays_Main/barImage/1"), host.Show());
+                Assert.True(host.Click("MainCamera/Canvas/SevenDays_Main/mainPanelObj/barImage/1"), host.Show());
                 Assert.Contains("Popup_EventFlowerCardRewardBoxConfirm/10002/countText  \"5\"", host.Show());
                 Assert.True(host.Click("MainCamera/Canvas/Popup_EventFlowerCardRewardBoxConfirm/confirmBtnObj"), host.Show());
                 host.Wait(3f);

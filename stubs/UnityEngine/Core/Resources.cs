@@ -212,10 +212,22 @@ namespace UnityEngine
         // (e.g. a field's template) under parent/path, as a prefab holds a list's template inside the scroll content;
         // "path as Name" names the object at path (e.g. an array element the code tells by its name); "path = Component.member
         // value" sets a value the prefab holds (a collider's size, an object's localPosition: numbers, "x,y,z", true, an enum name,
-        // an array "1,2,3", or the component of that type at a view path: a toggle's group).
+        // an array "1,2,3", a colour "r,g,b,a", or the component of that type at a view path: a toggle's group).
         static void ApplyView(GameObject root, string path)
         {
-            string file = string.IsNullOrEmpty(EngineHost.ResourcesPath) ? null : Path.Combine(EngineHost.ResourcesPath, path + ".prefab.txt");
+            ApplyFile(root, path + ".prefab.txt");
+        }
+
+        // An animation clip played on target: the values it ends on (Resources/Animations/<clip>.anim.txt, lines as a
+        // view's, paths under target), set at once, the clip having no length here.
+        internal static void ApplyClip(GameObject target, string clip)
+        {
+            ApplyFile(target, Path.Combine("Animations", clip + ".anim.txt"));
+        }
+
+        static void ApplyFile(GameObject root, string name)
+        {
+            string file = string.IsNullOrEmpty(EngineHost.ResourcesPath) ? null : Path.Combine(EngineHost.ResourcesPath, name);
             if (file == null || !File.Exists(file))
                 return;
             StringSplitOptions options = StringSplitOptions.RemoveEmptyEntries | StringSplitOptions.TrimEntries;
@@ -281,8 +293,9 @@ namespace UnityEngine
                 return;
             }
             string raw = text.Substring(space + 1).Trim();
-            float[] n = vt == typeof(Vector3) || vt == typeof(Vector2) ? raw.Split(',').Select(x => float.Parse(x, System.Globalization.CultureInfo.InvariantCulture)).ToArray() : null;
+            float[] n = vt == typeof(Vector3) || vt == typeof(Vector2) || vt == typeof(Color) ? raw.Split(',').Select(x => float.Parse(x, System.Globalization.CultureInfo.InvariantCulture)).ToArray() : null;
             object value = vt == typeof(Vector3) ? new Vector3(n[0], n[1], n.Length > 2 ? n[2] : 0f) : vt == typeof(Vector2) ? new Vector2(n[0], n[1])
+                : vt == typeof(Color) ? new Color(n[0], n[1], n[2], n[3])
                 : vt.IsEnum ? Enum.Parse(vt, raw) : vt.IsArray ? ToArray(raw.Split(','), vt.GetElementType())
                 : typeof(Component).IsAssignableFrom(vt) ? ViewPath(root, raw).gameObject.GetComponent(vt)
                 : Convert.ChangeType(raw, vt, System.Globalization.CultureInfo.InvariantCulture);
