@@ -31,14 +31,17 @@ namespace Game.Tests
                 GameServer.Player player = GameServer.Players.Find("S1", Environment.GetEnvironmentVariable("GAME_PLATFORM_ID"));
                 Assert.True(host.Click("MainCamera/Canvas/GameLobby_Top/event_seven_days_btn"), host.Show());
                 host.Wait(3f);
-                Assert.Contains("SevenDays_Main/selectPenelObj/unit_title_obj/Unit_Name/UnitName_Text  \"Aria\"", host.Show());
+                Assert.Contains("SevenDays_Main/selectPenelObj/unit_title_obj/Unit_Name/UnitName_Text  \"Juno\"", host.Show());
                 Assert.DoesNotContain("mainPanelObj", host.Show());
+                // Turned, the front card is Kira (138): her skills, and one of her lines (041000143-144) in the bubble.
                 Assert.True(host.Click("MainCamera/Canvas/SevenDays_Main/selectPenelObj/right_btn"), host.Show());
-                Assert.Contains("SevenDays_Main/selectPenelObj/s1002_4/SkillName_Text  \"Bran Skill 5\"", host.Show());
+                Assert.Contains("SevenDays_Main/selectPenelObj/s138_4/SkillName_Text  \"Kira Skill 5\"", host.Show());
+                string turned = host.Show();
+                Assert.True(turned.Contains("TalkBubble_Text  \"" + Localization.GetString("041000143") + "\"") || turned.Contains("TalkBubble_Text  \"" + Localization.GetString("041000144") + "\""), turned);
 
                 Assert.True(host.Click("MainCamera/Canvas/SevenDays_Main/selectPenelObj/check_btn"), host.Show());
                 host.Wait(3f);
-                Assert.Equal("1002", (string)player.State["event/get_activity_sevenday_list"]["unit_id"]);
+                Assert.Equal("138", (string)player.State["event/get_activity_sevenday_list"]["unit_id"]);
                 Assert.DoesNotContain("selectPenelObj", host.Show());
                 Assert.Contains("SevenDays_Main/mainPanelObj/missionObj(Clone)/titleText  \"Log in on day 1\"", host.Show());
                 Assert.True(host.Click("MainCamera/Canvas/SevenDays_Main/mainPanelObj/charRawImage"), host.Show());

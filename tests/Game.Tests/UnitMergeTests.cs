@@ -36,9 +36,10 @@ namespace Game.Tests
                 host.Wait(5f);
                 Assert.True(host.Click("MainCamera/Canvas/Popup_NewFirstPurchase/closeBtnObj"), host.Show());
                 OpenUncollected(host);
-                Assert.Contains("PartyUnitSelect_Main/0/uncollected_Obj/FragmentBar/Amount_Text  \"5/10\"", host.Show());
+                // The tab lists the units that can merge first, then by talent: Juno (13), Lark (12), Mira and Kira (11).
+                Assert.Contains("PartyUnitSelect_Main/2/uncollected_Obj/FragmentBar/Amount_Text  \"5/10\"", host.Show());
                 // too few: the toast lasts 1 s, so clicked without the Player's settling time
-                Assert.True(EngineHost.Click(host.Find(LOCK)));
+                Assert.True(EngineHost.Click(host.Find(LOCK.Replace("/0/", "/2/"))));
                 EngineHost.RunFor(0.5f);
                 Assert.Contains("Popup_ToastMessage/message_Text  \"" + Localization.GetString("016000048") + "\"", host.Show());
 
