@@ -1,4 +1,5 @@
-// The player claims a done seven-day task from the lobby: seven days -> day 1's done task -> its reward obtained;
+// The player chooses the seven-day event's unit among three turned cards, then the main panel shows (a tap on its
+// character, a line in the bubble); the player claims a done seven-day task: seven days -> day 1's done task -> its reward;
 // a locked day's tab previews its rewards; a pack bought with quartz fills the reward box, which then opens and pays;
 // seven days part 2 opens from its lobby icon and its done task is claimed.
 using System;
@@ -10,6 +11,59 @@ namespace Game.Tests
 {
     public class SevenDaysTests
     {
+        // A new player's seven days first asks for the event's unit: the front card is chosen.
+        static void OpenAndChoose(PlayerHost host)
+        {
+            Assert.True(host.Click("MainCamera/Canvas/GameLobby_Top/event_seven_days_btn"), host.Show());
+            host.Wait(3f);
+            Assert.True(host.Click("MainCamera/Canvas/SevenDays_Main/selectPenelObj/check_btn"), host.Show());
+            host.Wait(3f);
+        }
+
+        [Fact]
+        public void TheUnitIsChosenAmongTheTurnedCardsAndTheMainPanelThenShows()
+        {
+            Environment.SetEnvironmentVariable("GAME_PLATFORM_ID", "sevendays-choose-test-" + Guid.NewGuid().ToString("N"));
+            try
+            {
+                PlayerHost host = GameBoot.Start();
+                GameBoot.EnterLobby(host);
+                GameServer.Player player = GameServer.Players.Find("S1", Environment.GetEnvironmentVariable("GAME_PLATFORM_ID"));
+                Assert.True(host.Click("MainCamera/Canvas/GameLobby_Top/event_seven_days_btn"), host.Show());
+                host.Wait(3f);
+                Assert.Contains("SevenDays_Main/selectPenelObj/unit_title_obj/Unit_Name/UnitName_Text  \"Juno\"", host.Show());
+                Assert.DoesNotContain("mainPanelObj", host.Show());
+                // Turned, the front card is Kira (138): her skills, and one of her lines (041000143-144) in the bubble.
+                Assert.True(host.Click("MainCamera/Canvas/SevenDays_Main/selectPenelObj/right_btn"), host.Show());
+                Assert.Contains("SevenDays_Main/selectPenelObj/s138_4/SkillName_Text  \"Kira Skill 5\"", host.Show());
+                string turned = host.Show();
+                Assert.True(turned.Contains("TalkBubble_Text  \"" + Localization.GetString("041000143") + "\"") || turned.Contains("TalkBubble_Text  \"" + Localization.GetString("041000144") + "\""), turned);
+
+                Assert.True(host.Click("MainCamera/Canvas/SevenDays_Main/selectPenelObj/check_btn"), host.Show());
+                host.Wait(3f);
+                Assert.Equal("138", (string)player.State["event/get_activity_sevenday_list"]["unit_id"]);
+                Assert.DoesNotContain("selectPenelObj", host.Show());
+                Assert.Contains("SevenDays_Main/mainPanelObj/missionObj(Clone)/titleText  \"Log in on day 1\"", host.Show());
+                Assert.True(host.Click("MainCamera/Canvas/SevenDays_Main/mainPanelObj/charRawImage"), host.Show());
+                string bubble = host.Show();
+                Assert.True(bubble.Contains("TalkBubble_Text  \"" + Localization.GetString("041000158")) || bubble.Contains("TalkBubble_Text  \"" + Localization.GetString("041000159")), bubble);
+
+                // Back closes the screen (its Out clip fades the unit's name); opened again, it goes straight to the main panel.
+                Assert.True(host.Click("MainCamera/Canvas/SevenDays_Main/back_button"), host.Show());
+                host.Wait(3f);
+                Assert.DoesNotContain("SevenDays_Main", host.Show());
+                Assert.True(host.Click("MainCamera/Canvas/GameLobby_Top/event_seven_days_btn"), host.Show());
+                host.Wait(3f);
+                Assert.DoesNotContain("selectPenelObj", host.Show());
+                Assert.Contains("SevenDays_Main/mainPanelObj/missionObj(Clone)/titleText  \"Log in on day 1\"", host.Show());
+                Assert.Empty(UnityEngine.EngineHost.Errors);
+            }
+            finally
+            {
+                Environment.SetEnvironmentVariable("GAME_PLATFORM_ID", null);
+            }
+        }
+
         [Fact]
         public void ClaimingTheDoneTaskOfDayOneGivesItsRewardAndTheServerKeepsItClaimed()
         {
@@ -22,17 +76,16 @@ namespace Game.Tests
                 int gold = (int)player.UserData["gold"];
                 int potions = (int)player.State["player/item"]["item_data"]["10001"];
 
-                Assert.True(host.Click("MainCamera/Canvas/GameLobby_Top/event_seven_days_btn"), host.Show());
-                host.Wait(3f);
-                Assert.Contains("SevenDays_Main/missionObj(Clone)/titleText  \"Log in on day 1\"", host.Show());
-                Assert.True(host.Click("MainCamera/Canvas/SevenDays_Main/missionObj(Clone)/confirmBtnObj"), host.Show());
+                OpenAndChoose(host);
+                Assert.Contains("SevenDays_Main/mainPanelObj/missionObj(Clone)/titleText  \"Log in on day 1\"", host.Show());
+                Assert.True(host.Click("MainCamera/Canvas/SevenDays_Main/mainPanelObj/missionObj(Clone)/confirmBtnObj"), host.Show());
                 host.Wait(3f);
 
                 Assert.Equal(gold + 500, (int)player.UserData["gold"]);
                 Assert.Equal(potions + 2, (int)player.State["player/item"]["item_data"]["10001"]);
                 Assert.Equal(3, (int)player.State["event/get_activity_sevenday_list"]["activity_reward_list"]["1"]["type_list"]["041000180"]["sd_1_1"]["receiving_status"]);
                 Assert.Contains("Popup_CommonObtain/item_grid_layout_obj/10001/countText  \"2\"", host.Show());
-                Assert.Contains("SevenDays_Main/missionObj(Clone)/confirmBtnObj/Text  \"" + Localization.GetString("005000042") + "\"", host.Show());
+                Assert.Contains("SevenDays_Main/mainPanelObj/missionObj(Clone)/confirmBtnObj/Text  \"" + Localization.GetString("005000042") + "\"", host.Show());
                 Assert.Empty(UnityEngine.EngineHost.Errors);
             }
             finally
@@ -46,10 +99,9 @@ namespace Game.Tests
         {
             PlayerHost host = GameBoot.Start();
             GameBoot.EnterLobby(host);
-            Assert.True(host.Click("MainCamera/Canvas/GameLobby_Top/event_seven_days_btn"), host.Show());
-            host.Wait(3f);
-            Assert.Contains("SevenDays_Main/tabScrollRect/content/2/Text  \"Day 2\"", host.Show());
-            Assert.True(host.Click("MainCamera/Canvas/SevenDays_Main/tabScrollRect/content/2"), host.Show());
+            OpenAndChoose(host);
+            Assert.Contains("SevenDays_Main/mainPanelObj/tabScrollRect/content/2/Text  \"Day 2\"", host.Show());
+            Assert.True(host.Click("MainCamera/Canvas/SevenDays_Main/mainPanelObj/tabScrollRect/content/2"), host.Show());
 
             Assert.Contains("Popup_SevenDayReward/titleText  \"Day 2 rewards\"", host.Show());
             Assert.Contains("Popup_SevenDayReward/10001/countText  \"3\"", host.Show());
@@ -67,18 +119,17 @@ namespace Game.Tests
                 PlayerHost host = GameBoot.Start();
                 GameBoot.EnterLobby(host);
                 GameServer.Player player = GameServer.Players.Find("S1", Environment.GetEnvironmentVariable("GAME_PLATFORM_ID"));
-                Assert.True(host.Click("MainCamera/Canvas/GameLobby_Top/event_seven_days_btn"), host.Show());
-                host.Wait(3f);
-                Assert.Contains("SevenDays_Main/barImage/1/Condition_Text  \"0/1\"", host.Show());
-                Assert.True(host.Click("MainCamera/Canvas/SevenDays_Main/041000181"), host.Show());
-                Assert.Contains("SevenDays_Main/missionObj(Clone)/quartzNodeObj/Text  \"100\"", host.Show());
-                Assert.True(host.Click("MainCamera/Canvas/SevenDays_Main/missionObj(Clone)/confirmBtnObj"), host.Show());
+                OpenAndChoose(host);
+                Assert.Contains("SevenDays_Main/mainPanelObj/barImage/1/Condition_Text  \"0/1\"", host.Show());
+                Assert.True(host.Click("MainCamera/Canvas/SevenDays_Main/mainPanelObj/041000181"), host.Show());
+                Assert.Contains("SevenDays_Main/mainPanelObj/missionObj(Clone)/quartzNodeObj/Text  \"100\"", host.Show());
+                Assert.True(host.Click("MainCamera/Canvas/SevenDays_Main/mainPanelObj/missionObj(Clone)/confirmBtnObj"), host.Show());
                 host.Wait(3f);
                 Assert.Equal(200, (int)player.State["player/query_quartz"]["quartz_data"]["free"]);
                 Assert.True(host.Click("MainCamera/Canvas/Popup_CommonObtain/confirm_Obj"), host.Show());
-                Assert.Contains("SevenDays_Main/barImage/1/Condition_Text  \"1/1\"", host.Show());
+                Assert.Contains("SevenDays_Main/mainPanelObj/barImage/1/Condition_Text  \"1/1\"", host.Show());
 
-                Assert.True(host.Click("MainCamera/Canvas/SevenDays_Main/barImage/1"), host.Show());
+                Assert.True(host.Click("MainCamera/Canvas/SevenDays_Main/mainPanelObj/barImage/1"), host.Show());
                 Assert.Contains("Popup_EventFlowerCardRewardBoxConfirm/10002/countText  \"5\"", host.Show());
                 Assert.True(host.Click("MainCamera/Canvas/Popup_EventFlowerCardRewardBoxConfirm/confirmBtnObj"), host.Show());
                 host.Wait(3f);
