@@ -710,15 +710,16 @@ namespace ENUM
         Status = 13,
     }
 
+    // numbered as DataManager.SortUnitByType reads them (1 party order, 2 power, 3 talent, 4 level, 5 star, 6 quality)
     public enum SORT_TYPE
     {
         None,
-        Level,
-        Power,
-        Quality,
-        Rarity,
-        Starlevel,
         Party,
+        Power,
+        Rarity,
+        Level,
+        Starlevel,
+        Quality,
     }
 
     /// <summary>

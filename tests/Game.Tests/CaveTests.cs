@@ -28,7 +28,7 @@ namespace Game.Tests
                 Assert.True(host.Click("MainCamera/Canvas/Mission_Main/3/confirm_Btn"), host.Show());
                 host.Wait(4f);
                 string shown = host.Show();
-                Assert.Contains("Cave_Main/equip_fragment/countText  \"2\"", shown);
+                Assert.Contains("Cave_Main/bonus_Rect/equip_fragment/countText  \"2\"", shown);
                 Assert.Contains("Cave_Main/enemy_Obj(Clone)/lv_Text  \"Lv.2\"", shown);
                 Assert.Contains("Cave_Main/powerValue_Text  \"200\"", shown);
 

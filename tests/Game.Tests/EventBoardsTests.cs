@@ -173,7 +173,7 @@ namespace Game.Tests
         {
             Click("12_112");
             Assert.Contains("TimeLimitMission/missionOneSlot_obj(Clone)/title_text  \"Raise Bran to level 1\"", m_Host.Show());
-            Assert.Contains("TimeLimitMission/missionOneSlot_obj(Clone)/progress_text  \"1 / 10\"", m_Host.Show());
+            Assert.Contains("TimeLimitMission/missionOneSlot_obj(Clone)/progress_obj/progress_text  \"1 / 10\"", m_Host.Show());
             Click("TimeLimitMission/missionOneSlot_obj(Clone)/confirm_btn");
             CloseObtain();
             Assert.Equal(5000 + 500, (int)m_Player.UserData["gold"]);

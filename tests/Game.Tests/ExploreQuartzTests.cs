@@ -31,21 +31,21 @@ namespace Game.Tests
                 var fields = player.State["explore/get_explore_list"]["explore_data"];
 
                 // Field 3 costs 500 quartz, more than the 300 held: refused.
-                Assert.True(host.Click(FIELD + "3/unLockBtnObj"), host.Show());
+                Assert.True(host.Click(FIELD + "3/unlockHintObj/Btn"), host.Show());
                 Assert.True(host.Click("MainCamera/Canvas/Popup_CommonMessage/right_Button"), host.Show());
                 Assert.Contains("Popup_CommonMessage/message_Text  \"" + Localization.GetString("810000002") + "\"", host.Show());
                 Assert.True(host.Click("MainCamera/Canvas/Popup_CommonMessage/left_Button"), host.Show());
                 Assert.Equal(0, (int)fields["3"]["map_unlock"]);
 
-                Assert.True(host.Click(FIELD + "2/unLockBtnObj"), host.Show());
+                Assert.True(host.Click(FIELD + "2/unlockHintObj/Btn"), host.Show());
                 Assert.True(host.Click("MainCamera/Canvas/Popup_CommonMessage/right_Button"), host.Show());
                 Assert.Equal(1, (int)fields["2"]["map_unlock"]);
                 Assert.Equal(300 - 200, (int)player.State["player/query_quartz"]["quartz_data"]["free"]);
 
-                Assert.True(host.Click(FIELD + "2/blessingBtnObj"), host.Show());
+                Assert.True(host.Click(FIELD + "2/FieldArea/BlessingLv/Btn"), host.Show());
                 Assert.Contains("Popup_ExploreBlessingLvUpConfirm/quartzCostConfrimBtnObj/Text  \"" + Localization.GetString("036000066") + "\\n10\"", host.Show());
                 Assert.True(host.Click("MainCamera/Canvas/Popup_ExploreBlessingLvUpConfirm/quartzCostConfrimBtnObj"), host.Show());
-                Assert.Contains(FIELD + "2/blessingLvText  \"Lv.1\"", host.Show());
+                Assert.Contains(FIELD + "2/FieldArea/BlessingLv/blessingLvText  \"Lv.1\"", host.Show());
                 Assert.Equal(1, (int)fields["2"]["map_lv"]);
                 Assert.Equal(100 - 10, (int)player.State["player/query_quartz"]["quartz_data"]["free"]);
                 Assert.Empty(UnityEngine.EngineHost.Errors);
@@ -72,12 +72,12 @@ namespace Game.Tests
                 Assert.True(host.Click("MainCamera/Canvas/Popup_CommonMessage/right_Button"), host.Show());
 
                 // Under an hour left: 50 quartz.
-                Assert.True(host.Click(FIELD + "1/confirmBtnObj"), host.Show());
+                Assert.True(host.Click(FIELD + "1/FieldArea/Explore/ConfirmBtn"), host.Show());
                 Assert.True(host.Click("MainCamera/Canvas/Popup_CommonMessage/right_Button"), host.Show());
-                Assert.Contains(FIELD + "1/exploreObj/Status/Text  \"" + Localization.GetString("034000019") + "\"", host.Show());
+                Assert.Contains(FIELD + "1/FieldArea/Explore/Status/Text  \"" + Localization.GetString("034000019") + "\"", host.Show());
                 Assert.Equal(300 - 50, (int)player.State["player/query_quartz"]["quartz_data"]["free"]);
 
-                Assert.True(host.Click(FIELD + "1/confirmBtnObj"), host.Show());
+                Assert.True(host.Click(FIELD + "1/FieldArea/Explore/ConfirmBtn"), host.Show());
                 Assert.Contains("exploreRewardItemObj(Clone)/40001/countText  \"10\"", host.Show());
                 Assert.Equal(0, (long)player.State["explore/get_explore_list"]["explore_data"]["1"]["start_at"]);
                 Assert.Empty(UnityEngine.EngineHost.Errors);

@@ -45,14 +45,14 @@ namespace Game.Tests
 
                 var field = player.State["explore/get_explore_list"]["explore_data"]["1"];
                 Assert.Equal("1001", (string)field["unit_id_list"][0]);
-                Assert.Contains(FIELD + "/exploreObj/Status/Text  \"" + Localization.GetString("034000018") + "\"", host.Show());
+                Assert.Contains(FIELD + "/FieldArea/Explore/Status/Text  \"" + Localization.GetString("034000018") + "\"", host.Show());
 
                 // The exploration's time passes: the server's kept start time is moved back past its length.
                 field["start_at"] = (long)field["start_at"] - 1000;
                 // Back from the screen the exploration returned to: the field screen shown before it, refetched.
                 Assert.True(host.Click("MainCamera/Canvas/Member_Top/Back_Btn"), host.Show());
                 host.Wait(2f);
-                Assert.Contains(FIELD + "/exploreObj/Status/Text  \"" + Localization.GetString("034000019") + "\"", host.Show());
+                Assert.Contains(FIELD + "/FieldArea/Explore/Status/Text  \"" + Localization.GetString("034000019") + "\"", host.Show());
                 Assert.True(host.Click(FIELD), host.Show());
                 host.Wait(2f);
 

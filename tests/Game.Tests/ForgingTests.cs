@@ -1,9 +1,11 @@
 // A new player's unit grows on the forging screen (lobby -> party -> forging) once the player is level 2 (stages 1-1
 // and 1-2 won, then back to the lobby): an EXP item and the one-key level-up raise it to the player's level (a second
-// one-key is refused there), its limit is broken and its star raised with the template's materials and fragments;
-// skill points run out after a skill level-up and are bought with quartz. The server keeps each change and takes each
-// price.
+// one-key is refused there; sorted by level, the unit list puts it first), its limit is broken and its star raised with
+// the template's materials and fragments; skill points run out after a skill level-up and are bought with quartz. The
+// server keeps each change and takes each price.
 using System;
+using System.Linq;
+using System.Text.RegularExpressions;
 using Newtonsoft.Json.Linq;
 using Player;
 using UnityEngine;
@@ -49,39 +51,44 @@ namespace Game.Tests
                 JObject unit = (JObject)player.State["player/unit"]["unit_data"]["1001"];
                 JObject items = (JObject)player.State["player/item"]["item_data"];
 
-                Assert.True(host.Click("MainCamera/Canvas/Forging_Main/charUpGrade/exp_water_01"), host.Show());
+                Assert.True(host.Click("MainCamera/Canvas/Forging_Main/lvUpPage_obj/charUpGrade/exp_water_01"), host.Show());
                 host.Wait(1f);
                 Assert.Equal(100, (int)unit["exp"]);
-                Assert.Contains("charInfo/exp_text  \"100/160\"", host.Show());
-                Assert.True(host.Click("MainCamera/Canvas/Forging_Main/charUpGrade/levelUp_Btn"), host.Show());
+                Assert.Contains("charInfo/exp_obj/exp_text  \"100/160\"", host.Show());
+                Assert.True(host.Click("MainCamera/Canvas/Forging_Main/lvUpPage_obj/charUpGrade/levelUp_Btn"), host.Show());
                 Assert.Contains("Popup_OneKeyLevelUp/afterLv_text  \"2\"", host.Show());
                 Assert.True(host.Click("MainCamera/Canvas/Popup_OneKeyLevelUp/confirm_btn"), host.Show());
                 Assert.Equal(2, (int)unit["lv"]);
                 Assert.Equal(100 + 300 + 100 - 160, (int)unit["exp"]);
                 Assert.Equal(0, (int)items["exp_water_01"] + (int)items["exp_water_02"]);
-                Assert.True(host.Click("MainCamera/Canvas/Forging_Main/charUpGrade/levelUp_Btn"), host.Show());
+                Assert.True(host.Click("MainCamera/Canvas/Forging_Main/lvUpPage_obj/charUpGrade/levelUp_Btn"), host.Show());
                 Assert.DoesNotContain("Popup_OneKeyLevelUp", host.Show());
+                // the unit list sorted by level: the levelled unit first, then the others as the server lists them
+                Assert.True(host.Click("MainCamera/Canvas/Member_Bot/sort_Obj"), host.Show());
+                Assert.True(host.Click("MainCamera/Canvas/Member_Bot/sortlist_obj/level_Btn"), host.Show());
+                Assert.Equal(new[] { "1001", "101", "1002", "1003" },
+                    Regex.Matches(host.Show(), "Member_Bot/(\\d+)  click").Select(m => m.Groups[1].Value));
 
                 Assert.True(host.Click("MainCamera/Canvas/Forging_Main/limit_btn"), host.Show());
-                Assert.True(host.Click("MainCamera/Canvas/Forging_Main/charLimitBreak/limitBreak_btn"), host.Show());
+                Assert.True(host.Click("MainCamera/Canvas/Forging_Main/limitPage_obj/charLimitBreak/limitBreak_btn"), host.Show());
                 host.Wait(12f);
                 Assert.Contains("Popup_LimitBreakSuccess/newQuality_text  \"Aria + 1\"", host.Show());
                 Assert.True(host.Click("MainCamera/Canvas/Popup_LimitBreakSuccess/tab_btn"), host.Show());
                 Assert.Equal(1, (int)unit["quality_lv"]);
                 Assert.Equal(0, (int)items["breath"]);
-                Assert.True(host.Click("MainCamera/Canvas/Forging_Main/charLimitBreak/limitBreak_btn"), host.Show());
+                Assert.True(host.Click("MainCamera/Canvas/Forging_Main/limitPage_obj/charLimitBreak/limitBreak_btn"), host.Show());
                 Assert.Equal(1, (int)unit["quality_lv"]);
 
                 Assert.True(host.Click("MainCamera/Canvas/Forging_Main/starUp_btn"), host.Show());
                 Assert.Contains("charStarUp/fragmentAmount_text  \"20/20\"", host.Show().Replace("<color=#FFFFFFFF>", "").Replace("</color>", ""));
-                Assert.True(host.Click("MainCamera/Canvas/Forging_Main/charStarUp/charFragment_btn"), host.Show());
+                Assert.True(host.Click("MainCamera/Canvas/Forging_Main/starUp_obj/charStarUp/charFragment_btn"), host.Show());
                 host.Wait(10f);
                 Assert.Contains("Popup_StarUp/name_text  \"Aria + 1\"", host.Show());
                 Assert.True(host.Click("MainCamera/Canvas/Popup_StarUp/tab_btn"), host.Show());
                 Assert.Equal(2, (int)unit["star_lv"]);
                 Assert.Equal(0, (int)items["frag_1001"]);
                 Assert.Equal(5300 - 1000 - 2000, (int)player.UserData["gold"]);
-                Assert.True(host.Click("MainCamera/Canvas/Forging_Main/charStarUp/charFragment_btn"), host.Show());
+                Assert.True(host.Click("MainCamera/Canvas/Forging_Main/starUp_obj/charStarUp/charFragment_btn"), host.Show());
                 Assert.Equal(2, (int)unit["star_lv"]);
                 Assert.Empty(EngineHost.Errors);
             }
@@ -98,14 +105,14 @@ namespace Game.Tests
             {
                 GameServer.Player player;
                 PlayerHost host = OpenForging("skillpoint", out player);
-                Assert.True(host.Click("MainCamera/Canvas/Forging_Main/charUpGrade/levelUp_Btn"), host.Show());
+                Assert.True(host.Click("MainCamera/Canvas/Forging_Main/lvUpPage_obj/charUpGrade/levelUp_Btn"), host.Show());
                 Assert.True(host.Click("MainCamera/Canvas/Popup_OneKeyLevelUp/confirm_btn"), host.Show());
                 Assert.True(host.Click("MainCamera/Canvas/Forging_Main/skillUp_btn"), host.Show());
                 host.Wait(1f);
-                Assert.True(host.Click("MainCamera/Canvas/Forging_Main/charSkillUp/skills_btn[0]/up_btn"), host.Show());
+                Assert.True(host.Click("MainCamera/Canvas/Forging_Main/skillUp_obj/charSkillUp/skills_btn[0]/up_btn"), host.Show());
                 host.Wait(1f);
                 Assert.Equal(0, (int)player.UserData["skill_point"]);
-                Assert.True(host.Click("MainCamera/Canvas/Forging_Main/charSkillUp/skills_btn[2]/up_btn"), host.Show());
+                Assert.True(host.Click("MainCamera/Canvas/Forging_Main/skillUp_obj/charSkillUp/skills_btn[2]/up_btn"), host.Show());
                 Assert.True(host.Click("MainCamera/Canvas/Popup_BuySkillPoint/buy_btn"), host.Show());
 
                 Assert.Contains("charSkillUp/skill_obj/Value_Text  \"20/20\"", host.Show());

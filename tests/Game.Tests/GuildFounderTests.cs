@@ -15,7 +15,7 @@ namespace Game.Tests
             GameBoot.EnterLobby(host);
             Assert.True(host.Click("MainCamera/Canvas/GameLobby_Bottom/guild_btn"), host.Show());
             Assert.True(host.Click("MainCamera/Canvas/Popup_ALLGuildList/createGuild_tabBtn"), host.Show());
-            Assert.True(host.Click("MainCamera/Canvas/Popup_ALLGuildList/create_btn"), host.Show());
+            Assert.True(host.Click("MainCamera/Canvas/Popup_ALLGuildList/createGuildView_obj/create_btn"), host.Show());
             Assert.Contains("Popup_CommonMessage/message_Text  \"" + ElneRo.Localization.GetString("024000027", 10) + "\"", host.Show());
             Assert.True(host.Click("MainCamera/Canvas/Popup_CommonMessage/middle_Button"), host.Show());
             Assert.True(host.Click("MainCamera/Canvas/Popup_ALLGuildList/close_btn"), host.Show());
@@ -25,11 +25,11 @@ namespace Game.Tests
             Assert.True(host.Click("MainCamera/Canvas/Member_Top/Back_Btn"), host.Show());
             Assert.True(host.Click("MainCamera/Canvas/GameLobby_Bottom/guild_btn"), host.Show());
             Assert.True(host.Click("MainCamera/Canvas/Popup_ALLGuildList/createGuild_tabBtn"), host.Show());
-            Assert.True(host.Click("MainCamera/Canvas/Popup_ALLGuildList/IconSelect_btn"), host.Show());
+            Assert.True(host.Click("MainCamera/Canvas/Popup_ALLGuildList/createGuildView_obj/IconSelect_btn"), host.Show());
             Assert.True(host.Click("MainCamera/Canvas/Popup_SetGuildIcon/3"), host.Show());
             Assert.True(host.Click("MainCamera/Canvas/Popup_SetGuildIcon/change_btn"), host.Show());
-            Assert.True(host.Type("MainCamera/Canvas/Popup_ALLGuildList/create_input", name), host.Show());
-            Assert.True(host.Click("MainCamera/Canvas/Popup_ALLGuildList/create_btn"), host.Show());
+            Assert.True(host.Type("MainCamera/Canvas/Popup_ALLGuildList/createGuildView_obj/create_input", name), host.Show());
+            Assert.True(host.Click("MainCamera/Canvas/Popup_ALLGuildList/createGuildView_obj/create_btn"), host.Show());
             Assert.True(host.Click("MainCamera/Canvas/Popup_CommonMessage/right_Button"), host.Show());
             Assert.True(host.Click("MainCamera/Canvas/Popup_CommonMessage/middle_Button"), host.Show());
             host.Wait(8f);
@@ -72,7 +72,7 @@ namespace Game.Tests
                 Assert.True(host.Click("MainCamera/Canvas/GuildIsland_Main/castle"), host.Show());
                 host.Wait(3f);
                 Assert.True(host.Click("MainCamera/Canvas/Popup_GuildLobby/settingTab_btn"), host.Show());
-                Assert.True(host.Click("MainCamera/Canvas/Popup_GuildLobby/setting_btn"), host.Show());
+                Assert.True(host.Click("MainCamera/Canvas/Popup_GuildLobby/settingView_obj/setting_btn"), host.Show());
                 Assert.True(host.Click("MainCamera/Canvas/Popup_ApplyGuildLimitSetting/joinLimitRightBtnObj"), host.Show());
                 Assert.True(host.Click("MainCamera/Canvas/Popup_ApplyGuildLimitSetting/confirmBtnObj"), host.Show());
                 Assert.Equal(2, GameServer.Guild.Of(player).Type);

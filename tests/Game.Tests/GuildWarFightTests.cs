@@ -14,9 +14,9 @@ namespace Game.Tests
         // The guild list's row of the guild of that name (guilds that other tests founded on the server are listed too).
         static string Row(PlayerHost host, string name)
         {
-            Match row = Regex.Match(host.Show(), "Popup_ALLGuildList/(\\d+)/name_text  \"" + name + "\"");
+            Match row = Regex.Match(host.Show(), "Popup_ALLGuildList/allListView_obj/allGuildList_scrollView/Root/(\\d+)/name_text  \"" + name + "\"");
             Assert.True(row.Success, host.Show());
-            return "MainCamera/Canvas/Popup_ALLGuildList/" + row.Groups[1].Value;
+            return "MainCamera/Canvas/Popup_ALLGuildList/allListView_obj/allGuildList_scrollView/Root/" + row.Groups[1].Value;
         }
 
         [Fact]
@@ -44,12 +44,12 @@ namespace Game.Tests
                 Assert.True(host.Click("MainCamera/Canvas/GuildIsland_Main/castle"), host.Show());
                 host.Wait(3f);
                 Assert.True(host.Click("MainCamera/Canvas/Popup_GuildLobby/guildBattleTab_btn"), host.Show());
-                Assert.True(host.Click("MainCamera/Canvas/Popup_GuildLobby/castle_04/startBattle_btn"), host.Show());
+                Assert.True(host.Click("MainCamera/Canvas/Popup_GuildLobby/guildBattleView_obj/castle_04/startBattle_btn"), host.Show());
                 host.Wait(3f);
                 Assert.True(host.Click("MainCamera/Canvas/GuildWar_Main/tower_Obj"), host.Show());
                 Assert.True(host.Click("MainCamera/Canvas/GuildWar_Main/buildingMenu_Obj/buildingMenu_Btn"), host.Show());
                 Assert.True(host.Click("MainCamera/Canvas/Popup_BuildingFixConfirm/confirm_Btn"), host.Show());
-                Assert.Contains("GuildWar_Main/buildingHp_Text  \"5,000,000 / 5,000,000\"", host.Show());
+                Assert.Contains("GuildWar_Main/buildingMenu_Obj/buildingHp_Text  \"5,000,000 / 5,000,000\"", host.Show());
                 Assert.Equal(5000000L, (long)GameServer.GuildWar.Building(sunrise, "castle_04", "war_tower")["hp"]);
 
                 Assert.True(host.Click("MainCamera/Canvas/GuildWar_Main/back_Btn"), host.Show());
@@ -57,7 +57,7 @@ namespace Game.Tests
                 Assert.True(host.Click("MainCamera/Canvas/GuildIsland_Main/castle"), host.Show());
                 host.Wait(3f);
                 Assert.True(host.Click("MainCamera/Canvas/Popup_GuildLobby/guildBattleTab_btn"), host.Show());
-                Assert.True(host.Click("MainCamera/Canvas/Popup_GuildLobby/castle_02/goGuildBattle_btn"), host.Show());
+                Assert.True(host.Click("MainCamera/Canvas/Popup_GuildLobby/guildBattleView_obj/castle_02/goGuildBattle_btn"), host.Show());
                 host.Wait(3f);
                 Assert.True(host.Click("MainCamera/Canvas/GuildWar_Main/door_Obj"), host.Show());
                 Assert.True(host.Click("MainCamera/Canvas/GuildWar_Main/buildingMenu_Obj/buildingMenu_Btn"), host.Show());

@@ -21,8 +21,8 @@ namespace Game.Tests
                 Assert.True(host.Click("MainCamera/Canvas/Popup_ChoiceServer/S2"), host.Show());
                 GameBoot.EnterLobby(host);
                 Assert.True(host.Click("MainCamera/Canvas/GameLobby_Bottom/guild_btn"), host.Show());
-                Assert.Contains("Popup_ALLGuildList/0/name_text  \"Starfall\"", host.Show());
-                Assert.True(host.Click("MainCamera/Canvas/Popup_ALLGuildList/0"), host.Show());
+                Assert.Contains("Popup_ALLGuildList/allListView_obj/allGuildList_scrollView/Root/0/name_text  \"Starfall\"", host.Show());
+                Assert.True(host.Click("MainCamera/Canvas/Popup_ALLGuildList/allListView_obj/allGuildList_scrollView/Root/0"), host.Show());
                 Assert.True(host.Click("MainCamera/Canvas/Popup_ALLGuildList/guild_view/join_btn"), host.Show());
                 Assert.True(host.Click("MainCamera/Canvas/Popup_CommonMessage/middle_Button"), host.Show());
                 host.Wait(8f);

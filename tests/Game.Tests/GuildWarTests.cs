@@ -27,9 +27,11 @@ namespace Game.Tests
                 host.Wait(8f);
                 Assert.True(host.Click("MainCamera/Canvas/GuildIsland_Main/castle"), host.Show());
                 Assert.True(host.Click("MainCamera/Canvas/Popup_GuildLobby/guildBattleTab_btn"), host.Show());
-                Assert.True(host.Click("MainCamera/Canvas/Popup_GuildLobby/castle_01/startBattle_btn"), host.Show());
+                Assert.True(host.Click("MainCamera/Canvas/Popup_GuildLobby/guildBattleView_obj/castle_01/startBattle_btn"), host.Show());
                 host.Wait(3f);
-                Assert.Contains("GuildWar_Main/mainCastleCount_Text  \"1 / 1\"", host.Show());
+                Assert.True(host.Click("MainCamera/Canvas/GuildWar_Main/main_OBj"), host.Show());
+                Assert.Contains("GuildWar_Main/mainCastleMenu_Obj/mainCastleCount_Text  \"1 / 1\"", host.Show());
+                Assert.True(host.Click("MainCamera/Canvas/GuildWar_Main/mainCastleMenu_Obj/mainCastleMask_Obj"), host.Show());
 
                 Assert.True(host.Click("MainCamera/Canvas/GuildWar_Main/door_Obj"), host.Show());
                 Assert.True(host.Click("MainCamera/Canvas/GuildWar_Main/buildingMenu_Obj/buildingMenu_Btn"), host.Show());

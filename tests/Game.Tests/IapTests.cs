@@ -28,7 +28,7 @@ namespace Game.Tests
                 Assert.False((bool)order.Value["paid"]);
                 Assert.Equal(300, (int)player.State["player/query_quartz"]["quartz_data"]["free"]);
                 Assert.Equal(0, (int)player.State["player/query_quartz"]["quartz_data"]["paid"]);
-                Assert.Contains("Member_Top/GemAmount_Text  \"300\"", host.Show());
+                Assert.Contains("Member_Top/Gem_Obj/GemAmount_Text  \"300\"", host.Show());
                 Assert.Contains("IAP_Main/iapPage_Obj/2/name_Text  \"300 Quartz\"", host.Show());
                 Assert.Empty(UnityEngine.EngineHost.Errors);
             }

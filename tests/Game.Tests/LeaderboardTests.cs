@@ -34,7 +34,7 @@ namespace Game.Tests
                 PlayerHost host = GameBoot.Start();
                 GameBoot.EnterLobby(host);
                 Assert.True(host.Click("MainCamera/Canvas/GameLobby_Bottom/guild_btn"), host.Show());
-                Assert.True(host.Click("MainCamera/Canvas/Popup_ALLGuildList/" + GameServer.Guild.All.Where(c => c.ServerNumber == "S1").ToList().IndexOf(corps)), host.Show());
+                Assert.True(host.Click("MainCamera/Canvas/Popup_ALLGuildList/allListView_obj/allGuildList_scrollView/Root/" + GameServer.Guild.All.Where(c => c.ServerNumber == "S1").ToList().IndexOf(corps)), host.Show());
                 Assert.True(host.Click("MainCamera/Canvas/Popup_ALLGuildList/guild_view/rank_btn"), host.Show());
                 host.Wait(3f);
 
@@ -62,7 +62,7 @@ namespace Game.Tests
         // The ranking slots show these names first, in this order.
         static void AssertOrder(string shown, params string[] names)
         {
-            string[] slots = shown.Split('\n').Where(l => l.Contains("Leaderboard_Main/ranking_obj(Clone)/name_Text")).ToArray();
+            string[] slots = shown.Split('\n').Where(l => l.Contains("Leaderboard_Main/ranking_obj(Clone)/name_Obj/name_Text")).ToArray();
             Assert.True(slots.Length >= names.Length, shown);
             for (int i = 0; i < names.Length; i++)
                 Assert.Contains("\"" + names[i] + "\"", slots[i]);

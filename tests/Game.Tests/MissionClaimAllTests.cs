@@ -39,7 +39,7 @@ namespace Game.Tests
                 string show = host.Show();
                 Assert.Contains("Popup_CommonObtain/item_grid_layout_obj/1/countText  \"500\"", show);
                 Assert.Contains("Popup_CommonObtain/item_grid_layout_obj/10002/countText  \"2\"", show);
-                string claimed = "/confirm_Text  \"" + Localization.GetString("019000053") + "\"";
+                string claimed = "/confirm_Btn/confirm_Text  \"" + Localization.GetString("019000053") + "\"";
                 Assert.Contains("Mission_Main/0" + claimed, show);
                 Assert.Contains("Mission_Main/1" + claimed, show);
                 Assert.DoesNotContain("Mission_Main/2" + claimed, show);

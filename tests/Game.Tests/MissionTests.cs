@@ -30,7 +30,7 @@ namespace Game.Tests
                 Assert.Equal(gold + 500, (int)player.UserData["gold"]);
                 Assert.Equal(3, (int)player.State["mission/list"]["refresh_type"]["1"]["mission_data"]["m_1"]["status"]);
                 Assert.Contains("Popup_CommonObtain/item_grid_layout_obj/1/countText  \"500\"", host.Show());
-                Assert.Contains("Mission_Main/0/confirm_Text  \"" + Localization.GetString("019000053") + "\"", host.Show());
+                Assert.Contains("Mission_Main/0/confirm_Btn/confirm_Text  \"" + Localization.GetString("019000053") + "\"", host.Show());
                 Assert.Empty(UnityEngine.EngineHost.Errors);
             }
             finally

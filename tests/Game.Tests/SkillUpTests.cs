@@ -30,7 +30,7 @@ namespace Game.Tests
                 host.Wait(1f);
                 Assert.Contains("skills_btn[0]/skillLevel_Obj/SkillLevel_Text  \"1\"", host.Show());
                 Assert.Contains("skills_btn[0]/goldCost_text  \"220\"", host.Show());
-                Assert.True(host.Click("MainCamera/Canvas/Forging_Main/charSkillUp/skills_btn[0]/up_btn"), host.Show());
+                Assert.True(host.Click("MainCamera/Canvas/Forging_Main/skillUp_obj/charSkillUp/skills_btn[0]/up_btn"), host.Show());
                 host.Wait(1f);
                 Assert.Contains("skills_btn[0]/skillLevel_Obj/SkillLevel_Text  \"2\"", host.Show());
                 Assert.Contains("skills_btn[0]/goldCost_text  \"330\"", host.Show());

@@ -22,11 +22,11 @@ namespace Game.Tests
                 Assert.True(host.Click("MainCamera/Canvas/GameLobby_Bottom/practice_btn"), host.Show());
                 Assert.True(host.Click("MainCamera/Canvas/PracticeMenu_Main/soul_btn"), host.Show());
                 Assert.True(host.Click("MainCamera/Canvas/Soul_Main/rightTab2_Obj"), host.Show());
-                Assert.Contains("Soul_Main/quenchSoulList[0]/60001/60001/nameText  \"Soul of Flame\"", host.Show());
-                Assert.Contains("Soul_Main/action_Btn/Title_Text  \"" + ElneRo.Localization.GetString("030000006") + "\"", host.Show());
-                Assert.True(host.Click("MainCamera/Canvas/Soul_Main/action_Btn"), host.Show());
+                Assert.Contains("Soul_Main/quenchMain_Obj/mQuenchScroll/quenchGrid_Obj/quenchSoulList[0]/60001/60001/nameText  \"Soul of Flame\"", host.Show());
+                Assert.Contains("Soul_Main/quenchMain_Obj/action_Btn/Title_Text  \"" + ElneRo.Localization.GetString("030000006") + "\"", host.Show());
+                Assert.True(host.Click("MainCamera/Canvas/Soul_Main/quenchMain_Obj/action_Btn"), host.Show());
 
-                Assert.Contains("Soul_Main/action_Btn/Title_Text  \"" + ElneRo.Localization.GetString("030000007") + "\"", host.Show());
+                Assert.Contains("Soul_Main/quenchMain_Obj/action_Btn/Title_Text  \"" + ElneRo.Localization.GetString("030000007") + "\"", host.Show());
                 Assert.Contains("Soul_Main/SoulBoard_Obj[0]/60001/nameText  \"Soul of Flame\"", host.Show());
                 Assert.Contains("Soul_Main/plusValue_Obj(Clone)/Value_Text  \"+3%\"", host.Show());
                 QuenchObj quench = GameBoot.Find<QuenchObj>();

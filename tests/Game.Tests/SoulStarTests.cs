@@ -28,7 +28,7 @@ namespace Game.Tests
 
                 Assert.True(host.Click("MainCamera/Canvas/GameLobby_Bottom/practice_btn"), host.Show());
                 Assert.True(host.Click("MainCamera/Canvas/PracticeMenu_Main/soul_btn"), host.Show());
-                Assert.True(host.Click("MainCamera/Canvas/Soul_Main/exclusive_Obj[0]/action_Btn"), host.Show());
+                Assert.True(host.Click("MainCamera/Canvas/Soul_Main/exclusiveMain_Obj/exclusive_Obj[0]/action_Btn"), host.Show());
                 Assert.True(host.Click("MainCamera/Canvas/Soul_Main/SoulBoard_Obj[0]/60001"), host.Show());
                 Assert.True(host.Click("MainCamera/Canvas/Popup_SoulSelect/combine_Btn"), host.Show());
                 Assert.Contains("Popup_SoulCombine/needCoin_Text  \"100\"", host.Show());
@@ -38,7 +38,8 @@ namespace Game.Tests
                 EngineHost.RunFor(0.5f);
                 Assert.Contains("Popup_ToastMessage/message_Text  \"" + ElneRo.Localization.GetString("2803") + "\"", host.Show());
                 Assert.True(host.Click("MainCamera/Canvas/Popup_SoulCombine/close_Btn"), host.Show());
-                Assert.True(host.Click("MainCamera/Canvas/Popup_SoulSelect/starSort_Btn"), host.Show());
+                Assert.True(host.Click("MainCamera/Canvas/Popup_SoulSelect/sort_Btn"), host.Show());
+                Assert.True(host.Click("MainCamera/Canvas/Popup_SoulSelect/sortlist_obj/starSort_Btn"), host.Show());
                 Assert.True(host.Click("MainCamera/Canvas/Popup_SoulSelect/soul_Obj(Clone)"), host.Show());
                 Assert.Contains("Popup_SoulSelect/targetSoul/60001/plusValue_Text  \"+2\"", host.Show());
                 Assert.Contains("Popup_SoulSelect/plusValue_Obj(Clone)/beforeValue_Text  \"+2%\"", host.Show());
@@ -65,7 +66,7 @@ namespace Game.Tests
                 GameBoot.EnterLobby(host);
                 Assert.True(host.Click("MainCamera/Canvas/GameLobby_Bottom/practice_btn"), host.Show());
                 Assert.True(host.Click("MainCamera/Canvas/PracticeMenu_Main/soul_btn"), host.Show());
-                Assert.True(host.Click("MainCamera/Canvas/Soul_Main/exclusive_Obj[0]/action_Btn"), host.Show());
+                Assert.True(host.Click("MainCamera/Canvas/Soul_Main/exclusiveMain_Obj/exclusive_Obj[0]/action_Btn"), host.Show());
                 Assert.True(host.Click("MainCamera/Canvas/Soul_Main/SoulBoard_Obj[0]/60001"), host.Show());
                 Assert.True(host.Click("MainCamera/Canvas/Popup_SoulSelect/combine_Btn"), host.Show());
                 Assert.Contains("Popup_SoulCombine/ownCount_Text  \"" + ElneRo.Localization.GetString("030000033", 2) + "\"", host.Show());

@@ -20,9 +20,9 @@ namespace Game.Tests
 
                 Assert.True(host.Click("MainCamera/Canvas/GameLobby_Bottom/practice_btn"), host.Show());
                 Assert.True(host.Click("MainCamera/Canvas/PracticeMenu_Main/soul_btn"), host.Show());
-                Assert.Contains("Soul_Main/exclusive_Obj[0]/soulName_Text  \"Soul of Flame\"", host.Show());
+                Assert.Contains("Soul_Main/exclusiveMain_Obj/exclusive_Obj[0]/soulName_Text  \"Soul of Flame\"", host.Show());
                 Assert.Contains("Soul_Main/SoulBoard_Obj[0]/emptyorLock_Obj  click", host.Show());
-                Assert.True(host.Click("MainCamera/Canvas/Soul_Main/exclusive_Obj[0]/action_Btn"), host.Show());
+                Assert.True(host.Click("MainCamera/Canvas/Soul_Main/exclusiveMain_Obj/exclusive_Obj[0]/action_Btn"), host.Show());
                 Assert.Contains("Soul_Main/SoulBoard_Obj[0]/60001/nameText  \"Soul of Flame\"", host.Show());
                 Assert.Contains("Soul_Main/plusValue_Obj(Clone)/Value_Text", host.Show());
 
