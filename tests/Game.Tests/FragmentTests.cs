@@ -72,7 +72,7 @@ namespace Game.Tests
                 Assert.True(host.Click("MainCamera/Canvas/GameLobby_Bottom/party_btn"), host.Show());
                 Assert.True(host.Click("MainCamera/Canvas/Party_Main/charForging_btn"), host.Show());
                 Assert.True(host.Click("MainCamera/Canvas/Forging_Main/starUp_btn"), host.Show());
-                Assert.True(host.Click("MainCamera/Canvas/Forging_Main/charStarUp/multiFragment_btn"), host.Show());
+                Assert.True(host.Click("MainCamera/Canvas/Forging_Main/starUp_obj/charStarUp/multiFragment_btn"), host.Show());
                 Assert.Contains("Popup_ItemExchange/universal/countText  \"3\"", host.Show());
                 Assert.True(host.Click("MainCamera/Canvas/Popup_ItemExchange/addBtnObj"), host.Show());
                 Assert.True(host.Click("MainCamera/Canvas/Popup_ItemExchange/confirmBtnObj"), host.Show());
