@@ -2,7 +2,8 @@
 // their members. system/corps_query lists them (ALL, NAME, the asking player's own guild SELF, the ones they applied to
 // APPLICATION); system/corps_application joins a free guild at once (or leaves an application for one that approves);
 // system/corps_join_quickly joins the first free guild with room; system/corps_building_list answers the buildings of the
-// asking player's guild. A player's guild name is kept in "player/me" (user_data.guild_name).
+// asking player's guild, and its castle treasure (SystemReward) while it holds a castle. A player's guild name is kept in
+// "player/me" (user_data.guild_name).
 using System.Collections.Generic;
 using System.IO;
 using System.Linq;
@@ -198,8 +199,8 @@ namespace GameServer
                 throw new ApiError(Server.STATUS_SERVER_ERROR, "not in a guild");
             JObject answer = new JObject();
             answer["corps_building_fund_times_today"] = GuildDonate.TimesToday(player);
-            answer["corps_treasure_visible"] = false;
-            answer["corps_treasure_received_today"] = false;
+            answer["corps_treasure_visible"] = GuildWar.Held(corps).Any();
+            answer["corps_treasure_received_today"] = SystemReward.ReceivedToday(player, SystemReward.GUILD_TREASURE);
             answer["corps_building_list"] = corps.Buildings.DeepClone();
             return answer;
         }

@@ -7,7 +7,9 @@
 // same share of its maximum). The war's stage is one for all (GuildWar.Stage, 1 = strategy: building time) but where a castle
 // of Data/Others/guilds.json keeps its own (StageOf); a guild's chosen target castle shows button_status 3. The city list
 // answers the stage of the asking guild's war (the furthest of the castles it holds); a castle at stage 4 (war over) of
-// Data/Others keeps its war's results (ResultOf), whose report a player reads once.
+// Data/Others keeps its war's results (ResultOf), whose report a player reads once. system/corps_war_register registers
+// the asking player's guild for the next war (the city list's corps_war_apply_status 1 from then on) and pays the player
+// game_settings guild_war_join_reward guild coins.
 using System;
 using System.Collections.Generic;
 using System.IO;
@@ -23,6 +25,8 @@ namespace GameServer
 
         static readonly string[] CASTLES = { "castle_01", "castle_02", "castle_03", "castle_04" };
         static readonly string[] BUILDINGS = { "war_door", "war_tower", "war_sub" };
+        // ENUM.Currency.guild_gold
+        const string GUILD_GOLD = "5";
         // server number + castle id -> the guild holding it
         static readonly Dictionary<string, Corps> s_Holders = new Dictionary<string, Corps>();
         // guild id + castle id + building id -> level and hp
@@ -35,6 +39,8 @@ namespace GameServer
         static readonly HashSet<Player> s_ReportsRead = new HashSet<Player>();
         // a guild -> the castle it chose to attack (system/select_attack_city)
         static readonly Dictionary<Corps, string> s_Targets = new Dictionary<Corps, string>();
+        // the guilds registered for the next war (system/corps_war_register)
+        static readonly HashSet<Corps> s_Registered = new HashSet<Corps>();
 
         public static int StageOf(string serverNumber, string castleId)
         {
@@ -53,7 +59,7 @@ namespace GameServer
         }
 
         // The castles the guild holds.
-        static IEnumerable<string> Held(Corps corps)
+        public static IEnumerable<string> Held(Corps corps)
         {
             return CASTLES.Where(c => Holder(corps.ServerNumber, c) == corps);
         }
@@ -206,8 +212,23 @@ namespace GameServer
             JObject answer = new JObject();
             answer["stage"] = Held(own).Select(c => StageOf(player.ServerNumber, c)).DefaultIfEmpty(Stage).Max();
             answer["is_read_war_report"] = s_ReportsRead.Contains(player);
-            answer["corps_war_apply_status"] = 0;
+            answer["corps_war_apply_status"] = s_Registered.Contains(own) ? 1 : 0;
             answer["corps_city_list"] = list;
+            return answer;
+        }
+
+        // Answers APIClass.System_Corps_War_Register: the guild coins paid for registering.
+        [Action("system/corps_war_register")]
+        static object Register(Request request)
+        {
+            Player player = request.NeedPlayer();
+            Corps corps = NeedCorps(player);
+            if (!s_Registered.Add(corps))
+                throw new ApiError(Server.STATUS_SERVER_ERROR, "the guild is registered");
+            int coins = (int)Server.ReadData(Path.Combine("Master", "game_settings_table_data.json"))["guild_war_join_reward"];
+            Wallet.Give(player, Wallet.REWARD_CURRENCY, GUILD_GOLD, coins);
+            JObject answer = new JObject();
+            answer["receive_list"] = new JObject { ["reward_type"] = Wallet.REWARD_CURRENCY, ["reward_id"] = GUILD_GOLD, ["quantity"] = coins, ["reward_lv"] = 0 };
             return answer;
         }
 

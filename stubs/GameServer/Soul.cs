@@ -1,6 +1,9 @@
 // Stand-in of the game server's soul equipping (not rebuilt): a player's souls are their copy of
 // Data/Player/player/get_soul_list.json (answers "player/get_soul_list"); player/soul_equipped puts one of them on a
 // unit's soul space (soul_using 1) or takes it off (soul_using 2), and the soul's unit_id, space and soul_using are kept.
+// player/soul_expansion opens the next space (soul_number + 1) for the quartz of its soul_number_data row, from the
+// player level of that row on.
+using System.IO;
 using Newtonsoft.Json.Linq;
 
 namespace GameServer
@@ -51,6 +54,23 @@ namespace GameServer
                 default:
                     throw new ApiError(Server.STATUS_SERVER_ERROR, "soul_using " + request.Body["soul_using"]);
             }
+            return new JObject();
+        }
+
+        // body: number (the space to open: soul_number + 1).
+        [Action("player/soul_expansion")]
+        static object Expansion(Request request)
+        {
+            Player player = request.NeedPlayer();
+            JObject list = (JObject)player.State["player/get_soul_list"];
+            int number = (int?)request.Body["number"] ?? 0;
+            if (number != (int)list["soul_number"] + 1 || number > SPACE_MAX)
+                throw new ApiError(Server.STATUS_SERVER_ERROR, "space " + number + " is not the next space");
+            JToken price = Server.ReadData(Path.Combine(MasterData.FOLDER, "soul_number_data.json"))[number.ToString()];
+            if ((int)player.UserData["level"] < (int)price["user_lv"])
+                throw new ApiError(Server.STATUS_SERVER_ERROR, "space " + number + " opens at level " + price["user_lv"]);
+            Wallet.SpendQuartz(player, (int)price["paid_quartz"]);
+            list["soul_number"] = number;
             return new JObject();
         }
     }

@@ -1,6 +1,8 @@
 // Stand-in of the game server's story actions (not rebuilt): the stories a player has seen, kept in "story/list"
 // (story/check_point adds them), and a story's reward (story/receive_reward: story_data's story_reward ->
-// cmn_reward_data, paid once; the story is kept as seen).
+// cmn_reward_data, paid once; the story is kept as seen). story/unit_story_check_point keeps the route a player took at a
+// story's choice (story_script_data routeA_story 1, routeB_story 2) for the stage the client names (the one last
+// entered), in "story/get_unit_story_choose_list" story_choose.
 using System.IO;
 using System.Linq;
 using Newtonsoft.Json.Linq;
@@ -39,6 +41,22 @@ namespace GameServer
             JObject answer = new JObject();
             answer["receive_list"] = received;
             return answer;
+        }
+
+        // body: stage_id, story_id (the route's story).
+        [Action("story/unit_story_check_point")]
+        static object UnitStoryCheckPoint(Request request)
+        {
+            Player player = request.NeedPlayer();
+            string stageId = request.Get("stage_id");
+            string storyId = request.Get("story_id") ?? string.Empty;
+            JObject scripts = (JObject)Server.ReadData(Path.Combine(MasterData.FOLDER, "story_script_data.json"));
+            int route = scripts.Properties().Select(s => (string)s.Value["routeA_story"] == storyId ? 1 : (string)s.Value["routeB_story"] == storyId ? 2 : 0)
+                .FirstOrDefault(r => r != 0);
+            if (string.IsNullOrEmpty(stageId) || storyId.Length == 0 || route == 0)
+                throw new ApiError(Server.STATUS_SERVER_ERROR, "no route to story " + storyId + " in stage " + stageId);
+            player.State["story/get_unit_story_choose_list"]["story_choose"][stageId] = route;
+            return new JObject();
         }
 
         // Keeps the story as seen; false when it was already.

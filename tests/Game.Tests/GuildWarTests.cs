@@ -1,5 +1,6 @@
 // A guild holding a castle builds up one of its defences: guild island -> castle -> guild war tab -> the castle's defend
-// button -> the war screen -> the gate -> build -> confirm.
+// button -> the war screen -> the gate -> build -> confirm. A member registers the guild for the next war from the same
+// tab: the join reward shows and is paid, and the tab shows the guild registered when the lobby is opened again.
 using System;
 using Player;
 using Xunit;
@@ -39,6 +40,40 @@ namespace Game.Tests
                 Assert.Equal(0, (int)GameServer.GuildWar.Building(corps, "castle_01", "war_tower")["lv"]);
                 Assert.True((int)player.State["player/query_quartz"]["quartz_data"]["free"] < quartz);
                 Assert.Matches("buildingLv_Text  \"[^\"]*1\"", host.Show());
+            }
+            finally
+            {
+                Environment.SetEnvironmentVariable("GAME_PLATFORM_ID", null);
+            }
+        }
+
+        [Fact]
+        public void AMemberRegistersTheGuildForTheNextWar()
+        {
+            Environment.SetEnvironmentVariable("GAME_PLATFORM_ID", "guildwarjoin-test-" + Guid.NewGuid().ToString("N"));
+            try
+            {
+                PlayerHost host = GameBoot.Start();
+                GameBoot.EnterLobby(host);
+                GuildTests.Join(host, "Sunrise");
+                GameServer.Player player = GameServer.Players.Find("S1", Environment.GetEnvironmentVariable("GAME_PLATFORM_ID"));
+                int coins = (int)player.UserData["guild_gold"];
+                const string button = "Popup_GuildLobby/guild_view/registerBattle_btn/Btn_Text  \"";
+
+                Assert.True(host.Click("MainCamera/Canvas/GuildIsland_Main/castle"), host.Show());
+                Assert.True(host.Click("MainCamera/Canvas/Popup_GuildLobby/guildBattleTab_btn"), host.Show());
+                Assert.Contains(button + ElneRo.Localization.GetString("024000124") + "\"", host.Show());
+                Assert.True(host.Click("MainCamera/Canvas/Popup_GuildLobby/guild_view/registerBattle_btn"), host.Show());
+                host.Wait(2f);
+                Assert.Contains("Popup_CommonObtain/item_grid_layout_obj/5/countText  \"100\"", host.Show());
+                Assert.Equal(coins + 100, (int)player.UserData["guild_gold"]);
+                Assert.True(host.Click("MainCamera/Canvas/Popup_CommonObtain/confirm_Obj"), host.Show());
+
+                Assert.True(host.Click("MainCamera/Canvas/Popup_GuildLobby/close_btn"), host.Show());
+                Assert.True(host.Click("MainCamera/Canvas/GuildIsland_Main/castle"), host.Show());
+                Assert.True(host.Click("MainCamera/Canvas/Popup_GuildLobby/guildBattleTab_btn"), host.Show());
+                Assert.Contains(button + ElneRo.Localization.GetString("024000385") + "\"", host.Show());
+                Assert.DoesNotContain("hint_obj/message1_text", host.Show());
             }
             finally
             {

@@ -1,5 +1,6 @@
 // The player puts a soul on a unit from the lobby: training menu -> souls -> the unit's exclusive soul -> equip; the
-// server keeps the soul on the unit's first space, and the soul screen shows it there with the stat it adds.
+// server keeps the soul on the unit's first space, and the soul screen shows it there with the stat it adds. A locked
+// space opens for the quartz of its row once the player has its level (the welcome mail's exp), and not below it.
 using System;
 using Player;
 using UnityEngine;
@@ -30,6 +31,45 @@ namespace Game.Tests
                 Assert.Equal(1001, (int)player.State["player/get_soul_list"]["soul_data"]["1"]["unit_id"]);
                 Assert.Equal(1, (int)player.State["player/get_soul_list"]["soul_data"]["1"]["space"]);
                 Assert.Empty(EngineHost.Errors);
+            }
+            finally
+            {
+                Environment.SetEnvironmentVariable("GAME_PLATFORM_ID", null);
+            }
+        }
+
+        [Fact]
+        public void ALockedSpaceOpensForItsQuartzFromItsLevel()
+        {
+            Environment.SetEnvironmentVariable("GAME_PLATFORM_ID", "soulspace-test-" + Guid.NewGuid().ToString("N"));
+            try
+            {
+                PlayerHost host = GameBoot.Start();
+                GameBoot.EnterLobby(host);
+                GameServer.Player player = GameServer.Players.Find("S1", Environment.GetEnvironmentVariable("GAME_PLATFORM_ID"));
+                Assert.True(host.Click("MainCamera/Canvas/GameLobby_Bottom/email_btn"), host.Show());
+                Assert.True(host.Click("MainCamera/Canvas/Mail_Main/bottomObj/Mail/ReceiveAll_Btn"), host.Show());
+                Assert.True(host.Click("MainCamera/Canvas/Popup_CommonMessage/middle_Button"), host.Show());
+                Assert.True(host.Click("MainCamera/Canvas/Member_Top/Back_Btn"), host.Show());
+                Assert.True(host.Click("MainCamera/Canvas/GameLobby_Bottom/practice_btn"), host.Show());
+                Assert.True(host.Click("MainCamera/Canvas/PracticeMenu_Main/soul_btn"), host.Show());
+
+                Assert.True(host.Click("MainCamera/Canvas/Soul_Main/SoulBoard_Obj[1]/emptyorLock_Obj"), host.Show());
+                Assert.Contains("\"" + ElneRo.Localization.GetString("030000035", 10, 100) + "\"", host.Show());
+                Assert.True(host.Click("MainCamera/Canvas/Popup_CommonMessage/right_Button"), host.Show());
+                Assert.Equal(2, (int)player.State["player/get_soul_list"]["soul_number"]);
+                Assert.Equal(200, (int)player.State["player/query_quartz"]["quartz_data"]["free"]);
+                Assert.DoesNotContain("SoulBoard_Obj[1]/lvOpen_Text", host.Show());
+                Assert.True(host.Click("MainCamera/Canvas/Soul_Main/SoulBoard_Obj[1]/emptyorLock_Obj"), host.Show());
+                Assert.Contains("Popup_SoulSelect/title_Text", host.Show());
+                Assert.True(host.Click("MainCamera/Canvas/Popup_SoulSelect/close_Btn"), host.Show());
+
+                // the next space opens at level 15
+                Assert.True(host.Click("MainCamera/Canvas/Soul_Main/SoulBoard_Obj[2]/emptyorLock_Obj"), host.Show());
+                Assert.True(host.Click("MainCamera/Canvas/Popup_CommonMessage/right_Button"), host.Show());
+                Assert.Equal(2, (int)player.State["player/get_soul_list"]["soul_number"]);
+                Assert.Equal(200, (int)player.State["player/query_quartz"]["quartz_data"]["free"]);
+                Assert.Contains("SoulBoard_Obj[2]/lvOpen_Text", host.Show());
             }
             finally
             {

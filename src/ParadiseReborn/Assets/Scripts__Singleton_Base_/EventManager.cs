@@ -630,7 +630,7 @@ public class EventManager : MonoBehaviourSingleton<EventManager>
 
             GameObject B_Button = Utility.GetGameObject(m_CurrentObj, "Button2/B_Button");
             EventListener.Get(B_Button).onClick = OnClick;
-            StartCoroutine(CountDown());
+            StartCoroutine("CountDown");
         }
         else
         {
