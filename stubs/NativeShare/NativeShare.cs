@@ -1,5 +1,6 @@
 // Stand-in for NativeShare (the native share-sheet plug-in): collects the files, subject and text; there is no share
-// sheet on this platform, so Share checks the files and writes to the log what would have been shared.
+// sheet on this platform, so Share checks the files and writes to the log what would have been shared, and the game loses
+// and gets back the focus (OnApplicationFocus false, then true) as when a phone's share sheet opens and closes.
 using System.Collections.Generic;
 using System.IO;
 using UnityEngine;
@@ -43,5 +44,7 @@ public class NativeShare
             return;
         }
         Debug.Log("NativeShare: no share sheet on this platform; would share \"" + m_Subject + "\" \"" + m_Text + "\" with " + string.Join(", ", m_Files));
+        EngineHost.SetFocus(false);
+        EngineHost.SetFocus(true);
     }
 }

@@ -16,6 +16,7 @@ namespace UnityEngine
         static List<KeyValuePair<Object, float>> s_PendingDestroy = new List<KeyValuePair<Object, float>>();
         static List<AsyncOperation> s_Operations = new List<AsyncOperation>();
         static List<KeyValuePair<Task, Action>> s_Http = new List<KeyValuePair<Task, Action>>();
+        static List<bool> s_Focus = new List<bool>();
         static readonly Dictionary<(Type, string), MethodInfo> s_Methods = new Dictionary<(Type, string), MethodInfo>();
         static bool s_InFrame;
 
@@ -41,6 +42,7 @@ namespace UnityEngine
             s_PendingDestroy = new List<KeyValuePair<Object, float>>();
             s_Operations = new List<AsyncOperation>();
             s_Http = new List<KeyValuePair<Task, Action>>();
+            s_Focus = new List<bool>();
         }
 
         // ---- scene ----
@@ -125,6 +127,14 @@ namespace UnityEngine
                 if (result is IEnumerator routine && target is MonoBehaviour mb)
                     mb.StartCoroutine(routine);
             });
+        }
+
+        // Calls a message that takes one argument (OnApplicationFocus) if the object's class has it.
+        internal static void CallMessage(Object target, string name, object arg)
+        {
+            MethodInfo m = FindMethod(target.GetType(), name);
+            if (m != null && m.GetParameters().Length == 1)
+                Call(target, () => m.Invoke(target, new[] { arg }));
         }
 
         static bool Skip(Component c) { return c is Transform; }
@@ -462,6 +472,22 @@ namespace UnityEngine
             }
         }
 
+        // ---- focus ----
+
+        // The application loses (false) or gets back (true) the focus; the change reaches the behaviours at the next frame.
+        internal static void AddFocus(bool focus) { s_Focus.Add(focus); }
+
+        static void RunFocus()
+        {
+            bool[] changes = s_Focus.ToArray();
+            s_Focus.Clear();
+            foreach (bool focus in changes)
+            {
+                foreach (MonoBehaviour mb in LiveBehaviours())
+                    CallMessage(mb, "OnApplicationFocus", focus);
+            }
+        }
+
         // ---- the frame ----
 
         internal static void Frame()
@@ -479,6 +505,7 @@ namespace UnityEngine
 
         static void RunFrame()
         {
+            RunFocus();
             RunHttp();
             RunOperations();
             foreach (MonoBehaviour mb in LiveBehaviours())

@@ -55,6 +55,10 @@ namespace UnityEngine
             while (Time.unscaledTime < end - 0.0001f);
         }
 
+        // The application loses or gets back the focus (another app's screen over it, such as a share sheet):
+        // OnApplicationFocus(focus) reaches the active behaviours at the start of the next frame, as Unity sends it.
+        public static void SetFocus(bool focus) { Engine.AddFocus(focus); }
+
         public static GameObject[] GetRootObjects() { return Engine.Roots().ToArray(); }
 
         public static bool Click(GameObject go)

@@ -212,7 +212,7 @@ namespace UnityEngine
         // (e.g. a field's template) under parent/path, as a prefab holds a list's template inside the scroll content;
         // "path as Name" names the object at path (e.g. an array element the code tells by its name); "path = Component.member
         // value" sets a value the prefab holds (a collider's size, an object's localPosition: numbers, "x,y,z", true, an enum name,
-        // an array "1,2,3", or the component of that type at a view path: a toggle's group).
+        // an array "1,2,3", the component of that type at a view path: a toggle's group, or the objects at view paths "a,b").
         static void ApplyView(GameObject root, string path)
         {
             string file = string.IsNullOrEmpty(EngineHost.ResourcesPath) ? null : Path.Combine(EngineHost.ResourcesPath, path + ".prefab.txt");
@@ -283,7 +283,7 @@ namespace UnityEngine
             string raw = text.Substring(space + 1).Trim();
             float[] n = vt == typeof(Vector3) || vt == typeof(Vector2) ? raw.Split(',').Select(x => float.Parse(x, System.Globalization.CultureInfo.InvariantCulture)).ToArray() : null;
             object value = vt == typeof(Vector3) ? new Vector3(n[0], n[1], n.Length > 2 ? n[2] : 0f) : vt == typeof(Vector2) ? new Vector2(n[0], n[1])
-                : vt.IsEnum ? Enum.Parse(vt, raw) : vt.IsArray ? ToArray(raw.Split(','), vt.GetElementType())
+                : vt.IsEnum ? Enum.Parse(vt, raw) : vt.IsArray ? ToArray(root, raw.Split(','), vt.GetElementType())
                 : typeof(Component).IsAssignableFrom(vt) ? ViewPath(root, raw).gameObject.GetComponent(vt)
                 : Convert.ChangeType(raw, vt, System.Globalization.CultureInfo.InvariantCulture);
             if (f != null)
@@ -292,12 +292,17 @@ namespace UnityEngine
                 p.SetValue(c, value);
         }
 
-        // An array the prefab holds ("10,20,30"), each element of the array's element type.
-        static Array ToArray(string[] items, Type elementType)
+        // An array the prefab holds ("10,20,30"), each element of the array's element type; an array of objects holds
+        // those at the view paths given ("back_Btn,view_Btn").
+        static Array ToArray(GameObject root, string[] items, Type elementType)
         {
             Array array = Array.CreateInstance(elementType, items.Length);
             for (int i = 0; i < items.Length; i++)
-                array.SetValue(Convert.ChangeType(items[i].Trim(), elementType, System.Globalization.CultureInfo.InvariantCulture), i);
+            {
+                string item = items[i].Trim();
+                array.SetValue(elementType == typeof(GameObject) ? ViewPath(root, item).gameObject
+                    : Convert.ChangeType(item, elementType, System.Globalization.CultureInfo.InvariantCulture), i);
+            }
             return array;
         }
 
