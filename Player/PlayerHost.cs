@@ -250,9 +250,15 @@ namespace Player
             for (int i = 0; i < t.childCount; i++)
             {
                 Transform child = t.GetChild(i);
-                if (child.gameObject.activeSelf)
+                if (Shown(child))
                     Describe(child, path + "/" + child.name, sb);
             }
+        }
+
+        // An active object that is not shrunk to nothing (a closed list): it can be seen and touched.
+        static bool Shown(Transform t)
+        {
+            return t.gameObject.activeSelf && t.localScale.x != 0f && t.localScale.y != 0f;
         }
 
         // The active object at PATH ("Canvas/Title_Main(Clone)/m_StartButton"), or null; a segment "name#N" is the N-th
@@ -271,7 +277,7 @@ namespace Player
                     name = segment.Substring(0, hash);
                 else
                     nth = 1;
-                found = level.Where(c => c.name == name && c.gameObject.activeSelf).Skip(nth - 1).FirstOrDefault();
+                found = level.Where(c => c.name == name && Shown(c)).Skip(nth - 1).FirstOrDefault();
                 if (found == null)
                     return null;
                 level = Enumerable.Range(0, found.childCount).Select(found.GetChild);

@@ -63,11 +63,15 @@ namespace Game.Tests
                 Assert.Equal(0, (int)items["exp_water_01"] + (int)items["exp_water_02"]);
                 Assert.True(host.Click("MainCamera/Canvas/Forging_Main/lvUpPage_obj/charUpGrade/levelUp_Btn"), host.Show());
                 Assert.DoesNotContain("Popup_OneKeyLevelUp", host.Show());
-                // the unit list sorted by level: the levelled unit first, then the others as the server lists them
+                // the unit list sorted by level: the levelled unit first, then the others as the server lists them; the sort
+                // list, closed at first, opens and closes again with its mask
+                Assert.DoesNotContain("Member_Bot/sortlist_obj", host.Show());
                 Assert.True(host.Click("MainCamera/Canvas/Member_Bot/sort_Obj"), host.Show());
                 Assert.True(host.Click("MainCamera/Canvas/Member_Bot/sortlist_obj/level_Btn"), host.Show());
                 Assert.Equal(new[] { "1001", "101", "1002", "1003" },
                     Regex.Matches(host.Show(), "Member_Bot/(\\d+)  click").Select(m => m.Groups[1].Value));
+                Assert.True(host.Click("MainCamera/Canvas/Member_Bot/sortlist_obj/sortMask_Obj"), host.Show());
+                Assert.DoesNotContain("Member_Bot/sortlist_obj", host.Show());
 
                 Assert.True(host.Click("MainCamera/Canvas/Forging_Main/limit_btn"), host.Show());
                 Assert.True(host.Click("MainCamera/Canvas/Forging_Main/limitPage_obj/charLimitBreak/limitBreak_btn"), host.Show());
