@@ -38,8 +38,7 @@ namespace GameServer
                     }
                 }
             }
-            if ((int)player.UserData["gold"] < cost)
-                throw new ApiError(Server.STATUS_SERVER_ERROR, "not enough gold");
+            Wallet.NeedGold(player, cost);
 
             player.UserData["gold"] = (int)player.UserData["gold"] - cost;
             foreach (JProperty unit in list.Properties())

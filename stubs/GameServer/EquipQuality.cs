@@ -43,13 +43,9 @@ namespace GameServer
                 foreach (JProperty material in ((JObject)data["materials"]).Properties())
                     cost[material.Name] = ((int?)cost[material.Name] ?? 0) + (int)material.Value;
             }
-            if ((int)player.UserData["gold"] < gold)
-                throw new ApiError(Server.STATUS_SERVER_ERROR, "not enough gold");
+            Wallet.NeedGold(player, gold);
             foreach (JProperty item in cost.Properties())
-            {
-                if (((int?)items[item.Name] ?? 0) < (int)item.Value)
-                    throw new ApiError(Server.STATUS_SERVER_ERROR, "not enough " + item.Name);
-            }
+                Wallet.NeedItem(player, item.Name, (int)item.Value);
 
             player.UserData["gold"] = (int)player.UserData["gold"] - gold;
             foreach (JProperty item in cost.Properties())

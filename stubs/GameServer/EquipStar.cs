@@ -48,10 +48,7 @@ namespace GameServer
                 cost[material] = ((int?)cost[material] ?? 0) + materialCost;
             }
             foreach (JProperty item in cost.Properties())
-            {
-                if (((int?)items[item.Name] ?? 0) < (int)item.Value)
-                    throw new ApiError(Server.STATUS_SERVER_ERROR, "not enough " + item.Name);
-            }
+                Wallet.NeedItem(player, item.Name, (int)item.Value);
 
             foreach (JProperty item in cost.Properties())
                 items[item.Name] = (int)items[item.Name] - (int)item.Value;

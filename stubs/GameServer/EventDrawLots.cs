@@ -58,8 +58,7 @@ namespace GameServer
         static void SpendResetItem(Player player)
         {
             JObject items = (JObject)player.State["player/item"]["item_data"];
-            if (((int?)items[RESET_ITEM] ?? 0) < 1)
-                throw new ApiError(Server.STATUS_SERVER_ERROR, "no " + RESET_ITEM);
+            Wallet.NeedItem(player, RESET_ITEM, 1);
             items[RESET_ITEM] = (int)items[RESET_ITEM] - 1;
         }
 

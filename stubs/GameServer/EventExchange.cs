@@ -4,6 +4,7 @@
 // cost from the player's items or currencies, gives its rewards (Wallet) and counts it in State["event/exchange_count"]
 // until the exchange's limited_count is reached.
 using System.IO;
+using System.Linq;
 using Newtonsoft.Json.Linq;
 
 namespace GameServer
@@ -70,10 +71,11 @@ namespace GameServer
             {
                 string id = (string)cost["reward"]["reward_id"];
                 int quantity = (int)cost["reward"]["quantity"] * count;
-                if ((int)cost["reward"]["reward_type"] == Wallet.REWARD_ITEM && ((int?)items[id] ?? 0) < quantity)
-                    throw new ApiError(Server.STATUS_SERVER_ERROR, "not enough of item " + id);
+                if ((int)cost["reward"]["reward_type"] == Wallet.REWARD_ITEM)
+                    Wallet.NeedItem(player, id, quantity);
             }
-            foreach (JToken cost in store["original_reward_list"])
+            // the currencies first: a refused payment takes nothing
+            foreach (JToken cost in store["original_reward_list"].OrderBy(c => (int)c["reward"]["reward_type"] == Wallet.REWARD_ITEM))
             {
                 string id = (string)cost["reward"]["reward_id"];
                 int quantity = (int)cost["reward"]["quantity"] * count;

@@ -35,24 +35,26 @@ namespace GameServer
             JArray materials = (JArray)Server.ReadData(Path.Combine(MasterData.FOLDER, "char_intimacy_data.json"))[unitId]["exceed_list"];
             JObject items = (JObject)player.State["player/item"]["item_data"];
             int upValue = (int?)request.Body["up_value"] ?? 0;
+            int lv = (int)unit["exceed_lv"];
+            int points = 0;
+            JObject cost = new JObject();
             for (int n = 0; n < upValue; n++)
             {
-                int lv = (int)unit["exceed_lv"] + 1;
+                lv++;
                 if (lv > MAX_LV)
                     throw new ApiError(Server.STATUS_SERVER_ERROR, "exceed at max grade");
                 if ((int)unit["favorite_lv"] < Math.Min(20 * lv, 100))
                     throw new ApiError(Server.STATUS_SERVER_ERROR, "favorite_lv too low for exceed grade " + lv);
                 for (int i = 0; i < materials.Count; i++)
-                {
-                    string itemId = (string)materials[i];
-                    int need = (int)(ITEM_COUNT[i] * Math.Pow(lv, 2)) / NEED_COUNT[i];
-                    if (((int?)items[itemId] ?? 0) < need)
-                        throw new ApiError(Server.STATUS_SERVER_ERROR, "not enough of item " + itemId);
-                    items[itemId] = (int)items[itemId] - need;
-                }
-                unit["exceed_lv"] = lv;
-                unit["exceed_point"] = (int)unit["exceed_point"] + (lv > 5 ? 2 : 1);
+                    cost[(string)materials[i]] = ((int?)cost[(string)materials[i]] ?? 0) + (int)(ITEM_COUNT[i] * Math.Pow(lv, 2)) / NEED_COUNT[i];
+                points += lv > 5 ? 2 : 1;
             }
+            foreach (JProperty item in cost.Properties())
+                Wallet.NeedItem(player, item.Name, (int)item.Value);
+            foreach (JProperty item in cost.Properties())
+                items[item.Name] = (int)items[item.Name] - (int)item.Value;
+            unit["exceed_lv"] = lv;
+            unit["exceed_point"] = (int)unit["exceed_point"] + points;
             return new JObject();
         }
 

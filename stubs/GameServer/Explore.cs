@@ -140,8 +140,7 @@ namespace GameServer
             {
                 JObject items = (JObject)player.State["player/item"]["item_data"];
                 int have = (int?)items[ITEM] ?? 0;
-                if (have < (int)next["item_cost"])
-                    throw new ApiError(Server.STATUS_SERVER_ERROR, "not enough " + ITEM);
+                Wallet.NeedItem(player, ITEM, (int)next["item_cost"]);
                 items[ITEM] = have - (int)next["item_cost"];
             }
             else

@@ -30,8 +30,7 @@ namespace GameServer
             string lockItem = (string)master["lock_item"];
             JObject items = (JObject)player.State["player/item"]["item_data"];
             int have = (int?)items[lockItem] ?? 0;
-            if (have < 1)
-                throw new ApiError(Server.STATUS_SERVER_ERROR, "no " + lockItem);
+            Wallet.NeedItem(player, lockItem, 1);
             if (have > 1)
                 items[lockItem] = have - 1;
             else

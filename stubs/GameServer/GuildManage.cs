@@ -57,8 +57,7 @@ namespace GameServer
                 throw new ApiError(Server.STATUS_SERVER_ERROR, "already in a guild");
             if (string.IsNullOrEmpty(name) || Guild.All.Any(c => c.ServerNumber == player.ServerNumber && c.Name == name))
                 throw new ApiError(Server.STATUS_SERVER_ERROR, "guild name " + name + " is taken");
-            if ((int)player.UserData["gold"] < (int)Settings["corps_create_cost"])
-                throw new ApiError(Server.STATUS_SERVER_ERROR, "not enough gold");
+            Wallet.NeedGold(player, (int)Settings["corps_create_cost"]);
             return new JObject();
         }
 

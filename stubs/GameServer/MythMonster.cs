@@ -31,8 +31,7 @@ namespace GameServer
         static void SpendItem(Player player, string id, int count)
         {
             JObject items = Items(player);
-            if (((int?)items[id] ?? 0) < count)
-                throw new ApiError(Server.STATUS_SERVER_ERROR, "not enough " + id);
+            Wallet.NeedItem(player, id, count);
             int left = (int)items[id] - count;
             if (left > 0)
                 items[id] = left;
@@ -133,8 +132,7 @@ namespace GameServer
             int quality = (int)beast["quality_lv"];
             if (quality >= (int)MasterTable("game_settings_table_data")["creature_quality"])
                 throw new ApiError(Server.STATUS_SERVER_ERROR, "creature at max quality");
-            if (((int?)Items(player)[UPGRADE_ITEM] ?? 0) < quality + 1)
-                throw new ApiError(Server.STATUS_SERVER_ERROR, "not enough " + UPGRADE_ITEM);
+            Wallet.NeedItem(player, UPGRADE_ITEM, quality + 1);
             Wallet.Pay(player, GUILD_GOLD, GUILD_GOLD_BASE * (quality + 1));
             SpendItem(player, UPGRADE_ITEM, quality + 1);
             beast["quality_lv"] = quality + 1;

@@ -37,8 +37,7 @@ namespace GameServer
 
             int cost = (lv + 1) * (int)valueType["lingling_consumption"];
             JObject items = (JObject)player.State["player/item"]["item_data"];
-            if (((int?)items[SOUL_MINE] ?? 0) < cost)
-                throw new ApiError(Server.STATUS_SERVER_ERROR, "not enough " + SOUL_MINE);
+            Wallet.NeedItem(player, SOUL_MINE, cost);
             items[SOUL_MINE] = (int)items[SOUL_MINE] - cost;
             practice[unitId][type] = lv + 1;
             return new JObject();

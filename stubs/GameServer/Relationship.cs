@@ -33,7 +33,7 @@ namespace GameServer
                 int count = (int)counts[i];
                 int have = (int?)left[itemId] ?? (int?)items[itemId] ?? 0;
                 if (count < 0 || have < count)
-                    throw new ApiError(Server.STATUS_SERVER_ERROR, "not enough of item " + itemId);
+                    throw Wallet.Refusal(Wallet.NOT_ENOUGH_ITEMS);
                 left[itemId] = have - count;
                 exp += (int)itemData[itemId]["exp"] * count;
             }

@@ -47,8 +47,7 @@ namespace GameServer
                     }
                 }
             }
-            if ((int)player.UserData["gold"] < cost)
-                throw new ApiError(Server.STATUS_SERVER_ERROR, "not enough gold");
+            Wallet.NeedGold(player, cost);
             if ((int)player.UserData["skill_point"] < points)
                 throw new ApiError(Server.STATUS_SERVER_ERROR, "not enough skill points");
 

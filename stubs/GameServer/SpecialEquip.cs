@@ -50,8 +50,7 @@ namespace GameServer
             {
                 if (!item.Name.StartsWith(medal ? "token_exp_0" : "seal_exp_0") || itemData[item.Name] == null)
                     throw new ApiError(Server.STATUS_SERVER_ERROR, item.Name + " does not feed this equipment");
-                if (((int?)items[item.Name] ?? 0) < (int)item.Value)
-                    throw new ApiError(Server.STATUS_SERVER_ERROR, "not enough " + item.Name);
+                Wallet.NeedItem(player, item.Name, (int)item.Value);
                 if (level >= limit)
                     throw new ApiError(Server.STATUS_SERVER_ERROR, "the equipment is at its level limit");
                 for (int i = 0; i < (int)item.Value; i++)
@@ -88,8 +87,7 @@ namespace GameServer
             JObject items = (JObject)player.State["player/item"]["item_data"];
             foreach (JProperty material in ((JObject)data["materials"]).Properties())
             {
-                if (((int?)items[material.Name] ?? 0) < (int)material.Value)
-                    throw new ApiError(Server.STATUS_SERVER_ERROR, "not enough " + material.Name);
+                Wallet.NeedItem(player, material.Name, (int)material.Value);
             }
             Wallet.Pay(player, HONOR_GOLD, (int)data["honor_gold"]);
             foreach (JProperty material in ((JObject)data["materials"]).Properties())

@@ -36,8 +36,7 @@ namespace GameServer
             JObject items = (JObject)player.State["player/item"]["item_data"];
             foreach (JProperty item in cost.Properties())
             {
-                if (((int?)items[item.Name] ?? 0) < (int)item.Value)
-                    throw new ApiError(Server.STATUS_SERVER_ERROR, "not enough " + item.Name);
+                Wallet.NeedItem(player, item.Name, (int)item.Value);
             }
             foreach (JProperty item in cost.Properties())
                 items[item.Name] = (int)items[item.Name] - (int)item.Value;
@@ -101,8 +100,7 @@ namespace GameServer
                     throw new ApiError(Server.STATUS_SERVER_ERROR, "the unit's level is under " + data["lv_limit"]);
                 JObject cost = (JObject)data["material"].DeepClone();
                 cost["breath"] = ((int?)cost["breath"] ?? 0) + (int)data["breath_cost"];
-                if ((int)player.UserData["gold"] < (int)data["gold_cost"])
-                    throw new ApiError(Server.STATUS_SERVER_ERROR, "not enough gold");
+                Wallet.NeedGold(player, (int)data["gold_cost"]);
                 TakeItems(player, cost);
                 Wallet.Pay(player, Wallet.GOLD, (int)data["gold_cost"]);
                 unit["quality_lv"] = (int)unit["quality_lv"] + 1;
@@ -129,8 +127,7 @@ namespace GameServer
                     throw new ApiError(Server.STATUS_SERVER_ERROR, "the unit's quality is under " + data["quality_limit"]);
                 JObject cost = new JObject();
                 cost[(string)Master("character_data")[one.Name]["frag"]] = data["frag_cost"];
-                if ((int)player.UserData["gold"] < (int)data["gold_cost"])
-                    throw new ApiError(Server.STATUS_SERVER_ERROR, "not enough gold");
+                Wallet.NeedGold(player, (int)data["gold_cost"]);
                 TakeItems(player, cost);
                 Wallet.Pay(player, Wallet.GOLD, (int)data["gold_cost"]);
                 unit["star_lv"] = star;

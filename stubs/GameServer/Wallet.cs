@@ -1,5 +1,6 @@
 // What a player of the game server stand-in holds and spends: items (player/item), the currencies kept in
-// user_data (numbered as the client's ENUM.Currency), and quartz, free quartz spent before paid.
+// user_data (numbered as the client's ENUM.Currency), and quartz, free quartz spent before paid. Too little quartz,
+// gold or items is refused with the client's text for it, as its status and its message.
 using System;
 using System.IO;
 using Newtonsoft.Json.Linq;
@@ -15,6 +16,10 @@ namespace GameServer
         public const int GOLD = 1;
         public const int QUARTZ = 7;
         public const int EXP = 11;
+        // The client's texts of the refusals of a spend (the title shows the message as a toast).
+        public const string NOT_ENOUGH_QUARTZ = "1007";
+        public const string NOT_ENOUGH_GOLD = "1009";
+        public const string NOT_ENOUGH_ITEMS = "016000048";
         static readonly string[] CURRENCIES = { "", "gold", "honor_gold", "honor_silver", "ordeal_gold", "guild_gold", "equip_frag_gold", "quartz", "friend_point", "wood_point", "stone_point" };
 
         public static void GiveItem(Player player, string id, int count)
@@ -23,14 +28,34 @@ namespace GameServer
             items[id] = ((int?)items[id] ?? 0) + count;
         }
 
-        // Takes count of the item out of the player's bag; refused when fewer are held.
+        // A refusal answering the client's text id as its status and its message.
+        public static ApiError Refusal(string text)
+        {
+            return new ApiError(int.Parse(text), text);
+        }
+
+        // Refused when the player holds fewer than count of the item: an action that takes several things checks
+        // each before it takes the first.
+        public static void NeedItem(Player player, string id, int count)
+        {
+            if (((int?)player.State["player/item"]["item_data"][id] ?? 0) < count)
+                throw Refusal(NOT_ENOUGH_ITEMS);
+        }
+
+        public static void NeedGold(Player player, int gold)
+        {
+            if ((int)player.UserData["gold"] < gold)
+                throw Refusal(NOT_ENOUGH_GOLD);
+        }
+
+        // Takes count of the item out of the player's bag; refused when fewer are held (or none asked).
         public static void TakeItem(Player player, string id, int count)
         {
+            if (count <= 0)
+                throw Refusal(NOT_ENOUGH_ITEMS);
+            NeedItem(player, id, count);
             JObject items = (JObject)player.State["player/item"]["item_data"];
-            int held = (int?)items[id] ?? 0;
-            if (count <= 0 || held < count)
-                throw new ApiError(Server.STATUS_SERVER_ERROR, "not enough of item " + id);
-            items[id] = held - count;
+            items[id] = (int)items[id] - count;
         }
 
         // A reward of ENUM.ItemOneSlotType type: an item, or a currency by its ENUM.Currency id.
@@ -84,7 +109,7 @@ namespace GameServer
         {
             JObject quartz = (JObject)player.State["player/query_quartz"]["quartz_data"];
             if ((int)quartz["free"] + (int)quartz["paid"] < cost)
-                throw new ApiError(Server.STATUS_SERVER_ERROR, "not enough quartz");
+                throw Refusal(NOT_ENOUGH_QUARTZ);
             int free = Math.Min((int)quartz["free"], cost);
             quartz["free"] = (int)quartz["free"] - free;
             quartz["paid"] = (int)quartz["paid"] - (cost - free);
@@ -99,6 +124,8 @@ namespace GameServer
                 SpendQuartz(player, price);
                 return;
             }
+            if (currency == GOLD)
+                NeedGold(player, price);
             string name = UserDataField(player, currency.ToString());
             if (name == null || (int)player.UserData[name] < price)
                 throw new ApiError(Server.STATUS_SERVER_ERROR, "not enough currency " + currency);

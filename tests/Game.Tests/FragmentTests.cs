@@ -1,7 +1,7 @@
 // A new player's fragments after stage 1-1 is won (Mira's fragments and universal fragments drop): the bag lists Mira's
 // under the Fragment tab, not under Material, and decomposes three of them into fragment coins (item info -> decompose
 // -> confirm); the star-up page's exchange turns two universal fragments into two of the unit's own. The server keeps
-// each count.
+// each count; with none held, the exchange is refused and the player told so.
 using System;
 using Player;
 using Xunit;
@@ -83,6 +83,35 @@ namespace Game.Tests
                 Assert.Contains("charStarUp/fragmentAmount_text  \"22/20\"", host.Show().Replace("<color=#FFFFFFFF>", "").Replace("</color>", ""));
                 Assert.DoesNotContain("Popup_ItemExchange", host.Show());
                 Assert.Empty(UnityEngine.EngineHost.Errors);
+            }
+            finally
+            {
+                Environment.SetEnvironmentVariable("GAME_PLATFORM_ID", null);
+            }
+        }
+
+        [Fact]
+        public void WithNoUniversalFragmentsTheExchangeIsRefusedAndThePlayerToldSo()
+        {
+            Environment.SetEnvironmentVariable("GAME_PLATFORM_ID", "nouniversal-test-" + Guid.NewGuid().ToString("N"));
+            try
+            {
+                PlayerHost host = GameBoot.Start();
+                GameBoot.EnterLobby(host);
+                GameServer.Player player = GameServer.Players.Find("S1", Environment.GetEnvironmentVariable("GAME_PLATFORM_ID"));
+                int own = (int)player.State["player/item"]["item_data"]["frag_1001"];
+                Assert.True(host.Click("MainCamera/Canvas/GameLobby_Bottom/party_btn"), host.Show());
+                Assert.True(host.Click("MainCamera/Canvas/Party_Main/charForging_btn"), host.Show());
+                Assert.True(host.Click("MainCamera/Canvas/Forging_Main/starUp_btn"), host.Show());
+                Assert.True(host.Click("MainCamera/Canvas/Forging_Main/starUp_obj/charStarUp/multiFragment_btn"), host.Show());
+                Assert.True(host.Click("MainCamera/Canvas/Popup_ItemExchange/confirmBtnObj"), host.Show());
+                // the toast lasts 1 s: clicked without the Player's settling time
+                Assert.True(UnityEngine.EngineHost.Click(host.Find("MainCamera/Canvas/Popup_ExchangeConfirm/confirmBtnObj")));
+                UnityEngine.EngineHost.RunFor(0.5f);
+
+                Assert.Contains("Popup_ToastMessage/message_Text  \"" + ElneRo.Localization.GetString("016000048") + "\"", host.Show());
+                Assert.Equal(0, (int?)player.State["player/item"]["item_data"]["universal"] ?? 0);
+                Assert.Equal(own, (int)player.State["player/item"]["item_data"]["frag_1001"]);
             }
             finally
             {

@@ -1,6 +1,7 @@
 // The player puts a soul on a unit from the lobby: training menu -> souls -> the unit's exclusive soul -> equip; the
 // server keeps the soul on the unit's first space, and the soul screen shows it there with the stat it adds. A locked
-// space opens for the quartz of its row once the player has its level (the welcome mail's exp), and not below it.
+// space opens for the quartz of its row once the player has its level (the welcome mail's exp), and not below it, nor
+// with too little quartz: the server's refusal is shown as the client's text for it.
 using System;
 using Player;
 using UnityEngine;
@@ -70,6 +71,43 @@ namespace Game.Tests
                 Assert.Equal(2, (int)player.State["player/get_soul_list"]["soul_number"]);
                 Assert.Equal(200, (int)player.State["player/query_quartz"]["quartz_data"]["free"]);
                 Assert.Contains("SoulBoard_Obj[2]/lvOpen_Text", host.Show());
+            }
+            finally
+            {
+                Environment.SetEnvironmentVariable("GAME_PLATFORM_ID", null);
+            }
+        }
+
+        [Fact]
+        public void ASpaceIsNotOpenedWithTooLittleQuartzAndThePlayerIsToldSo()
+        {
+            Environment.SetEnvironmentVariable("GAME_PLATFORM_ID", "soulquartz-test-" + Guid.NewGuid().ToString("N"));
+            try
+            {
+                string url = GameBoot.ServerUrl;
+                GameServer.Player player;
+                lock (GameServer.Server.Lock)
+                {
+                    player = GameServer.Players.Create("S1", Environment.GetEnvironmentVariable("GAME_PLATFORM_ID"));
+                    player.State["player/query_quartz"]["quartz_data"]["free"] = 10;
+                }
+                PlayerHost host = GameBoot.Start(url);
+                GameBoot.EnterLobby(host);
+                Assert.True(host.Click("MainCamera/Canvas/GameLobby_Bottom/email_btn"), host.Show());
+                Assert.True(host.Click("MainCamera/Canvas/Mail_Main/bottomObj/Mail/ReceiveAll_Btn"), host.Show());
+                Assert.True(host.Click("MainCamera/Canvas/Popup_CommonMessage/middle_Button"), host.Show());
+                Assert.True(host.Click("MainCamera/Canvas/Member_Top/Back_Btn"), host.Show());
+                Assert.True(host.Click("MainCamera/Canvas/GameLobby_Bottom/practice_btn"), host.Show());
+                Assert.True(host.Click("MainCamera/Canvas/PracticeMenu_Main/soul_btn"), host.Show());
+
+                Assert.True(host.Click("MainCamera/Canvas/Soul_Main/SoulBoard_Obj[1]/emptyorLock_Obj"), host.Show());
+                // the toast lasts 1 s: clicked without the Player's settling time
+                Assert.True(EngineHost.Click(host.Find("MainCamera/Canvas/Popup_CommonMessage/right_Button")));
+                EngineHost.RunFor(0.5f);
+                Assert.Contains("Popup_ToastMessage/message_Text  \"" + ElneRo.Localization.GetString("1007") + "\"", host.Show());
+                Assert.Equal(1, (int)player.State["player/get_soul_list"]["soul_number"]);
+                Assert.Equal(10, (int)player.State["player/query_quartz"]["quartz_data"]["free"]);
+                Assert.Contains("SoulBoard_Obj[1]/lvOpen_Text", host.Show());
             }
             finally
             {
