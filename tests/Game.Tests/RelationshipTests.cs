@@ -1,5 +1,5 @@
 // The player gives a unit gifts from the lobby: units -> a unit's card -> relationship -> the Flower Bouquet gift twice;
-// the unit's intimacy level shown rises and the server keeps the level and the gifts spent. One-click gifts give all the
+// the unit's intimacy level shown rises and the server keeps the level and the gifts spent. One-click use gives all the
 // gifts held at once, and the grade reached is shown. The exceed tabs of a unit at relationship level 20 list its exceed
 // skills, and one exceed grade up spends the materials shown, kept by the server; its point is put in a skill from the
 // skill's slot and given back by Reset. Each tab shows only its own buttons. The voices tab opens the lines of the grade
