@@ -41,7 +41,7 @@ namespace Game.Tests
                 Assert.True(host.Click("MainCamera/Canvas/Popup_SoulSelect/sort_Btn"), host.Show());
                 Assert.True(host.Click("MainCamera/Canvas/Popup_SoulSelect/sortlist_obj/starSort_Btn"), host.Show());
                 Assert.True(host.Click("MainCamera/Canvas/Popup_SoulSelect/soul_Obj(Clone)"), host.Show());
-                Assert.Contains("Popup_SoulSelect/targetSoul/60001/plusValue_Text  \"+2\"", host.Show());
+                Assert.Contains("Popup_SoulSelect/targetSoul/have_Obj/60001/plusValue_Text  \"+2\"", host.Show());
                 Assert.Contains("Popup_SoulSelect/plusValue_Obj(Clone)/beforeValue_Text  \"+2%\"", host.Show());
 
                 JObject souls = (JObject)player.State["player/get_soul_list"]["soul_data"];

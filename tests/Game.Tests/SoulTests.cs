@@ -1,6 +1,7 @@
 // The player puts a soul on a unit from the lobby: training menu -> souls -> the unit's exclusive soul -> equip; the
 // server keeps the soul on the unit's first space, and the soul screen shows it there with the stat it adds. A locked
 // space opens for the quartz of its row once the player has its level (the welcome mail's exp), and not below it.
+// From another unit's slot the soul picker lists each soul, marking the worn one, and a soul picked there is equipped.
 using System;
 using Player;
 using UnityEngine;
@@ -30,6 +31,17 @@ namespace Game.Tests
                 GameServer.Player player = GameServer.Players.Find("S1", Environment.GetEnvironmentVariable("GAME_PLATFORM_ID"));
                 Assert.Equal(1001, (int)player.State["player/get_soul_list"]["soul_data"]["1"]["unit_id"]);
                 Assert.Equal(1, (int)player.State["player/get_soul_list"]["soul_data"]["1"]["space"]);
+
+                // another unit's slot: the picker lists each soul (filled once seen), "Equipped" only on the worn one
+                Assert.True(host.Click("MainCamera/Canvas/Member_Bot/1002"), host.Show());
+                Assert.True(host.Click("MainCamera/Canvas/Soul_Main/SoulBoard_Obj[0]/emptyorLock_Obj"), host.Show());
+                string shown = host.Show();
+                Assert.Equal(3, shown.Split("Popup_SoulSelect/soul_Obj(Clone)/60001/nameText  \"Soul of Flame\"").Length - 1);
+                Assert.Equal(2, shown.Split("onEquip_Text  \"Equipped\"").Length);
+                Assert.DoesNotContain("Popup_SoulSelect/mainSoul/have_Obj", shown);
+                Assert.True(host.Click("MainCamera/Canvas/Popup_SoulSelect/soul_Obj(Clone)#2"), host.Show());
+                Assert.True(host.Click("MainCamera/Canvas/Popup_SoulSelect/equiporRemove_Btn"), host.Show());
+                Assert.Equal(1002, (int)player.State["player/get_soul_list"]["soul_data"]["2"]["unit_id"]);
                 Assert.Empty(EngineHost.Errors);
             }
             finally

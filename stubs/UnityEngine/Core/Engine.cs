@@ -37,6 +37,7 @@ namespace UnityEngine
                 MarkDestroyed(go);
             s_Roots = new List<GameObject>();
             s_Behaviours = new List<MonoBehaviour>();
+            s_Renderers = new List<Renderer>();
             s_Coroutines = new List<Coroutine>();
             s_Invokes = new List<InvokeEntry>();
             s_PendingDestroy = new List<KeyValuePair<Object, float>>();
@@ -148,6 +149,8 @@ namespace UnityEngine
                 c.m_Awoken = true;
                 if (c is MonoBehaviour mb)
                     s_Behaviours.Add(mb);
+                else if (c is Renderer r)
+                    s_Renderers.Add(r);
                 CallMessage(c, "Awake");
             }
             if (c is Behaviour b && !b.m_Live && b.isActiveAndEnabled)
@@ -185,6 +188,11 @@ namespace UnityEngine
                 }
                 if (c is MonoBehaviour mb)
                     StopCoroutines(mb);
+                else if (c is Renderer r && r.m_Visible)
+                {
+                    r.m_Visible = false;
+                    SendToBehaviours(go, "OnBecameInvisible");
+                }
             }
             foreach (Transform child in go.transform.m_Children.ToArray())
                 Deactivate(child.gameObject);
@@ -488,6 +496,36 @@ namespace UnityEngine
             }
         }
 
+        // ---- visibility ----
+
+        // The renderers that have been awoken. Nothing is drawn: a renderer is seen while its object is active in the
+        // scene; the scripts on its object get OnBecameVisible at the next render (below), OnBecameInvisible as the
+        // object is hidden or destroyed (Deactivate).
+        static List<Renderer> s_Renderers = new List<Renderer>();
+
+        static void RunVisibility()
+        {
+            s_Renderers.RemoveAll(r => r.m_Destroyed);
+            for (int i = 0; i < s_Renderers.Count; i++)
+            {
+                Renderer r = s_Renderers[i];
+                if (!r.m_Visible && !r.m_Destroyed && r.m_GameObject.activeInHierarchy)
+                {
+                    r.m_Visible = true;
+                    SendToBehaviours(r.m_GameObject, "OnBecameVisible");
+                }
+            }
+        }
+
+        static void SendToBehaviours(GameObject go, string message)
+        {
+            foreach (Component c in go.m_Components.ToArray())
+            {
+                if (c is MonoBehaviour mb && mb.m_Awoken && !mb.m_Destroyed)
+                    CallMessage(mb, message);
+            }
+        }
+
         // ---- the frame ----
 
         internal static void Frame()
@@ -529,6 +567,7 @@ namespace UnityEngine
                 if (mb.m_Started && mb.m_Live && !mb.m_Destroyed)
                     CallMessage(mb, "LateUpdate");
             }
+            RunVisibility();
             RunCoroutines(true);
             RunPendingDestroys(false);
             Time.Advance();

@@ -38,6 +38,7 @@ namespace UnityEngine
         [SerializeField] string m_SortingLayerName = "Default";
         [SerializeField] int m_SortingOrder;
         [SerializeField] Material[] m_Materials = new Material[0];
+        internal bool m_Visible;  // OnBecameVisible sent, OnBecameInvisible not yet
 
         public string sortingLayerName { get { return m_SortingLayerName; } set { m_SortingLayerName = value; } }
 
