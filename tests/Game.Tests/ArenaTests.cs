@@ -34,7 +34,7 @@ namespace Game.Tests
                 host.Wait(3f);
                 string shown = host.Show();
                 int weakRank = (int)weak.State["arena"]["rank"];
-                Assert.Contains("Arena_Main/" + strong.Uid + "/Power/Value_Text  \"10100\"", shown);
+                Assert.Contains("Arena_Main/" + strong.Uid + "/Power/Value_Text  \"9299\"", shown);
                 Assert.Contains("Arena_Main/" + weak.Uid + "/PlayerName_Text  \"Player" + weak.Uid + "\"", shown);
                 Assert.Contains("Arena_Main/" + weak.Uid + "/TextRank/Value_Text  \"" + weakRank + "\"", shown);
                 Assert.Contains("Arena_Main/titleRankObj/Value_Text  \"" + (weakRank + 1) + "\"", shown);

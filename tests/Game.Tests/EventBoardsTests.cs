@@ -200,7 +200,7 @@ namespace Game.Tests
         public void ThePowerReachedIsClaimedFromTheNewServerRanking()
         {
             Click("15_115");
-            Assert.Contains("NewServerCompetition/nowPowarText  \"4200\"", m_Host.Show());
+            Assert.Contains("NewServerCompetition/nowPowarText  \"1198\"", m_Host.Show());
             Click("NewServerCompetition/eventNewServerCompetitionOneSlotObj(Clone)/confirmBtnObj");
             CloseObtain();
             Assert.Equal(5 + 2, Item("10001"));

@@ -2,7 +2,7 @@
 // and 1-2 won, then back to the lobby): an EXP item and the one-key level-up raise it to the player's level (a second
 // one-key is refused there; sorted by level, the unit list puts it first), its limit is broken and its star raised with
 // the template's materials and fragments; skill points run out after a skill level-up and are bought with quartz. The
-// server keeps each change and takes each price.
+// server keeps each change and takes each price. A unit fought as an enemy keeps its own power.
 using System;
 using System.Linq;
 using System.Text.RegularExpressions;
@@ -94,6 +94,29 @@ namespace Game.Tests
                 Assert.Equal(5300 - 1000 - 2000, (int)player.UserData["gold"]);
                 Assert.True(host.Click("MainCamera/Canvas/Forging_Main/starUp_obj/charStarUp/charFragment_btn"), host.Show());
                 Assert.Equal(2, (int)unit["star_lv"]);
+                Assert.Empty(EngineHost.Errors);
+            }
+            finally
+            {
+                Environment.SetEnvironmentVariable("GAME_PLATFORM_ID", null);
+            }
+        }
+
+        // Stages 1-1 and 1-2 fight Bran and Cyra as enemies: Cyra's power stays her own (the formula's, as the server
+        // seeds it) and rises at her level-up
+        [Fact]
+        public void AUnitsPowerIsItsOwnAfterABattleAgainstItsLikenessAndRisesAtALevelUp()
+        {
+            try
+            {
+                PlayerHost host = OpenForging("power", out _);
+                Assert.True(host.Click("MainCamera/Canvas/Member_Bot/1003"), host.Show());
+                Assert.Contains("leftFrame/charInfo/power_obj/Value_Text  \"303\"", host.Show());
+                Assert.True(host.Click("MainCamera/Canvas/Forging_Main/lvUpPage_obj/charUpGrade/levelUp_Btn"), host.Show());
+                Assert.True(host.Click("MainCamera/Canvas/Popup_OneKeyLevelUp/confirm_btn"), host.Show());
+                string shown = host.Show();
+                Assert.Contains("leftFrame/charInfo/power_obj/Value_Text  \"305\"", shown);
+                Assert.Contains("powerShow_Obj/plus_Text  \"+2\"", shown);
                 Assert.Empty(EngineHost.Errors);
             }
             finally

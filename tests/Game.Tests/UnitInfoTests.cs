@@ -24,7 +24,7 @@ namespace Game.Tests
                 string show = host.Show();
                 Assert.Contains("PartyUnitInfo_Main/unitInfo/name_text  \"Aria\"", show);
                 Assert.Contains("PartyUnitInfo_Main/unitInfo/lv_text  \"" + ElneRo.Localization.GetString("033000004") + "1\"", show);
-                Assert.Contains("PartyUnitInfo_Main/unitInfo/power_text  \"" + ElneRo.Localization.GetString("036000033") + "1200\"", show);
+                Assert.Contains("PartyUnitInfo_Main/unitInfo/power_text  \"" + ElneRo.Localization.GetString("036000033") + "298\"", show);
                 Assert.Contains("PartyUnitInfo_Main/unitInfo/states_text[0]  \"" + ElneRo.Localization.GetString("036000036") + "129\"", show);
                 Assert.Contains("PartyUnitInfo_Main/unitInfo/fates_obj[0]/name_text  \"Old Friends\"", show);
                 Assert.Contains("PartyUnitInfo_Main/unitInfo/fates_obj[1]/name_text  \"Aria's Awakening\"", show);

@@ -487,7 +487,7 @@ public class CharacterStatManager : MonoBehaviourSingleton<CharacterStatManager>
         int totalPower = (allStatPower + otherPower + skillPower);
 
         var powerInfo = new PowerInfo(data.id, totalPower);
-        m_PowerInfoDict[data.id] = powerInfo;
+        if (!force) m_PowerInfoDict[data.id] = powerInfo; // a forced power (a battle's enemy, whose id may be a player unit's) is not kept
 
         return totalPower;
     }
