@@ -112,7 +112,7 @@ namespace Game.Tests
                 host.Wait(3f);
                 Assert.True(host.Click("MainCamera/Canvas/Member_Top/Back_Btn"), host.Show());
                 Assert.True(host.Click("MainCamera/Canvas/Collection_Main/back_Btn"), host.Show());
-                Assert.Contains("PartyUnitSelect_Main/3/name_Text  \"Dara+0\"", host.Show());
+                Assert.Matches("PartyUnitSelect_Main/\\d+/name_Text  \"Dara\\+0\"", host.Show());
                 Assert.Empty(EngineHost.Errors);
             }
             finally

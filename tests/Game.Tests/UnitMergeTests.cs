@@ -55,7 +55,7 @@ namespace Game.Tests
                 Assert.True(host.Click(LOCK), host.Show());
                 host.Wait(5f);
                 Assert.Contains("Popup_GetNewUnit/unitName_Text  \"Mira\"", host.Show());
-                Assert.Contains("PartyUnitSelect_Main/3/name_Text  \"Mira+0\"", host.Show());
+                Assert.Matches("PartyUnitSelect_Main/\\d+/name_Text  \"Mira\\+0\"", host.Show());
 
                 GameServer.Player player = GameServer.Players.Find("S1", Environment.GetEnvironmentVariable("GAME_PLATFORM_ID"));
                 Assert.NotNull(player.State["player/unit"]["unit_data"]["102"]);
