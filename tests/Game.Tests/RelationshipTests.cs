@@ -26,8 +26,8 @@ namespace Game.Tests
 
                 Assert.True(host.Click("MainCamera/Canvas/GameLobby_Bottom/member_btn"), host.Show());
                 host.Wait(1f);
-                Assert.True(host.Click("MainCamera/Canvas/PartyUnitSelect_Main/0/character_Obj/charDetail_Btn"), host.Show());
-                Assert.True(host.Click("MainCamera/Canvas/PartyUnitSelect_Main/relationship_Btn"), host.Show());
+                Assert.True(host.Click("MainCamera/Canvas/PartyUnitSelect_Main/0/HaveChar/charDetail_Btn"), host.Show());
+                Assert.True(host.Click("MainCamera/Canvas/PartyUnitSelect_Main/detailFrame_Obj/ButtonRect/relationship_Btn"), host.Show());
                 host.Wait(1f);
                 Assert.Contains("Popup_Relationship/level_text  \"1\"", host.Show());
                 Assert.Contains("Popup_Relationship/relationship_panel/90001/countText  \"3\"", host.Show());
@@ -61,8 +61,8 @@ namespace Game.Tests
                 GameBoot.EnterLobby(host);
                 Assert.True(host.Click("MainCamera/Canvas/GameLobby_Bottom/member_btn"), host.Show());
                 host.Wait(1f);
-                Assert.True(host.Click("MainCamera/Canvas/PartyUnitSelect_Main/0/character_Obj/charDetail_Btn"), host.Show());
-                Assert.True(host.Click("MainCamera/Canvas/PartyUnitSelect_Main/relationship_Btn"), host.Show());
+                Assert.True(host.Click("MainCamera/Canvas/PartyUnitSelect_Main/0/HaveChar/charDetail_Btn"), host.Show());
+                Assert.True(host.Click("MainCamera/Canvas/PartyUnitSelect_Main/detailFrame_Obj/ButtonRect/relationship_Btn"), host.Show());
                 Assert.True(host.Click("MainCamera/Canvas/Popup_Relationship/relationship_panel/one_click_obj"), host.Show());
                 Assert.Contains("Popup_RelationOneClick/after_lv_text  \"3\"", host.Show());
                 Assert.True(host.Click("MainCamera/Canvas/Popup_RelationOneClick/confirm_btn"), host.Show());
@@ -91,8 +91,8 @@ namespace Game.Tests
                 GameBoot.EnterLobby(host);
                 Assert.True(host.Click("MainCamera/Canvas/GameLobby_Bottom/member_btn"), host.Show());
                 host.Wait(1f);
-                Assert.True(host.Click("MainCamera/Canvas/PartyUnitSelect_Main/2/character_Obj/charDetail_Btn"), host.Show());
-                Assert.True(host.Click("MainCamera/Canvas/PartyUnitSelect_Main/relationship_Btn"), host.Show());
+                Assert.True(host.Click("MainCamera/Canvas/PartyUnitSelect_Main/2/HaveChar/charDetail_Btn"), host.Show());
+                Assert.True(host.Click("MainCamera/Canvas/PartyUnitSelect_Main/detailFrame_Obj/ButtonRect/relationship_Btn"), host.Show());
                 Assert.DoesNotContain("exceed_skill_info_btn", host.Show());
                 Assert.True(host.Click("MainCamera/Canvas/Popup_Relationship/exceed_tab"), host.Show());
                 Assert.Contains("Popup_Relationship/exceed_panel/group_1/layer_1/x_1/point_Text  \"0\"", host.Show());
@@ -138,8 +138,8 @@ namespace Game.Tests
                 GameBoot.EnterLobby(host);
                 Assert.True(host.Click("MainCamera/Canvas/GameLobby_Bottom/member_btn"), host.Show());
                 host.Wait(1f);
-                Assert.True(host.Click("MainCamera/Canvas/PartyUnitSelect_Main/0/character_Obj/charDetail_Btn"), host.Show());
-                Assert.True(host.Click("MainCamera/Canvas/PartyUnitSelect_Main/relationship_Btn"), host.Show());
+                Assert.True(host.Click("MainCamera/Canvas/PartyUnitSelect_Main/0/HaveChar/charDetail_Btn"), host.Show());
+                Assert.True(host.Click("MainCamera/Canvas/PartyUnitSelect_Main/detailFrame_Obj/ButtonRect/relationship_Btn"), host.Show());
                 Assert.True(host.Click("MainCamera/Canvas/Popup_Relationship/sound_tab"), host.Show());
                 string row = "MainCamera/Canvas/Popup_Relationship/sound_panel/sound_obj(Clone)#";
                 Assert.Equal("Reach Grade 2 to unlock.", host.Find(row + "3/lockedObj/Locked_Text").GetComponent<Text>().text);

@@ -11,7 +11,7 @@ namespace Game.Tests
 {
     public class UnitMergeTests
     {
-        const string LOCK = "MainCamera/Canvas/PartyUnitSelect_Main/0/character_Obj/lock_Obj";
+        const string LOCK = "MainCamera/Canvas/PartyUnitSelect_Main/0/HaveChar/lock_Obj";
 
         static void OpenUncollected(PlayerHost host)
         {
