@@ -21,9 +21,9 @@ namespace Game.Tests
 
                 Assert.True(host.Click("MainCamera/Canvas/GameLobby_Bottom/party_btn"), host.Show());
                 Assert.True(host.Click("MainCamera/Canvas/Party_Main/0"), host.Show());
-                Assert.Contains("EquipUpgradeBoard/enhanceEquipLv_Obj/EquipLevel_Text  \"1 / 5\"", host.Show());
-                Assert.True(host.Click("MainCamera/Canvas/Equip_Main/EquipUpgradeBoard/oneKeyEnhance_Btn"), host.Show());
-                Assert.Contains("EquipUpgradeBoard/enhanceEquipLv_Obj/EquipLevel_Text  \"5 / 5\"", host.Show());
+                Assert.Contains("EquipUpgradeBoard/enhance_Obj/enhanceEquipLv_Obj/EquipLevel_Text  \"1 / 5\"", host.Show());
+                Assert.True(host.Click("MainCamera/Canvas/Equip_Main/EquipUpgradeBoard/enhance_Obj/enhanceNormal_Obj/oneKeyEnhance_Btn"), host.Show());
+                Assert.Contains("EquipUpgradeBoard/enhance_Obj/enhanceEquipLv_Obj/EquipLevel_Text  \"5 / 5\"", host.Show());
                 Assert.Contains("Equip_Main/Equip_obj[0]/Level_Text  \"LV.5\"", host.Show());
 
                 GameServer.Player player = GameServer.Players.Find("S1", Environment.GetEnvironmentVariable("GAME_PLATFORM_ID"));

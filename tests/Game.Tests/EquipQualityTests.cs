@@ -29,15 +29,15 @@ namespace Game.Tests
 
                 Assert.True(host.Click("MainCamera/Canvas/GameLobby_Bottom/party_btn"), host.Show());
                 Assert.True(host.Click("MainCamera/Canvas/Party_Main/0"), host.Show());
-                Assert.Contains("EquipUpgradeBoard/enhanceEquipLv_Obj/EquipLevel_Text  \"5 / 5\"", host.Show());
-                Assert.Contains("EquipUpgradeBoard/levelbreakCost_Obj  \"[gold] 1,000\"", host.Show());
+                Assert.Contains("EquipUpgradeBoard/enhance_Obj/enhanceEquipLv_Obj/EquipLevel_Text  \"5 / 5\"", host.Show());
+                Assert.Contains("EquipUpgradeBoard/enhance_Obj/enhanceLimitBreak_Obj/levelbreakCost_Obj  \"[gold] 1,000\"", host.Show());
 
-                Assert.True(host.Click("MainCamera/Canvas/Equip_Main/EquipUpgradeBoard/levelBreak_Btn"), host.Show());
+                Assert.True(host.Click("MainCamera/Canvas/Equip_Main/EquipUpgradeBoard/enhance_Obj/enhanceLimitBreak_Obj/levelBreak_Btn"), host.Show());
                 host.Wait(5f);
                 Assert.Contains("Popup_EquipQualityUp/name_text  \"Aria's Weapon\"", host.Show());
                 Assert.True(host.Click("MainCamera/Canvas/Popup_EquipQualityUp/tab_btn"), host.Show());
                 Assert.DoesNotContain("Popup_EquipQualityUp/", host.Show());
-                Assert.Contains("EquipUpgradeBoard/enhanceEquipLv_Obj/EquipLevel_Text  \"5 / 10\"", host.Show());
+                Assert.Contains("EquipUpgradeBoard/enhance_Obj/enhanceEquipLv_Obj/EquipLevel_Text  \"5 / 10\"", host.Show());
 
                 Assert.Contains("Equip_Main/Equip_obj[0]/Plus_Text  \"+1\"", host.Show());
                 Assert.Equal(1, (int)player.State["player/unit"]["unit_data"]["1001"]["equip_info"][0][1]);

@@ -20,10 +20,13 @@ namespace Game.Tests
 
                 Assert.True(host.Click("MainCamera/Canvas/GameLobby_Bottom/party_btn"), host.Show());
                 Assert.True(host.Click("MainCamera/Canvas/Party_Main/0"), host.Show());
-                Assert.Contains("EquipUpgradeBoard/enhanceEquipLv_Obj/EquipLevel_Text  \"1 / 5\"", host.Show());
-                Assert.Contains("EquipUpgradeBoard/enhanceCost_Obj  \"[gold] 100\"", host.Show());
-                Assert.True(host.Click("MainCamera/Canvas/Equip_Main/EquipUpgradeBoard/enhance_Btn"), host.Show());
-                Assert.Contains("EquipUpgradeBoard/enhanceEquipLv_Obj/EquipLevel_Text  \"2 / 5\"", host.Show());
+                Assert.Contains("EquipUpgradeBoard/enhance_Obj/enhanceEquipLv_Obj/EquipLevel_Text  \"1 / 5\"", host.Show());
+                Assert.Contains("EquipUpgradeBoard/enhance_Obj/enhanceNormal_Obj/enhanceCost_Obj  \"[gold] 100\"", host.Show());
+                // the enhance tab shows neither the star-up tab's parts nor the limit break
+                Assert.DoesNotContain("EquipUpgradeBoard/starUp_Obj", host.Show());
+                Assert.DoesNotContain("enhanceLimitBreak_Obj", host.Show());
+                Assert.True(host.Click("MainCamera/Canvas/Equip_Main/EquipUpgradeBoard/enhance_Obj/enhanceNormal_Obj/enhance_Btn"), host.Show());
+                Assert.Contains("EquipUpgradeBoard/enhance_Obj/enhanceEquipLv_Obj/EquipLevel_Text  \"2 / 5\"", host.Show());
                 Assert.Contains("Equip_Main/Equip_obj[0]/Level_Text  \"LV.2\"", host.Show());
 
                 GameServer.Player player = GameServer.Players.Find("S1", Environment.GetEnvironmentVariable("GAME_PLATFORM_ID"));

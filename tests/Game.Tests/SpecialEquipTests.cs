@@ -21,15 +21,15 @@ namespace Game.Tests
                 Assert.True(host.Click("MainCamera/Canvas/GameLobby_Bottom/party_btn"), host.Show());
                 Assert.True(host.Click("MainCamera/Canvas/Party_Main/0"), host.Show());
                 Assert.True(host.Click("MainCamera/Canvas/Equip_Main/Equip_obj[4]"), host.Show());
-                Assert.Contains("EquipUpgradeBoard/enhanceEquipName_Text  \"Aria's Medal+0\"", host.Show());
-                Assert.True(host.Click("MainCamera/Canvas/Equip_Main/EquipUpgradeBoard/token_exp_01"), host.Show());
-                Assert.True(host.Click("MainCamera/Canvas/Equip_Main/EquipUpgradeBoard/token_exp_01"), host.Show());
+                Assert.Contains("EquipUpgradeBoard/enhance_Obj/enhanceEquipName_Text  \"Aria's Medal+0\"", host.Show());
+                Assert.True(host.Click("MainCamera/Canvas/Equip_Main/EquipUpgradeBoard/enhance_Obj/enhanceSpecial_Obj/token_exp_01"), host.Show());
+                Assert.True(host.Click("MainCamera/Canvas/Equip_Main/EquipUpgradeBoard/enhance_Obj/enhanceSpecial_Obj/token_exp_01"), host.Show());
 
-                Assert.Contains("EquipUpgradeBoard/enhanceEquipLv_Obj/EquipLevel_Text  \"2 / 5\"", host.Show());
+                Assert.Contains("EquipUpgradeBoard/enhance_Obj/enhanceEquipLv_Obj/EquipLevel_Text  \"2 / 5\"", host.Show());
                 Assert.Contains("Equip_obj[4]/Level_Text  \"LV.2\"", host.Show());
                 Assert.Equal(2, (int)player.State["player/unit"]["unit_data"]["1001"]["equip_info"][4][0]);
                 Assert.Equal(0, (int)player.State["player/item"]["item_data"]["token_exp_01"]);
-                Assert.True(host.Click("MainCamera/Canvas/Equip_Main/EquipUpgradeBoard/token_exp_01"), host.Show());
+                Assert.True(host.Click("MainCamera/Canvas/Equip_Main/EquipUpgradeBoard/enhance_Obj/enhanceSpecial_Obj/token_exp_01"), host.Show());
                 Assert.Equal(2, (int)player.State["player/unit"]["unit_data"]["1001"]["equip_info"][4][0]);
                 Assert.Empty(EngineHost.Errors);
             }
