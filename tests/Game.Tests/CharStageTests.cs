@@ -21,17 +21,19 @@ namespace Game.Tests
                 GameBoot.EnterLobby(host);
                 Assert.True(host.Click("MainCamera/Canvas/GameLobby_Main/improve_btn"), host.Show());
                 Assert.True(host.Click("MainCamera/Canvas/ImproveMenu/charStage_btn"), host.Show());
+                // the stage page's tabs and list show only once a character's stages are opened
+                Assert.DoesNotContain("CharStage_Main/stage_view", host.Show());
                 Assert.True(host.Click("MainCamera/Canvas/CharStage_Main/start_btn"), host.Show());
-                Assert.True(host.Click("MainCamera/Canvas/CharStage_Main/stage_obj(Clone)/start_button"), host.Show());
+                Assert.True(host.Click("MainCamera/Canvas/CharStage_Main/stage_view/stage_obj(Clone)/start_button"), host.Show());
                 host.Wait(40f);
                 Assert.True(host.Click("MainCamera/Canvas/Popup_BattleWin/continueObj"), host.Show());
                 host.Wait(8f);
                 Assert.True(host.Click("MainCamera/Canvas/Popup_StageFinish/continueObj"), host.Show());
                 host.Wait(5f);
-                const string count = "CharStage_Main/counttime_text  \"";
+                const string count = "CharStage_Main/stage_view/counttime_text  \"";
                 Assert.Contains(count + Localization.GetString("018000006") + "2/3\"", host.Show());
 
-                Assert.True(host.Click("MainCamera/Canvas/CharStage_Main/stage_obj(Clone)/start_button"), host.Show());
+                Assert.True(host.Click("MainCamera/Canvas/CharStage_Main/stage_view/stage_obj(Clone)/start_button"), host.Show());
                 host.Wait(3f);
                 Assert.Contains("Popup_CharStageSweepResult/gold_text  \"+ 100\"", host.Show());
                 GameServer.Player player = GameServer.Players.Find("S1", Environment.GetEnvironmentVariable("GAME_PLATFORM_ID"));
@@ -39,7 +41,7 @@ namespace Game.Tests
                 Assert.True(host.Click("MainCamera/Canvas/Popup_CharStageSweepResult/close_btn"), host.Show());
                 Assert.Contains(count + Localization.GetString("018000006") + "1/3\"", host.Show());
 
-                Assert.True(host.Click("MainCamera/Canvas/CharStage_Main/stroybtn"), host.Show());
+                Assert.True(host.Click("MainCamera/Canvas/CharStage_Main/stage_view/stroybtn"), host.Show());
                 host.Wait(5f);
                 Assert.Contains("Novel_Main/mainText  \"" + Localization.GetString("417101101").Substring(0, 15) + "\\n", host.Show());
                 Assert.True(EngineHost.Errors.Count == 0, string.Join("\n", EngineHost.Errors));
