@@ -24,17 +24,19 @@ namespace Game.Tests
                 GameBoot.EnterLobby(host);
                 Assert.True(host.Click("MainCamera/Canvas/GameLobby_Bottom/guild_btn"), host.Show());
                 host.Wait(8f);
+                // the building menu shows only for a building chosen
+                Assert.DoesNotContain("GuildIsland_Main/menu_with_enter", host.Show());
                 Assert.True(host.Click("MainCamera/Canvas/GuildIsland_Main/Guild_Dining"), host.Show());
                 host.Wait(2f);
-                Assert.Contains("GuildIsland_Main/menu_invest_bar/InvestmentBar_Text  \"0/30\"", host.Show());
-                Assert.True(host.Click("MainCamera/Canvas/GuildIsland_Main/menu_invest_btn"), host.Show());
+                Assert.Contains("GuildIsland_Main/menu_with_enter/menu_invest_bar/InvestmentBar_Text  \"0/30\"", host.Show());
+                Assert.True(host.Click("MainCamera/Canvas/GuildIsland_Main/menu_with_enter/menu_invest_btn"), host.Show());
                 Assert.True(host.Click("MainCamera/Canvas/Popup_GuildIslandInvestment/confirm_btn"), host.Show());
 
                 Assert.Equal(10, (int)corps.Buildings["Guild_Dining"]["exp"]);
                 Assert.Equal(0, (int)corps.Buildings["Guild_Cloth"]["exp"]);
                 Assert.Equal(1, GameServer.GuildDonate.TimesToday(player));
                 Assert.Equal(guildGold + 20, (int)player.UserData["guild_gold"]);
-                Assert.Contains("GuildIsland_Main/menu_invest_bar/InvestmentBar_Text  \"10/30\"", host.Show());
+                Assert.Contains("GuildIsland_Main/menu_with_enter/menu_invest_bar/InvestmentBar_Text  \"10/30\"", host.Show());
             }
             finally
             {

@@ -80,7 +80,7 @@ namespace Game.Tests
 
                 Assert.True(host.Click("MainCamera/Canvas/GuildIsland_Main/Guild_Temple"), host.Show());
                 host.Wait(2f);
-                Assert.True(host.Click("MainCamera/Canvas/GuildIsland_Main/menu_enter_btn"), host.Show());
+                Assert.True(host.Click("MainCamera/Canvas/GuildIsland_Main/menu_with_enter/menu_enter_btn"), host.Show());
                 host.Wait(3f);
                 Assert.True(host.Click("MainCamera/Canvas/MythEquip_Main/donateBtnObj"), host.Show());
                 Assert.True(host.Click("MainCamera/Canvas/Popup_CommonMessage/right_Button"), host.Show());
