@@ -611,10 +611,10 @@ namespace ENUM
     /// </summary>
     public enum CharacterTalent
     {
-        R = 1,
-        SR = 2,
-        SSR = 3,
-        UR = 4,
+        R = 11,
+        SR = 12,
+        SSR = 13,
+        UR = 14,
     }
 
     public enum CharacterTagType
@@ -753,11 +753,11 @@ namespace ENUM
         Exp = 22,
         Challenge = 23,
         Cave = 5,
-        Arena = 6,
+        Arena = 9,
         Prologue = 7,
         GuildWar = 10,
         EventBoss = 11,
-        EventPvp = 12,
+        EventPvp = 16,
         // 角色關卡: player/unit_stage 的 stage_data 以此為鍵 (CharStage_Main 以 type - 12 對應三個分頁)
         CharMain = 13,
         CharLove = 14,

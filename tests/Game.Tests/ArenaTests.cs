@@ -1,7 +1,7 @@
 // The player goes from the lobby's missions to the arena, sees the players of the server ranked above as challenge
 // targets with their rank and power, and challenges one: the server spends a challenge and the battle scene loads; the
-// fight against the weaker team is won over game time, the server swaps the two ranks, the result pop-up shows the win
-// and leads back to the arena, which shows the new rank.
+// fight against the weaker team (whose Bran fills its side's energy and spends it on its skill) is won over game time,
+// the server swaps the two ranks, the result pop-up shows the win and leads back to the arena, which shows the new rank.
 using System;
 using ElneRo;
 using Player;
@@ -21,6 +21,7 @@ namespace Game.Tests
             strong.State["player/unit"]["unit_data"]["1001"]["power"] = 9000;
             GameServer.Player weak = GameServer.Players.Create("S1", "arena-test-weak-" + id);
             weak.State["player/party"]["party_data"]["1"] = new Newtonsoft.Json.Linq.JArray(1003, 0, 0, 0, 0);
+            weak.State["player/party"]["party_data"]["3"] = new Newtonsoft.Json.Linq.JArray(1002, 0, 0, 0, 0);
             try
             {
                 Environment.SetEnvironmentVariable("GAME_PLATFORM_ID", "arena-test-" + id);
@@ -48,7 +49,8 @@ namespace Game.Tests
                 Assert.Equal(weakRank.ToString(), DataManager.Instance.GetLastAreanEnemy().rank);
                 Assert.Empty(UnityEngine.EngineHost.Errors);
 
-                host.Wait(60f);
+                // The weak team's arena team (pk_team_number 3), Bran, fills its side's energy and spends it on its skill.
+                Assert.True(GameBoot.EnemyEnergyRoseAndFell(host, 60f));
                 Assert.Equal(GameplayManager.State.Clear, MonoBehaviourSingleton<GameplayManager>.Instance.GameState);
                 Assert.Equal(weakRank, (int)self.State["arena"]["rank"]);
                 Assert.Equal(weakRank + 1, (int)weak.State["arena"]["rank"]);

@@ -1,7 +1,7 @@
 // The event PvP runs from the lobby's PvP button: its board shows the fights left and the server's players ranked by
 // score, and the units of their event teams ranked; with no fight left the start button buys fights with quartz; a
-// fight against the nearest other player is fought to its end and the server keeps its result; the fight mission's
-// reward is claimed.
+// fight against the nearest other player (whose Bran fills its side's energy and spends it on its skill) is fought to
+// its end and the server keeps its result; the fight mission's reward is claimed.
 using System;
 using Newtonsoft.Json.Linq;
 using Player;
@@ -39,7 +39,7 @@ namespace Game.Tests
 
                 Assert.True(host.Click("MainCamera/Canvas/EventPvp_Main/startBtn"), host.Show());
                 Assert.Equal("Gameplay", UnityEngine.SceneManagement.SceneManager.GetActiveScene().name);
-                host.Wait(95f);
+                Assert.True(GameBoot.EnemyEnergyRoseAndFell(host, 95f));
                 Assert.Equal(1, (int)pvp["win_count"] + (int)pvp["lose_count"]);
                 Assert.Contains("EventPvp_Main/energyText  \"4 / 5\"", host.Show());
                 Assert.Contains("EventPvp_Main/playerInfoObj/Score_Text  \"" + pvp["score"] + "\"", host.Show());

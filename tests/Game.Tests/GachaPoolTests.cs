@@ -103,6 +103,8 @@ namespace Game.Tests
                 Assert.Equal((int)ENUM.GACHA_REWARD_TYPE.Unit, (int)draw["reward_type"]);
                 Assert.Equal("1004", (string)draw["reward_id"]);
                 Assert.Contains("Popup_GetNewUnit/unitName_Text  \"Dara\"", host.Show());
+                // Dara is UR (talent 14): her egg is of the SSR/UR colour.
+                Assert.Equal("img_ui_Jinja_Magatama3", GameBoot.Find<Egg_Slot>().Egg_image.sprite.name);
                 Assert.True(host.Click("MainCamera/Canvas/Popup_GetNewUnit/confirm_Btn"), host.Show());
                 Assert.DoesNotContain("Popup_GetNewUnit", host.Show());
                 Assert.NotNull(player.State["player/unit"]["unit_data"]["1004"]);

@@ -50,6 +50,22 @@ namespace Game.Tests
             return UnityEngine.Object.FindObjectsOfType<T>().FirstOrDefault(c => c.gameObject.activeInHierarchy);
         }
 
+        // Runs the battle for that much game time; whether the enemy side's energy (the arena's and the event PvP's,
+        // filled by the enemies' energy skills) rose and then fell (spent by an enemy's skill).
+        public static bool EnemyEnergyRoseAndFell(PlayerHost host, float seconds)
+        {
+            GameplayManager gameplay = ElneRo.MonoBehaviourSingleton<GameplayManager>.Instance;
+            bool rose = false, fell = false;
+            for (float time = 0f; time < seconds; time += 0.1f)
+            {
+                float before = gameplay.ArenaEnergy;
+                host.Wait(0.1f);
+                rose |= gameplay.ArenaEnergy > before;
+                fell |= rose && gameplay.ArenaEnergy < before;
+            }
+            return fell;
+        }
+
         // Starts the game from the title as a player does and waits for the lobby; returns its top bar.
         public static GameLobby_Top EnterLobby(PlayerHost host)
         {

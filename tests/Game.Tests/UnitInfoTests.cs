@@ -23,6 +23,7 @@ namespace Game.Tests
                 Assert.True(host.Click("MainCamera/Canvas/Party_Main/charInfo_btn"), host.Show());
                 string show = host.Show();
                 Assert.Contains("PartyUnitInfo_Main/unitInfo/name_text  \"Aria\"", show);
+                Assert.Contains("PartyUnitInfo_Main/unitInfo/talent_obj/Value_Text  \"R\"", show);
                 Assert.Contains("PartyUnitInfo_Main/unitInfo/lv_text  \"" + ElneRo.Localization.GetString("033000004") + "1\"", show);
                 Assert.Contains("PartyUnitInfo_Main/unitInfo/power_text  \"" + ElneRo.Localization.GetString("036000033") + "1200\"", show);
                 Assert.Contains("PartyUnitInfo_Main/unitInfo/states_text[0]  \"" + ElneRo.Localization.GetString("036000036") + "129\"", show);

@@ -64,6 +64,8 @@ public class Gameplay_Main : GamePanel
         GameplayManager gameplay = MonoBehaviourSingleton<GameplayManager>.Instance;
         AIManager aiManager = MonoBehaviourSingleton<AIManager>.Instance;
         gameplay.onState += OnState;
+        // 大招: 準備好(PreCastSkill2)即施放
+        MonoBehaviourSingleton<SkillManager>.Instance.onSkill2 = MonoBehaviourSingleton<SkillManager>.Instance.CastSkill2;
 
         MonoBehaviourSingleton<CharacterStatManager>.Instance.Init();
         MonoBehaviourSingleton<LootManager>.Instance.SetLoot();
