@@ -30,16 +30,16 @@ namespace Game.Tests
             {
                 PlayerHost host = EnterHouse("house-collect");
                 string show = host.Show();
-                Assert.Contains("Canvas/Room_Main/floorButtons[0]/Info/FloorText", show);
+                Assert.Contains("Canvas/Room_Main/rootObj/floorButtons[0]/Info/FloorText", show);
                 Assert.Contains("Room/Anchor/Placed/1001/bubbleObj/Bubble_2  tap", show);
-                Assert.Contains("Canvas/Room_Main/levelText  \"1\"", show);
+                Assert.Contains("Canvas/Room_Main/rootObj/levelText  \"1\"", show);
 
-                Assert.True(host.Click("Canvas/Room_Main/botGroupObj/receivedAllButton"), host.Show());
+                Assert.True(host.Click("Canvas/Room_Main/rootObj/botGroupObj/receivedAllButton"), host.Show());
                 host.Wait(3f);
                 Assert.True(host.Click("Canvas/Popup_CommonObtain/confirm_Obj"), host.Show());
                 host.Wait(3f);
                 show = host.Show();
-                Assert.Contains("Canvas/Room_Main/woodText  \"20\"", show);
+                Assert.Contains("Canvas/Room_Main/rootObj/woodText  \"20\"", show);
                 Assert.Contains("Canvas/Popup_RoomLevelUp/levelText  \"2\"", show);
                 Assert.Equal(2, (int)Self().State["house/get_me_house"]["level"]);
                 Assert.Empty(UnityEngine.EngineHost.Errors);
@@ -58,7 +58,7 @@ namespace Game.Tests
                 PlayerHost host = EnterHouse("house-furniture");
                 GameServer.Player self = Self();
                 const string slot = "Canvas/Room_Main/inventoryObj/inventoryScript/inventoryObj(Clone)";
-                Assert.True(host.Click("Canvas/Room_Main/botGroupObj/furnitureShopButton"), host.Show());
+                Assert.True(host.Click("Canvas/Room_Main/rootObj/botGroupObj/furnitureShopButton"), host.Show());
                 Assert.True(host.Click("Canvas/Room_Main/shopObj/shopScript/0"), host.Show());
                 Assert.Contains("Canvas/Popup_FurnitureInfo/nameText  \"Wooden Bed\"", host.Show());
                 Assert.True(host.Click("Canvas/Popup_FurnitureInfo/buyButton"), host.Show());
@@ -66,12 +66,12 @@ namespace Game.Tests
                 Assert.True(host.Click("Canvas/Popup_FurnitureInfo/closeButton"), host.Show());
                 Assert.True(host.Click("Canvas/Room_Main/touchObj"), host.Show());
 
-                host.Click("Canvas/Room_Main/botGroupObj/receivedAllButton");
+                host.Click("Canvas/Room_Main/rootObj/botGroupObj/receivedAllButton");
                 host.Wait(3f);
                 host.Click("Canvas/Popup_CommonObtain/confirm_Obj");
                 host.Wait(4f);
                 host.Click("Canvas/Popup_RoomLevelUp/confirmBtn");
-                Assert.True(host.Click("Canvas/Room_Main/botGroupObj/furnitureShopButton"), host.Show());
+                Assert.True(host.Click("Canvas/Room_Main/rootObj/botGroupObj/furnitureShopButton"), host.Show());
                 Assert.True(host.Click("Canvas/Room_Main/shopObj/shopScript/0"), host.Show());
                 Assert.True(host.Click("Canvas/Popup_FurnitureInfo/buyButton"), host.Show());
                 Assert.Contains(slot + "/countText  \"1 / 3\"", host.Show());
@@ -82,7 +82,7 @@ namespace Game.Tests
                 Func<Newtonsoft.Json.Linq.JToken> bed = () => self.State["house/get_me_house"]["house_data"]["1"]["items"]["4"];
                 Assert.Equal(2, (int)bed()["x"]);
 
-                Assert.True(host.Click("Canvas/Room_Main/botGroupObj/editFurnitureButton"), host.Show());
+                Assert.True(host.Click("Canvas/Room_Main/rootObj/botGroupObj/editFurnitureButton"), host.Show());
                 Assert.True(host.Drag("Room/Anchor/Placed/fu_1_4/Image", "Room/Anchor/Tiles/Floor_3_3", 0.2f), host.Show());
                 Assert.True(host.Click("Canvas/Room_Main/interactBtnObj/RotateBtn"), host.Show());
                 Assert.True(host.Click("Canvas/Room_Main/interactBtnObj/placeButton"), host.Show());
@@ -91,7 +91,7 @@ namespace Game.Tests
                 Assert.Equal(3, (int)bed()["y"]);
                 Assert.Equal((int)Room.CharacterDirection.Left, (int)bed()["direction"]);
 
-                Assert.True(host.Click("Canvas/Room_Main/botGroupObj/editFurnitureButton"), host.Show());
+                Assert.True(host.Click("Canvas/Room_Main/rootObj/botGroupObj/editFurnitureButton"), host.Show());
                 Assert.True(host.Drag("Room/Anchor/Placed/fu_1_4/Image", slot, 0.2f), host.Show());
                 Assert.True(host.Click("Canvas/Room_Main/touchObj"), host.Show());
                 Assert.Null(bed());
@@ -111,7 +111,7 @@ namespace Game.Tests
             try
             {
                 PlayerHost host = EnterHouse("house-character");
-                Assert.True(host.Click("Canvas/Room_Main/botGroupObj/editCharacterButton"), host.Show());
+                Assert.True(host.Click("Canvas/Room_Main/rootObj/botGroupObj/editCharacterButton"), host.Show());
                 Assert.True(host.Drag("Canvas/Room_Main/characterObj/characterScript/1002", "Room/Anchor/Tiles/Floor_2_2", 0.6f), host.Show());
                 Assert.True(host.Click("Canvas/Room_Main/touchObj"), host.Show());
                 Assert.Contains("Room/Anchor/Placed/1002  tap", host.Show());
@@ -153,11 +153,11 @@ namespace Game.Tests
                 Assert.Contains("Canvas/Popup_MiniGameResult/rewardText  \"10\"", host.Show());
                 Assert.True(host.Click("Canvas/Popup_MiniGameResult/confirmButton"), host.Show());
                 host.Wait(2f);
-                Assert.Contains("Canvas/Room_Main/woodText  \"10\"", host.Show());
+                Assert.Contains("Canvas/Room_Main/rootObj/woodText  \"10\"", host.Show());
                 Assert.Equal("1001", (string)Self().State["house/get_me_house"]["interacted_units"][0]);
 
                 // a second character draws Game_1 again: its top score is the first game's
-                Assert.True(host.Click("Canvas/Room_Main/botGroupObj/editCharacterButton"), host.Show());
+                Assert.True(host.Click("Canvas/Room_Main/rootObj/botGroupObj/editCharacterButton"), host.Show());
                 Assert.True(host.Drag("Canvas/Room_Main/characterObj/characterScript/1002", "Room/Anchor/Tiles/Floor_2_2", 0.6f), host.Show());
                 Assert.True(host.Click("Canvas/Room_Main/touchObj"), host.Show());
                 host.Wait(24f);
@@ -187,7 +187,7 @@ namespace Game.Tests
                 Assert.Contains("Canvas/Popup_MiniGameResult/rewardText  \"10\"", host.Show());
                 Assert.True(host.Click("Canvas/Popup_MiniGameResult/confirmButton"), host.Show());
                 host.Wait(2f);
-                Assert.Contains("Canvas/Room_Main/woodText  \"10\"", host.Show());
+                Assert.Contains("Canvas/Room_Main/rootObj/woodText  \"10\"", host.Show());
                 Assert.Equal(1, (int)Self().State["house_games"]["2"]);
                 Assert.Empty(UnityEngine.EngineHost.Errors);
             }
@@ -216,7 +216,7 @@ namespace Game.Tests
                 Assert.True(host.Click("MainCamera/Canvas/GameLobby_Bottom/house_btn"), host.Show());
                 host.Wait(2f);
 
-                Assert.True(host.Click("Canvas/Room_Main/botGroupObj/visitButton"), host.Show());
+                Assert.True(host.Click("Canvas/Room_Main/rootObj/botGroupObj/visitButton"), host.Show());
                 Assert.Contains("Canvas/Popup_VisitFriend/friendObj(Clone)/nameText  \"Cleo\"", host.Show());
                 Assert.True(host.Click("Canvas/Popup_VisitFriend/friendObj(Clone)/visitButton"), host.Show());
                 host.Wait(2f);
