@@ -33,6 +33,8 @@ namespace UnityEngine
             PlayerPrefs.Reset();
             Input.Reset();
             Errors.Clear();
+            s_Dragged = null;
+            s_Dragging = false;
         }
 
         // Called after each frame, so the host can note what the frame showed (the Player prints toasts).
@@ -83,9 +85,14 @@ namespace UnityEngine
 
         // The mouse (Input.mousePosition, GetMouseButtonDown/Up) pressed, moved and released at screen points; a press
         // or release also reaches the pointer handlers of the object under it (given), as an EventSystem sends them.
+        // A press that moves past the drag threshold drags the first object from the pressed one up its parents that
+        // takes a drag: it hears OnBeginDrag, OnDrag at each move and OnEndDrag at the release.
         public static void MouseDown(Vector3 screenPoint, GameObject go = null)
         {
             Input.SetMouse(screenPoint, true, false);
+            s_Dragging = false;
+            s_PressPoint = s_LastPoint = screenPoint;
+            s_Dragged = go == null ? null : DragHandler(go.transform);
             if (go != null && go.activeInHierarchy)
                 Send<IPointerDownHandler>(go, h => h.OnPointerDown(Pointer(go)));
         }
@@ -93,6 +100,16 @@ namespace UnityEngine
         public static void MouseMove(Vector3 screenPoint)
         {
             Input.SetMouse(screenPoint, false, false);
+            if (s_Dragged == null)
+                return;
+            if (!s_Dragging && (screenPoint - s_PressPoint).magnitude >= DragThreshold)
+            {
+                s_Dragging = true;
+                Send<IBeginDragHandler>(s_Dragged, h => h.OnBeginDrag(Pointer(s_Dragged, screenPoint)));
+            }
+            if (s_Dragging)
+                Send<IDragHandler>(s_Dragged, h => h.OnDrag(Pointer(s_Dragged, screenPoint)));
+            s_LastPoint = screenPoint;
         }
 
         public static void MouseUp(Vector3 screenPoint, GameObject go = null, bool click = false)
@@ -104,6 +121,37 @@ namespace UnityEngine
                 if (click)
                     Send<IPointerClickHandler>(go, h => h.OnPointerClick(Pointer(go)));
             }
+            if (s_Dragging && s_Dragged != null)
+                Send<IEndDragHandler>(s_Dragged, h => h.OnEndDrag(Pointer(s_Dragged, screenPoint)));
+            s_Dragged = null;
+            s_Dragging = false;
+        }
+
+        // EventSystem's pixelDragThreshold.
+        const float DragThreshold = 10f;
+        static GameObject s_Dragged;
+        static bool s_Dragging;
+        static Vector3 s_PressPoint, s_LastPoint;
+
+        static GameObject DragHandler(Transform t)
+        {
+            for (; t != null; t = t.parent)
+            {
+                if (t.gameObject.activeInHierarchy && t.gameObject.m_Components.Any(c => c is IDragHandler && !(c is Behaviour b && !b.isActiveAndEnabled)))
+                    return t.gameObject;
+            }
+            return null;
+        }
+
+        static PointerEventData Pointer(GameObject go, Vector3 screenPoint)
+        {
+            PointerEventData data = Pointer(go);
+            data.pointerDrag = go;
+            data.dragging = s_Dragging;
+            data.position = screenPoint;
+            data.pressPosition = s_PressPoint;
+            data.delta = screenPoint - s_LastPoint;
+            return data;
         }
 
         static PointerEventData Pointer(GameObject go)

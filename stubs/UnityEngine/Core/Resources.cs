@@ -213,7 +213,7 @@ namespace UnityEngine
         // "path as Name" names the object at path (e.g. an array element the code tells by its name); "path = Component.member
         // value" sets a value the prefab holds (a collider's size, an object's localPosition: numbers, "x,y,z", true, an enum name,
         // an array "1,2,3", a colour "r,g,b,a", the component of that type at a view path: a toggle's group, or the objects at
-        // view paths "a,b").
+        // view paths "a,b"; an EventTrigger's "triggers EndDrag Class.Method" adds an entry calling the view's Class.Method).
         static void ApplyView(GameObject root, string path)
         {
             ApplyFile(root, path + ".prefab.txt");
@@ -294,6 +294,16 @@ namespace UnityEngine
                 return;
             }
             string raw = text.Substring(space + 1).Trim();
+            if (c is EventSystems.EventTrigger trigger && vt == typeof(List<EventSystems.EventTrigger.Entry>))
+            {
+                // an entry "EventType Class.Method": the event and the method of the view's component of that class it calls
+                string[] call = raw.Split(' ', StringSplitOptions.RemoveEmptyEntries);
+                int dotCall = call[1].LastIndexOf('.');
+                EventSystems.EventTrigger.Entry entry = new EventSystems.EventTrigger.Entry { eventID = Enum.Parse<EventSystems.EventTriggerType>(call[0]) };
+                entry.callback.AddPersistentListener(root.GetComponentInChildren(FindComponentClass(call[1].Substring(0, dotCall)), true), call[1].Substring(dotCall + 1));
+                trigger.triggers.Add(entry);
+                return;
+            }
             float[] n = vt == typeof(Vector3) || vt == typeof(Vector2) || vt == typeof(Color) ? raw.Split(',').Select(x => float.Parse(x, System.Globalization.CultureInfo.InvariantCulture)).ToArray() : null;
             object value = vt == typeof(Vector3) ? new Vector3(n[0], n[1], n.Length > 2 ? n[2] : 0f) : vt == typeof(Vector2) ? new Vector2(n[0], n[1])
                 : vt == typeof(Color) ? new Color(n[0], n[1], n[2], n[3])

@@ -1,4 +1,4 @@
-// Part of the stand-in of the Unity engine: UnityEngine.UI.ScrollRect (normalized positions kept, onValueChanged on a change; nothing scrolls by itself).
+// Part of the stand-in of the Unity engine: UnityEngine.UI.ScrollRect (normalized positions kept, onValueChanged on a change; a drag moves its content, nothing scrolls by itself).
 using System;
 using UnityEngine.Events;
 using UnityEngine.EventSystems;
@@ -7,7 +7,7 @@ namespace UnityEngine.UI
 {
     public enum CanvasUpdate { Prelayout = 0, Layout = 1, PostLayout = 2, PreRender = 3, LatePreRender = 4, MaxUpdateValue = 5 }
 
-    public class ScrollRect : UIBehaviour
+    public class ScrollRect : UIBehaviour, IBeginDragHandler, IDragHandler, IEndDragHandler
     {
         public enum MovementType { Unrestricted = 0, Elastic = 1, Clamped = 2 }
 
@@ -61,6 +61,27 @@ namespace UnityEngine.UI
             m_NormalizedPosition = position;
             m_OnValueChanged.Invoke(position);
         }
+
+        // A drag moves the content with the pointer from where the drag began, along the axes that scroll (no bounds: no
+        // layout is done here).
+        Vector2 m_PointerStart, m_ContentStart;
+
+        public virtual void OnBeginDrag(PointerEventData eventData)
+        {
+            m_PointerStart = eventData.position;
+            if (m_Content != null)
+                m_ContentStart = m_Content.anchoredPosition;
+        }
+
+        public virtual void OnDrag(PointerEventData eventData)
+        {
+            if (m_Content == null)
+                return;
+            Vector2 moved = eventData.position - m_PointerStart;
+            m_Content.anchoredPosition = m_ContentStart + new Vector2(m_Horizontal ? moved.x : 0f, m_Vertical ? moved.y : 0f);
+        }
+
+        public virtual void OnEndDrag(PointerEventData eventData) { }
 
         // Nothing moves by inertia here, so there is nothing to stop.
         public virtual void StopMovement() { }
