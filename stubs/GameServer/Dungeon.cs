@@ -7,6 +7,8 @@
 // answers its loot (APIClass.Dungeon_Fight_Start); dungeon/fight_victory ends it won: pays the loot (the stage's gold,
 // or its primary item, three a difficulty), on the first clear also an AP potion (bonus_loot), clears it, opens the
 // next and counts the fight; dungeon/sweep pays a cleared difficulty's loot again for a fight (APIClass.Dungeon_Sweep).
+// A cleared difficulty holds its three stars (got_star): won once, it is only swept after, as a stage is swept once
+// cleared with three stars, and the client reports no stars with the win.
 using System.IO;
 using System.Linq;
 using Newtonsoft.Json.Linq;
@@ -99,8 +101,8 @@ namespace GameServer
                 one["stage_id"] = stages[i].Name;
                 one["enemy_group"] = stages[i].Value["ene_group"][0];
                 one["boss_tag_img"] = stages[i].Value["boss_tag_img"];
-                one["got_star"] = 0;
                 one["state"] = dungeon["state"][(i + 1).ToString()];
+                one["got_star"] = (int)one["state"] == 2 ? 3 : 0;
                 list[(i + 1).ToString()] = one;
             }
             return new JObject(new JProperty("stage_list", list), new JProperty("today_last_fight_count", dungeon["fights"]));

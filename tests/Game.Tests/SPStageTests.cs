@@ -1,8 +1,10 @@
 // A new player takes the gold challenge from the lobby's challenge menu: its first difficulty is fought and won
 // (SPStageFinish shows the gold), the server pays it and marks it cleared, and back on the list it is swept for one
 // more of the day's fights; the fragment challenge lists its stages (stage_data type 23), and its first is fought (the
-// win reported as a dungeon's, its unit's fragments shown and paid) and swept.
+// win reported as a dungeon's, its unit's fragments shown and paid; back on the list its three stars are lit, the next
+// difficulty's not) and swept.
 using System;
+using System.Linq;
 using Newtonsoft.Json.Linq;
 using Player;
 using UnityEngine;
@@ -12,6 +14,13 @@ namespace Game.Tests
 {
     public class SPStageTests
     {
+        // Which of a difficulty slot's stars are lit.
+        static bool[] Stars(PlayerHost host, string nth)
+        {
+            Transform stars = host.Find("MainCamera/Canvas/SPStage_Main/stageOneSlot_obj(Clone)" + nth + "/star_obj").transform;
+            return Enumerable.Range(0, stars.childCount).Select(i => stars.GetChild(i).GetComponent<UnityEngine.UI.Image>().sprite?.name == CONST.LIGHT_STAR_SPRITE_NAME).ToArray();
+        }
+
         [Fact]
         public void TheGoldChallengeIsFoughtFinishedAndSwept()
         {
@@ -72,6 +81,8 @@ namespace Game.Tests
 
                 Assert.True(host.Click("MainCamera/Canvas/Popup_SPStageFinish/tap_btn"), host.Show());
                 host.Wait(3f);
+                Assert.Equal(new[] { true, true, true }, Stars(host, "#1"));
+                Assert.Equal(new[] { false, false, false }, Stars(host, "#2"));
                 Assert.True(host.Click(slot), host.Show());
                 host.Wait(3f);
                 Assert.Contains("Popup_SPStageSweepResult/rewardOneSlot_obj(Clone)/frag_1002/countText  \"3\"", host.Show());
