@@ -1,5 +1,5 @@
 // A new player fights stages 1-1 and 1-2 in a row from the stage map (the second battle's effects are made afresh);
-// stage 1-2's exp reaches player level 2, and the finish pop-up shows the level-up pop-up, closed with its ok button;
+// stage 1-2's exp reaches player level 2, and the finish pop-up shows the level-up pop-up (level 2's bonus in its box), closed with its ok button;
 // the top bar then shows the AP that level 2 gives (its ap_gift added, its ap_max the new maximum).
 using System;
 using Player;
@@ -43,6 +43,7 @@ namespace Game.Tests
                 Assert.Contains("Popup_PlayerLevelUp/level_text  \"2\"", shown);
                 Assert.Contains("Popup_PlayerLevelUp/afterStamina_text  \"62\"", shown);
                 Assert.Contains("Popup_PlayerLevelUp/tip_text  \"AP +10\"", shown);
+                Assert.Contains("Popup_PlayerLevelUp/unLockBonus_obj/unLockBonus_text  \"AP Potion\"", shown);
                 Assert.True(host.Click("MainCamera/Canvas/Popup_PlayerLevelUp/ok_btn"), shown);
                 Assert.DoesNotContain("Popup_PlayerLevelUp", host.Show());
                 Assert.True(host.Click("MainCamera/Canvas/Popup_StageFinish/continueObj"), host.Show());
