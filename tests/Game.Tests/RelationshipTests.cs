@@ -2,7 +2,7 @@
 // the unit's intimacy level shown rises and the server keeps the level and the gifts spent. One-click gifts give all the
 // gifts held at once, and the grade reached is shown. The exceed tabs of a unit at relationship level 20 list its exceed
 // skills, and one exceed grade up spends the materials shown, kept by the server; its point is put in a skill from the
-// skill's slot and given back by Reset. Each tab shows only its own buttons. The voices tab opens the lines of the grade
+// skill's slot and given back by Reset. Each tab shows only its own buttons and texts. The voices tab opens the lines of the grade
 // reached, and a tap on an open one shows it in the talk bubble.
 using System;
 using System.Linq;
@@ -29,14 +29,14 @@ namespace Game.Tests
                 Assert.True(host.Click("MainCamera/Canvas/PartyUnitSelect_Main/0/character_Obj/charDetail_Btn"), host.Show());
                 Assert.True(host.Click("MainCamera/Canvas/PartyUnitSelect_Main/relationship_Btn"), host.Show());
                 host.Wait(1f);
-                Assert.Contains("Popup_Relationship/level_text  \"1\"", host.Show());
+                Assert.Contains("Popup_Relationship/relationship_panel/level_text  \"1\"", host.Show());
                 Assert.Contains("Popup_Relationship/relationship_panel/90001/countText  \"3\"", host.Show());
 
                 Assert.True(host.Click("MainCamera/Canvas/Popup_Relationship/relationship_panel/90001"), host.Show());
                 host.Wait(1f);
                 Assert.True(host.Click("MainCamera/Canvas/Popup_Relationship/relationship_panel/90001"), host.Show());
                 host.Wait(1f);
-                Assert.Contains("Popup_Relationship/level_text  \"2\"", host.Show());
+                Assert.Contains("Popup_Relationship/relationship_panel/level_text  \"2\"", host.Show());
                 Assert.Contains("Popup_Relationship/relationship_panel/90001/countText  \"1\"", host.Show());
 
                 GameServer.Player player = GameServer.Players.Find("S1", Environment.GetEnvironmentVariable("GAME_PLATFORM_ID"));
@@ -69,7 +69,7 @@ namespace Game.Tests
 
                 Assert.Contains("Popup_RelationshipGradeUp/relationIcon_obj/Text  \"Grade 2\"", host.Show());
                 Assert.True(host.Click("MainCamera/Canvas/Popup_RelationshipGradeUp/mask_image"), host.Show());
-                Assert.Contains("Popup_Relationship/level_text  \"3\"", host.Show());
+                Assert.Contains("Popup_Relationship/relationship_panel/level_text  \"3\"", host.Show());
                 GameServer.Player player = GameServer.Players.Find("S1", Environment.GetEnvironmentVariable("GAME_PLATFORM_ID"));
                 Assert.Equal(3, (int)player.State["player/unit"]["unit_data"]["1001"]["favorite_lv"]);
                 Assert.Equal(0, (int)player.State["player/item"]["item_data"]["90002"]);
@@ -97,6 +97,7 @@ namespace Game.Tests
                 Assert.True(host.Click("MainCamera/Canvas/Popup_Relationship/exceed_tab"), host.Show());
                 Assert.Contains("Popup_Relationship/exceed_panel/group_1/layer_1/x_1/point_Text  \"0\"", host.Show());
                 Assert.DoesNotContain("one_click_obj", host.Show());
+                Assert.DoesNotContain("Stat bonus", host.Show());
                 Assert.True(host.Click("MainCamera/Canvas/Popup_Relationship/exceed_panel/exceed_skill_info_btn"), host.Show());
                 Assert.Contains("Popup_ExceedSkill_List/x_2/Name_Text  \"Awakened Blade\"", host.Show());
                 Assert.True(host.Click("MainCamera/Canvas/Popup_ExceedSkill_List/close_btn"), host.Show());
@@ -106,7 +107,7 @@ namespace Game.Tests
                 Assert.Contains("Popup_ExceedGradeUp/breath/Item_Amount_Text  \"10/5\"", host.Show());
                 Assert.True(host.Click("MainCamera/Canvas/Popup_ExceedGradeUp/confirm_btn"), host.Show());
                 Assert.DoesNotContain("Popup_ExceedGradeUp", host.Show());
-                Assert.Contains("Popup_Relationship/exceedGrade_text  \"1\"", host.Show());
+                Assert.Contains("Popup_Relationship/exceed_level_up_panel/exceedGrade_text  \"1\"", host.Show());
                 // the grade's point spent on the first skill from its slot, then given back by Reset
                 Assert.True(host.Click("MainCamera/Canvas/Popup_Relationship/exceed_tab"), host.Show());
                 Assert.True(host.Click("MainCamera/Canvas/Popup_Relationship/exceed_panel/group_1/layer_1/x_1"), host.Show());
