@@ -1,6 +1,7 @@
 // The player gives a unit gifts from the lobby: units -> a unit's card -> relationship -> the Flower Bouquet gift twice;
 // the unit's intimacy level shown rises and the server keeps the level and the gifts spent. One-click gifts give all the
-// gifts held at once, and the grade reached is shown. The exceed tabs of a unit at relationship level 20 list its exceed
+// gifts held at once, and the grade reached is shown; the highest grade's pop-up shows its added stats and "Tap to close"
+// only when its animation ends. The exceed tabs of a unit at relationship level 20 list its exceed
 // skills, and one exceed grade up spends the materials shown, kept by the server; its point is put in a skill from the
 // skill's slot and given back by Reset. Each tab shows only its own buttons and texts. The voices tab opens the lines of the grade
 // reached, and a tap on an open one shows it in the talk bubble.
@@ -73,6 +74,42 @@ namespace Game.Tests
                 GameServer.Player player = GameServer.Players.Find("S1", Environment.GetEnvironmentVariable("GAME_PLATFORM_ID"));
                 Assert.Equal(3, (int)player.State["player/unit"]["unit_data"]["1001"]["favorite_lv"]);
                 Assert.Equal(0, (int)player.State["player/item"]["item_data"]["90002"]);
+                Assert.Empty(EngineHost.Errors);
+            }
+            finally
+            {
+                Environment.SetEnvironmentVariable("GAME_PLATFORM_ID", null);
+            }
+        }
+
+        [Fact]
+        public void TheHighestGradeReachedShowsItsStatsAndTapToCloseOnlyAfterItsAnimation()
+        {
+            string platformId = "relationship-test-" + Guid.NewGuid().ToString("N");
+            Environment.SetEnvironmentVariable("GAME_PLATFORM_ID", platformId);
+            try
+            {
+                GameServer.Player player = GameServer.Players.Create("S1", platformId);
+                player.State["player/item"]["item_data"]["90003"] = 5;
+                PlayerHost host = GameBoot.Start();
+                GameBoot.EnterLobby(host);
+                Assert.True(host.Click("MainCamera/Canvas/GameLobby_Bottom/member_btn"), host.Show());
+                host.Wait(1f);
+                Assert.True(host.Click("MainCamera/Canvas/PartyUnitSelect_Main/0/character_Obj/charDetail_Btn"), host.Show());
+                Assert.True(host.Click("MainCamera/Canvas/PartyUnitSelect_Main/relationship_Btn"), host.Show());
+                Assert.True(host.Click("MainCamera/Canvas/Popup_Relationship/relationship_panel/one_click_obj"), host.Show());
+                Assert.True(host.Click("MainCamera/Canvas/Popup_RelationOneClick/confirm_btn"), host.Show());
+                host.Wait(1f);
+                string shown = host.Show();
+                Assert.Contains("Popup_RelationshipHigherGradeUp/title_text  \"Relationship up!\"", shown);
+                Assert.DoesNotContain("Number_Text", shown);
+                Assert.DoesNotContain("Tap to close", shown);
+                host.Wait(20f);
+                shown = host.Show();
+                Assert.Contains("Popup_RelationshipHigherGradeUp/state_obj/add_state_obj(Clone)/Number_Text", shown);
+                Assert.Contains("Popup_RelationshipHigherGradeUp/tap_obj/button_text  \"Tap to close\"", shown);
+                Assert.True(host.Click("MainCamera/Canvas/Popup_RelationshipHigherGradeUp/mask_image"), shown);
+                Assert.DoesNotContain("Popup_RelationshipHigherGradeUp", host.Show());
                 Assert.Empty(EngineHost.Errors);
             }
             finally
