@@ -1,5 +1,5 @@
 // The gacha's pools from the lobby (member list -> collection -> a group -> its gacha button): the pool's reward list
-// sorts its rewards by tab (one tab on); each machine tab offers its pool and draws from it for the pool's currency,
+// sorts its rewards by tab (one tab on), a character's frame on its rows only; each machine tab offers its pool and draws from it for the pool's currency,
 // closing the draw shows that pool again; a tapped egg (not skipped) opens the new-unit pop-up that shows what it
 // holds: Hero Summon draws Dara, whom a new player lacks, and after the draw she stands in the member list, with her
 // practice line (the gacha's Back leads back through the collection).
@@ -33,6 +33,12 @@ namespace Game.Tests
             return UnityEngine.Object.FindObjectsOfType<Gacha_OneSlot>().Count(s => s.gameObject.activeInHierarchy && s.name == "item_Obj(Clone)");
         }
 
+        // the rows showing a character's frame
+        static int Framed()
+        {
+            return UnityEngine.Object.FindObjectsOfType<Gacha_OneSlot>().Count(s => s.name == "item_Obj(Clone)" && s.frame_Image.gameObject.activeInHierarchy);
+        }
+
         [Fact]
         public void ThePoolListSortsItsRewardsByTabAndEachTabDrawsFromItsPoolForItsCurrency()
         {
@@ -46,11 +52,13 @@ namespace Game.Tests
                 Assert.Contains("Popup_GachaInfo/tab_Objs[0]  toggle on", host.Show());
                 Assert.True(host.Click("MainCamera/Canvas/Popup_GachaInfo/tab_Objs[1]"), host.Show());
                 Assert.Equal(3, Listed());
+                Assert.Equal(3, Framed());
                 Assert.Contains("Popup_GachaInfo/tab_Objs[0]  toggle off", host.Show());
                 Assert.Contains("Popup_GachaInfo/tab_Objs[1]  toggle on", host.Show());
                 Assert.DoesNotContain("Popup_GachaInfo/item_ScrollRect/item_Obj(Clone)/10001", host.Show());
                 Assert.True(host.Click("MainCamera/Canvas/Popup_GachaInfo/tab_Objs[3]"), host.Show());
                 Assert.Equal(2, Listed());
+                Assert.Equal(0, Framed());
                 Assert.Contains("Popup_GachaInfo/item_ScrollRect/item_Obj(Clone)/10001/nameText  \"AP Potion\"", host.Show());
                 Assert.True(host.Click("MainCamera/Canvas/Popup_GachaInfo/confirm_Obj"), host.Show());
 
