@@ -86,6 +86,11 @@ namespace Game.Tests
             int players = GameServer.Players.All.Count();
 
             PlayerHost host = GameBoot.Start(url);
+            // the server list shows the player's level on S1 only
+            Assert.True(host.Click("MainCamera/Canvas/Title_Main/server_btn"), host.Show());
+            Assert.Contains("Popup_ChoiceServer/S1/player_info_obj/player_level_text  \"7\"", host.Show());
+            Assert.DoesNotContain("S2/player_info_obj", host.Show());
+            Assert.True(host.Click("MainCamera/Canvas/Popup_ChoiceServer/closeBtn"), host.Show());
             GameLobby_Top top = GameBoot.EnterLobby(host);
 
             Assert.Equal(players, GameServer.Players.All.Count());
