@@ -1,5 +1,5 @@
 // In the arena the hall of fame lists the server's best ranks, and the rewards pop-up lists the arena missions: a
-// reached-rank mission is claimed by its button, then receive-all claims the other done one and leaves the undone one;
+// reached-rank mission (shown with its target and rank, no progress bar) is claimed by its button, then receive-all claims the other done one and leaves the undone one;
 // the server pays the honor and keeps them claimed; the honor shop sells its goods for that honor, its line showing what is left.
 using System;
 using System.Linq;
@@ -31,6 +31,7 @@ namespace Game.Tests
 
                 Assert.True(host.Click("MainCamera/Canvas/Arena_Main/rewarBtnObj"), host.Show());
                 Assert.True(host.Click("MainCamera/Canvas/Popup_ArenaChallengeReward/highestRewardTabObj"), host.Show());
+                Assert.False(host.Find("MainCamera/Canvas/Popup_ArenaChallengeReward/pk_h1").GetComponent<ArenaMission_OneSlot>().progressBarObj.activeInHierarchy);
                 Assert.True(host.Click("MainCamera/Canvas/Popup_ArenaChallengeReward/pk_h1/confirmBtn"), host.Show());
                 Assert.Equal(100, (int)self.UserData["honor_gold"]);
                 Assert.True(host.Click("MainCamera/Canvas/Popup_ArenaChallengeReward/receiveAllMissionBtnObj"), host.Show());
