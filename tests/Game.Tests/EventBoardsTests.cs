@@ -280,6 +280,12 @@ namespace Game.Tests
             JToken steps = m_Player.State["event/get_turntable_list"]["activity_reward_list"];
             Assert.Equal(3, (int)steps["1"]["receiving_status"]);
             Assert.Equal(0, (int)steps["2"]["receiving_status"]);
+            // ten spins: the obtain pop-up holds all ten rewards in its grid
+            Click("Turntable/Spin_10");
+            Click("Turntable/skip_btn");
+            m_Host.Wait(3f);
+            Assert.Equal(10, m_Host.Show().Split('\n').Count(l => l.StartsWith("MainCamera/Canvas/Popup_CommonObtain/item_grid_layout_obj/") && l.EndsWith("  click")));
+            Assert.Equal(300 - 20 - 200, Quartz());
             NoErrors();
         }
             [Fact]
