@@ -308,6 +308,10 @@ namespace Game.Tests
         public void ALotIsDrawnForGoldThenRefusedAndTheBottleResetWithTheTicket()
         {
             Click("18_118");
+            // the pool's list holds its character prize in the list that scrolls
+            Click("DrawLots/reward_list_btn");
+            Assert.NotNull(m_Host.Find("MainCamera/Canvas/Popup_DrawPoolInfo/item_ScrollRect/item_Obj(Clone)"));
+            Assert.True(m_Host.Click("MainCamera/Canvas/Popup_DrawPoolInfo/confirm_Obj"), m_Host.Show());
             Click("DrawLots/draw_action_btn");
             m_Host.Wait(3f);
             Assert.Contains("show_draw_reward_obj(Clone)/quantity_text  \"x20\"", m_Host.Show());
