@@ -1,5 +1,5 @@
-// The player buys gold and AP with quartz from the lobby's top bar: the day's free gold, a paid gold buy and an AP buy;
-// the bar then shows the new amounts.
+// The player buys gold and AP with quartz from the lobby's top bar, a tap on each pop-up's labelled button: the day's free
+// gold, a paid gold buy and an AP buy; the bar then shows the new amounts.
 using System;
 using ElneRo;
 using Player;
@@ -20,16 +20,16 @@ namespace Game.Tests
                 Assert.Contains("GameLobby_Top/gold_Text  \"5,000\"", host.Show());
 
                 Assert.True(host.Click("MainCamera/Canvas/GameLobby_Top/gold_btn/Plus_Btn"), host.Show());
-                Assert.True(host.Click("MainCamera/Canvas/Popup_BuyGold/chargeOneBtn"), host.Show());
+                Assert.True(host.Click("MainCamera/Canvas/Popup_BuyGold/bottomInfoObj/Left/Charge_Btn"), host.Show());
                 host.Wait(3f);
                 Assert.True(host.Click("MainCamera/Canvas/Popup_CommonObtain/confirm_Obj"), host.Show());
                 Assert.True(host.Click("MainCamera/Canvas/GameLobby_Top/gold_btn/Plus_Btn"), host.Show());
                 Assert.Contains("Popup_BuyGold/mainInfoObj/Exchange/Quartz/Text  \"20\"", host.Show());
-                Assert.True(host.Click("MainCamera/Canvas/Popup_BuyGold/chargeOneBtn"), host.Show());
+                Assert.True(host.Click("MainCamera/Canvas/Popup_BuyGold/bottomInfoObj/Left/Charge_Btn"), host.Show());
                 host.Wait(3f);
                 Assert.True(host.Click("MainCamera/Canvas/Popup_CommonObtain/confirm_Obj"), host.Show());
                 Assert.True(host.Click("MainCamera/Canvas/GameLobby_Top/stamina_btn/Plus_Btn"), host.Show());
-                Assert.True(host.Click("MainCamera/Canvas/Popup_BuyAp/chargeBtn"), host.Show());
+                Assert.True(host.Click("MainCamera/Canvas/Popup_BuyAp/bottomInfoObj/Charge_Btn"), host.Show());
 
                 GameServer.Player player = GameServer.Players.Find("S1", Environment.GetEnvironmentVariable("GAME_PLATFORM_ID"));
                 Assert.Equal(5000 + 1000 + 2000, (int)player.UserData["gold"]);

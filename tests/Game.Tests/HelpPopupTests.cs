@@ -33,7 +33,7 @@ namespace Game.Tests
             for (int i = 0; i < 4; i++)
             {
                 Assert.True(host.Click("MainCamera/Canvas/GameLobby_Top/stamina_btn/Plus_Btn"), host.Show());
-                Assert.True(host.Click("MainCamera/Canvas/Popup_BuyAp/chargeBtn"), host.Show());
+                Assert.True(host.Click("MainCamera/Canvas/Popup_BuyAp/bottomInfoObj/Charge_Btn"), host.Show());
             }
 
             Assert.Contains("Popup_VIPTips/UpText  \"" + Localization.GetString("015000001") + "\"", host.Show());
