@@ -280,6 +280,12 @@ namespace Game.Tests
             JToken steps = m_Player.State["event/get_turntable_list"]["activity_reward_list"];
             Assert.Equal(3, (int)steps["1"]["receiving_status"]);
             Assert.Equal(0, (int)steps["2"]["receiving_status"]);
+            // ten spins: the obtain pop-up holds all ten rewards in its grid
+            Click("Turntable/Spin_10");
+            Click("Turntable/skip_btn");
+            m_Host.Wait(3f);
+            Assert.Equal(10, m_Host.Show().Split('\n').Count(l => l.StartsWith("MainCamera/Canvas/Popup_CommonObtain/item_grid_layout_obj/") && l.EndsWith("  click")));
+            Assert.Equal(300 - 20 - 200, Quartz());
             NoErrors();
         }
             [Fact]
@@ -302,6 +308,10 @@ namespace Game.Tests
         public void ALotIsDrawnForGoldThenRefusedAndTheBottleResetWithTheTicket()
         {
             Click("18_118");
+            // the pool's list holds its character prize in the list that scrolls
+            Click("DrawLots/reward_list_btn");
+            Assert.NotNull(m_Host.Find("MainCamera/Canvas/Popup_DrawPoolInfo/item_ScrollRect/item_Obj(Clone)"));
+            Assert.True(m_Host.Click("MainCamera/Canvas/Popup_DrawPoolInfo/confirm_Obj"), m_Host.Show());
             Click("DrawLots/draw_action_btn");
             m_Host.Wait(3f);
             Assert.Contains("show_draw_reward_obj(Clone)/quantity_text  \"x20\"", m_Host.Show());
