@@ -123,6 +123,16 @@ public class GamePanelManager : MonoBehaviourSingleton<GamePanelManager>
             }
         }
 
+        // 面板的系統教學 (SystemTutorial劇情, type_para_1為面板類型); 標題畫面時尚未取得劇情資料
+        if (info.type != ENUM.GamePanelType.Title)
+        {
+            string storyID = MonoBehaviourSingleton<EventManager>.Instance.GetGamePanelStoryID(info.type);
+            if (Utility.StringCheck(storyID))
+            {
+                MonoBehaviourSingleton<EventManager>.Instance.CheckEvent(EventManager.StoryType.SystemTutorial, storyID);
+            }
+        }
+
         if (fadeDuration > 0f && gameObject.activeInHierarchy)
         {
             StartCoroutine(Transition(fadeDuration));

@@ -2,8 +2,10 @@
 // (APIClass.Gacha_List; each reward of a pool carries a "weight" the server keeps to itself), one or more for each tab of
 // the gacha screen (machine_type). gacha/draw takes the cost of one draw in the pool's consumption currency of
 // ENUM.Currency (Wallet.Pay: quartz from "player/query_quartz", free quartz first), picks a reward of the pool by
-// weight, hands it to the player ("player/unit" and a practice line for a unit not held yet, else its fragments;
-// "player/item" for an item) and keeps the draw in the player's "gacha/history".
+// weight in turn (a player's n-th draw of a pool takes the point n * 0.618... mod 1 along the pool's weights: the draws
+// follow the weights evenly, the first is the pool's first reward, and runs repeat), hands it to the player
+// ("player/unit" and a practice line for a unit not held yet, else its fragments; "player/item" for an item) and keeps
+// the draw in the player's "gacha/history".
 using System;
 using System.IO;
 using System.Linq;
@@ -16,7 +18,7 @@ namespace GameServer
         const int REWARD_TYPE_UNIT = 1;
         const int REWARD_TYPE_ITEM = 2;
 
-        static readonly Random s_Random = new Random();
+        const double GOLDEN = 0.6180339887498949;
 
         static JArray Pools
         {
@@ -48,12 +50,13 @@ namespace GameServer
             int cost = (int)gacha["cost"];
             Wallet.Pay(player, (int)pool["consumption"], cost);
 
-            JArray drawList = new JArray();
-            for (int i = 0; i < (int)gacha["frequency"]; i++)
-                drawList.Add(Give(player, Pick((JArray)pool["reward_list"])));
-
             if (!player.State.ContainsKey("gacha/history"))
                 player.State["gacha/history"] = new JArray();
+            int drawn = player.State["gacha/history"].Where(r => (string)r["gacha_series_id"] == (string)pool["gacha_series_id"]).Sum(r => r["draw_list"].Count());
+            JArray drawList = new JArray();
+            for (int i = 0; i < (int)gacha["frequency"]; i++)
+                drawList.Add(Give(player, Pick((JArray)pool["reward_list"], drawn + i)));
+
             JObject record = new JObject();
             record["gacha_series_id"] = pool["gacha_series_id"].DeepClone();
             record["gacha_id"] = gacha["gacha_id"].DeepClone();
@@ -69,9 +72,9 @@ namespace GameServer
             return answer;
         }
 
-        static JToken Pick(JArray rewards)
+        static JToken Pick(JArray rewards, int n)
         {
-            int roll = s_Random.Next(rewards.Sum(r => (int)r["weight"]));
+            double roll = n * GOLDEN % 1 * rewards.Sum(r => (int)r["weight"]);
             foreach (JToken reward in rewards)
             {
                 roll -= (int)reward["weight"];

@@ -22,6 +22,7 @@ namespace Game.Tests
                 JObject quartz = (JObject)player.State["player/query_quartz"]["quartz_data"];
                 quartz["free"] = 1200;
                 JObject itemsBefore = (JObject)player.State["player/item"]["item_data"].DeepClone();
+                JObject unitsBefore = (JObject)player.State["player/unit"]["unit_data"].DeepClone();
                 PlayerHost host = GameBoot.Start();
                 GameBoot.EnterLobby(host);
 
@@ -54,7 +55,10 @@ namespace Game.Tests
                         int given = draws.Where(d => (string)d["reward_id"] == rewardId && (int)d["reward_type"] == (int)draw["reward_type"]).Sum(d => (int)d["reward_qty"]);
                         Assert.Equal(((int?)itemsBefore[rewardId] ?? 0) + given, (int)player.State["player/item"]["item_data"][rewardId]);
                         Assert.Equal((int)player.State["player/item"]["item_data"][rewardId], MonoBehaviourSingleton<DataManager>.Instance.GetPlayerItem(rewardId));
-                        Assert.Contains("eggName_text  \"" + MonoBehaviourSingleton<DataManager>.Instance.GetItemName(rewardId) + "\"", show);
+                        // a unit held before the draw comes as its fragments, and its egg shows the unit
+                        string unitId = rewardId.Replace("frag_", string.Empty);
+                        string name = unitsBefore[unitId] != null ? MonoBehaviourSingleton<DataManager>.Instance.GetCharacterName(unitId) : MonoBehaviourSingleton<DataManager>.Instance.GetItemName(rewardId);
+                        Assert.Contains("eggName_text  \"" + name + "\"", show);
                     }
                 }
 

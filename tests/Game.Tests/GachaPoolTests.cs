@@ -1,8 +1,9 @@
 // The gacha's pools from the lobby (member list -> collection -> a group -> its gacha button): the pool's reward list
 // sorts its rewards by tab (one tab on); each machine tab offers its pool and draws from it for the pool's currency,
-// closing the draw shows that pool again; a tapped egg (not skipped) opens the new-unit pop-up that shows what it
-// holds: Hero Summon draws Dara, whom a new player lacks, and after the draw she stands in the member list, with her
-// practice line (the gacha's Back leads back through the collection).
+// closing the draw shows that pool again. The gacha's first opening plays its tutorial (story newbie008), kept as seen;
+// then a tapped egg (not skipped) of a UR unit opens the new-unit pop-up that shows what it holds: Hero Summon draws
+// Dara, whom a new player lacks, and after the draw she stands in the member list, with her practice line (the gacha's
+// Back leads back through the collection); the next draw, Bran (SR, held: his fragments), shows him with no pop-up.
 using System;
 using System.Linq;
 using ElneRo;
@@ -93,6 +94,12 @@ namespace Game.Tests
                 PlayerHost host;
                 GameServer.Player player = OpenGacha("newunit", out host);
                 Assert.Null(player.State["player/unit"]["unit_data"]["1004"]);
+                const string dialog = "EventManager/Event_Dialog(Clone)/";
+                Assert.Contains(dialog + "Dialog/Name_Obj/Name_Text  \"Aria\"", host.Show());
+                Assert.True(host.Click(dialog + "Touch_Obj"), host.Show());
+                Assert.True(host.Click(dialog + "Touch_Obj"), host.Show());
+                Assert.DoesNotContain("Event_Dialog", host.Show());
+                Assert.Equal("newbie008", (string)player.State["story/list"]["story_id"][0]);
 
                 Assert.True(host.Click("MainCamera/Canvas/GachaInfo_Main/gachaView/Gacha_Slot1/gacha_btn"), host.Show());
                 Assert.True(host.Click("MainCamera/Canvas/Popup_CommonMessage/right_Button"), host.Show());
@@ -110,6 +117,14 @@ namespace Game.Tests
                 Assert.NotNull(player.State["player/unit"]["unit_data"]["1004"]);
                 Assert.NotNull(player.State["player/practice_query"]["practice_data"]["1004"]);
 
+                Assert.True(host.Click("MainCamera/Canvas/GachaShow_Main/close_btn"), host.Show());
+                host.Wait(3f);
+                Assert.True(host.Click("MainCamera/Canvas/GachaInfo_Main/gachaView/Gacha_Slot1/gacha_btn"), host.Show());
+                Assert.True(host.Click("MainCamera/Canvas/Popup_CommonMessage/right_Button"), host.Show());
+                Assert.True(host.Click("MainCamera/Canvas/GachaShow_Main/egg_obj(Clone)"), host.Show());
+                host.Wait(3f);
+                Assert.Contains("GachaShow_Main/egg_obj(Clone)/eggName_text  \"Bran\"", host.Show());
+                Assert.DoesNotContain("Popup_GetNewUnit", host.Show());
                 Assert.True(host.Click("MainCamera/Canvas/GachaShow_Main/close_btn"), host.Show());
                 host.Wait(3f);
                 Assert.True(host.Click("MainCamera/Canvas/Member_Top/Back_Btn"), host.Show());
