@@ -1,5 +1,5 @@
 // A new player opens the endless abyss from the lobby's challenge menu: the server serves today's weekday area, its
-// stage is fought and won, kept cleared by the server, and a second entry is refused.
+// stage, which offers no sweep, is fought and won, kept cleared by the server, and a second entry is refused.
 using System;
 using Player;
 using UnityEngine;
@@ -22,6 +22,7 @@ namespace Game.Tests
                 Assert.True(host.Click("MainCamera/Canvas/GameLobby_Main/improve_btn"), host.Show());
                 Assert.True(host.Click("MainCamera/Canvas/ImproveMenu/endless_abyss_btn"), host.Show());
                 Assert.True(host.Click("MainCamera/Canvas/DailyStage_Main/abyss_" + today), host.Show());
+                Assert.DoesNotContain("sweepOnceBtnObj", host.Show());
                 Assert.True(host.Click("MainCamera/Canvas/Popup_EnterStageConfirm/enterStageBtnObj"), host.Show());
                 Assert.True(host.Click("MainCamera/Canvas/Popup_SelectedFriendSupport/90001"), host.Show());
                 host.Wait(40f);

@@ -25,7 +25,7 @@ namespace Game.Tests
 
         static void Sweep(PlayerHost host)
         {
-            Assert.True(host.Click(Confirm + "sweepOnceBtnObj"), host.Show());
+            Assert.True(host.Click(Confirm + "sweepNode/sweepBtnNodeObj/sweepOnceBtnObj"), host.Show());
             Assert.True(host.Click("MainCamera/Canvas/Popup_StageSweepResult/close_btn"), host.Show());
         }
 
@@ -67,7 +67,7 @@ namespace Game.Tests
                 Sweep(host);
                 Assert.Contains("sweepRemainingTimesObj/Value_Text  \"0\"", host.Show());
                 Assert.Contains(Localization.GetString("015000067"), Toast(host, Confirm + "enterStageBtnObj"));
-                Assert.True(host.Click(Confirm + "refreshSweepTimesBtnObj"), host.Show());
+                Assert.True(host.Click(Confirm + "sweepNode/refreshSweepTimesBtnObj"), host.Show());
                 Assert.True(host.Click("MainCamera/Canvas/Popup_CommonMessage/right_Button"), host.Show());
                 Assert.Contains("sweepRemainingTimesObj/Value_Text  \"3\"", host.Show());
                 Assert.Equal(270, (int)player.State["player/query_quartz"]["quartz_data"]["free"]);
@@ -76,7 +76,7 @@ namespace Game.Tests
                 Sweep(host);
                 Sweep(host);
                 Assert.Equal(3, (int)eliteStages["elite_0101"]["sweep_count"]);
-                Assert.Contains(Localization.GetString("015000066"), Toast(host, Confirm + "refreshSweepTimesBtnObj"));
+                Assert.Contains(Localization.GetString("015000066"), Toast(host, Confirm + "sweepNode/refreshSweepTimesBtnObj"));
                 Assert.Equal(270, (int)player.State["player/query_quartz"]["quartz_data"]["free"]);
                 Assert.True(EngineHost.Errors.Count == 0, string.Join("\n", EngineHost.Errors));
             }

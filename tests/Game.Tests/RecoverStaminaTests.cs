@@ -33,7 +33,7 @@ namespace Game.Tests
                 Assert.True(host.Click("MainCamera/Canvas/Stage_Main/main_0101"), host.Show());
                 while ((int)player.UserData["ap"] >= 6)
                 {
-                    Assert.True(host.Click("MainCamera/Canvas/Popup_EnterStageConfirm/sweepOnceBtnObj"), host.Show());
+                    Assert.True(host.Click("MainCamera/Canvas/Popup_EnterStageConfirm/sweepNode/sweepBtnNodeObj/sweepOnceBtnObj"), host.Show());
                     Assert.True(host.Click("MainCamera/Canvas/Popup_StageSweepResult/close_btn"), host.Show());
                 }
                 int potions = (int)player.State["player/item"]["item_data"]["10001"];

@@ -30,7 +30,7 @@ namespace Game.Tests
                 Assert.True(host.Click("MainCamera/Canvas/GameLobby_Main/stage_btn"), host.Show());
                 Assert.True(host.Click("MainCamera/Canvas/Popup_ChapterTip/closeBtnObj"), host.Show());
                 Assert.True(host.Click("MainCamera/Canvas/Stage_Main/main_0101"), host.Show());
-                Assert.True(host.Click("MainCamera/Canvas/Popup_EnterStageConfirm/sweepOnceBtnObj"), host.Show());
+                Assert.True(host.Click("MainCamera/Canvas/Popup_EnterStageConfirm/sweepNode/sweepBtnNodeObj/sweepOnceBtnObj"), host.Show());
                 host.Wait(3f);
 
                 Assert.Equal(60 - 6, (int)player.UserData["ap"]);

@@ -47,7 +47,7 @@ namespace Game.Tests
                 host.Wait(3f);
                 Assert.True(host.Click("MainCamera/Canvas/GameLobby_Main/stage_btn"), host.Show());
                 Assert.True(host.Click("MainCamera/Canvas/Stage_Main/main_0101"), host.Show());
-                Assert.True(host.Click("MainCamera/Canvas/Popup_EnterStageConfirm/sweepOnceBtnObj"), host.Show());
+                Assert.True(host.Click("MainCamera/Canvas/Popup_EnterStageConfirm/sweepNode/sweepBtnNodeObj/sweepOnceBtnObj"), host.Show());
                 Assert.True(host.Click("MainCamera/Canvas/Popup_StageSweepResult/close_btn"), host.Show());
                 Assert.True(host.Click("MainCamera/Canvas/Popup_EnterStageConfirm/closeBtnObj"), host.Show());
                 OpenUncollected(host);
