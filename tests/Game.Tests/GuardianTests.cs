@@ -1,4 +1,5 @@
-// The player opens the guardian screen from the lobby and levels up the guardian a new player is given.
+// The player opens the guardian screen from the lobby and levels up the guardian a new player is given; at the max
+// level, reached from the pop-up, it shows the Max boxes in place of the cost slots and the next level's stat.
 using System;
 using ElneRo;
 using Player;
@@ -30,7 +31,40 @@ namespace Game.Tests
                 Assert.Equal(5 - 2, (int)player.State["player/item"]["item_data"]["glv_improver_1"]);
                 Assert.Contains("Guardian_Main/1/level_Text  \"" + Localization.GetString("038000005") + "2\"", host.Show());
                 Assert.Contains("Popup_Guardian/level_Text  \"" + Localization.GetString("038000006") + "2\"", host.Show());
-                Assert.Contains("Popup_Guardian/glv_improver_1/countText  \"3/3\"", host.Show());
+                Assert.Contains("Popup_Guardian/costNormal_Obj/glv_improver_1/countText  \"3/3\"", host.Show());
+            }
+            finally
+            {
+                Environment.SetEnvironmentVariable("GAME_PLATFORM_ID", null);
+            }
+        }
+
+        [Fact]
+        public void AGuardianLevelledUpToTheMaxLevelShowsNoCostNorNextStat()
+        {
+            string platformId = "guardian-max-test-" + Guid.NewGuid().ToString("N");
+            Environment.SetEnvironmentVariable("GAME_PLATFORM_ID", platformId);
+            try
+            {
+                GameServer.Player player = GameServer.Players.Create("S1", platformId);
+                player.State["player/guardian"]["guardian_data"]["1"]["guardian_lv"] = 9;
+                player.State["player/item"]["item_data"]["glv_improver_1"] = 10;
+                PlayerHost host = GameBoot.Start();
+                GameBoot.EnterLobby(host);
+
+                Assert.True(host.Click("MainCamera/Canvas/GameLobby_Bottom/patronsaint_btn"), host.Show());
+                host.Wait(1f);
+                Assert.True(host.Click("MainCamera/Canvas/Guardian_Main/1/levelUp_Obj"), host.Show());
+                host.Wait(1f);
+                Assert.True(host.Click("MainCamera/Canvas/Popup_Guardian/levelUp_Obj"), host.Show());
+                host.Wait(1f);
+
+                Assert.Equal(10, (int)player.State["player/guardian"]["guardian_data"]["1"]["guardian_lv"]);
+                string shown = host.Show();
+                Assert.Contains("Popup_Guardian/costMax_Obj/Max_Text  \"Max level reached.\"", shown);
+                Assert.Contains("Popup_Guardian/nextMax_Obj/Max_Text  \"Max level reached.\"", shown);
+                Assert.DoesNotContain("glv_improver_1", shown);
+                Assert.DoesNotContain("nextStat_Text", shown);
             }
             finally
             {
