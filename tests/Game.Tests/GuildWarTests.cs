@@ -1,6 +1,7 @@
 // A guild holding a castle builds up one of its defences: guild island -> castle -> guild war tab -> the castle's defend
 // button -> the war screen -> the gate -> build -> confirm. A member registers the guild for the next war from the same
-// tab: the join reward shows and is paid, and the tab shows the guild registered when the lobby is opened again.
+// tab: the join reward shows and is paid, and the tab shows the guild registered when the lobby is opened again. A
+// castle tapped on the tab shows its detail, which a tap closes and no other page shows.
 using System;
 using Player;
 using Xunit;
@@ -76,6 +77,33 @@ namespace Game.Tests
                 Assert.True(host.Click("MainCamera/Canvas/Popup_GuildLobby/guildBattleTab_btn"), host.Show());
                 Assert.Contains(button + ElneRo.Localization.GetString("024000385") + "\"", host.Show());
                 Assert.DoesNotContain("hint_obj/message1_text", host.Show());
+            }
+            finally
+            {
+                Environment.SetEnvironmentVariable("GAME_PLATFORM_ID", null);
+            }
+        }
+
+        [Fact]
+        public void ACastlesDetailShowsOnTheWarTabUntilATapClosesIt()
+        {
+            Environment.SetEnvironmentVariable("GAME_PLATFORM_ID", "guildcastle-test-" + Guid.NewGuid().ToString("N"));
+            try
+            {
+                PlayerHost host = GameBoot.Start();
+                GameBoot.EnterLobby(host);
+                GuildTests.Join(host, "Sunrise");
+                const string detail = "Popup_GuildLobby/guildBattleView_obj/info_obj/infoDetail_obj/castleGuildName_text  \"Sunrise\"";
+
+                Assert.True(host.Click("MainCamera/Canvas/GuildIsland_Main/castle"), host.Show());
+                Assert.True(host.Click("MainCamera/Canvas/Popup_GuildLobby/guildBattleTab_btn"), host.Show());
+                Assert.True(host.Click("MainCamera/Canvas/Popup_GuildLobby/guildBattleView_obj/castle_04"), host.Show());
+                Assert.Contains(detail, host.Show());
+                Assert.True(host.Click("MainCamera/Canvas/Popup_GuildLobby/guildBattleView_obj/info_obj"), host.Show());
+                Assert.DoesNotContain("castleGuildName_text", host.Show());
+                Assert.True(host.Click("MainCamera/Canvas/Popup_GuildLobby/guildBattleView_obj/castle_04"), host.Show());
+                Assert.True(host.Click("MainCamera/Canvas/Popup_GuildLobby/memberListTab_btn"), host.Show());
+                Assert.DoesNotContain("castleGuildName_text", host.Show());
             }
             finally
             {
