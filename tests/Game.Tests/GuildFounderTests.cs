@@ -1,6 +1,7 @@
 // A new player may not found a guild below the level rule; the welcome mail's exp reaches it, and in the same run
-// the player founds one with a chosen icon, sets its join rule, and unlocks, donates to and upgrades its
-// myth equipment with the mail's tokens. The server keeps the guild, its rule and its myth equipment.
+// the player founds one with a chosen icon, sets its join rule (to approval, then closed, which hides the level rule),
+// and unlocks, donates to and upgrades its myth equipment with the mail's tokens. The server keeps the guild, its rule
+// and its myth equipment.
 using System;
 using Player;
 using Xunit;
@@ -76,6 +77,11 @@ namespace Game.Tests
                 Assert.True(host.Click("MainCamera/Canvas/Popup_ApplyGuildLimitSetting/joinLimitRightBtnObj"), host.Show());
                 Assert.True(host.Click("MainCamera/Canvas/Popup_ApplyGuildLimitSetting/confirmBtnObj"), host.Show());
                 Assert.Equal(2, GameServer.Guild.Of(player).Type);
+                Assert.True(host.Click("MainCamera/Canvas/Popup_GuildLobby/settingView_obj/setting_btn"), host.Show());
+                Assert.True(host.Click("MainCamera/Canvas/Popup_ApplyGuildLimitSetting/joinLimitRightBtnObj"), host.Show());
+                Assert.DoesNotContain("lvLimitObj", host.Show());
+                Assert.True(host.Click("MainCamera/Canvas/Popup_ApplyGuildLimitSetting/confirmBtnObj"), host.Show());
+                Assert.Equal(3, GameServer.Guild.Of(player).Type);
                 Assert.True(host.Click("MainCamera/Canvas/Popup_GuildLobby/close_btn"), host.Show());
 
                 Assert.True(host.Click("MainCamera/Canvas/GuildIsland_Main/Guild_Temple"), host.Show());
