@@ -1,4 +1,5 @@
-// The player opens the mailbox from the lobby, reads the welcome mail and receives its attachment.
+// The player opens the mailbox from the lobby, reads the welcome mail (which never expires, so shows no expiry) and
+// receives its attachment.
 using System;
 using ElneRo;
 using Player;
@@ -22,6 +23,7 @@ namespace Game.Tests
                 Assert.Contains("Mail_Main/mainObj/Info/Mail/1/titleText  \"Welcome to the adventure!\"", host.Show());
                 Assert.True(host.Click("MainCamera/Canvas/Mail_Main/mainObj/Info/Mail/1/mailDetailBtn"), host.Show());
                 Assert.Contains("Popup_MailDetail/itemLayoutObj(Clone)/10001/countText  \"3\"", host.Show());
+                Assert.DoesNotContain("reciprocalTimeHintText", host.Show());
                 Assert.True(host.Click("MainCamera/Canvas/Popup_MailDetail/confirmBtn"), host.Show());
                 Assert.True(host.Click("MainCamera/Canvas/Popup_CommonMessage/middle_Button"), host.Show());
 
