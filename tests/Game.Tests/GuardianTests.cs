@@ -54,7 +54,7 @@ namespace Game.Tests
 
                 Assert.True(host.Click("MainCamera/Canvas/GameLobby_Bottom/patronsaint_btn"), host.Show());
                 host.Wait(1f);
-                Assert.True(host.Click("MainCamera/Canvas/Guardian_Main/1/levelUp_Obj"), host.Show());
+                Assert.True(host.Click("MainCamera/Canvas/Guardian_Main/1/unlocked_Obj/levelUp_Obj"), host.Show());
                 host.Wait(1f);
                 Assert.True(host.Click("MainCamera/Canvas/Popup_Guardian/levelUp_Obj"), host.Show());
                 host.Wait(1f);
