@@ -1,5 +1,6 @@
 // The first main stage's story plays on the stage map from the lobby: after the chapter tip its lines type out over
-// game time, a touch skips to the end, the server keeps the story as seen and pays its reward, and the map goes on.
+// game time, a touch skips to the end, the server keeps the story as seen and pays its reward, and the map goes on; on
+// the next start, even on another phone, it is not played again.
 // The story met on the map once chapter 1 is won (stage 2-1 opens) asks which way to go: the server keeps the route
 // taken for the stage last entered, and the route's line follows.
 using System;
@@ -39,6 +40,14 @@ namespace Game.Tests
                 Assert.True(host.Click("MainCamera/Canvas/Stage_Main/main_0101"), host.Show());
                 Assert.Contains("Popup_EnterStageConfirm/stageNameLabel  \"Stage 1-1\"", host.Show());
                 Assert.True(EngineHost.Errors.Count == 0, string.Join("\n", EngineHost.Errors));
+
+                // Started again on another phone: the stories seen come back from the server at login.
+                host = GameBoot.Start();
+                GameBoot.EnterLobby(host);
+                Assert.True(host.Click("MainCamera/Canvas/GameLobby_Main/stage_btn"), host.Show());
+                host.Click("MainCamera/Canvas/Popup_ChapterTip/closeBtnObj");
+                Assert.False(ElneRo.MonoBehaviourSingleton<EventManager>.Instance.IsPlaying);
+                Assert.DoesNotContain("Event_Title", host.Show());
             }
             finally
             {

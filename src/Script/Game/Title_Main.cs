@@ -198,6 +198,7 @@ public class Title_Main : GamePanel
         MonoBehaviourSingleton<GameAPI>.Instance.System_Collect_Info(null);
         MonoBehaviourSingleton<GameAPI>.Instance.System_Spot_List(null);
         MonoBehaviourSingleton<GameAPI>.Instance.Friend_List(null);
+        MonoBehaviourSingleton<EventManager>.Instance.LoadCheckPoint(null);
         MonoBehaviourSingleton<GameAPI>.Instance.Event_First_Transaction(null);
         MonoBehaviourSingleton<GameAPI>.Instance.Event_Get_Sign_In_Form(null);
         MonoBehaviourSingleton<GameAPI>.Instance.Event_Lobby_Icon_List(OnPlayerData);
