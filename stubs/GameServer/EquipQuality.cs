@@ -24,7 +24,6 @@ namespace GameServer
 
             JObject qualities = (JObject)Server.ReadData(Path.Combine("Master", "equip_quality_data.json"));
             JObject settings = (JObject)Server.ReadData(Path.Combine("Master", "game_settings_table_data.json"));
-            JObject items = (JObject)player.State["player/item"]["item_data"];
             JArray equips = (JArray)unit["equip_info"];
 
             int gold = 0;
@@ -44,12 +43,8 @@ namespace GameServer
                     cost[material.Name] = ((int?)cost[material.Name] ?? 0) + (int)material.Value;
             }
             Wallet.NeedGold(player, gold);
-            foreach (JProperty item in cost.Properties())
-                Wallet.NeedItem(player, item.Name, (int)item.Value);
-
+            Wallet.TakeItems(player, cost);
             player.UserData["gold"] = (int)player.UserData["gold"] - gold;
-            foreach (JProperty item in cost.Properties())
-                items[item.Name] = (int)items[item.Name] - (int)item.Value;
             for (int slot = 0; slot < list.Count && slot < 4; slot++)
             {
                 if ((int)list[slot] != 0)

@@ -33,7 +33,6 @@ namespace GameServer
             string unitId = request.Get("unit_id");
             JObject unit = Unit(player, unitId);
             JArray materials = (JArray)Server.ReadData(Path.Combine(MasterData.FOLDER, "char_intimacy_data.json"))[unitId]["exceed_list"];
-            JObject items = (JObject)player.State["player/item"]["item_data"];
             int upValue = (int?)request.Body["up_value"] ?? 0;
             int lv = (int)unit["exceed_lv"];
             int points = 0;
@@ -49,10 +48,7 @@ namespace GameServer
                     cost[(string)materials[i]] = ((int?)cost[(string)materials[i]] ?? 0) + (int)(ITEM_COUNT[i] * Math.Pow(lv, 2)) / NEED_COUNT[i];
                 points += lv > 5 ? 2 : 1;
             }
-            foreach (JProperty item in cost.Properties())
-                Wallet.NeedItem(player, item.Name, (int)item.Value);
-            foreach (JProperty item in cost.Properties())
-                items[item.Name] = (int)items[item.Name] - (int)item.Value;
+            Wallet.TakeItems(player, cost);
             unit["exceed_lv"] = lv;
             unit["exceed_point"] = (int)unit["exceed_point"] + points;
             return new JObject();

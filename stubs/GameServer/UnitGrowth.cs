@@ -30,18 +30,6 @@ namespace GameServer
             return unit;
         }
 
-        // Takes the items (id: count) from the player, or refuses them all when one is short.
-        static void TakeItems(Player player, JObject cost)
-        {
-            JObject items = (JObject)player.State["player/item"]["item_data"];
-            foreach (JProperty item in cost.Properties())
-            {
-                Wallet.NeedItem(player, item.Name, (int)item.Value);
-            }
-            foreach (JProperty item in cost.Properties())
-                items[item.Name] = (int)items[item.Name] - (int)item.Value;
-        }
-
         // body: unit_id, item_list ({"<EXP item id>": count}).
         [Action("player/unit_strengthen")]
         static object Strengthen(Request request)
@@ -76,7 +64,7 @@ namespace GameServer
                     }
                 }
             }
-            TakeItems(player, list);
+            Wallet.TakeItems(player, list);
             unit["lv"] = lv;
             unit["exp"] = exp;
             return new JObject();
@@ -101,7 +89,7 @@ namespace GameServer
                 JObject cost = (JObject)data["material"].DeepClone();
                 cost["breath"] = ((int?)cost["breath"] ?? 0) + (int)data["breath_cost"];
                 Wallet.NeedGold(player, (int)data["gold_cost"]);
-                TakeItems(player, cost);
+                Wallet.TakeItems(player, cost);
                 Wallet.Pay(player, Wallet.GOLD, (int)data["gold_cost"]);
                 unit["quality_lv"] = (int)unit["quality_lv"] + 1;
             }
@@ -128,7 +116,7 @@ namespace GameServer
                 JObject cost = new JObject();
                 cost[(string)Master("character_data")[one.Name]["frag"]] = data["frag_cost"];
                 Wallet.NeedGold(player, (int)data["gold_cost"]);
-                TakeItems(player, cost);
+                Wallet.TakeItems(player, cost);
                 Wallet.Pay(player, Wallet.GOLD, (int)data["gold_cost"]);
                 unit["star_lv"] = star;
                 JArray skills = (JArray)unit["skill_info"];

@@ -58,6 +58,16 @@ namespace GameServer
             items[id] = (int)items[id] - count;
         }
 
+        // Takes the items (id: count) from the player, or refuses them all when one is short.
+        public static void TakeItems(Player player, JObject cost)
+        {
+            JObject items = (JObject)player.State["player/item"]["item_data"];
+            foreach (JProperty item in cost.Properties())
+                NeedItem(player, item.Name, (int)item.Value);
+            foreach (JProperty item in cost.Properties())
+                items[item.Name] = (int)items[item.Name] - (int)item.Value;
+        }
+
         // A reward of ENUM.ItemOneSlotType type: an item, or a currency by its ENUM.Currency id.
         public static void Give(Player player, int type, string id, int count)
         {
