@@ -1,5 +1,6 @@
-// The player opens the guardian screen from the lobby and levels up the guardian a new player is given; at the max
-// level, reached from the pop-up, it shows the Max boxes in place of the cost slots and the next level's stat.
+// The player opens the guardian screen from the lobby, where the guardian a new player is given reads its name, and levels
+// it up; at the max level, reached from the pop-up, it shows the Max boxes in place of the cost slots and the next level's
+// stat.
 using System;
 using ElneRo;
 using Player;
@@ -20,6 +21,7 @@ namespace Game.Tests
 
                 Assert.True(host.Click("MainCamera/Canvas/GameLobby_Bottom/patronsaint_btn"), host.Show());
                 host.Wait(1f);
+                Assert.Contains("Guardian_Main/1/name_Text  \"Aria\"", host.Show());
                 Assert.True(host.Click("MainCamera/Canvas/Guardian_Main/1/unlocked_Obj/levelUp_Obj"), host.Show());
                 host.Wait(1f);
                 Assert.True(host.Click("MainCamera/Canvas/Popup_Guardian/levelUp_Obj"), host.Show());

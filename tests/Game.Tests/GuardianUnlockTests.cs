@@ -35,6 +35,7 @@ namespace Game.Tests
                 Assert.Equal(1, (int)player.State["player/guardian"]["guardian_data"]["2"]["guardian_using"]);
                 Assert.Equal(0, (int)player.State["player/guardian"]["guardian_data"]["1"]["guardian_using"]);
                 Assert.Null(player.State["player/item"]["item_data"]["50001"]);
+                Assert.Contains("Guardian_Main/2/name_Text  \"Bran\"", host.Show());
                 Assert.Contains("Guardian_Main/2/unlocked_Obj/select_Obj/Selected_Text  \"" + Localization.GetString("038000002") + "\"", host.Show());
                 Assert.Contains("Guardian_Main/1/unlocked_Obj/select_Obj/Select_Text  \"" + Localization.GetString("038000003") + "\"", host.Show());
             }
