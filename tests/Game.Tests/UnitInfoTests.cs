@@ -1,6 +1,6 @@
 // The player opens a unit's info from the party screen: its name, level, stats and fates (from master data, the
 // player's unit and the server's player/query_fate) are shown, a skill's info pop-up shows its level, and the story
-// tab shows its profile.
+// tab shows its profile; Eve's, opened from the member list, shows her fragments held of those she needs.
 using System;
 using Player;
 using UnityEngine;
@@ -43,6 +43,31 @@ namespace Game.Tests
                 show = host.Show();
                 Assert.Contains("PartyUnitInfo_Main/unitWiki/story_obj/Value_Text  \"Brave\"", show);
                 Assert.DoesNotContain("PartyUnitInfo_Main/unitInfo/name_text", show);
+                Assert.Empty(EngineHost.Errors);
+            }
+            finally
+            {
+                Environment.SetEnvironmentVariable("GAME_PLATFORM_ID", null);
+            }
+        }
+
+        [Fact]
+        public void EvesUnitInfoOpenedFromTheMemberListShowsHerFragments()
+        {
+            Environment.SetEnvironmentVariable("GAME_PLATFORM_ID", "unitinfoeve-test-" + Guid.NewGuid().ToString("N"));
+            try
+            {
+                PlayerHost host = GameBoot.Start();
+                GameBoot.EnterLobby(host);
+
+                Assert.True(host.Click("MainCamera/Canvas/GameLobby_Bottom/member_btn"), host.Show());
+                Assert.True(host.Click("MainCamera/Canvas/PartyUnitSelect_Main/3/HaveChar/charDetail_Btn"), host.Show());
+                Assert.True(host.Click("MainCamera/Canvas/PartyUnitSelect_Main/detailFrame_Obj/ButtonRect/detail_Btn"), host.Show());
+                Assert.Contains("PartyUnitInfo_Main/unitInfo/name_text  \"Eve\"", host.Show());
+                Assert.True(host.Click("MainCamera/Canvas/PartyUnitInfo_Main/tabs_obj[1]"), host.Show());
+                string show = host.Show();
+                Assert.Contains("PartyUnitInfo_Main/unitWiki/frag_101/nameText  \"Eve Fragment\"", show);
+                Assert.Contains("PartyUnitInfo_Main/unitWiki/amount_text  \"（0 / 10）\"", show);
                 Assert.Empty(EngineHost.Errors);
             }
             finally
