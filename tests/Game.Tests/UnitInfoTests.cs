@@ -1,6 +1,7 @@
 // The player opens a unit's info from the party screen: its name, level, stats and fates (from master data, the
 // player's unit and the server's player/query_fate) are shown, a skill's info pop-up shows its level, and the story
-// tab shows its profile; Eve's, opened from the member list, shows her fragments held of those she needs.
+// tab shows its profile; Eve's, opened from the member list, shows her own skills and awakening and her fragments held
+// of those she needs.
 using System;
 using Player;
 using UnityEngine;
@@ -63,9 +64,12 @@ namespace Game.Tests
                 Assert.True(host.Click("MainCamera/Canvas/GameLobby_Bottom/member_btn"), host.Show());
                 Assert.True(host.Click("MainCamera/Canvas/PartyUnitSelect_Main/3/HaveChar/charDetail_Btn"), host.Show());
                 Assert.True(host.Click("MainCamera/Canvas/PartyUnitSelect_Main/detailFrame_Obj/ButtonRect/detail_Btn"), host.Show());
-                Assert.Contains("PartyUnitInfo_Main/unitInfo/name_text  \"Eve\"", host.Show());
-                Assert.True(host.Click("MainCamera/Canvas/PartyUnitInfo_Main/tabs_obj[1]"), host.Show());
                 string show = host.Show();
+                Assert.Contains("PartyUnitInfo_Main/unitInfo/name_text  \"Eve\"", show);
+                Assert.Contains("PartyUnitInfo_Main/unitInfo/fates_obj[1]/name_text  \"Eve's Awakening\"", show);
+                Assert.Contains("PartyUnitInfo_Main/unitInfo/skillOneSlot_obj(Clone)/name_text  \"Eve Skill 1\"", show);
+                Assert.True(host.Click("MainCamera/Canvas/PartyUnitInfo_Main/tabs_obj[1]"), host.Show());
+                show = host.Show();
                 Assert.Contains("PartyUnitInfo_Main/unitWiki/frag_101/nameText  \"Eve Fragment\"", show);
                 Assert.Contains("PartyUnitInfo_Main/unitWiki/amount_text  \"（0 / 10）\"", show);
                 Assert.Empty(EngineHost.Errors);
