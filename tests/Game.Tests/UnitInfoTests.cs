@@ -53,7 +53,7 @@ namespace Game.Tests
         }
 
         [Fact]
-        public void EvesUnitInfoOpenedFromTheMemberListShowsHerFragments()
+        public void EvesUnitInfoOpenedFromTheMemberListShowsHerOwnSkillsAwakeningAndFragments()
         {
             Environment.SetEnvironmentVariable("GAME_PLATFORM_ID", "unitinfoeve-test-" + Guid.NewGuid().ToString("N"));
             try
