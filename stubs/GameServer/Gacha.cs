@@ -111,14 +111,16 @@ namespace GameServer
             return draw;
         }
 
-        // A unit the player did not hold, added with its practice line (the client reads one for every unit held).
+        // A unit the player did not hold, added with its practice line (the client reads one for every unit held) and the
+        // power the client's formula gives it.
         internal static void AddUnit(Player player, string id, int lv)
         {
-            ((JObject)player.State["player/unit"]["unit_data"])[id] = JObject.Parse("{\"lv\": " + Math.Max(lv, 1) + ", \"exp\": 0, \"power\": 1000, \"quality_lv\": 0, \"star_lv\": 1, \"favorite_lv\": 1, "
+            ((JObject)player.State["player/unit"]["unit_data"])[id] = JObject.Parse("{\"lv\": " + Math.Max(lv, 1) + ", \"exp\": 0, \"power\": 0, \"quality_lv\": 0, \"star_lv\": 1, \"favorite_lv\": 1, "
                 + "\"favorite_exp\": 0, \"fate\": [], \"skill_info\": [1, 1, 1, 1, 1, 0, 0], \"equip_info\": [[1, 0, 0, 0], [1, 0, 0, 0], [1, 0, 0, 0], "
                 + "[1, 0, 0, 0], [1, 0, 0, 0], [1, 0, 0, 0]], \"is_in_house\": false, \"exceed_point\": 0, \"exceed_lv\": 0, \"exceed_info\": {}, "
                 + "\"soul_info\": \"\", \"specific_ability_info\": \"\", \"share\": 0}");
             ((JObject)player.State["player/practice_query"]["practice_data"])[id] = new JObject();
+            player.State["player/unit"]["unit_data"][id]["power"] = UnitPower.Of(player, id);
         }
     }
 }

@@ -3,8 +3,8 @@
 // draws from it for the pool's currency, closing the draw shows that pool again. The gacha's first opening plays its
 // tutorial (story newbie008), kept as seen; then a tapped egg (not skipped) of a UR unit opens the new-unit pop-up that
 // shows what it holds: Hero Summon draws Dara, whom a new player lacks, and after the draw she stands in the member list,
-// with her practice line (the gacha's Back leads back through the collection); the next draw, Bran (SR, held: his
-// fragments), shows him with no pop-up.
+// with her practice line and the power the client's formula gives her (the gacha's Back leads back through the
+// collection); the next draw, Bran (SR, held: his fragments), shows him with no pop-up.
 using System;
 using System.Linq;
 using ElneRo;
@@ -138,7 +138,19 @@ namespace Game.Tests
                 host.Wait(3f);
                 Assert.True(host.Click("MainCamera/Canvas/Member_Top/Back_Btn"), host.Show());
                 Assert.True(host.Click("MainCamera/Canvas/Collection_Main/back_Btn"), host.Show());
-                Assert.Matches("PartyUnitSelect_Main/\\d+/name_Text  \"Dara\\+0\"", host.Show());
+                // her power is the client's formula's for her (299), not a fixed one: the list puts her after the party
+                // (Aria, Bran) by power, after Cyra (303) and before Eve (298), and her unit info shows it
+                string shown = host.Show();
+                Assert.Contains("PartyUnitSelect_Main/2/name_Text  \"Cyra+0\"", shown);
+                Assert.Contains("PartyUnitSelect_Main/3/name_Text  \"Dara+0\"", shown);
+                Assert.Contains("PartyUnitSelect_Main/3/HaveChar/GotPage/powerRect_Obj/Value_Text  \"299\"", shown);
+                Assert.Contains("PartyUnitSelect_Main/4/name_Text  \"Eve+0\"", shown);
+                Assert.True(host.Click("MainCamera/Canvas/Member_Top/Back_Btn"), host.Show());
+                host.Wait(3f);
+                Assert.True(host.Click("MainCamera/Canvas/GameLobby_Bottom/party_btn"), host.Show());
+                Assert.True(host.Click("MainCamera/Canvas/Party_Main/changeChar_btn"), host.Show());
+                Assert.True(host.Click("MainCamera/Canvas/PartyUnitSelect_Main/3/HaveChar/charDetail_Btn"), host.Show());
+                Assert.Contains("PartyUnitInfo_Main/unitInfo/power_text  \"" + Localization.GetString("036000033") + "299\"", host.Show());
                 Assert.Empty(EngineHost.Errors);
             }
             finally
