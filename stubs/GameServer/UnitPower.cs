@@ -152,18 +152,20 @@ namespace GameServer
         // CharacterStatManager.SkillRate and SkillValue: passives, every equipment of the type and the bonuses.
         static float SkillRate(Unit unit, string type)
         {
-            float equip = 0;
-            for (int i = 0; i < EQUIP_SLOTS.Length; i++)
-                equip += Equip(unit, i, type, false);
-            return Passive(unit, type, true) + equip + unit.Other[type];
+            return Passive(unit, type, true) + EveryEquip(unit, type) + unit.Other[type];
         }
 
         static float SkillValue(Unit unit, string type)
         {
+            return RoundToInt(Passive(unit, type, false) + EveryEquip(unit, type) + unit.Other[type]);
+        }
+
+        static float EveryEquip(Unit unit, string type)
+        {
             float equip = 0;
             for (int i = 0; i < EQUIP_SLOTS.Length; i++)
                 equip += Equip(unit, i, type, false);
-            return RoundToInt(Passive(unit, type, false) + equip + unit.Other[type]);
+            return equip;
         }
 
         // EquipStatManager.StatValue (quality as a rate) or RateValue/MSStatValue (quality added): the unit's equipment of the
