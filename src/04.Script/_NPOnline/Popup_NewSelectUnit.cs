@@ -25,6 +25,7 @@ public class Popup_NewSelectUnit : GamePanel
 			isCanChangeParty = Utility.LoadBool(_data[4], false);
 		}
 
+		nowType = (SelectType)_data[0];
 		switch ((SelectType)_data[0])
 		{
 			case SelectType.Leader:
