@@ -130,7 +130,10 @@ public class Popup_EventIAP : GamePanel
         {
             GameAPI.Instance.Event_Iap_List((isSuccess, errorCode, user_data) =>
             {
-                SetUI();
+                if (isSuccess && GameAPI.Instance.GetEvent_Iap_List() != null)
+                {
+                    SetUI();
+                }
             });
         }
         else
@@ -243,7 +246,7 @@ public class Popup_EventIAP : GamePanel
                 ChangeTabImage(tabObjCopy);
             }
 
-            CheckRedPoint(m_CurrentTab);
+            CheckRedPoint(key);
         }
         UpdateBanner(m_CurrentTab);
     }
