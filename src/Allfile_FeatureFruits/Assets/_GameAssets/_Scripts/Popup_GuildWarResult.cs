@@ -156,6 +156,7 @@ public class Popup_GuildWarResult : GamePanel
 				});
 			break;
 		case 2:
+			isWinAtk = GameAPI.Instance.GetSystem_Corps_War_Atk_Result ().is_win && GameAPI.Instance.GetSystem_Corps_War_Def_Result ().is_win;
 			SetDefInfo();
 			SetAtkInfo ();
 			SetAtkLocalization ();
@@ -447,6 +448,7 @@ public class Popup_GuildWarResult : GamePanel
 				}
 				else if(resultStatus == 2&&!everyShow[1])
 				{
+					isShow = true;
 					wholeDef_Obj.SetActive (true);
 					float wait = .25f;
 					float percent = 0;
