@@ -198,7 +198,10 @@ public class PanelManager : MonoBehaviourSingleton<PanelManager>
     /// <param name="action">Action.</param>
     public void Load(ENUM.GamePanelType type, UnityEngine.Events.UnityAction action = null)
     {
-        StartCoroutine(LoadPanel(type, action));
+        SetQueue(() =>
+        {
+            StartCoroutine(LoadPanel(type, action));
+        });
     }
     /// <summary>
     /// Getting the panel's script of the given type
@@ -344,6 +347,7 @@ public class PanelManager : MonoBehaviourSingleton<PanelManager>
                     catch
                     {
                         Debug.LogError("Panel Not Found at : Panels/" + path);
+                        NextQueue();
                         yield break;
                     }
                 }
@@ -392,6 +396,7 @@ public class PanelManager : MonoBehaviourSingleton<PanelManager>
             catch
             {
                 Debug.LogError("PopPanel Not Found at : PopPanels/" + path);
+                NextQueue();
                 yield break;
             }
         }
