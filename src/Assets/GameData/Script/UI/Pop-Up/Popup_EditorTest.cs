@@ -220,6 +220,7 @@ public class Popup_EditorTest : GamePanel {
 		if (!Utility.StringCheck(localVersion) || localVersion != serverVersion) {
 			localVersion = serverVersion;
 			ObscuredPrefs.SetString("Master_Version", localVersion);
+			CheckTransData();
 		} else {
 			CheckTransData();
 		}
@@ -238,6 +239,7 @@ public class Popup_EditorTest : GamePanel {
 		if (!Utility.StringCheck(localVersion) || localVersion != serverVersion) {
 			localVersion = serverVersion;
 			ObscuredPrefs.SetString("Trans_Version", localVersion);
+			MonoBehaviourSingleton<GameAPI>.Instance.Login("S1", OnLogin);
 		} else {
 			MonoBehaviourSingleton<GameAPI>.Instance.Login("S1", OnLogin);
 		}
