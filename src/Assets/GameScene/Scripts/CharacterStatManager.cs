@@ -1386,7 +1386,7 @@ public class CharacterStatManager : MonoBehaviourSingleton<CharacterStatManager>
         float baseValue = (charCareerType == ENUM.CharCareerType.Physical) ? PhysicalDef(targetData) : MagicalDef(targetData);
         float physicalDefRateValue = ((charCareerType == ENUM.CharCareerType.Physical) ? StatusManager.Instance.StatusRate("205", targetData.ai, false) - StatusManager.Instance.StatusRate("206", targetData.ai, false) : 
             (StatusManager.Instance.StatusRate("207", targetData.ai, false) - StatusManager.Instance.StatusRate("208", targetData.ai, false)));
-        float defRate = SkillRate(targetData, physicalDefRateValue, ENUM.StatType.p_def_rate);
+        float defRate = SkillRate(targetData, physicalDefRateValue, (charCareerType == ENUM.CharCareerType.Physical) ? ENUM.StatType.p_def_rate : ENUM.StatType.m_def_rate);
         float defSkillValue = StatusManager.Instance.StatusRate("243", targetData.ai, false) - StatusManager.Instance.StatusRate("244", targetData.ai, false);
         float defSkillPoundValue = StatusManager.Instance.StatusValue("243", targetData.ai, true) - StatusManager.Instance.StatusValue("244", targetData.ai, true);
 
