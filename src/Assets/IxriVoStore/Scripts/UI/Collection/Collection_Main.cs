@@ -295,6 +295,8 @@ public class Collection_Main : GamePanel
     {
         if (isComplete[groupIndex])
         {
+            tipTween.Kill(false);
+            gachaTip_Obj.transform.localScale = new Vector3(0, 0, 0);
             if (!hadReward.Contains(groupKeys[groupIndex]))
             {
                 goGacha_Btn.GetComponent<Image>().sprite = MonoBehaviourSingleton<SpriteManager>.Instance.LoadSprite(CONST.COMMON_BUTTON_YELLOW_TYPE_ONE);
