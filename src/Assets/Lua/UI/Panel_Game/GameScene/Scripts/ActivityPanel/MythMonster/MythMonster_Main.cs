@@ -1390,8 +1390,9 @@ public class MythMonster_Main : GamePanel
         }
         else
         {
+            bool wasPressing = isEatFoodPress;
             isEatFoodPress = false;
-            if (longPressFoodAmount > 0)
+            if (wasPressing && longPressFoodAmount > 0)
             {
                 string item_id = longPressTargetFoodObj.name;
                 Dictionary<string, int> dict = new Dictionary<string, int>();
@@ -1428,7 +1429,7 @@ public class MythMonster_Main : GamePanel
                 monsterSpine.AnimationState.SetAnimation(0, "happy", false);
                 CheckMonsterHungry(true);
             }
-            else
+            else if (wasPressing)
             {
                 press_time = 0;
                 longPressFoodAmount = 0;
