@@ -568,9 +568,9 @@ public class Popup_Chat : GamePanel
 							MonoBehaviourSingleton<PanelManager>.Instance.ShowCommonMessage(Localization.GetString("016000012"), Localization.GetString("015000112"), MessageType.Confirm);
 							return;
 						}
-						if (Utility.StringCheck(chat_InputField.text))
+						if (Utility.StringCheck(chat_InputField.text) || isSticker)
 						{
-							if (!Utility.StringCheck(chat_InputField.text))
+							if (!Utility.StringCheck(chat_InputField.text) && !isSticker)
 							{
 								MonoBehaviourSingleton<PanelManager>.Instance.ShowToastMessage(Localization.GetString("005000091"), 1f);
 								return;
@@ -591,7 +591,7 @@ public class Popup_Chat : GamePanel
 								MonoBehaviourSingleton<ChatManager>.Instance.SendMessageToMonitor(messageResponse, name_InputField.text);
 								MonoBehaviourSingleton<ChatManager>.Instance.SendPrivateMessage(name_InputField.text, messageJson);
 								var toString = Localization.GetString("015000113") + " ";
-								var remoteMessage = new ChatManager.Message(toString + name_InputField.text, MonoBehaviourSingleton<ChatManager>.Instance.UID, chat_InputField.text, Utility.GetUtcTimestamp(), ChatManager.PhotonMessageType.Message);
+								var remoteMessage = new ChatManager.Message(toString + name_InputField.text, MonoBehaviourSingleton<ChatManager>.Instance.UID, message, Utility.GetUtcTimestamp(), (ChatManager.PhotonMessageType)messageType);
 								MonoBehaviourSingleton<ChatManager>.Instance.SetChatDict(MonoBehaviourSingleton<ChatManager>.Instance.UID, MonoBehaviourSingleton<ChatManager>.Instance.ServerID + MonoBehaviourSingleton<ChatManager>.Instance.PlayerName, remoteMessage);
 								PopulateMessage();
 								chat_InputField.text = string.Empty;
