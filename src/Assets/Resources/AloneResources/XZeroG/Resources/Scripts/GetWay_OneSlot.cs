@@ -146,6 +146,8 @@ public class GetWay_OneSlot : MonoBehaviour, IReset
 
 	private void GotoOtherPage ()
 	{
+		action = null;
+		target_poppanel_type = ENUM.PopPanelType.None;
 		if (getWayType == ENUM.GetWayType.Stage) {
 			action = () => {
 				MonoBehaviourSingleton<PanelManager>.Instance.SetPopPanelInfo(ENUM.PopPanelType.EnterStageConfirm, getWayId);
