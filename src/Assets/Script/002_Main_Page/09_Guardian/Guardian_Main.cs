@@ -264,6 +264,7 @@ public class Guardian_Main : GamePanel
     }
     else
     {
+      name_RawImage.gameObject.SetActive(true);
       guardian_Skeleton.gameObject.SetActive(true);
       empty_Text.gameObject.SetActive(false);
     }
