@@ -424,7 +424,7 @@ public class DataManager : MonoBehaviourSingleton<DataManager>
     {
         APIClass.Player_Unit.Unit_Data playerData = HasCharacter(charId) ? GetUnitData(charId) : null;
 
-        return playerData.equip_info[(int)type][2];
+        return playerData == null ? 0 : playerData.equip_info[(int)type][2];
     }
 
     public int GetEquipLevel(string charId, ENUM.EquipType type)
