@@ -62,6 +62,7 @@ namespace ElneRo
             switch (Application.platform)
             {
                 case RuntimePlatform.IPhonePlayer:
+                    createListenPack(callBack, CallbackType.RegisterCallback, userData);
                     #if UNITY_IOS
 						GalleTecCaller.registerAccountSwitchedListener(gameObject.name, "OniOSSwitchCallback");
                     #endif
@@ -328,6 +329,7 @@ namespace ElneRo
             {
                 mWebLoginInfo = new WebLoginInfo();
                 mWebLoginInfo.error = "guest_account";
+                CallAction(listener, false, userData);
             }
             else
             {
@@ -1350,7 +1352,7 @@ namespace ElneRo
 
         public void InformalLogin(OnCallback callBack, object userData = null)
         {
-            ListenPack pack = createListenPack(callBack, CallbackType.InformalLogin);
+            ListenPack pack = createListenPack(callBack, CallbackType.InformalLogin, userData);
             switch (Application.platform)
             {
                 case RuntimePlatform.Android:
