@@ -89,11 +89,15 @@ public class Event_ReceiveAP_OneSlot : MonoBehaviour, IReset
 
     private void ReceiveAp()
     {
+        bool isPatchReceive = buttonReceiveStatus == BUTTON_RECEVIE_STATUS.PATCH_RECEIVE;
         MonoBehaviourSingleton<GameAPI>.Instance.Event_Ap_Receive(eventId, activityKey, (bool isSuccess, int errorCode, object userData)
             => {
                 if (isSuccess)
                 {
-                    MonoBehaviourSingleton<GameAPI>.Instance.GetEvent_Get_Ap_List().reclaim_count++;
+                    if (isPatchReceive)
+                    {
+                        MonoBehaviourSingleton<GameAPI>.Instance.GetEvent_Get_Ap_List().reclaim_count++;
+                    }
                     eventApRewardListData.status = (int)BUTTON_RECEVIE_STATUS.RECEIVED;
 
                     MonoBehaviourSingleton<PanelManager>.Instance.GetPanelScript<Event_Main>(GamePanelType.Event, PanelType.Main).RefreshTabRedPoint(eventType, eventId);
