@@ -137,10 +137,10 @@ public class Mission_OneSlot : MonoBehaviour, ElneRo.IReset
                     MonoBehaviourSingleton<GameManager>.Instance.MoveByTypeAndValue(mission_data.movetype , mission_data.movevalue);
                     //杯賽入口頁面開啟的時候，關閉任務系統
                     ENUM.BUTTON_GOTO_TYPE _gotoType = (ENUM.BUTTON_GOTO_TYPE)mission_data.movetype;
-                    if(_gotoType != ENUM.BUTTON_GOTO_TYPE.EVENT_STAGE
-                        || (_gotoType != ENUM.BUTTON_GOTO_TYPE.MEMBER && mission_data.movevalue == "4"
+                    if(_gotoType == ENUM.BUTTON_GOTO_TYPE.EVENT_STAGE
+                        || (_gotoType == ENUM.BUTTON_GOTO_TYPE.MEMBER && mission_data.movevalue == "4"
                             || (_gotoType != ENUM.BUTTON_GOTO_TYPE.BUY_GOLD
-                                || _gotoType != ENUM.BUTTON_GOTO_TYPE.BUY_AP))) {
+                                && _gotoType != ENUM.BUTTON_GOTO_TYPE.BUY_AP))) {
                         MonoBehaviourSingleton<PanelManager>.Instance.ClosePopPanel(ENUM.PopPanelType.Mission);
                     }
                     break;
