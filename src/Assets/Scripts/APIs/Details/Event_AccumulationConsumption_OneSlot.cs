@@ -78,6 +78,10 @@ public class Event_AccumulationConsumption_OneSlot : MonoBehaviour,IReset
                     MonoBehaviourSingleton<GameAPI>.Instance.Event_Grand_Total_Comsume_Receive(eventId, activityKey,
                     (isSuccess, errorCode, userData) =>
                     {
+                        if (!isSuccess)
+                        {
+                            return;
+                        }
                         CLASS.ItemInfo[] accumulationConsumptionRewardsItemInfos = new CLASS.ItemInfo[MonoBehaviourSingleton<GameAPI>.Instance.GetEvent_Grand_Total_Comsume_Receive().receive_list.Length];
                         
                         accumulationConsumptionRewardData.receiving_status = (int)BUTTON_RECEVIE_STATUS.RECEIVED;
