@@ -77,6 +77,10 @@ public class Event_AccumulationPurchase_OneSlot : MonoBehaviour,IReset
                     MonoBehaviourSingleton<GameAPI>.Instance.Event_Grand_Total_Cost_Receive(eventId, activityKey,
                     (isSuccess, errorCode, userData) => 
                         {
+                            if (!isSuccess)
+                            {
+                                return;
+                            }
                             CLASS.ItemInfo[] accumulationPurchaseRewardsItemInfos = new CLASS.ItemInfo[MonoBehaviourSingleton<GameAPI>.Instance.GetEvent_Grand_Total_Cost_Receive().receive_list.Length];
                             accumulationPurchaseRewardData.receiving_status = (int)BUTTON_RECEVIE_STATUS.RECEIVED;
                             MonoBehaviourSingleton<PanelManager>.Instance.GetPanelScript<Event_Main>(ENUM.GamePanelType.Event, ENUM.PanelType.Main).RefreshTabRedPoint(eventType,eventId);
