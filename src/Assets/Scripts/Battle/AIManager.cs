@@ -394,7 +394,7 @@ public class AIManager : MonoBehaviourSingleton<AIManager>
         tempAI.SetHP(Mathf.RoundToInt(hp));
         tempAI.SetMaxHP(Mathf.RoundToInt(hp));
 
-        tempAI.LoadSpine(id, () =>
+        tempAI.LoadSpine(DataManager.Instance.GetCharacterData(id).model_id, () =>
         {
             tempAI.gameObject.GetComponent<RectTransform>().anchoredPosition = new Vector2(-5000, -5000);
             tempAI.gameObject.SetActive(true);
