@@ -108,7 +108,7 @@ public class Effect : MonoBehaviour
 
 	private float ParticleTime(Transform target)
 	{
-		float returnFloat = float.MinValue;
+		float returnFloat = target.GetComponent<ParticleSystem>() != null ? target.GetComponent<ParticleSystem>().main.duration : float.MinValue;
 
 		foreach (Transform child in target)
 		{
