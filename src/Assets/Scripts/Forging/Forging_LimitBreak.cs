@@ -28,6 +28,13 @@ public class Forging_LimitBreak : MonoBehaviour
 
     public void SetInfo()
     {
+        if (MonoBehaviourSingleton<GameAPI>.Instance.GetPlayer_Unit().unit_data[main.char_id].quality_lv >= main.master_GameSettingTable.char_quality_max)
+        {
+            MonoBehaviourSingleton<PanelManager>.Instance.GetPanelScript<Forging_Main>(ENUM.GamePanelType.Forging,ENUM.PanelType.Main).SetCharactertInfo(main.char_id);
+            SetLimitBtn();
+            return;
+        }
+
         MasterClass.Char_Quality_Data quality_data = main.master_CharQuality[(MonoBehaviourSingleton<GameAPI>.Instance.GetPlayer_Unit().unit_data[main.char_id].quality_lv + 1).ToString()];
 
         materials_name.Clear();
@@ -163,6 +170,11 @@ public class Forging_LimitBreak : MonoBehaviour
 
     private bool CheckQualityUp()
     {
+        if (MonoBehaviourSingleton<GameAPI>.Instance.GetPlayer_Unit().unit_data[main.char_id].quality_lv >= main.master_GameSettingTable.char_quality_max)
+        {
+            return true;
+        }
+
         MasterClass.Char_Quality_Data quality_data = main.master_CharQuality[(MonoBehaviourSingleton<GameAPI>.Instance.GetPlayer_Unit().unit_data[main.char_id].quality_lv + 1).ToString()];
 
         if (MonoBehaviourSingleton<GameAPI>.Instance.GetPlayer_Unit().unit_data[main.char_id].lv < quality_data.lv_limit)
