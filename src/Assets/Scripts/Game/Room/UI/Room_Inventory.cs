@@ -366,6 +366,7 @@ public class Room_Inventory_One_Slot : MonoBehaviour
 
     public void SetGoToInfo()
     {
+        m_ID = null;
         nameText.text = Localization.GetString("805020347");
         frameImage.sprite = SpriteManager.Instance.LoadSprite("frame_item1");
         iconImageObj.SetActive(true);
