@@ -166,6 +166,9 @@ public class Popup_EventPvpRank : GamePanel {
         });
 
         // Movement
+        if (m_IconSequence != null) {
+            m_IconSequence.Kill();
+        }
         m_IconSequence = DOTween.Sequence();
         m_IconSequence.Append(iconTransform.DOLocalMoveY(175f, 0.25f))
             .Append(iconTransform.DOLocalMoveY(160f, 0.5f))
