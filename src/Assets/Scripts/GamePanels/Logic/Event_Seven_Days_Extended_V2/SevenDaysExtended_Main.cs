@@ -344,6 +344,8 @@ public class SevenDaysExtended_Main : GamePanel
                                     {
 
                                         MonoBehaviourSingleton<GameAPI>.Instance.Event_Activity_Sevenday_Part2_Receive(oneSlot.Activity, (isSuccess, errorCode, userData) => {
+                                            if (!isSuccess)
+                                                return;
                                             AddProgressStatus();
                                             RefreshRewardProgress();
                                             oneSlot.Refresh();
