@@ -245,5 +245,11 @@ namespace Spine.Unity
             bone.X = position.x;
             bone.Y = position.y;
         }
+
+        // A blank skeleton's bones hang from its root at the origin: skeleton space is each bone's local space.
+        public static void SetPositionSkeletonSpace(this Bone bone, Vector2 skeletonSpacePosition)
+        {
+            bone.SetLocalPosition(skeletonSpacePosition);
+        }
     }
 }

@@ -11,6 +11,7 @@ namespace UnityEngine
         [SerializeField] bool m_OverrideSorting;
         [SerializeField] string m_SortingLayerName = "Default";
         [SerializeField] int m_SortingOrder;
+        [SerializeField] float m_ReferencePixelsPerUnit = 100f;
 
         public RenderMode renderMode { get { return m_RenderMode; } set { m_RenderMode = value; } }
 
@@ -21,6 +22,8 @@ namespace UnityEngine
         public string sortingLayerName { get { return m_SortingLayerName; } set { m_SortingLayerName = value; } }
 
         public int sortingOrder { get { return m_SortingOrder; } set { m_SortingOrder = value; } }
+
+        public float referencePixelsPerUnit { get { return m_ReferencePixelsPerUnit; } set { m_ReferencePixelsPerUnit = value; } }
 
         // Layouts are not computed here, so there is nothing to bring up to date.
         public static void ForceUpdateCanvases() { }

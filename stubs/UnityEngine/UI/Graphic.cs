@@ -17,6 +17,8 @@ namespace UnityEngine.UI
 
         public RectTransform rectTransform { get { return transform as RectTransform; } }
 
+        public Canvas canvas { get { return GetComponentInParent<Canvas>(); } }
+
         // Sizes come from the art, and there is none: the size stays as it is.
         public virtual void SetNativeSize() { }
     }

@@ -34,6 +34,7 @@ public class Game_3_CharacterControl : MonoBehaviour
 
 		// Change the bone position
 		float xccc = Mathf.Clamp(targetWorldPos.x, xMin, xMax);
-		bone.SetLocalPosition(new Vector2(xccc, targetWorldPos.y));
+		Vector2 skeletonSpacePos = m_Skeleton.transform.InverseTransformPoint(new Vector3(xccc, targetWorldPos.y, 0f)) / m_Skeleton.canvas.referencePixelsPerUnit;
+		bone.SetPositionSkeletonSpace(skeletonSpacePos);
 	}
 }
