@@ -159,10 +159,9 @@ public class StatusManager : MonoBehaviourSingleton<StatusManager> {
 					break;
 				}
 			}
-            foreach (EffectData data in m_StatusList[targetAI][id]) {
+            foreach (EffectData data in new List<EffectData>(m_StatusList[targetAI][id])) {
 				if(data.value <= 0) {
 					RemoveStatus(data, targetAI);
-					break;
 				}
 			}
         }
@@ -181,10 +180,15 @@ public class StatusManager : MonoBehaviourSingleton<StatusManager> {
 					count += m_StatusList[targetAI][id][i].value;
 
 					if (m_StatusList[targetAI][id][i].duration == -2 && shouldCheck) {
-                        RemoveStatus(m_StatusList[targetAI][id][i], targetAI);
+                        EffectData entry = m_StatusList[targetAI][id][i];
+                        RemoveStatus(entry, targetAI);
 
 						if(!m_StatusList.ContainsKey(targetAI) || !m_StatusList[targetAI].ContainsKey(id)) {
 							break;
+						}
+
+						if (!m_StatusList[targetAI][id].Contains(entry)) {
+							i--;
 						}
                     }
 				}
@@ -209,10 +213,15 @@ public class StatusManager : MonoBehaviourSingleton<StatusManager> {
 					count += m_StatusList[targetAI][id][i].rate;
 
 					if (m_StatusList[targetAI][id][i].duration == -2 && shouldCheck) {
-                        RemoveStatus(m_StatusList[targetAI][id][i], targetAI);
+                        EffectData entry = m_StatusList[targetAI][id][i];
+                        RemoveStatus(entry, targetAI);
 
 						if(!m_StatusList.ContainsKey(targetAI) || !m_StatusList[targetAI].ContainsKey(id)) {
 							break;
+						}
+
+						if (!m_StatusList[targetAI][id].Contains(entry)) {
+							i--;
 						}
                     }
 				}
@@ -236,7 +245,16 @@ public class StatusManager : MonoBehaviourSingleton<StatusManager> {
 					count += m_StatusList[targetAI][id][i].statValue;
 
 					if (m_StatusList[targetAI][id][i].duration == -2 && shouldCheck) {
-						RemoveStatus(m_StatusList[targetAI][id][i], targetAI);
+						EffectData entry = m_StatusList[targetAI][id][i];
+						RemoveStatus(entry, targetAI);
+
+						if(!m_StatusList.ContainsKey(targetAI) || !m_StatusList[targetAI].ContainsKey(id)) {
+							break;
+						}
+
+						if (!m_StatusList[targetAI][id].Contains(entry)) {
+							i--;
+						}
                     }
 				}
 			}
@@ -450,6 +468,15 @@ public class StatusManager : MonoBehaviourSingleton<StatusManager> {
 			m_SequenceList.Add(tempSequence);
 
 			tempSequence.AppendInterval(effectData.duration + 5).OnUpdate(() => { 
+				if (!m_StatusList.ContainsKey(targetAI) || !m_StatusList[targetAI].ContainsKey(statusID) || !m_StatusList[targetAI][statusID].Contains(effectData)) {
+					if (m_SequenceList.Contains(tempSequence)) {
+						m_SequenceList.Remove(tempSequence);
+					}
+
+					tempSequence.Kill(false);
+					return;
+				}
+
 				if (effectData.tick > 0) {
 					if (tick >= effectData.tick) {
 						DOT(targetAI, statusID, effectData);
@@ -661,6 +688,7 @@ public class StatusManager : MonoBehaviourSingleton<StatusManager> {
                     for (int i = 0; i < m_StatusList[targetAI][id].Count; i++) {
                         if (m_StatusList[targetAI][id][i].id == statusID && m_StatusList[targetAI][id][i].type != 0 && m_StatusList[targetAI][id][i].type != 14) {
                             removedTargets.Add(m_StatusList[targetAI][id][i]);
+                            break;
                         }
                     }
 
@@ -713,7 +741,7 @@ public class StatusManager : MonoBehaviourSingleton<StatusManager> {
 	private void RemovePositiveStatus(BasicAI targetAI) {
         if (m_StatusList.ContainsKey(targetAI)) {
 			try { 
-				foreach(String id in m_StatusList[targetAI].Keys) {
+				foreach(String id in new List<String>(m_StatusList[targetAI].Keys)) {
 					List<EffectData> removeTargets = new List<EffectData>();
 					for (int i=0;i<m_StatusList[targetAI][id].Count;i++) {
                         if (m_StatusList[targetAI][id][i].type == (int)StatusType.Buff || m_StatusList[targetAI][id][i].type == (int)StatusType.DOTRemoveStatusP) {
@@ -738,7 +766,6 @@ public class StatusManager : MonoBehaviourSingleton<StatusManager> {
 						}
 
 						targetAI.ResetState();
-						break;
 					}
                 }
 			}
@@ -751,7 +778,7 @@ public class StatusManager : MonoBehaviourSingleton<StatusManager> {
     public void RemoveNegativeStatus(BasicAI targetAI) {
         if (m_StatusList.ContainsKey(targetAI)) {
 			try { 
-				foreach(String id in m_StatusList[targetAI].Keys) {
+				foreach(String id in new List<String>(m_StatusList[targetAI].Keys)) {
 					List<EffectData> removeTargets = new List<EffectData>();
 					for (int i = 0; i < m_StatusList[targetAI][id].Count; i++) {
                         if (m_StatusList[targetAI][id][i].type == (int)StatusType.Debuff || m_StatusList[targetAI][id][i].type == (int)StatusType.DOTRemoveStatusN) {
@@ -776,7 +803,6 @@ public class StatusManager : MonoBehaviourSingleton<StatusManager> {
 						}
 
 						targetAI.ResetState();
-						break;
 					}
                 }
 			}
@@ -789,11 +815,12 @@ public class StatusManager : MonoBehaviourSingleton<StatusManager> {
     public void RemoveAllStatus(BasicAI targetAI) {
         if (m_StatusList.ContainsKey(targetAI)) {
 			try { 
-				foreach(String id in m_StatusList[targetAI].Keys) {
+				foreach(String id in new List<String>(m_StatusList[targetAI].Keys)) {
 					for (int i = 0; i < m_StatusList[targetAI][id].Count; i++) {
                         if (m_StatusList.ContainsKey(targetAI) && m_StatusList[targetAI].ContainsKey(id)) {
                             if (m_StatusList[targetAI][id][i].type == (int)StatusType.Buff || m_StatusList[targetAI][id][i].type == (int)StatusType.Debuff || m_StatusList[targetAI][id][i].type == (int)StatusType.DOTRemoveStatusP || m_StatusList[targetAI][id][i].type == (int)StatusType.DOTRemoveStatusN) {
                                 m_StatusList[targetAI][id].Remove(m_StatusList[targetAI][id][i]);
+                                i--;
 
 								MaxHPCheck(targetAI);
 
@@ -806,6 +833,7 @@ public class StatusManager : MonoBehaviourSingleton<StatusManager> {
 									}
 
 									targetAI.ResetState();
+									break;
 								}
                             }
                         }
@@ -821,11 +849,12 @@ public class StatusManager : MonoBehaviourSingleton<StatusManager> {
 	private void RemovePositiveDOT(BasicAI targetAI) {
 		if (m_StatusList.ContainsKey(targetAI)) {
 			try { 
-				foreach(String id in m_StatusList[targetAI].Keys) {
+				foreach(String id in new List<String>(m_StatusList[targetAI].Keys)) {
 					if (m_StatusList.ContainsKey(targetAI) && m_StatusList[targetAI].ContainsKey(id)) {
 						for (int i = 0; i < m_StatusList[targetAI][id].Count; i++) {
 							if (m_StatusList[targetAI][id][i].type == (int)StatusType.DOTHeal) {
 								m_StatusList[targetAI][id].Remove(m_StatusList[targetAI][id][i]);
+								i--;
 
 								if (m_StatusList[targetAI][id].Count <= 0) {
 									RemoveEffect(id, targetAI);
@@ -836,6 +865,7 @@ public class StatusManager : MonoBehaviourSingleton<StatusManager> {
 									}
 
 									targetAI.ResetState();
+									break;
 								}
 							}
 						}
@@ -851,11 +881,12 @@ public class StatusManager : MonoBehaviourSingleton<StatusManager> {
     public void RemoveNegativeDOT(BasicAI targetAI) {
         if (m_StatusList.ContainsKey(targetAI)) {
 			try { 
-				foreach(String id in m_StatusList[targetAI].Keys) {
+				foreach(String id in new List<String>(m_StatusList[targetAI].Keys)) {
 					if (m_StatusList.ContainsKey(targetAI) && m_StatusList[targetAI].ContainsKey(id)) {
 						for (int i = 0; i < m_StatusList[targetAI][id].Count; i++) {
 							if (m_StatusList[targetAI][id][i].type == (int)StatusType.DOTDmg) {
 								m_StatusList[targetAI][id].Remove(m_StatusList[targetAI][id][i]);
+								i--;
 
 								if (m_StatusList[targetAI][id].Count <= 0) {
 									RemoveEffect(id, targetAI);
@@ -866,6 +897,7 @@ public class StatusManager : MonoBehaviourSingleton<StatusManager> {
 									}
 
 									targetAI.ResetState();
+									break;
 								}
 							}
 						}
@@ -914,6 +946,10 @@ public class StatusManager : MonoBehaviourSingleton<StatusManager> {
 						EffectManager.Instance.CastParticleEffect(status.status_effect_ere, fromAI, targetAI, string.Empty, false, () => {
 							if (Utility.StringCheck(status.status_effect)) {
 								effect = EffectManager.Instance.CastParticleEffect(status.status_effect, fromAI, targetAI, string.Empty, true);
+
+								if (m_EffectList.ContainsKey(targetAI) && m_EffectList[targetAI].ContainsKey(statusID)) {
+									m_EffectList[targetAI][statusID] = effect;
+								}
 							}
 						});
 					}
