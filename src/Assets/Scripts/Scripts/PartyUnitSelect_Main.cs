@@ -465,7 +465,7 @@ public class PartyUnitSelect_Main : GamePanel
         {
         	master_CharQuality = MasterDataManager.Instance.GetMaster_Data<Dictionary<string, MasterClass.Char_Quality_Data>>(ENUM.MasterData.char_quality_data, resetList);
         }
-        MasterClass.Char_Quality_Data qualityData = master_CharQuality[(qualityLevel + 1).ToString()];
+        MasterClass.Char_Quality_Data qualityData = master_CharQuality[Mathf.Min(qualityLevel + 1, master_GameSettingTable.char_quality_max).ToString()];
         string[] materialKeys = new string[3];
         int i = 0;
         foreach (string rKey in qualityData.material.Keys)
@@ -489,7 +489,7 @@ public class PartyUnitSelect_Main : GamePanel
         {
         	master_CharRarity = MasterDataManager.Instance.GetMaster_Data<Dictionary<string, MasterClass.Char_Rarity_Data>>(ENUM.MasterData.char_rarity_data, resetList);
         }
-        MasterClass.Char_Rarity_Data rarityData = master_CharRarity[(rarityLevel + 1).ToString()];
+        MasterClass.Char_Rarity_Data rarityData = master_CharRarity[Mathf.Min(rarityLevel + 1, master_GameSettingTable.char_rarity_max).ToString()];
         if (rarityLevel < master_GameSettingTable.char_rarity_max
             && qualityLevel >= rarityData.quality_limit
             && DataManager.Instance.GetPlayerItem("frag_" + unit_ID) >= rarityData.frag_cost
@@ -507,7 +507,7 @@ public class PartyUnitSelect_Main : GamePanel
             for (int i2 = 0; i2 < DataManager.Instance.GetCharacterSkill(unit_ID).Length; i2++)
             {
                 int skillCost = 0;
-                MasterClass.Skill_Level_Data skillData = master_SkillLevel[(MonoBehaviourSingleton<GameAPI>.Instance.GetPlayer_Unit().unit_data[unit_ID].skill_info[i2] + 1).ToString()];
+                MasterClass.Skill_Level_Data skillData = master_SkillLevel[Mathf.Min(MonoBehaviourSingleton<GameAPI>.Instance.GetPlayer_Unit().unit_data[unit_ID].skill_info[i2] + 1, master_GameSettingTable.char_level_max).ToString()];
                 switch (i2)
                 {
                     case 0:
@@ -644,7 +644,7 @@ public class PartyUnitSelect_Main : GamePanel
             {
             	master_Equip = MasterDataManager.Instance.GetMaster_Data<Dictionary<string, MasterClass.Equip_Data>>(ENUM.MasterData.equip_data, resetList);
             }
-            MasterClass.Equip_Rarity_Data equipRarityData = master_EquipRarity[(equipdata[i3][2] + 1).ToString()];
+            MasterClass.Equip_Rarity_Data equipRarityData = master_EquipRarity[Mathf.Min(equipdata[i3][2] + 1, master_GameSettingTable.equip_rarity_max).ToString()];
             MasterClass.Equip_Data equipData = master_Equip[DataManager.Instance.GetEquipName(unit_ID, (ENUM.EquipType)i3, equipdata[i3][2])];
             if (equipdata[i3][2] < master_GameSettingTable.equip_rarity_max
                 && DataManager.Instance.GetPlayerItem("rarity_stone") >= equipRarityData.stone_cost)
