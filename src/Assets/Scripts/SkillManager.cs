@@ -1103,6 +1103,8 @@ public class SkillManager : MonoBehaviourSingleton<SkillManager>
                     else if (targetAIs.Length > 1)
                     {
                         bool isSelfEffect = ConditionManager.Instance.CheckCondition(ai, effectID, (int)castType, null, specialValueForAttackChance, Type.Additional, null);
+                        if (!isSelfEffect)
+                            continue;
 
                         foreach (BasicAI targetAI in targetAIs)
                         {
@@ -1118,6 +1120,8 @@ public class SkillManager : MonoBehaviourSingleton<SkillManager>
     {
         if (ai.IsDead)
             return;
+
+        string prevSkillID = ai.SkillID;
 
         if (m_PassiveList.ContainsKey(ai))
         {
@@ -1232,6 +1236,8 @@ public class SkillManager : MonoBehaviourSingleton<SkillManager>
                     }
                 }
             }
+
+            ai.SetSkillID(prevSkillID);
         }
     }
     #endregion
