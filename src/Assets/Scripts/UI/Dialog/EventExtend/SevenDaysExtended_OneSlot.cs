@@ -139,7 +139,10 @@ public class SevenDaysExtended_OneSlot : MonoBehaviour, IReset
                     {
                         // 購買月卡
                         API.Product product = GetTargetProduct(m_TypeList.product_id);
-                        confirmText = product.currencySymbol + product.price; // 幣別 + 價格
+                        if (product != null)
+                        {
+                            confirmText = product.currencySymbol + product.price; // 幣別 + 價格
+                        }
                     }
                     else
                     {
