@@ -40,6 +40,8 @@ public class ChangeGuildName : IChangeNameType
         {
             ElneRo.MonoBehaviourSingleton<GameAPI>.Instance.System_Corps_Edit(nameStr, (bool isSuccess, int errorCode, object userData) =>
             {
+                if (!isSuccess)
+                    return;
                 ElneRo.MonoBehaviourSingleton<PanelManager>.Instance.ShowCommonMessage(ElneRo.Localization.GetString("016000012"),
 				ElneRo.Localization.GetString("024000070"), ElneRo.MessageType.Confirm);
                 m_view.UpdateGuildName();
