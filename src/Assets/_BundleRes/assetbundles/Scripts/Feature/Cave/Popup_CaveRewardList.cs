@@ -58,7 +58,7 @@ public class Popup_CaveRewardList : GamePanel {
 
     public void PopulateRewardList()
     {
-        for (int j = 1; j < master_gamesetting.cave_floor_max; j++)
+        for (int j = 1; j <= master_gamesetting.cave_floor_max; j++)
         {
             if (j % 5 == 0)
             {
