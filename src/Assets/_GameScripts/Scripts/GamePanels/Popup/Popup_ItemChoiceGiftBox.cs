@@ -43,7 +43,7 @@ public class Popup_ItemChoiceGiftBox : GamePanel
     #region Private Variable
     
     private string itemId;
-    private int exchangeCount;
+    private int exchangeCount = 1;
     private int itemCount;
     private GameObject choiceRewardObj;
     
@@ -146,7 +146,8 @@ public class Popup_ItemChoiceGiftBox : GamePanel
             }
             else
             {
-                GameAPI.Instance.Player_Item_Use(itemId, choiceRewardObj.name, exchangeCount, delegate(bool isSuccess, int errorCode, object userData)
+                var usedCount = exchangeCount;
+                GameAPI.Instance.Player_Item_Use(itemId, choiceRewardObj.name, usedCount, delegate(bool isSuccess, int errorCode, object userData)
                 {
                     if (isSuccess)
                     {
@@ -164,8 +165,8 @@ public class Popup_ItemChoiceGiftBox : GamePanel
                         UnityAction completeAction = delegate
                         {
                             //更新新背包資訊
-                            PanelManager.Instance.GetPanelScript<NewBag_Main>(ENUM.GamePanelType.NewBag).UpdateItemCount(itemId, -exchangeCount);
-                            DataManager.Instance.DeductPlayerItem(itemId, exchangeCount);
+                            PanelManager.Instance.GetPanelScript<NewBag_Main>(ENUM.GamePanelType.NewBag).UpdateItemCount(itemId, -usedCount);
+                            DataManager.Instance.DeductPlayerItem(itemId, usedCount);
                         };
                         
                         GameManager.Instance.ShowCommonObtain(rewardArr, true, completeAction);
