@@ -516,7 +516,7 @@ public class Shop_Main : GamePanel
 
         bool showNewText = ShopItemShouldShowNew(shopStoreType);
 
-        if (playerShopStoreProductInfo.item_list.Length > 0)
+        if (playerShopStoreProductInfo.item_list != null && playerShopStoreProductInfo.item_list.Length > 0)
         {
             GameObject newLayout = null;
             for (int i = 0; i < playerShopStoreProductInfo.item_list.Length; i++)
