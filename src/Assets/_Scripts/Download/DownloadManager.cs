@@ -75,7 +75,9 @@ public class DownloadManager : MonoBehaviourSingleton<DownloadManager>
         WWW www = new WWW(url);
         yield return www;
 
-        Texture2D texture = new Texture2D(www.texture.width, www.texture.height, TextureFormat.RGB24, false);
+        Texture2D sourceTexture = www.texture;
+        Texture2D texture = new Texture2D(sourceTexture.width, sourceTexture.height, TextureFormat.RGB24, false);
+        Destroy(sourceTexture);
         www.LoadImageIntoTexture(texture);
         Rect rec = new Rect(0, 0, texture.width, texture.height);
         Sprite spriteToUse = Sprite.Create(texture, rec, new Vector2(0.5f, 0.5f), 100);
@@ -107,7 +109,9 @@ public class DownloadManager : MonoBehaviourSingleton<DownloadManager>
         WWW www = new WWW(url);
         yield return www;
 
-        Texture2D texture = new Texture2D(www.texture.width, www.texture.height, TextureFormat.RGB24, false);
+        Texture2D sourceTexture = www.texture;
+        Texture2D texture = new Texture2D(sourceTexture.width, sourceTexture.height, TextureFormat.RGB24, false);
+        Destroy(sourceTexture);
         www.LoadImageIntoTexture(texture);
         Rect rec = new Rect(0, 0, texture.width, texture.height);
         Sprite spriteToUse = Sprite.Create(texture, rec, new Vector2(0.5f, 0.5f), 100);
