@@ -47,6 +47,8 @@ public class Popup_GetNewGuardian : GamePanel
 	Dictionary<string, MasterClass.Char_Info_Data> m_CharInfoData;
 	Dictionary<string, MasterClass.Char_Intimacy_Data> m_CharIntimacyData;
 	private List<ENUM.MasterData>	m_ResetList	= new List<ENUM.MasterData>();
+	private float m_NameBGBaseHeight = -1f;
+	private Sequence m_EyeSequence;
 	#endregion
 
 	void Start()
@@ -72,7 +74,9 @@ public class Popup_GetNewGuardian : GamePanel
 		AssetBundleManager.Instance.LoadCharacterName(_char_ID, guardianName_RawImage, () => {
 			guardianName_RawImage.SetNativeSize();
 			var rect = guardianNameBG_Image.GetComponent<RectTransform>();
-			rect.sizeDelta = new Vector2(rect.sizeDelta.x, rect.sizeDelta.y + 28);
+			if (m_NameBGBaseHeight < 0f)
+				m_NameBGBaseHeight = rect.sizeDelta.y;
+			rect.sizeDelta = new Vector2(rect.sizeDelta.x, m_NameBGBaseHeight + 28);
 		});
 
 		guardianNameEn_Text.text = string.Empty;
@@ -88,6 +92,11 @@ public class Popup_GetNewGuardian : GamePanel
 	public override void Out(UnityEngine.Events.UnityAction action)
 	{
 		MonoBehaviourSingleton<MasterDataManager>.Instance.ResetMasterData(m_ResetList);
+		if (m_EyeSequence != null)
+		{
+			m_EyeSequence.Kill();
+			m_EyeSequence = null;
+		}
 		guardian_Spine.Clear();
 		cloud_animation.Reset();
 		base.Out(action);
@@ -102,7 +111,10 @@ public class Popup_GetNewGuardian : GamePanel
 			guardian_Spine.AnimationState.SetAnimation(0, "idle", true);
 		});
 
+		if (m_EyeSequence != null)
+			m_EyeSequence.Kill();
 		Sequence mSequence = DOTween.Sequence();
+		m_EyeSequence = mSequence;
 		mSequence.AppendInterval(Random.Range(3f, 6f)).AppendCallback(() =>
 		{
 			guardian_Spine.AnimationState.SetAnimation(1, "eye", false);
