@@ -140,14 +140,14 @@ public class LootManager : MonoBehaviourSingleton<LootManager>
                 }
                 break;
             case ENUM.StageType.Cave:
-                if (GameAPI.Instance.GetCave_Special_Fight_Start() != null)
+                if (GameAPI.Instance.GetCave_Special_Fight_Start() != null || GameAPI.Instance.GetCave_Fight_Start() != null)
                 {
                     string tempStageId = DataManager.Instance.GetLastEnteredStageInfo().stageId;
                     int tempMainStageId = Utility.LoadInt(tempStageId.Replace("cave_", string.Empty), 0);
 
                     if (tempMainStageId > 1000)
                     {
-                        Cave_Special_Fight_Start.Reward_Data[] stage_Loots = GameAPI.Instance.GetCave_Special_Fight_Start().cave_loot;
+                        Cave_Special_Fight_Start.Reward_Data[] stage_Loots = GameAPI.Instance.GetCave_Special_Fight_Start() != null ? GameAPI.Instance.GetCave_Special_Fight_Start().cave_loot : null;
                         if (stage_Loots != null && stage_Loots.Length > 0)
                         {
                             for (int i = 0; i < stage_Loots.Length; i++)
@@ -164,7 +164,7 @@ public class LootManager : MonoBehaviourSingleton<LootManager>
                     }
                     else
                     {
-                        Cave_Fight_Start.Reward_Data[] battle_List = GameAPI.Instance.GetCave_Fight_Start().cave_loot;
+                        Cave_Fight_Start.Reward_Data[] battle_List = GameAPI.Instance.GetCave_Fight_Start() != null ? GameAPI.Instance.GetCave_Fight_Start().cave_loot : null;
                         if (battle_List != null && battle_List.Length > 0)
                         {
                             for (int i = 0; i < battle_List.Length; i++)
