@@ -83,6 +83,7 @@ public class MiniGameManager : MonoBehaviourSingleton<MiniGameManager>
     public void EndGame()
     {
         m_HasStarted = false;
+        DG.Tweening.TweenExtensions.Kill(m_FeverSequence);
         bool isTopScore = m_Score > m_TopScore;
         GameAPI.Instance.House_Game_Result(ID, (int)m_CurrentGame.Type, m_Score, isTopScore, (isSuccess, errorCode, userData) =>
         {
@@ -95,6 +96,7 @@ public class MiniGameManager : MonoBehaviourSingleton<MiniGameManager>
     void TimeUp()
     {
         m_HasStarted = false;
+        DG.Tweening.TweenExtensions.Kill(m_FeverSequence);
         bool isTopScore = m_Score > m_TopScore;
         GameAPI.Instance.House_Game_Result(ID, (int)m_CurrentGame.Type, m_Score, isTopScore, (isSuccess, errorCode,userData) =>
         {
@@ -128,6 +130,7 @@ public class MiniGameManager : MonoBehaviourSingleton<MiniGameManager>
     public void Pause()
     {
         m_HasStarted = false;
+        DG.Tweening.TweenExtensions.Kill(m_FeverSequence);
         m_CurrentGame.Pause(true);
         PanelManager.Instance.ShowCommonMessage(Localization.GetString("016000012"), Localization.GetString("805020294"), () =>
         {
@@ -135,6 +138,8 @@ public class MiniGameManager : MonoBehaviourSingleton<MiniGameManager>
         }, () =>
         {
             m_HasStarted = true;
+            if (!m_IsFever)
+                Fever();
             m_CurrentGame.Pause(false);
         });
     }
