@@ -145,6 +145,10 @@ public class SoulWeaponBoard : MonoBehaviour
             MonoBehaviourSingleton<GameAPI>.Instance.Player_Lng_Equipped(nowFocusCharacter, this.mSoulWeaponData.id, 2, this.mSoulWeaponData.space, new GameAPI.OnCallback(this.OnRemoveSoulWeapon), true, nowFocusCharacter);
             MonoBehaviourSingleton<CharacterStatManager>.Instance.ShouldCheckPower(nowFocusCharacter.ToString());
         }
+        else
+        {
+            MonoBehaviourSingleton<GameManager>.Instance.SetButtonLock(false);
+        }
     }
 
     private void OnRemoveSoulWeapon(bool isSuccess, int errorCode, object mobj)
@@ -157,6 +161,10 @@ public class SoulWeaponBoard : MonoBehaviour
             MonoBehaviourSingleton<GameAPI>.Instance.GetPlayer_Get_Lng_List().lng_data[this.mSoulWeaponData.id].unit_id = 0;
             MonoBehaviourSingleton<GameAPI>.Instance.Player_Lng_Equipped(nowFocusCharacter, MonoBehaviourSingleton<PanelManager>.Instance.GetPanelScript<SoulWeapon_Main>(ENUM.GamePanelType.SoulWeapon, ENUM.PanelType.Main).mFocusData.id, 1, this.mSpace, new GameAPI.OnCallback(this.OnEquipWeapon), true, null);
             MonoBehaviourSingleton<CharacterStatManager>.Instance.ShouldCheckPower(nowFocusCharacter.ToString());
+        }
+        else
+        {
+            MonoBehaviourSingleton<GameManager>.Instance.SetButtonLock(false);
         }
     }
 
