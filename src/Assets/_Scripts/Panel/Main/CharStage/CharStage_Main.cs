@@ -685,12 +685,13 @@ public class CharStage_Main : GamePanel {
         }
 
         string str = master_Stage.ContainsKey(des_key) ? Localization.GetString(master_Stage[des_key].drama_info) : Localization.GetString("041000070");
+        str = string.Format(str, MonoBehaviourSingleton<DataManager>.Instance.GetPlayerNickname());
         if (str.Length > 50)
         {
             str = str.Substring(0, 47) + "......";
         }
 
-        story_des_text.text = string.Format(str, MonoBehaviourSingleton<DataManager>.Instance.GetPlayerNickname());
+        story_des_text.text = str;
         string temp = story_des_text.text.Replace("﹁", "「");
         story_des_text.text = temp.Replace("﹂", "」");
     }
