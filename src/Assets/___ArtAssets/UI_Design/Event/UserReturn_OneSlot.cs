@@ -184,7 +184,8 @@ public class UserReturn_OneSlot : MonoBehaviour, IReset
                         // 儲值
                         case 2:
                             ElneRo.API.Product product = GetTargetProduct(m_TypeList.product_id);
-                            btnTextKey = product.currencySymbol + product.price;
+                            if (product != null)
+                                btnTextKey = product.currencySymbol + product.price;
                             break;
                         // 其他活動
                         default:
