@@ -57,6 +57,10 @@ public class Event_GrowFunds_OneSlot : MonoBehaviour, IReset
                         {
                             MonoBehaviourSingleton<GameAPI>.Instance.Event_Activity_Vip_Lv_Receive(eventId, activityKey, (bool isSuccess, int errorCode, object userData) =>
                             {
+                                if (!isSuccess)
+                                {
+                                    return;
+                                }
                                 CLASS.ItemInfo[] receiveArray = new CLASS.ItemInfo[MonoBehaviourSingleton<GameAPI>.Instance.GetEvent_Activity_Vip_Lv_Receive().receive_list.Length];
                                 growFundsRewardData.receiving_status = (int)BUTTON_RECEVIE_STATUS.RECEIVED;
 
