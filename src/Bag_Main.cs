@@ -197,7 +197,10 @@ public class Bag_Main : GamePanel
             int tabTypeForItemTable = component.itemData.type;
             //type = Part ==  4 和 Package == 5 都不顯示
             if (tabTypeForItemTable > 3)
+            {
+                temp.SetActive(false);
                 continue;
+            }
             if (tabTypeForItemTable == (int)tabType || (int)tabType == 0)
             {
                 temp.SetActive(true);
