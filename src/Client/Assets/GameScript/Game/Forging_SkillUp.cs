@@ -113,7 +113,7 @@ public class Forging_SkillUp : MonoBehaviour
         {
             var spTimeInterval = Utility.GetTimerInterval(CONST.SPTIMEKEY) % preSPRecoverTime;
 
-            if (spTimeInterval > 0 && GameAPI.Instance.GetPlayer_Me().user_data.skill_point <= maxSkillPoint)
+            if (spTimeInterval > 0 && GameAPI.Instance.GetPlayer_Me().user_data.skill_point < maxSkillPoint)
             {
                 GameAPI.Instance.GetPlayer_Me().user_data.skill_point_countdown = Utility.LoadInt(
                     Utility.GetTimerInterval(CONST.SPTIMEKEY)
