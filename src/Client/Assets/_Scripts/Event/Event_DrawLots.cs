@@ -121,6 +121,8 @@ public class Event_DrawLots : ElneRo.EventInfo, ElneRo.IReset, ElneRo.IInitial
 
     //重置時間資訊
     private CLASS.TimeLeftInfo reset_time_left_info;
+    //重置資料請求中
+    private bool is_reset_requesting = false;
 
     #region test
     //所有動畫集合
@@ -916,10 +918,12 @@ public class Event_DrawLots : ElneRo.EventInfo, ElneRo.IReset, ElneRo.IInitial
         if (drawLotsData.draw_status == 2 || drawLotsData.draw_status == 3)
         {
             draw_bottle_state_text.text = Localization.GetString("041000390") + reset_time_left_info.displayString;//重置時間剩餘
-            if (reset_time_left_info.timeOut)
+            if (reset_time_left_info.timeOut && !is_reset_requesting)
             {
+                is_reset_requesting = true;
                 GameAPI.Instance.Event_Get_Activity_Draw_List(event_id, (isSuccess, errorCode, userData) =>
                 {
+                    is_reset_requesting = false;
                     if (isSuccess)
                     {
                         RefreshStageReward();
