@@ -161,7 +161,7 @@ public class Forging_UpGrade : MonoBehaviour {
 						}
 						Unit_Strengthen (i);
                         UpgradeShow();
-						MonoBehaviourSingleton<GameAPI>.Instance.Player_Unit_Strengthen (Utility.LoadInt (main.char_id, 0), item_list, OnPlayer_Unit_Strengthen, true, null);
+						MonoBehaviourSingleton<GameAPI>.Instance.Player_Unit_Strengthen (Utility.LoadInt (main.char_id, 0), TakePendingItems (), OnPlayer_Unit_Strengthen, true, null);
 					}
 					pressIndex = i;
 				}
@@ -180,7 +180,7 @@ public class Forging_UpGrade : MonoBehaviour {
 		if (!state) {
 			if (press_time > press_startTime) {
 				if (item_list.Count != 0) {
-					MonoBehaviourSingleton<GameAPI>.Instance.Player_Unit_Strengthen (Utility.LoadInt (main.char_id, 0), item_list, OnPlayer_Unit_Strengthen, true, null);
+					MonoBehaviourSingleton<GameAPI>.Instance.Player_Unit_Strengthen (Utility.LoadInt (main.char_id, 0), TakePendingItems (), OnPlayer_Unit_Strengthen, true, null);
 				}
 			}
 			for (int i = 0; i < item_Btn.Length; i++) {
@@ -200,8 +200,13 @@ public class Forging_UpGrade : MonoBehaviour {
 		if (isSuccess) {
 			MonoBehaviourSingleton<PanelManager>.Instance.GetPanelScript<Member_Bot>(ENUM.GamePanelType.Forging, ENUM.PanelType.Bottom).RefreshAllCharsRedPoint();
 			SetInfo ();
-			item_list.Clear ();
 		}
+	}
+
+	private Dictionary<string,int> TakePendingItems(){
+		Dictionary<string,int> pending = new Dictionary<string, int>(item_list);
+		item_list.Clear ();
+		return pending;
 	}
 
 	private bool CheckUnitLevel(){
