@@ -42,7 +42,7 @@ public class Popup_BuySkillPoint : GamePanel {
 		string audioKey = btn == close_btn ? CONST.SE_Close : CONST.SE_Common;
 		MonoBehaviourSingleton<AudioManager>.Instance.PlayEffect(audioKey);
 		if (btn == buy_btn) {
-			if (main.master_VipData [MonoBehaviourSingleton<GameAPI>.Instance.GetPlayer_Me ().user_data.vip_level.ToString()].sp_buy_count < MonoBehaviourSingleton<GameAPI>.Instance.GetPlayer_Vip_Status().vip_status.buy_sp_count) {
+			if (main.master_VipData [MonoBehaviourSingleton<GameAPI>.Instance.GetPlayer_Me ().user_data.vip_level.ToString()].sp_buy_count <= MonoBehaviourSingleton<GameAPI>.Instance.GetPlayer_Vip_Status().vip_status.buy_sp_count) {
 				MonoBehaviourSingleton<PanelManager>.Instance.ShowToastMessage (Localization.GetString("015000057"), 1f);
 			} else if (MonoBehaviourSingleton<DataManager>.Instance.GetPlayerTotalQuartz () < GetDiamondCost ()) {
 				MonoBehaviourSingleton<PanelManager>.Instance.ShowToastMessage (Localization.GetString ("1007"), 1f);
