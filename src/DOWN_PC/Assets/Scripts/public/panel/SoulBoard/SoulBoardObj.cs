@@ -116,6 +116,10 @@ public class SoulBoardObj : MonoBehaviour
 			}
 			MonoBehaviourSingleton<CharacterStatManager>.Instance.ShouldCheckPower(unitID.ToString());
 		}
+		else
+		{
+			GameManager.Instance.SetButtonLock(false);
+		}
 	}
 
 	/// <summary> 卸下別人的裝備 </summary>
@@ -131,6 +135,10 @@ public class SoulBoardObj : MonoBehaviour
 			GameAPI.Instance.GetPlayer_Get_Soul_List().soul_data[oldData.id].unit_id = 0;
 			GameAPI.Instance.Player_Soul_Equipped(unitID, oldData.id, 1, DataManager.Instance.GetSoulEmptySpace(unitID), OnSetEquip);
 			MonoBehaviourSingleton<CharacterStatManager>.Instance.ShouldCheckPower(unitID.ToString());
+		}
+		else
+		{
+			GameManager.Instance.SetButtonLock(false);
 		}
 	}
 
@@ -148,6 +156,10 @@ public class SoulBoardObj : MonoBehaviour
 			int nowPower = MonoBehaviourSingleton<CharacterStatManager>.Instance.GetPower(unitID.ToString());
 			PanelManager.Instance.GetPanelScript<Soul_Main>(GamePanelType.Soul, PanelType.Main).ShowPowerUpShow(prePower, (nowPower - prePower));
 	        GameManager.Instance.SetButtonLock(false);
+		}
+		else
+		{
+			GameManager.Instance.SetButtonLock(false);
 		}
     }
 
