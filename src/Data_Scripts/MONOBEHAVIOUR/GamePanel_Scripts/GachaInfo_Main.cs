@@ -157,7 +157,7 @@ public class GachaInfo_Main : GamePanel
                 }
             }
             if (m_MachineID == string.Empty)
-            { nowTabType = (int)GachaTabType.unit; m_MachineID = newGachaDataList[nowTabType][0].gacha_series_id; }
+            { nowTabType = newGachaDataList.ContainsKey((int)GachaTabType.unit) ? (int)GachaTabType.unit : newGachaDataList.Keys.First(); m_MachineID = newGachaDataList[nowTabType][0].gacha_series_id; }
             else
             {
                 nowTabType = GetNowMachineType();
@@ -476,7 +476,7 @@ public class GachaInfo_Main : GamePanel
             PauseAutoScrol();
             ChangeGachaAnimation(1);
         }
-        else if (btn == unitTab_btn)
+        else if (btn == unitTab_btn && newGachaDataList.ContainsKey((int)GachaTabType.unit))
         {
             ChangeTab((int)GachaTabType.unit);
             m_MachineID = newGachaDataList[nowTabType][0].gacha_series_id;
@@ -484,7 +484,7 @@ public class GachaInfo_Main : GamePanel
             UpdateUI();
             LoadUnitResources(StateType.Update);
         }
-        else if (btn == awakeTab_btn)
+        else if (btn == awakeTab_btn && newGachaDataList.ContainsKey((int)GachaTabType.weaponAwake))
         {
             ChangeTab((int)GachaTabType.weaponAwake);
             m_MachineID = newGachaDataList[nowTabType][0].gacha_series_id;
@@ -492,7 +492,7 @@ public class GachaInfo_Main : GamePanel
             UpdateUI();
             LoadUnitResources(StateType.Update);
         }
-        else if (btn == friendTab_btn)
+        else if (btn == friendTab_btn && newGachaDataList.ContainsKey((int)GachaTabType.frind))
         {
             ChangeTab((int)GachaTabType.frind);
             m_MachineID = newGachaDataList[nowTabType][0].gacha_series_id;
@@ -504,6 +504,8 @@ public class GachaInfo_Main : GamePanel
         {
             if (GameAPI.Instance.GetPlayer_Me().user_data.level >= m_UIActiveData["22"].act_lv)
             {
+                if (!newGachaDataList.ContainsKey((int)GachaTabType.soulWeapon))
+                    return;
                 ChangeTab((int)GachaTabType.soulWeapon);
                 m_MachineID = newGachaDataList[nowTabType][0].gacha_series_id;
                 viewIndex = 0;
@@ -519,6 +521,8 @@ public class GachaInfo_Main : GamePanel
         {
             if (GameAPI.Instance.GetPlayer_Me().user_data.level >= m_UIActiveData["20"].act_lv)
             {
+                if (!newGachaDataList.ContainsKey((int)GachaTabType.soul))
+                    return;
                 ChangeTab((int)GachaTabType.soul);
                 m_MachineID = newGachaDataList[nowTabType][0].gacha_series_id;
                 viewIndex = 0;
