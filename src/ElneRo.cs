@@ -110,6 +110,10 @@ namespace ElneRo
                     this.m_DownloadList = downloadList;
                 }
             }
+            else
+            {
+                this.m_DownloadList = new List<string>();
+            }
 
             // ダウンロード先
             Uri uri = new Uri(CONST.CDN_DOWNLOAD_PATH + string.Format("AssetBundles/{0}/{1}", GetPlatform(), this.m_Version));
@@ -198,7 +202,7 @@ namespace ElneRo
 
             foreach (IBundle bundle in result.Result)
             {
-                this.m_Bundles.Add(bundle.Name, bundle);
+                this.m_Bundles[bundle.Name] = bundle;
             }
             preloadDelegate(true);
         }
