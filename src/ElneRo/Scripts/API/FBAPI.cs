@@ -204,7 +204,7 @@ namespace ElneRo
             {
                 Debug.LogError("Success");
                 var responseObject = MiniJSON.jsonDecode(result.RawResult) as Hashtable;
-                m_LoginInfo = new LoginInfo { userID = Utility.LoadString(responseObject["user_id"], string.Empty), accessToken = Utility.LoadString(responseObject["access_token"], string.Empty), expiration = Utility.LoadLong(responseObject["expiration_timestamp"], 0L), grantedPermissions = (string[])responseObject["granted_permissions"], declinedPermissions = (string[])responseObject["declined_permissions"] };
+                m_LoginInfo = new LoginInfo { userID = Utility.LoadString(responseObject["user_id"], string.Empty), accessToken = Utility.LoadString(responseObject["access_token"], string.Empty), expiration = Utility.LoadLong(responseObject["expiration_timestamp"], 0L), grantedPermissions = ToStringArray(responseObject["granted_permissions"]), declinedPermissions = ToStringArray(responseObject["declined_permissions"]) };
 
                 //save access token to player prefs
                 CodeStage.AntiCheat.ObscuredTypes.ObscuredPrefs.SetString("FBAccessToken", m_LoginInfo.accessToken);
@@ -493,7 +493,7 @@ namespace ElneRo
             {
                 var responseObject = MiniJSON.jsonDecode(result.RawResult) as Hashtable;
                 m_AppRequestInfo.requestID = responseObject.ContainsKey("request") ? Utility.LoadString(responseObject["request"], string.Empty) : string.Empty;
-                m_AppRequestInfo.toID = responseObject.ContainsKey("to") ? (string[])responseObject["to"] : new string[0];
+                m_AppRequestInfo.toID = responseObject.ContainsKey("to") ? ToStringArray(responseObject["to"]) : new string[0];
                 CallAction(pack, true, userData);
             }
             else
@@ -543,6 +543,20 @@ namespace ElneRo
         private void CallAction(ListenPack pack, bool isSuccess, object userData)
         {
             if (pack != null) pack.callAction(isSuccess, userData);
+        }
+
+        private static string[] ToStringArray(object value)
+        {
+            var array = value as string[];
+            if (array != null) return array;
+            var list = value as IList;
+            if (list == null) return new string[0];
+            array = new string[list.Count];
+            for (int i = 0; i < list.Count; i++)
+            {
+                array[i] = list[i] != null ? list[i].ToString() : string.Empty;
+            }
+            return array;
         }
     }
 }
