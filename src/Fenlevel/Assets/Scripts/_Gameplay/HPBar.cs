@@ -60,6 +60,13 @@ public class HPBar : MonoBehaviour
         m_Sequence.timeScale = speed;
     }
 
+    private void OnDestroy()
+    {
+        if (m_AI != null) {
+            MonoBehaviourSingleton<GameplayManager>.Instance.onSpeed -= OnSpeed;
+        }
+    }
+
     private void Awake()
     {
         self_Rect = gameObject.GetComponent<RectTransform>();
