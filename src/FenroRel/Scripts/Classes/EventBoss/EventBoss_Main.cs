@@ -338,6 +338,12 @@ public class EventBoss_Main : GamePanel
         #endregion
 
         skeleton.Clear();
+
+        if (m_CharacterSequence != null)
+            m_CharacterSequence.Kill();
+
+        if (m_EventTimerSequence != null)
+            m_EventTimerSequence.Kill();
     }
 
     /// <summary>
@@ -569,7 +575,7 @@ public class EventBoss_Main : GamePanel
         APIClass.Event_Boss_Info getInfo = MonoBehaviourSingleton<GameAPI>.Instance.GetEvent_Boss_Info();
         MasterClass.Event_Boss_Data eventBossData = m_EventBossData[getInfo.boss_data.group_id];
 
-        string stageId = eventBossData.difficult_info[getInfo.boss_data.group_id].stage_id;
+        string stageId = eventBossData.difficult_info[(getInfo.boss_data.max_score_difficult == 0 ? 1 : getInfo.boss_data.max_score_difficult).ToString()].stage_id;
 
         int saveEndTime = ObscuredPrefs.GetInt(SAVE_END_TIME_KEY, 0);
         
@@ -821,6 +827,10 @@ public class EventBoss_Main : GamePanel
             Utility.SetColor(startBtn.transform, Color.grey);
         }
 
+        if (m_EventTimerSequence != null)
+            m_EventTimerSequence.Kill();
+
+        m_EventTimerSequence = DOTween.Sequence();
         m_EventTimerSequence.AppendInterval(1f).AppendCallback(() => 
         {
             RefreshEventTime();
