@@ -28,6 +28,7 @@ public class Equip_Main : GamePanel
     public GameObject change_Btn;
     public bool isRawImage = true;
     private List<MasterData> resetList = new List<MasterData>();
+    private List<int> party_char = new List<int>();
     public Dictionary<string, Equip_Data> master_Equip;
     public Dictionary<string, Char_Equip_Data> master_CharEquip;
     public Dictionary<string, Quality_Disp_Data> master_QualityDisp;
@@ -86,7 +87,7 @@ public class Equip_Main : GamePanel
         master_GameSettingTable = MonoBehaviourSingleton<MasterDataManager>.Instance.GetMaster_Data<Game_Settings_Table_Data>(MasterData.game_settings_table_data, resetList);
 
         // プレイヤーユニット情報の受け取り
-        List<int> party_char = new List<int>();
+        party_char.Clear();
         foreach (string json in MonoBehaviourSingleton<GameAPI>.Instance.GetPlayer_Party().party_data.Keys)
             for (int i = 0; i < MonoBehaviourSingleton<GameAPI>.Instance.GetPlayer_Party().party_data[json].Length; ++i)
                 if (MonoBehaviourSingleton<GameAPI>.Instance.GetPlayer_Party().party_data[json][i] != 0 && !party_char.Contains(MonoBehaviourSingleton<GameAPI>.Instance.GetPlayer_Party().party_data[json][i]))
@@ -143,7 +144,7 @@ public class Equip_Main : GamePanel
         string oldCharId = nowCharId;
         nowCharId = charId;
 
-        Go_Obj.SetActive(MonoBehaviourSingleton<GameAPI>.Instance.GetPlayer_Party().party_data.ContainsKey(charId));
+        Go_Obj.SetActive(party_char.Exists(id => id.ToString() == charId));
         if (isRawImage)
         {
             if (oldCharId != nowCharId)
