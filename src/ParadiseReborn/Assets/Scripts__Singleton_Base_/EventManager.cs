@@ -851,7 +851,7 @@ public class EventManager : MonoBehaviourSingleton<EventManager>
             {
                 m_TargetLockObj.GetComponent<EventListener>().onClick(m_TargetLockObj);
             }
-            else if (m_TargetLockObj.GetComponent<EventListenerScroll>().onClick != null &&
+            else if (m_TargetLockObj.GetComponent<EventListenerScroll>() != null &&
                     m_TargetLockObj.GetComponent<EventListenerScroll>().onClick != null)
             {
                 m_TargetLockObj.GetComponent<EventListenerScroll>().onClick(m_TargetLockObj);
@@ -1422,7 +1422,7 @@ public class EventManager : MonoBehaviourSingleton<EventManager>
         {
             AudioManager.Instance.PlayEventBGM(path, true);
         }
-        else if (path.Equals("0"))
+        else if ("0".Equals(path))
         {
             AudioManager.Instance.PauseBGM(true);
         }
@@ -1733,6 +1733,10 @@ public class EventManager : MonoBehaviourSingleton<EventManager>
     float ParticleTime(Transform target)
     {
         float maxTime = float.MinValue;
+        if (target.GetComponent<ParticleSystem>() != null)
+        {
+            maxTime = target.GetComponent<ParticleSystem>().main.duration;
+        }
         foreach (Transform particle in target)
         {
             if (particle.GetComponent<ParticleSystem>() != null)
@@ -1749,6 +1753,10 @@ public class EventManager : MonoBehaviourSingleton<EventManager>
 
     bool IsParticleLoop(Transform target)
     {
+        if (target.GetComponent<ParticleSystem>() != null && target.GetComponent<ParticleSystem>().main.loop)
+        {
+            return true;
+        }
         foreach (Transform particle in target)
         {
             if (particle.GetComponent<ParticleSystem>() != null)
