@@ -320,7 +320,8 @@ public class Popup_Relationship : GamePanel
 
             if (is_level_up)
             {
-                PanelManager.Instance.GetPanelScript<PartyUnitInfo_Main>(ENUM.GamePanelType.PartyUnitInfo, ENUM.PanelType.Main).SetChangeStat(true);
+                if (GamePanelManager.Instance.CurrentPanel.type == ENUM.GamePanelType.PartyUnitInfo)
+                    PanelManager.Instance.GetPanelScript<PartyUnitInfo_Main>(ENUM.GamePanelType.PartyUnitInfo, ENUM.PanelType.Main).SetChangeStat(true);
                 CharacterStatManager.Instance.ShouldCheckPower(unit_id);
                 unit_data.power = CharacterStatManager.Instance.GetPower(unit_id);
                 CharacterStatManager.Instance.ResetMasterData();
@@ -691,6 +692,7 @@ public class Popup_Relationship : GamePanel
                     unit_data.favorite_exp = unit_data.favorite_lv != game_settings_table_data.role_level_max ?
                         unit_data.favorite_exp + item_data[gift_obj.name].exp - favorite_nextExp : 0;
                     unit_data.favorite_lv += 1;
+                    is_level_up = true;
                     if (tmp_grade_level != intimacy_lv_data[unit_data.favorite_lv.ToString()].grade)
                     {
                         ShowGradeUp();
@@ -770,6 +772,8 @@ public class Popup_Relationship : GamePanel
                 SetCharInfo();
                 SetRelationshipPanel();
                 is_level_up = tmp_favorite_level != unit_data.favorite_lv ? true : false;
+                if (is_level_up)
+                    this.is_level_up = true;
                 is_grade_up = intimacy_lv_data[tmp_favorite_level.ToString()].grade != intimacy_lv_data[unit_data.favorite_lv.ToString()].grade ? true : false;
                 tmp_favorite_level = unit_data.favorite_lv;
 
@@ -854,7 +858,7 @@ public class Popup_Relationship : GamePanel
             item_exp += DataManager.Instance.GetPlayerItem(char_intimacy_data[unit_id].material_list[i]) * gift_exp[i];
         }
 
-        if (item_exp <= diff)//full item_exp 
+        if (exp + item_exp <= diff)//full item_exp 
         {
             for (int i = 0; i < char_intimacy_data[unit_id].material_list.Length; i++)
             {
@@ -862,7 +866,7 @@ public class Popup_Relationship : GamePanel
             }
             exp += item_exp;
         }
-        else // item_exp > diff
+        else // exp + item_exp > diff
         {
             for (int j = relationship_obj.Length - 1; j >= 0; j--)
             {
@@ -947,6 +951,8 @@ public class Popup_Relationship : GamePanel
         Show_Message(voice_field_name, word_field_text);
 
         // update lv and exp.
+        if (before_favorite_lv != after_favorite_lv)
+            is_level_up = true;
         SetCharInfo();
         SetRelationshipPanel();
 
