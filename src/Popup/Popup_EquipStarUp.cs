@@ -57,7 +57,7 @@ public class Popup_EquipStarUp : GamePanel {
     public override void Out(UnityEngine.Events.UnityAction action = null) {
         MonoBehaviourSingleton<PoolManager>.Instance.DespawnList(STAR_ITEM_TAG, starList);
         tab_btn.SetActive(false);
-        base.Out();
+        base.Out(action);
     }
 
     void Start() {
@@ -108,13 +108,15 @@ public class Popup_EquipStarUp : GamePanel {
         float tempStarAlpha = 0;
         float boardAlpha = 0;
 
-        Sequence lightSequence1 = DOTween.Sequence();
+        DOTween.Kill(lightEffect1_image);
+        DOTween.Kill(lightEffect2_image);
+        Sequence lightSequence1 = DOTween.Sequence().SetTarget(lightEffect1_image);
         lightSequence1.Append(lightEffect1_image.transform.DORotate(new Vector3(0, 0, 180), lightEffectRotSpeed, RotateMode.FastBeyond360)
         .SetEase(Ease.Linear)).Join(lightEffect1_image.transform.DOScale(new Vector3(1.6f, 1.6f, 1), lightEffectScaleSpeed))
         .Append(lightEffect1_image.transform.DORotate(new Vector3(0, 0, 360), lightEffectRotSpeed, RotateMode.FastBeyond360).SetEase(Ease.Linear))
         .Join(lightEffect1_image.transform.DOScale(new Vector3(1.8f, 1.8f, 1), lightEffectScaleSpeed)).SetLoops(-1);
 
-        Sequence lightSequence2 = DOTween.Sequence();
+        Sequence lightSequence2 = DOTween.Sequence().SetTarget(lightEffect2_image);
         lightSequence2.Append(lightEffect2_image.transform.DORotate(new Vector3(0, 0, 720), lightEffect2RotSpeed, RotateMode.FastBeyond360)
         .SetEase(Ease.Linear)).SetLoops(-1);
 
