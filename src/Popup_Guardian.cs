@@ -382,7 +382,7 @@ public class Popup_Guardian : GamePanel
             }
 
             leftMaterialsEnough = true;
-            for (int i = 1; i < MAX_COST_ITEM_COUNT; ++i)
+            for (int i = 0; i < MAX_COST_ITEM_COUNT; ++i)
             {
                 if(playerOwnMaterials[i] < singleLvCostMaterials[i])
                 {
