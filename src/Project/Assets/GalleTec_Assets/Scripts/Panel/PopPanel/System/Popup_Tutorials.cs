@@ -171,10 +171,11 @@ public class Popup_Tutorials : GamePanel
         }
         else
         {
-            MonoBehaviourSingleton<DownloadManager>.Instance.DownloadPictureAsSpriteFromUrl(rule_description_setting[system_id].page[now_page.ToString()].img_url, tutorial_image, true, delegate ()
+            string img_url = rule_description_setting[system_id].page[now_page.ToString()].img_url;
+            MonoBehaviourSingleton<DownloadManager>.Instance.DownloadPictureAsSpriteFromUrl(img_url, tutorial_image, true, delegate ()
             {
                 tutorial_image.gameObject.SetActive(true);
-                StartCoroutine(DownloadAndSaveTextureRGB(rule_description_setting[system_id].page[now_page.ToString()].img_url, _path));
+                StartCoroutine(DownloadAndSaveTextureRGB(img_url, _path));
             });
         }
     }
@@ -186,7 +187,14 @@ public class Popup_Tutorials : GamePanel
     {
         WWW www = new WWW(url);
         yield return www;
-        Texture2D texture = new Texture2D(www.texture.width, www.texture.height, TextureFormat.RGB24, false);
+        if (!string.IsNullOrEmpty(www.error))
+        {
+            www.Dispose();
+            yield break;
+        }
+        Texture2D sourceTexture = www.texture;
+        Texture2D texture = new Texture2D(sourceTexture.width, sourceTexture.height, TextureFormat.RGB24, false);
+        Destroy(sourceTexture);
         www.LoadImageIntoTexture(texture);
         byte[] texture_byte = texture.EncodeToPNG();
         System.IO.File.WriteAllBytes(path, texture_byte);
