@@ -509,7 +509,7 @@ public class Equip_Upgrade : MonoBehaviourExtend
 
         starUpbeforeName.text = Localization.GetString(mEquip_Main.master_Equip[currentEquipInfo.name].name);
         starUpafterName.text = Localization.GetString(mEquip_Main.master_Equip[upStardEquipInfo.name].name);
-        starUpItem2.GetComponent<Item_OneSlot>().SetInfo(RARITY_STONE, DataManager.Instance.GetPlayerItem(RARITY_STONE), GetRarityUpCost(m_EquipInfo.type, GetRarityUpLevel(m_EquipInfo.star_level)));
+        starUpItem2.GetComponent<Item_OneSlot>().SetInfo(RARITY_STONE, DataManager.Instance.GetPlayerItem(RARITY_STONE), GetRarityUpCost(EquipType.Count, GetRarityUpLevel(m_EquipInfo.star_level)));
         EventListener.Get(starUpItem2).onClick = OnClickMaterial;
     }
 
