@@ -396,13 +396,17 @@ public class Member_Bot : GamePanel
                     }
                 }
 
-                MasterClass.Equip_Quality_Data NextEquipQuality = this.master_EquipQuality[(current_equips[i][1] + 1).ToString()];
+                MasterClass.Equip_Quality_Data NextEquipQuality;
+                bool hasNextQuality = this.master_EquipQuality.TryGetValue((current_equips[i][1] + 1).ToString(), out NextEquipQuality);
                 string[] keys = new string[2];
                 int index = 0;
-                foreach (string key in NextEquipQuality.materials.Keys)
+                if (hasNextQuality)
                 {
-                    keys[index] = key;
-                    index++;
+                    foreach (string key in NextEquipQuality.materials.Keys)
+                    {
+                        keys[index] = key;
+                        index++;
+                    }
                 }
 
                 //判斷素材階等是否達到上限
@@ -444,7 +448,8 @@ public class Member_Bot : GamePanel
                 }
 
                 //進化: 轉蛋幣，判斷是否達到上限。如韌-5, 猙-0, 護-0
-                MasterClass.Equip_Rarity_Data Equip_Rarity_Data = master_EquipRarity[(current_equips[i][2] + 1).ToString()];
+                MasterClass.Equip_Rarity_Data Equip_Rarity_Data;
+                master_EquipRarity.TryGetValue((current_equips[i][2] + 1).ToString(), out Equip_Rarity_Data);
                 MasterClass.Equip_Data Equip_Data = master_Equip[MonoBehaviourSingleton<DataManager>.Instance.GetEquipName(unit_ID, (ENUM.EquipType)i, current_equips[i][2])];
                 if (current_equips[i][2] < master_GameSettingTable.equip_rarity_max &&
                       MonoBehaviourSingleton<DataManager>.Instance.GetPlayerItem("rarity_stone") >= Equip_Rarity_Data.stone_cost)
@@ -495,13 +500,17 @@ public class Member_Bot : GamePanel
             }
 
             //升品
-            MasterClass.Char_Quality_Data NextCharQuality = master_CharQuality[(curr_quality + 1).ToString()];
+            MasterClass.Char_Quality_Data NextCharQuality;
+            bool hasNextCharQuality = master_CharQuality.TryGetValue((curr_quality + 1).ToString(), out NextCharQuality);
             string[] keys = new string[3];
             int index = 0;
-            foreach (string key in NextCharQuality.material.Keys)
+            if (hasNextCharQuality)
             {
-                keys[index] = key;
-                index++;
+                foreach (string key in NextCharQuality.material.Keys)
+                {
+                    keys[index] = key;
+                    index++;
+                }
             }
 
             if (curr_quality < master_GameSettingTable.char_quality_max &&
@@ -516,7 +525,8 @@ public class Member_Bot : GamePanel
             }
 
             //升星
-            MasterClass.Char_Rarity_Data NextCharRarity = master_CharRarity[(curr_rarity + 1).ToString()];
+            MasterClass.Char_Rarity_Data NextCharRarity;
+            master_CharRarity.TryGetValue((curr_rarity + 1).ToString(), out NextCharRarity);
             if (curr_rarity < master_GameSettingTable.char_rarity_max && curr_quality >= NextCharRarity.quality_limit &&
                 MonoBehaviourSingleton<DataManager>.Instance.GetPlayerItem("frag_" + unit_ID) >= NextCharRarity.frag_cost &&
                 MonoBehaviourSingleton<GameAPI>.Instance.GetPlayer_Me().user_data.gold >= NextCharRarity.gold_cost)
@@ -530,8 +540,9 @@ public class Member_Bot : GamePanel
                 for (int i = 0; i < MonoBehaviourSingleton<DataManager>.Instance.GetCharacterSkill(unit_ID).Length; i++)
                 {
                     int skill_cost = 0;
+                    bool hasNextSkillLevel = master_SkillLevel.ContainsKey((MonoBehaviourSingleton<GameAPI>.Instance.GetPlayer_Unit().unit_data[unit_ID].skill_info[i] + 1).ToString());
 
-                    switch (i)
+                    switch (hasNextSkillLevel ? i : -1)
                     {
                         case 0:
                             skill_cost = master_SkillLevel[(MonoBehaviourSingleton<GameAPI>.Instance.GetPlayer_Unit().unit_data[unit_ID].skill_info[i] + 1).ToString()].gold_cost_sk0;
@@ -549,7 +560,8 @@ public class Member_Bot : GamePanel
                             skill_cost = master_SkillLevel[(MonoBehaviourSingleton<GameAPI>.Instance.GetPlayer_Unit().unit_data[unit_ID].skill_info[i] + 1).ToString()].gold_cost_sk4;
                             break;
                     }
-                    if (MonoBehaviourSingleton<GameAPI>.Instance.GetPlayer_Unit().unit_data[unit_ID].skill_info[i] < master_GameSettingTable.char_level_max &&
+                    if (hasNextSkillLevel &&
+                        MonoBehaviourSingleton<GameAPI>.Instance.GetPlayer_Unit().unit_data[unit_ID].skill_info[i] < master_GameSettingTable.char_level_max &&
                         MonoBehaviourSingleton<GameAPI>.Instance.GetPlayer_Unit().unit_data[unit_ID].skill_info[i] != 0 &&
                         (MonoBehaviourSingleton<GameAPI>.Instance.GetPlayer_Unit().unit_data[unit_ID].skill_info[i] < nMainLv) &&
                         MonoBehaviourSingleton<GameAPI>.Instance.GetPlayer_Me().user_data.gold >= skill_cost)
