@@ -244,7 +244,7 @@ public class GuildWar_Main : GamePanel {
 
             if (span.TotalSeconds ==0 && !alreadyCall)
             {
-                StartCoroutine(UpdataToCityInfo());
+                StartCoroutine("UpdataToCityInfo");
                 alreadyCall = true;
             }
 
@@ -327,7 +327,7 @@ public class GuildWar_Main : GamePanel {
 
     protected override void OnIn() {
         ChangeStatus();
-        StartCoroutine(UpdataToCityInfo());
+        StartCoroutine("UpdataToCityInfo");
         if (atkHp != 0)
         {
             damage_Obj.SetActive(true);
@@ -403,7 +403,7 @@ public class GuildWar_Main : GamePanel {
                 break;
         }
         yield return new WaitForSeconds(10);
-        StartCoroutine(UpdataToCityInfo());
+        StartCoroutine("UpdataToCityInfo");
     }
 
     public void RefreshCityInfo()
