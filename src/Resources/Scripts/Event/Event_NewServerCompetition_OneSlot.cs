@@ -75,6 +75,8 @@ public class Event_NewServerCompetition_OneSlot : MonoBehaviour, IReset
                     MonoBehaviourSingleton<GameAPI>.Instance.Event_Activity_Ranking_Receive(eventId, activityKey,
                         (isSuccess, errorCode, userData) =>
                         {
+                            if (!isSuccess)
+                                return;
                             CLASS.ItemInfo[] tempObtain = new CLASS.ItemInfo[MonoBehaviourSingleton<GameAPI>.Instance.GetEvent_Activity_Ranking_Receive().receive_list.Length];
 
                             newServerCompetitionRewardData.receiving_status = (int)BUTTON_RECEVIE_STATUS.RECEIVED;
