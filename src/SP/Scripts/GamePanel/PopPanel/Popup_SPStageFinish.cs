@@ -255,19 +255,28 @@ public class Popup_SPStageFinish : GamePanel
         {
             float alpha = 0;
 
+            int starIndex = 0;
+            for (int i = 0; i < index; i++)
+            {
+                if (threeStarConditionReachedArray[i] == 1)
+                {
+                    starIndex++;
+                }
+            }
+
             Sequence starSequence = DOTween.Sequence();
             starSequence.AppendInterval(delayTime)
                 .Append(DOTween.To(() => alpha, x => alpha = x, 1, 0.25f).OnUpdate(() =>
                 {
-                    Utility.SetAlpha(starList[index].transform, alpha);
+                    Utility.SetAlpha(starList[starIndex].transform, alpha);
                 }))
-                .Join(starList[index].transform.DOScale(Vector3.one, 0.25f))
+                .Join(starList[starIndex].transform.DOScale(Vector3.one, 0.25f))
                 .AppendCallback(() =>
                 {
                     //撥放排名星星音效
                     AudioManager.Instance.PlayEffect("sys_ui_su01");
 
-                    if (index + 1 < starList.Count)
+                    if (index + 1 < threeStarConditionReachedArray.Length)
                     {
                         StarAnimation(index + 1, 0);
                     }
@@ -281,7 +290,7 @@ public class Popup_SPStageFinish : GamePanel
         }
         else
         { 
-            if (index + 1 < starList.Count)
+            if (index + 1 < threeStarConditionReachedArray.Length)
             {
                 StarAnimation(index + 1, 0);
             }
