@@ -454,6 +454,8 @@ public class SoulWeapon_Main : GamePanel {
             WeaponSelect(mFocusData);
             GameManager.Instance.SetButtonLock(false);
             PanelManager.Instance.GetPanelScript<SoulWeapon_Main>(ENUM.GamePanelType.SoulWeapon, ENUM.PanelType.Main).ShowPowerUpShow(before, CharacterStatManager.Instance.GetPower(nowFocusCharacter.ToString()) - before);
+        } else {
+            GameManager.Instance.SetButtonLock(false);
         }
     }
 
@@ -464,6 +466,8 @@ public class SoulWeapon_Main : GamePanel {
             GameAPI.Instance.GetPlayer_Get_Lng_List().lng_data[mFocusData.id].unit_id = 0;
             GameAPI.Instance.Player_Lng_Equipped(nowFocusCharacter, mFocusData.id, 1, DataManager.Instance.GetSoulWeaponEmptySpace(nowFocusCharacter), OnNormalEquip, true, null);
             PanelManager.Instance.ClosePopPanel(ENUM.PopPanelType.CommonMessage);
+        } else {
+            GameManager.Instance.SetButtonLock(false);
         }
     }
 
