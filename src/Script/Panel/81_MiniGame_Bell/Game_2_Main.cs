@@ -467,13 +467,13 @@ public class Game_2_Main : GamePanel, IMiniGame {
 
 		//特效播完後還原
 		if (m_EffectSequence != null && m_EffectSequence.IsPlaying ()) {
-			m_EffectSequence.Kill ();
+			m_EffectSequence.Complete (true);
 		}
 
 		m_EffectSequence = DOTween.Sequence ();
 
 		m_EffectSequence.AppendInterval (1f).AppendCallback (() => {
-			PoolManager.Instance.Despawn (m_EffectName, effectObj, true);
+			PoolManager.Instance.Despawn (m_EffectName, CarrotBeamEffect, true);
 		});
 	}
 
