@@ -457,6 +457,12 @@ public class EffectManager : MonoBehaviourSingleton<EffectManager>
         obj.name = id;
         Effect tempEffect = obj.GetComponent<Effect>();
 
+        if (targetAI == null)
+        {
+            MonoBehaviourSingleton<PoolManager>.Instance.Despawn(id, obj, true);
+            return null;
+        }
+
         obj.transform.SetParent(targetAI.transform);
         obj.transform.localPosition = Vector3.zero;
 
