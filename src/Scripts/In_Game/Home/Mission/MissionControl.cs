@@ -78,6 +78,7 @@ public class MissionControl
                     {
                         API.EventLog("Mission", "1", "1");
                         APIClass.Mission_Daily_Claim_All.Receive_List[] _res = GameAPI.Instance.GetMission_Daily_Claim_All().receive_list;
+                        GetMissionList(() => view.UpdateMissionList(nowType));
                         CLASS.ItemInfo[] _itemArray = new CLASS.ItemInfo[_res.Length];
                         for (int i = 0; i < _res.Length; i++)
                         {
@@ -95,6 +96,7 @@ public class MissionControl
                     {
                         API.EventLog("Mission", "1", "1");
                         APIClass.Mission_Achievement_Claim_All.Receive_List[] _res = GameAPI.Instance.GetMission_Achievement_Claim_All().receive_list;
+                        GetMissionList(() => view.UpdateMissionList(nowType));
                         CLASS.ItemInfo[] _itemArray = new CLASS.ItemInfo[_res.Length];
                         for (int i = 0; i < _res.Length; i++)
                         {
