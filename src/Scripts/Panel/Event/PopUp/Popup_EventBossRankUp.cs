@@ -65,6 +65,10 @@ public class Popup_EventBossRankUp : GamePanel
 
     protected override void OnOut()
     {
+        if (m_Sequence != null)
+        {
+            m_Sequence.Kill();
+        }
         if (m_Particle != null)
         {
             Destroy(m_Particle);
@@ -80,6 +84,10 @@ public class Popup_EventBossRankUp : GamePanel
             if (isSuccess)
             {
                 PopulateRankList();
+            }
+            else
+            {
+                touchObj.SetActive(true);
             }
         });
     }
