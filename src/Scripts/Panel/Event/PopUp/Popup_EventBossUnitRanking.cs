@@ -137,6 +137,11 @@ public class Popup_EventBossUnitRanking : GamePanel
 
         UpdateCharacter(index);
         var eventBossUnitRanking = MonoBehaviourSingleton<GameAPI>.Instance.GetEvent_Boss_Unit_Ranking();
+        if (eventBossUnitRanking == null || index >= eventBossUnitRanking.rank_list_data.Length)
+        {
+            m_IsProcessing = false;
+            yield break;
+        }
         APIClass.Event_Boss_Unit_Ranking.Rank_List_Data[] rankListDatas = eventBossUnitRanking.rank_list_data;
         string id = rankListDatas[index].unit_id;
         m_ID = id;
