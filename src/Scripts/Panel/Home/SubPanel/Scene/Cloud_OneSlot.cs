@@ -83,6 +83,7 @@ public class Cloud_OneSlot : MonoBehaviour, IReset
     {
         var rect = this.GetComponent<RectTransform>();
 
+        rect.DOKill();
         rect.DOLocalMoveX(rect.localPosition.x - _offset, _moveSpeed)
             .SetLoops(-1)
             .SetEase(Ease.Linear);
@@ -94,5 +95,6 @@ public class Cloud_OneSlot : MonoBehaviour, IReset
         rightCloud_image.sprite = null;
         cloudShadow_image.sprite = null;
         rightCloudShadow_image.sprite = null;
+        this.GetComponent<RectTransform>().DOKill();
     }
 }
