@@ -619,6 +619,11 @@ namespace Room
 			m_IsResourceReady = true;
 			bubbleObj.SetActive(true);
 
+			if (m_BubbleSequence != null)
+			{
+				m_BubbleSequence.Kill();
+			}
+
 			m_BubbleSequence = DOTween.Sequence();
 
 			for (int i = 0; i < bubbleTransforms.Length; i++)
@@ -684,6 +689,7 @@ namespace Room
 				if (Random.Range(0, 100) >= 50)
 				{
 					Furniture furniture = fDic.ElementAt(index).Value;
+					furniture.SetOccupyState(true);
 
 					Move(furniture.origin);
 					m_Sorter.SortUnit(this);
@@ -775,7 +781,6 @@ namespace Room
 
 					if (tileFurniture.IsInteractive && !tileFurniture.IsOccupied)
 					{
-						tileFurniture.SetOccupyState(true);
 						fDic.Add(direction, tileFurniture);
 					}
 				}
