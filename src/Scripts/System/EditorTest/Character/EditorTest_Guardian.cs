@@ -88,6 +88,8 @@ public class EditorTest_Guardian : MonoBehaviour {
     private void OnValueChanged( Dropdown change ) {
         DataManager.Instance.SetFakeGuardianUsing( change.options[change.value].text );
         PlayerPrefs.SetString( "EditorTest_Guardian", change.options[change.value].text );
+        levelField.text = GameAPI.Instance.GetPlayer_Guardian().guardian_data[DataManager.Instance.GetUsingGuardian()].guardian_lv.ToString();
+        UpdateStat();
     }
 
     private void ValueCheck( InputField target ) {
