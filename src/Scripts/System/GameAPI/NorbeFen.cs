@@ -359,7 +359,7 @@ public sealed partial class GameAPI : MonoBehaviourSingleton<GameAPI>
 
     public void House_Give_Like(string target_player_uid, OnCallback callback, bool lockButton = true, object userData = null)
     {
-        ListenPack listenPack = createListenPack(null, callback, userData);
+        ListenPack listenPack = createListenPack(new OnReceive(OnHouse_Give_Like), callback, userData);
         Dictionary<string, object> data = new Dictionary<string, object>();
         data.Add("target_player_uid", target_player_uid);
         HttpRequestToServer(ACTION_HOUSE_GIVE_LIKE, data, RequestType.POST, listenPack, lockButton);
