@@ -82,6 +82,7 @@ public class Popup_SkillInfo : GamePanel
 			type = skill_data.skill_effect_id [0];
 			cost_type = MonoBehaviourSingleton<MasterDataManager>.Instance.GetMaster_Data<Dictionary<string,Effect_Data>>(ENUM.MasterData.effect_data, null)[type].cost_type;
 		}
+		useCost_obj.SetActive(cost_type != 0);
 		switch (cost_type) {
 		case 0:
 			useCost_obj.SetActive(false);
