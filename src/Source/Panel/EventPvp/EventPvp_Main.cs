@@ -329,6 +329,22 @@ public class EventPvp_Main : GamePanel
 		backgroundRawImage.texture = null;
 		backgroundRawImage.color = new Color( 1.0f, 1.0f, 1.0f, 0.0f );
 
+		if ( m_CharacterSequence != null )
+		{
+			m_CharacterSequence.Kill();
+			m_CharacterSequence = null;
+		}
+		if ( m_EnergySequence != null )
+		{
+			m_EnergySequence.Kill();
+			m_EnergySequence = null;
+		}
+		if ( m_EventTimerSequence != null )
+		{
+			m_EventTimerSequence.Kill();
+			m_EventTimerSequence = null;
+		}
+
 		MasterDataManager.Instance.ResetMasterData( m_ResetList );
 	}
 
