@@ -406,15 +406,15 @@ public class Party_Main : GamePanel {
             case 2: //fate2 type
                 bool haveEquip = false;
 
-                Equip_Data data2 = master_Equip[DataManager.Instance.GetEquipName(char_id.ToString(), (EquipType)int.Parse(data.para_list[0]), GameAPI.Instance.GetPlayer_Unit().unit_data[char_id.ToString()].equip_info[0][2])];
+                Equip_Data data2 = master_Equip[DataManager.Instance.GetEquipName(char_id.ToString(), (EquipType)int.Parse(data.para_list[0]), GameAPI.Instance.GetPlayer_Unit().unit_data[char_id.ToString()].equip_info[int.Parse(data.para_list[0])][2])];
 
                 parameter[0] = Localization.GetString(data2.name);
 
-                parameter[0] = SetStringColor(parameter[0], GameAPI.Instance.GetPlayer_Unit().unit_data[char_id.ToString()].equip_info[0][2] >= 1, "60FDFB");
+                parameter[0] = SetStringColor(parameter[0], GameAPI.Instance.GetPlayer_Unit().unit_data[char_id.ToString()].equip_info[int.Parse(data.para_list[0])][2] >= 1, "60FDFB");
 
                 fateEffect_Text.text = Localization.GetString("013000081");
 
-                if (GameAPI.Instance.GetPlayer_Unit().unit_data[char_id.ToString()].equip_info[0][2] >= 1) {
+                if (GameAPI.Instance.GetPlayer_Unit().unit_data[char_id.ToString()].equip_info[int.Parse(data.para_list[0])][2] >= 1) {
                     haveEquip = true;
                 }
 
@@ -423,13 +423,13 @@ public class Party_Main : GamePanel {
             case 3: //fate3 type
                 bool haveEquip2 = false;
 
-                Equip_Data data3 = master_Equip[DataManager.Instance.GetEquipName(char_id.ToString(), (EquipType)int.Parse(data.para_list[0]), GameAPI.Instance.GetPlayer_Unit().unit_data[char_id.ToString()].equip_info[0][2])];
+                Equip_Data data3 = master_Equip[DataManager.Instance.GetEquipName(char_id.ToString(), (EquipType)int.Parse(data.para_list[0]), GameAPI.Instance.GetPlayer_Unit().unit_data[char_id.ToString()].equip_info[int.Parse(data.para_list[0])][2])];
 
                 parameter[0] = Localization.GetString(data3.name);
 
-                parameter[0] = SetStringColor(parameter[0], GameAPI.Instance.GetPlayer_Unit().unit_data[char_id.ToString()].equip_info[0][2] >= 1, "60FDFB");
+                parameter[0] = SetStringColor(parameter[0], GameAPI.Instance.GetPlayer_Unit().unit_data[char_id.ToString()].equip_info[int.Parse(data.para_list[0])][2] >= 1, "60FDFB");
 
-                if (GameAPI.Instance.GetPlayer_Unit().unit_data[char_id.ToString()].equip_info[0][2] >= 1) {
+                if (GameAPI.Instance.GetPlayer_Unit().unit_data[char_id.ToString()].equip_info[int.Parse(data.para_list[0])][2] >= 1) {
                     haveEquip2 = true;
                 }
 
