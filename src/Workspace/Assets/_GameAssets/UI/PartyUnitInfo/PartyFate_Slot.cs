@@ -36,6 +36,7 @@ public class PartyFate_Slot : MonoBehaviour {
 
             if (GameAPI.Instance.GetPlayer_Query_Fate() == null) {
                 GameAPI.Instance.Player_Query_Fate(int.Parse(unitID), OnPlayer_Query_Fate, true, index);
+                return;
             }
             else {
                 SetFateData(index);
@@ -174,6 +175,7 @@ public class PartyFate_Slot : MonoBehaviour {
 
         if (isSuccess) {
             SetFateData(Utility.LoadInt(userData));
+            CheckFate();
         }
     }
 }
