@@ -218,6 +218,12 @@ public class Popup_ALLGuildList : GamePanel
             create_btn.transform.SetColor(Color.gray);
             create_input.enabled = false;
         }
+        else
+        {
+            createLockTip_obj.SetActive(false);
+            create_btn.transform.SetColor(Color.white);
+            create_input.enabled = true;
+        }
         create_input.gameObject.GetComponent<Text>("Placeholder").text = Localization.GetString("024000103");
         createTip_text.text = Localization.GetString("024000022",
             game_settings_table_data.corps_level_create_init,
@@ -253,7 +259,7 @@ public class Popup_ALLGuildList : GamePanel
             case ENUM.PageType.Waiting:
                 MonoBehaviourSingleton<PoolManager>.Instance.DespawnList(SEARCH_ITEM_TAG, searchGuildOneSlot_list);
                 search_input.text = string.Empty;
-                MonoBehaviourSingleton<GameAPI>.Instance.System_Corps_Query(ENUM.SearchType.APPLICATION.ToString(), ENUM.SearchType.APPLICATION.ToString(), OnSystemCorpsQueryWaiting);
+                MonoBehaviourSingleton<GameAPI>.Instance.System_Corps_Query(ENUM.SearchType.APPLICATION.ToString(), ENUM.SearchType.APPLICATION.ToString(), OnSystemCorpsQueryWaiting, false, ENUM.SearchType.APPLICATION.ToString());
                 break;
             default:
                 break;
@@ -539,11 +545,11 @@ public class Popup_ALLGuildList : GamePanel
             nowGuildID = MonoBehaviourSingleton<GameAPI>.Instance.GetSystem_Corps_Query().corps_query_data.ElementAt(int.Parse(btn.name)).Key;
             tempListData = MonoBehaviourSingleton<GameAPI>.Instance.GetSystem_Corps_Query().corps_query_data.Values.ElementAt(int.Parse(btn.name));
         }
-        if (btn == tempList[int.Parse(btn.name)])
+        if (tempList.Contains(btn))
         {
             MonoBehaviourSingleton<AudioManager>.Instance.PlayEffect(CONST.SE_Common);
             selectEffect_obj.SetActive(true);
-            tempList[int.Parse(btn.name)].GetComponent<Guild_OneSlot>().SetSelect(selectEffect_obj);
+            btn.GetComponent<Guild_OneSlot>().SetSelect(selectEffect_obj);
             guild_view.SetGuildViewInfo(nowGuildID, tempListData);
             guild_view.SetButtons(nowPage);
             guild_view.gameObject.SetActive(true);
