@@ -119,6 +119,9 @@ public class Popup_RelationshipHigherGradeUp : GamePanel {
 			if(gradeUpSequence.IsPlaying() == true)
 			{
 				gradeUpSequence.Kill(false);
+				transition_mask.gameObject.SetActive(false);
+				talking_mask.gameObject.SetActive(false);
+				unit_rawImage.transform.localScale = Vector3.one;
 				AfterClickPlay();
 				PanelManager.Instance.GetPopPanelScript<Popup_Relationship>(PopPanelType.Relationship).ShowPowerUp();
         talk_obj.SetActive(false);
