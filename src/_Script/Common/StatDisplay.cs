@@ -197,7 +197,8 @@ public class StatDisplay : MonoBehaviour
 		crit_dmg_rate = CharacterStatManager.Instance.SkillRate(m_Data, StatusManager.Instance.GetBuffRate(m_Data.ai, ENUM.StatType.crit_dmg_rate), ENUM.StatType.crit_dmg_rate);
 		crit_dmg_reduction_rate = CharacterStatManager.Instance.SkillRate(m_Data, StatusManager.Instance.GetBuffRate(m_Data.ai, ENUM.StatType.crit_dmg_reduction_rate), ENUM.StatType.crit_dmg_reduction_rate);
 		shield_rate = CharacterStatManager.Instance.SkillRate(m_Data, StatusManager.Instance.GetBuffRate(m_Data.ai, ENUM.StatType.shield_rate), ENUM.StatType.shield_rate);
-		penetration = all_dmg_reduction_rate = CharacterStatManager.Instance.SkillValue(m_Data, StatusManager.Instance.GetBuffValue(m_Data.ai, ENUM.StatType.penetration), ENUM.StatType.penetration);
+		all_dmg_reduction_rate = CharacterStatManager.Instance.SkillRate(m_Data, StatusManager.Instance.GetBuffRate(m_Data.ai, ENUM.StatType.all_dmg_reduction_rate), ENUM.StatType.all_dmg_reduction_rate);
+		penetration = CharacterStatManager.Instance.SkillValue(m_Data, StatusManager.Instance.GetBuffValue(m_Data.ai, ENUM.StatType.penetration), ENUM.StatType.penetration);
 		cd_reduction_rate = CharacterStatManager.Instance.SkillRate(m_Data, StatusManager.Instance.GetBuffRate(m_Data.ai, ENUM.StatType.cd_reduction_rate), ENUM.StatType.cd_reduction_rate);
 		hp_rate = CharacterStatManager.Instance.SkillRate(m_Data, StatusManager.Instance.GetBuffRate(m_Data.ai, ENUM.StatType.hp_rate), ENUM.StatType.hp_rate);
 		energy_regen_rate = CharacterStatManager.Instance.SkillRate(m_Data, StatusManager.Instance.GetBuffRate(m_Data.ai, ENUM.StatType.energy_regen_rate), ENUM.StatType.energy_regen_rate);
