@@ -113,6 +113,7 @@ public class Marquee : MonoBehaviour
         {
             MonoBehaviourSingleton<PoolManager>.Instance.Despawn(MARQUEE_ONE_SLOT_TAG, go);
         }
+        marqueeTextObjList.Clear();
         couldShowNextMarquee = false;
     }
 
