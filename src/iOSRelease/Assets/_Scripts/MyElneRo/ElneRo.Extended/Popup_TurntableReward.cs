@@ -37,7 +37,7 @@ public class Popup_TurntableReward : GamePanel
             rewardList[i].GetComponent<TurntableReward_OneSlot>().Reset();
         }
         PoolManager.Instance.DespawnList(REWARDLIST_ITEM_TAG, rewardList);
-        base.Out(null);
+        base.Out(action);
     }
 
     public override void SetInfo(params object[] _data)
