@@ -183,8 +183,8 @@ public class Popup_ArenaBattleResult : GamePanel
             GameObject rewardObjInList = MonoBehaviourSingleton<PoolManager>.Instance.SpawnInList(ARENA_BATTLE_RESULT_REWARD_OBJECT_TAG, rewardObj, rewardObjList);
             Utility.GetComponent<Image>(rewardObjInList, "Image").sprite = MonoBehaviourSingleton<SpriteManager>.Instance.LoadSprite(CONST.currencySpriteMapDic[(ENUM.Currency)Utility.LoadInt(reward.reward_id)]);
             Utility.GetComponent<Text>(rewardObjInList, "Text").text = reward.quantity.ToString();
-            Color colorTopFinal = reward.reward_id == ((int)ENUM.Currency.GOLD).ToString() || reward.reward_id == ((int)ENUM.Currency.EXP).ToString() ? CONST.currencyGradientColorMapDic[(ENUM.Currency)reward.reward_type] : Color.white;
-            Utility.GetComponent<TextGradient>(rewardObjInList, "Text").bottomColor = CONST.currencyGradientColorMapDic[(ENUM.Currency)reward.reward_type];
+            Color colorTopFinal = reward.reward_id == ((int)ENUM.Currency.GOLD).ToString() || reward.reward_id == ((int)ENUM.Currency.EXP).ToString() ? CONST.currencyGradientColorMapDic[(ENUM.Currency)Utility.LoadInt(reward.reward_id)] : Color.white;
+            Utility.GetComponent<TextGradient>(rewardObjInList, "Text").bottomColor = CONST.currencyGradientColorMapDic[(ENUM.Currency)Utility.LoadInt(reward.reward_id)];
             Utility.GetComponent<TextGradient>(rewardObjInList, "Text").topColor = colorTopFinal;
             rewardObjInList.SetActive(true);
         }
