@@ -1,7 +1,7 @@
 // The player opens a unit's info from the party screen: its name, level, stats and fates (from master data, the
 // player's unit and the server's player/query_fate) are shown, a skill's info pop-up shows its level, and the story
 // tab shows its profile; Eve's, opened from the member list, shows her own skills and awakening and her fragments held
-// of those she needs.
+// of those she needs. A skill's cost shows in the pop-up after a skill without one.
 using System;
 using Player;
 using UnityEngine;
@@ -72,6 +72,32 @@ namespace Game.Tests
                 show = host.Show();
                 Assert.Contains("PartyUnitInfo_Main/unitWiki/frag_101/nameText  \"Eve Fragment\"", show);
                 Assert.Contains("PartyUnitInfo_Main/unitWiki/amount_text  \"（0 / 10）\"", show);
+                Assert.Empty(EngineHost.Errors);
+            }
+            finally
+            {
+                Environment.SetEnvironmentVariable("GAME_PLATFORM_ID", null);
+            }
+        }
+
+        // the skill info pop-up, shown again for a skill with a cost after one without, shows that cost
+        [Fact]
+        public void ASkillsCostShowsAfterASkillWithoutOne()
+        {
+            Environment.SetEnvironmentVariable("GAME_PLATFORM_ID", "unitinfocost-test-" + Guid.NewGuid().ToString("N"));
+            try
+            {
+                PlayerHost host = GameBoot.Start();
+                GameBoot.EnterLobby(host);
+
+                Assert.True(host.Click("MainCamera/Canvas/GameLobby_Bottom/member_btn"), host.Show());
+                Assert.True(host.Click("MainCamera/Canvas/PartyUnitSelect_Main/1/HaveChar/charDetail_Btn"), host.Show());
+                Assert.True(host.Click("MainCamera/Canvas/PartyUnitSelect_Main/detailFrame_Obj/ButtonRect/detail_Btn"), host.Show());
+                Assert.True(host.Click("MainCamera/Canvas/PartyUnitInfo_Main/unitInfo/skillOneSlot_obj(Clone)#2/Collider"), host.Show());
+                Assert.DoesNotContain("Popup_SkillInfo/useCost_obj", host.Show());
+                Assert.True(host.Click("MainCamera/Canvas/Popup_SkillInfo/close_btn"), host.Show());
+                Assert.True(host.Click("MainCamera/Canvas/PartyUnitInfo_Main/unitInfo/skillOneSlot_obj(Clone)#3/Collider"), host.Show());
+                Assert.Contains("Popup_SkillInfo/useCost_obj/SkillUseCost_Text  \"" + ElneRo.Localization.GetString("036000068", 1) + "\"", host.Show());
                 Assert.Empty(EngineHost.Errors);
             }
             finally
