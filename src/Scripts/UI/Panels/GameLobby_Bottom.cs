@@ -378,7 +378,7 @@ public class GameLobby_Bottom : GamePanel
         }
 
         var master_char_quality = MasterDataManager.Instance.GetMaster_Data<Dictionary<string, MasterClass.Char_Quality_Data>>(ENUM.MasterData.char_quality_data, resetList);
-        var master_current_quality = master_char_quality[(unit_quality_lv + 1).ToString()];
+        var master_current_quality = master_char_quality[Mathf.Min(unit_quality_lv + 1, master_GameSettingTable.char_quality_max).ToString()];
         var collect_quality_data = new string[3];
         var temp_int = 0;
         foreach (string key in master_current_quality.material.Keys)
@@ -403,7 +403,7 @@ public class GameLobby_Bottom : GamePanel
         }
 
         var master_char_rarity = MasterDataManager.Instance.GetMaster_Data<Dictionary<string, MasterClass.Char_Rarity_Data>>(ENUM.MasterData.char_rarity_data, resetList);
-        var master_current_rarity = master_char_rarity[(unit_star_lv + 1).ToString()];
+        var master_current_rarity = master_char_rarity[Mathf.Min(unit_star_lv + 1, master_GameSettingTable.char_rarity_max).ToString()];
 
         // rarity up
         if (unit_star_lv < master_GameSettingTable.char_rarity_max)
@@ -427,7 +427,7 @@ public class GameLobby_Bottom : GamePanel
             for (int i = 0; i < DataManager.Instance.GetCharacterSkill(unit_ID).Length; i++)
             {
                 var skill_level = 0;
-                var skill_levelup_data = master_skill_level[(GameAPI.Instance.GetPlayer_Unit().unit_data[unit_ID].skill_info[i] + 1).ToString()];
+                var skill_levelup_data = master_skill_level[Mathf.Min(GameAPI.Instance.GetPlayer_Unit().unit_data[unit_ID].skill_info[i] + 1, master_GameSettingTable.char_level_max).ToString()];
                 switch (i)
                 {
                     case 0:
@@ -544,7 +544,7 @@ public class GameLobby_Bottom : GamePanel
             // rarity up
             var master_equip_data = MasterDataManager.Instance.GetMaster_Data<Dictionary<string, MasterClass.Equip_Data>>(ENUM.MasterData.equip_data, resetList);
             var master_equip_rarity = MasterDataManager.Instance.GetMaster_Data<Dictionary<string, MasterClass.Equip_Rarity_Data>>(ENUM.MasterData.equip_rarity_data, resetList);
-            var master_equip_rarity_data = master_equip_rarity[(equipInfo[i][2] + 1).ToString()];
+            var master_equip_rarity_data = master_equip_rarity[Mathf.Min(equipInfo[i][2] + 1, master_GameSettingTable.equip_rarity_max).ToString()];
             var equip_data = master_equip_data[DataManager.Instance.GetEquipName(unit_ID, (ENUM.EquipType)i, equipInfo[i][2])];
             if (equipInfo[i][2] < master_GameSettingTable.equip_rarity_max && DataManager.Instance.GetPlayerItem("rarity_stone") >= master_equip_rarity_data.stone_cost)
             {
