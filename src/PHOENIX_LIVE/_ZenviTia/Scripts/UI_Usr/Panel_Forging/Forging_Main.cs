@@ -589,7 +589,7 @@ public class Forging_Main : GamePanel
             }
         }
 
-        MasterClass.Char_Quality_Data quality_Data = master_CharQuality[(nowQualityLV + 1).ToString()];
+        MasterClass.Char_Quality_Data quality_Data = master_CharQuality[Mathf.Min(nowQualityLV + 1, master_GameSettingTable.char_quality_max).ToString()];
         string[] mode_id = new string[3];
         int count = 0;
         foreach (string id in quality_Data.material.Keys)
@@ -607,7 +607,7 @@ public class Forging_Main : GamePanel
             redCheck[1] = true;
         }
 
-        MasterClass.Char_Rarity_Data char_data = master_CharRarity[(nowStarLV + 1).ToString()];
+        MasterClass.Char_Rarity_Data char_data = master_CharRarity[Mathf.Min(nowStarLV + 1, master_GameSettingTable.char_rarity_max).ToString()];
 
         if (nowStarLV < master_GameSettingTable.char_rarity_max && nowQualityLV >= char_data.quality_limit
             && DataManager.Instance.GetPlayerItem("frag_" + unit_ID) >= char_data.frag_cost
@@ -625,19 +625,19 @@ public class Forging_Main : GamePanel
                 switch (i)
                 {
                     case 0:
-                        nextCost = (master_SkillLevel[(GameAPI.Instance.GetPlayer_Unit().unit_data[unit_ID].skill_info[i] + 1).ToString()].gold_cost_sk0);
+                        nextCost = (master_SkillLevel[Mathf.Min(GameAPI.Instance.GetPlayer_Unit().unit_data[unit_ID].skill_info[i] + 1, master_GameSettingTable.char_level_max).ToString()].gold_cost_sk0);
                         break;
                     case 1:
-                        nextCost = (master_SkillLevel[(GameAPI.Instance.GetPlayer_Unit().unit_data[unit_ID].skill_info[i] + 1).ToString()].gold_cost_sk1);
+                        nextCost = (master_SkillLevel[Mathf.Min(GameAPI.Instance.GetPlayer_Unit().unit_data[unit_ID].skill_info[i] + 1, master_GameSettingTable.char_level_max).ToString()].gold_cost_sk1);
                         break;
                     case 2:
-                        nextCost = (master_SkillLevel[(GameAPI.Instance.GetPlayer_Unit().unit_data[unit_ID].skill_info[i] + 1).ToString()].gold_cost_sk2);
+                        nextCost = (master_SkillLevel[Mathf.Min(GameAPI.Instance.GetPlayer_Unit().unit_data[unit_ID].skill_info[i] + 1, master_GameSettingTable.char_level_max).ToString()].gold_cost_sk2);
                         break;
                     case 3:
-                        nextCost = (master_SkillLevel[(GameAPI.Instance.GetPlayer_Unit().unit_data[unit_ID].skill_info[i] + 1).ToString()].gold_cost_sk3);
+                        nextCost = (master_SkillLevel[Mathf.Min(GameAPI.Instance.GetPlayer_Unit().unit_data[unit_ID].skill_info[i] + 1, master_GameSettingTable.char_level_max).ToString()].gold_cost_sk3);
                         break;
                     case 4:
-                        nextCost = (master_SkillLevel[(GameAPI.Instance.GetPlayer_Unit().unit_data[unit_ID].skill_info[i] + 1).ToString()].gold_cost_sk4);
+                        nextCost = (master_SkillLevel[Mathf.Min(GameAPI.Instance.GetPlayer_Unit().unit_data[unit_ID].skill_info[i] + 1, master_GameSettingTable.char_level_max).ToString()].gold_cost_sk4);
                         break;
                 }
                 if (GameAPI.Instance.GetPlayer_Unit().unit_data[unit_ID].skill_info[i] < master_GameSettingTable.char_level_max
