@@ -113,7 +113,7 @@ public class Forging_Awake : MonoBehaviour
     public void SetFragmentInfo()
     {
         int current_star_lv = GameAPI.Instance.GetPlayer_Unit().unit_data[main.char_id].star_lv;
-        rarity_data = main.master_CharRarity[(GameAPI.Instance.GetPlayer_Unit().unit_data[main.char_id].star_lv + 1).ToString()];
+        rarity_data = main.master_CharRarity[Mathf.Min(GameAPI.Instance.GetPlayer_Unit().unit_data[main.char_id].star_lv + 1, main.master_GameSettingTable.char_rarity_max).ToString()];
         fragment_name = main.master_Character[main.char_id.ToString()].frag;
         fragment_amount = DataManager.Instance.GetPlayerItem(fragment_name);
 
