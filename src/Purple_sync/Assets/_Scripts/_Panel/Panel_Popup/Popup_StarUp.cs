@@ -306,7 +306,8 @@ public class Popup_StarUp : GamePanel
         lightSequence = DOTween.Sequence();
         LightAnimation();
 
-        var seq = DOTween.Sequence();
+        DOTween.Kill(lightEffect2_image);
+        var seq = DOTween.Sequence().SetTarget(lightEffect2_image);
         seq.Append(lightEffect2_image.transform.DORotate(new Vector3(0, 0, 720), lightEffect2RotSpeed, RotateMode.FastBeyond360).SetEase(Ease.Linear)).SetLoops(-1);
 
         starUpSequence.Kill(true);
