@@ -2,7 +2,9 @@
 // and 1-2 won, then back to the lobby): an EXP item and the one-key level-up raise it to the player's level (a second
 // one-key is refused there; sorted by level, the unit list puts it first), its limit is broken and its star raised with
 // the template's materials and fragments; skill points run out after a skill level-up and are bought with quartz. The
-// server keeps each change and takes each price. A unit fought as an enemy keeps its own power.
+// server keeps each change and takes each price. A unit fought as an enemy keeps its own power. A unit already at the
+// highest quality and star opens in the lobby, the members list and the forging screen, its pages telling it is at
+// its highest.
 using System;
 using System.Linq;
 using System.Text.RegularExpressions;
@@ -148,6 +150,41 @@ namespace Game.Tests
                 JObject quartz = (JObject)player.State["player/query_quartz"]["quartz_data"];
                 Assert.Equal(300 - 50, (int)quartz["free"] + (int)quartz["paid"]);
                 Assert.Equal(2, (int)player.State["player/unit"]["unit_data"]["1001"]["skill_info"][0]);
+                Assert.Empty(EngineHost.Errors);
+            }
+            finally
+            {
+                Environment.SetEnvironmentVariable("GAME_PLATFORM_ID", null);
+            }
+        }
+
+        [Fact]
+        public void AUnitAtTheHighestQualityAndStarOpensAndItsPagesTellItIsAtItsHighest()
+        {
+            string platformId = "forgingmax-test-" + Guid.NewGuid().ToString("N");
+            Environment.SetEnvironmentVariable("GAME_PLATFORM_ID", platformId);
+            try
+            {
+                GameServer.Player player = GameServer.Players.Create("S1", platformId);
+                JObject unit = (JObject)player.State["player/unit"]["unit_data"]["1001"];
+                unit["quality_lv"] = 5;
+                unit["star_lv"] = 5;
+                PlayerHost host = GameBoot.Start();
+                GameBoot.EnterLobby(host);
+                Assert.True(host.Click("MainCamera/Canvas/GameLobby_Bottom/member_btn"), host.Show());
+                host.Wait(1f);
+                Assert.Contains("PartyUnitSelect_Main/0/name_Text  \"Aria+5\"", host.Show());
+                Assert.True(host.Click("MainCamera/Canvas/Member_Top/Back_Btn"), host.Show());
+
+                Assert.True(host.Click("MainCamera/Canvas/GameLobby_Bottom/party_btn"), host.Show());
+                Assert.True(host.Click("MainCamera/Canvas/Party_Main/charForging_btn"), host.Show());
+                host.Wait(1f);
+                Assert.True(host.Click("MainCamera/Canvas/Forging_Main/limit_btn"), host.Show());
+                Assert.True(host.Click("MainCamera/Canvas/Forging_Main/limitPage_obj/charLimitBreak/limitBreak_btn"), host.Show());
+                Assert.Contains("charLimitBreak/tip_text  \"The limit break is at its highest.\"", host.Show());
+                Assert.True(host.Click("MainCamera/Canvas/Forging_Main/starUp_btn"), host.Show());
+                Assert.Contains("charStarUp/sixStarGoldCostText  \"MAX\"", host.Show());
+                Assert.Equal(5, (int)unit["quality_lv"]);
                 Assert.Empty(EngineHost.Errors);
             }
             finally
