@@ -4,7 +4,7 @@
 // the template's materials and fragments; skill points run out after a skill level-up and are bought with quartz. The
 // server keeps each change and takes each price. A unit fought as an enemy keeps its own power. A unit already at the
 // highest quality and star opens in the lobby, the members list and the forging screen, its pages telling it is at
-// its highest.
+// its highest. The day's skill point refills stop at the VIP level's limit.
 using System;
 using System.Linq;
 using System.Text.RegularExpressions;
@@ -185,6 +185,45 @@ namespace Game.Tests
                 Assert.True(host.Click("MainCamera/Canvas/Forging_Main/starUp_btn"), host.Show());
                 Assert.Contains("charStarUp/sixStarGoldCostText  \"MAX\"", host.Show());
                 Assert.Equal(5, (int)unit["quality_lv"]);
+                Assert.Empty(EngineHost.Errors);
+            }
+            finally
+            {
+                Environment.SetEnvironmentVariable("GAME_PLATFORM_ID", null);
+            }
+        }
+
+        [Fact]
+        public void SkillPointRefillsStopAtTheVipLevelsLimit()
+        {
+            string platformId = "skillpointlimit-test-" + Guid.NewGuid().ToString("N");
+            Environment.SetEnvironmentVariable("GAME_PLATFORM_ID", platformId);
+            try
+            {
+                // VIP 0 allows three refills a day, all bought
+                GameServer.Player player = GameServer.Players.Create("S1", platformId);
+                player.State["player/unit"]["unit_data"]["1001"]["lv"] = 5;
+                player.UserData["skill_point"] = 0;
+                player.State["player/vip_status"]["vip_status"]["buy_sp_count"] = 3;
+                PlayerHost host = GameBoot.Start();
+                GameBoot.EnterLobby(host);
+                Assert.True(host.Click("MainCamera/Canvas/GameLobby_Bottom/party_btn"), host.Show());
+                Assert.True(host.Click("MainCamera/Canvas/Party_Main/charForging_btn"), host.Show());
+                host.Wait(1f);
+                Assert.True(host.Click("MainCamera/Canvas/Forging_Main/skillUp_btn"), host.Show());
+                host.Wait(1f);
+                Assert.True(host.Click("MainCamera/Canvas/Forging_Main/skillUp_obj/charSkillUp/skills_btn[0]/up_btn"), host.Show());
+                Assert.Contains("Popup_BuySkillPoint/tip_Text  \"Refills bought today: 3/3\"", host.Show());
+                // the toast lasts 1 s: clicked without the Player's settling time
+                Assert.True(EngineHost.Click(host.Find("MainCamera/Canvas/Popup_BuySkillPoint/buy_btn")));
+                EngineHost.RunFor(0.5f);
+                Assert.Contains("Popup_ToastMessage/message_Text  \"No skill point refills left today.\"", host.Show());
+                host.Wait(2f);
+
+                Assert.Equal(3, (int)player.State["player/vip_status"]["vip_status"]["buy_sp_count"]);
+                Assert.Equal(0, (int)player.UserData["skill_point"]);
+                JObject quartz = (JObject)player.State["player/query_quartz"]["quartz_data"];
+                Assert.Equal(300, (int)quartz["free"] + (int)quartz["paid"]);
                 Assert.Empty(EngineHost.Errors);
             }
             finally
