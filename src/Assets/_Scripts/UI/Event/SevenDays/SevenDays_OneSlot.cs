@@ -228,7 +228,10 @@ public class SevenDays_OneSlot : MonoBehaviour, IReset
                 else if (typeListData.type == 2)
                 {
                     var product = GetTargetProduct(typeListData.product_id);
-                    confirmBtnText_str = product.currencySymbol + product.price;
+                    if (product != null)
+                    {
+                        confirmBtnText_str = product.currencySymbol + product.price;
+                    }
                     
                 }
                 else
