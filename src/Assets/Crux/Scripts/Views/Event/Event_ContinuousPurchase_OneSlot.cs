@@ -63,6 +63,10 @@ public class Event_ContinuousPurchase_OneSlot : MonoBehaviour
                 case BUTTON_RECEVIE_STATUS.WAIT_FOR_RECEIVE:
                     GameAPI.Instance.Event_Continuous_Trade_Receive(eventId, purchaseGradeKey, activityKey, (bool isSuccess, int errorCode, object userData) =>
                     {
+                        if (!isSuccess)
+                        {
+                            return;
+                        }
                         CLASS.ItemInfo[] itemInfo = new CLASS.ItemInfo[GameAPI.Instance.GetEvent_Continuous_Trade_Receive().receive_list.Length];
                         continuousPurchaseRewardData.receiving_status = 3;
 
