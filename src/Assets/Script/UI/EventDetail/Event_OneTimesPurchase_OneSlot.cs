@@ -54,6 +54,10 @@ public class Event_OneTimesPurchase_OneSlot : MonoBehaviour, IReset
                     MonoBehaviourSingleton<GameAPI>.Instance.Event_Single_Cost_Receive(eventId, activityKey, (bool isSuccess, int errorCode, object userData)
                         => {
                             
+                            if (!isSuccess)
+                            {
+                                return;
+                            }
                             ItemInfo[] itemInfoArray = new ItemInfo[MonoBehaviourSingleton<GameAPI>.Instance.GetEvent_Single_Cost_Receive().receive_list.Length];
                             oneTimesPurchaseRewardData.receiving_status = (int)BUTTON_RECEVIE_STATUS.RECEIVED;
                             MonoBehaviourSingleton<PanelManager>.Instance.GetPanelScript<Event_Main>(GamePanelType.Event, PanelType.Main).RefreshTabRedPoint(eventType, eventId);
