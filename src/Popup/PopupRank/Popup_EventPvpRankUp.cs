@@ -175,6 +175,10 @@ public class Popup_EventPvpRankUp : GamePanel
 
     void TouchAnimation()
     {
+        if (m_Sequence != null)
+        {
+            m_Sequence.Kill();
+        }
         m_Sequence = DOTween.Sequence();
         m_Sequence.PrependCallback(() =>
         {
