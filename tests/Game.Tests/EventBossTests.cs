@@ -77,6 +77,34 @@ namespace Game.Tests
             }
         }
 
+        // The event's countdown runs: with half an hour left it reads its seconds, and a moment later it reads less.
+        [Fact]
+        public void TheEventBossCountdownRuns()
+        {
+            string platformId = "eventbosstime-test-" + Guid.NewGuid().ToString("N");
+            Environment.SetEnvironmentVariable("GAME_PLATFORM_ID", platformId);
+            try
+            {
+                PlayerHost host = GameBoot.Start();
+                GameBoot.EnterLobby(host);
+                GameServer.Player player = GameServer.Players.Find("S1", platformId);
+                long now = DateTimeOffset.UtcNow.ToUnixTimeSeconds();
+                player.State["event/boss_info"]["boss_data"]["start_time"] = now;
+                player.State["event/boss_info"]["boss_data"]["end_time"] = now + 1800;
+                Assert.True(host.Click("MainCamera/Canvas/GameLobby_Top/eventBossBtn"), host.Show());
+                string before = host.Find("MainCamera/Canvas/EventBoss_Main/eventTimerText").GetComponent<UnityEngine.UI.Text>().text;
+                host.Sleep(2.5f);
+                string after = host.Find("MainCamera/Canvas/EventBoss_Main/eventTimerText").GetComponent<UnityEngine.UI.Text>().text;
+                Assert.StartsWith("00h ", before);
+                Assert.NotEqual(before, after);
+                Assert.True(EngineHost.Errors.Count == 0, string.Join("\n", EngineHost.Errors));
+            }
+            finally
+            {
+                Environment.SetEnvironmentVariable("GAME_PLATFORM_ID", null);
+            }
+        }
+
         // With the day's challenges spent, the start button offers challenges for quartz: bought with 50 quartz, then
         // refused once the quartz left is too little.
         [Fact]
