@@ -196,6 +196,28 @@ namespace Game.Tests
             NoErrors();
         }
 
+        // A meal eaten on time leaves the make-up price of a missed meal at its first step (20 quartz), which the server takes.
+        [Fact]
+        public void AMissedMealAfterAMealEatenOnTimeCostsTheFirstMakeUpPrice()
+        {
+            JToken meals = m_Player.State["event/get_ap_list"]["reward_list"];
+            meals["0"]["end_hour"] = 24;
+            meals["1"]["start_hour"] = 0;
+            meals["1"]["end_hour"] = 0;
+            meals["2"]["start_hour"] = 24;
+            Click("13_113");
+            Click("ReceiveAP/Meal_0/ConfirmButton");
+            CloseObtain();
+            Click("ReceiveAP/Meal_1/patchBtnObj");
+            Assert.Contains("Popup_CommonMessage/message_Text  \"Spend 20 quartz to eat this missed meal?\"", m_Host.Show());
+            Assert.True(m_Host.Click("MainCamera/Canvas/Popup_CommonMessage/right_Button"), m_Host.Show());
+            CloseObtain();
+            Assert.Equal(300 - 20, Quartz());
+            Assert.Equal(60 + 30 + 30, (int)m_Player.UserData["ap"]);
+            Assert.Equal(1, (int)m_Player.State["event/get_ap_list"]["reclaim_count"]);
+            NoErrors();
+        }
+
         [Fact]
         public void ThePowerReachedIsClaimedFromTheNewServerRanking()
         {
