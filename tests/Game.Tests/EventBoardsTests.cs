@@ -231,6 +231,18 @@ namespace Game.Tests
             Assert.Equal(2, (int)rows["2"]["receiving_status"]);
             NoErrors();
         }
+        // A power row already claimed on another device is refused by the server: the row stays, nothing is shown as obtained.
+        [Fact]
+        public void APowerRowClaimedElsewhereIsNotShownAsObtained()
+        {
+            Click("15_115");
+            m_Player.State["event/get_activity_ranking_list"]["activity_reward_list"]["1"]["receiving_status"] = 3;
+            Click("NewServerCompetition/eventNewServerCompetitionOneSlotObj(Clone)/confirmBtnObj");
+            Assert.DoesNotContain("Popup_CommonObtain", m_Host.Show());
+            Assert.Equal(5, Item("10001"));
+            NoErrors();
+        }
+
             [Fact]
         public void ADayOfTheTopUpRunIsLeftUnpaidAndLeadsToTheTopUpPage()
         {
