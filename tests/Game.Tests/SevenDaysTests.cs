@@ -144,6 +144,31 @@ namespace Game.Tests
             }
         }
 
+        // A pack priced in money whose product the store (none on the desktop) did not describe still lists with its button.
+        [Fact]
+        public void APackPricedInMoneyListsWithItsButtonWithoutTheStoresProduct()
+        {
+            Environment.SetEnvironmentVariable("GAME_PLATFORM_ID", "sevendays-money-test-" + Guid.NewGuid().ToString("N"));
+            try
+            {
+                PlayerHost host = GameBoot.Start();
+                GameBoot.EnterLobby(host);
+                GameServer.Player player = GameServer.Players.Find("S1", Environment.GetEnvironmentVariable("GAME_PLATFORM_ID"));
+                var pack = player.State["event/get_activity_sevenday_list"]["activity_reward_list"]["1"]["type_list"]["041000181"]["sd_1_3"];
+                pack["type"] = 2;
+                pack["product_id"] = "event_pack_30";
+                OpenAndChoose(host);
+                Assert.True(host.Click("MainCamera/Canvas/SevenDays_Main/mainPanelObj/041000181"), host.Show());
+                Assert.Contains("SevenDays_Main/mainPanelObj/missionObj(Clone)/titleText  \"Day 1 pack\"", host.Show());
+                Assert.Contains("SevenDays_Main/mainPanelObj/missionObj(Clone)/confirmBtnObj  click", host.Show());
+                Assert.Equal(new[] { "not find product_id : event_pack_30 info." }, UnityEngine.EngineHost.Errors);
+            }
+            finally
+            {
+                Environment.SetEnvironmentVariable("GAME_PLATFORM_ID", null);
+            }
+        }
+
         [Fact]
         public void PartTwosDoneTaskIsClaimedFromItsLobbyIcon()
         {
