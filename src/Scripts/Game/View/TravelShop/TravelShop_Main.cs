@@ -131,7 +131,7 @@ public class TravelShop_Main : GamePanel {
         MonoBehaviourSingleton<PoolManager>.Instance.DespawnList(SHOP_ITEM_OBJ_TAG, m_ShopItemObjList);
         MonoBehaviourSingleton<PoolManager>.Instance.DespawnList(SHOP_ITEM_LAYOUT_OBJ_TAG, m_ShopItemLayOutObjList);
         APIClass.Player_Shop_Info.Shop_Type shopType = MonoBehaviourSingleton<DataManager>.Instance.GetPlayer_Shop_Infos()[SHOP_STORE_TYPE.Travel];
-        if (shopType.item_list.Length > 0) {
+        if (shopType.item_list != null && shopType.item_list.Length > 0) {
             GameObject shopItemLayoutObj = null;
             for (int i = 0; i < shopType.item_list.Length; i++) {
                 if ((i % MAX_SHOP_ITEM_AMOUNT_IN_ONE_GROUP) == 0) {
