@@ -38,6 +38,35 @@ namespace Game.Tests
             return GameServer.Players.Find("S1", platformId);
         }
 
+        // The found view, locked below the level rule, opens unlocked once the mail's exp reaches it.
+        [Fact]
+        public void TheFoundViewIsUnlockedOnceTheLevelRuleIsReached()
+        {
+            Environment.SetEnvironmentVariable("GAME_PLATFORM_ID", "guildlock-test-" + Guid.NewGuid().ToString("N"));
+            try
+            {
+                PlayerHost host = GameBoot.Start();
+                GameBoot.EnterLobby(host);
+                Assert.True(host.Click("MainCamera/Canvas/GameLobby_Bottom/guild_btn"), host.Show());
+                Assert.True(host.Click("MainCamera/Canvas/Popup_ALLGuildList/createGuild_tabBtn"), host.Show());
+                Assert.Contains("Popup_ALLGuildList/createGuildView_obj/createLockTip_obj/Text", host.Show());
+                Assert.True(host.Click("MainCamera/Canvas/Popup_ALLGuildList/close_btn"), host.Show());
+                Assert.True(host.Click("MainCamera/Canvas/GameLobby_Bottom/email_btn"), host.Show());
+                Assert.True(host.Click("MainCamera/Canvas/Mail_Main/bottomObj/Mail/ReceiveAll_Btn"), host.Show());
+                Assert.True(host.Click("MainCamera/Canvas/Popup_CommonMessage/middle_Button"), host.Show());
+                Assert.True(host.Click("MainCamera/Canvas/Member_Top/Back_Btn"), host.Show());
+                Assert.True(host.Click("MainCamera/Canvas/GameLobby_Bottom/guild_btn"), host.Show());
+                Assert.True(host.Click("MainCamera/Canvas/Popup_ALLGuildList/createGuild_tabBtn"), host.Show());
+
+                Assert.DoesNotContain("createLockTip_obj", host.Show());
+                Assert.True(host.Find("MainCamera/Canvas/Popup_ALLGuildList/createGuildView_obj/create_input").GetComponent<UnityEngine.UI.InputField>().enabled);
+            }
+            finally
+            {
+                Environment.SetEnvironmentVariable("GAME_PLATFORM_ID", null);
+            }
+        }
+
         [Fact]
         public void AGuildFoundedAtTheLevelRuleKeepsItsIconAndJoinRule()
         {
