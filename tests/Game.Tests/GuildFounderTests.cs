@@ -87,6 +87,34 @@ namespace Game.Tests
             }
         }
 
+        // The founder renames the guild to a name another guild holds: the server refuses it and the name stays.
+        [Fact]
+        public void ARenameTheServerRefusesKeepsTheGuildsName()
+        {
+            string platformId = "guildrename-test-" + Guid.NewGuid().ToString("N");
+            Environment.SetEnvironmentVariable("GAME_PLATFORM_ID", platformId);
+            try
+            {
+                string name = "Star" + platformId.Substring(platformId.Length - 4);
+                PlayerHost host = GameBoot.Start();
+                GameServer.Player player = Found(host, platformId, name);
+                Assert.True(host.Click("MainCamera/Canvas/GuildIsland_Main/castle"), host.Show());
+                host.Wait(3f);
+                Assert.True(host.Click("MainCamera/Canvas/Popup_GuildLobby/guild_view/changeGuildName_btn"), host.Show());
+                Assert.True(host.Type("MainCamera/Canvas/Popup_ChangeName/m_view/name_inputField", "Sunrise"), host.Show());
+                Assert.True(host.Click("MainCamera/Canvas/Popup_ChangeName/m_view/confrim_btn"), host.Show());
+                Assert.True(host.Click("MainCamera/Canvas/Popup_CommonMessage/right_Button"), host.Show());
+
+                Assert.Equal(name, GameServer.Guild.Of(player).Name);
+                Assert.DoesNotContain(ElneRo.Localization.GetString("024000070"), host.Show());
+                Assert.Contains("Popup_GuildLobby/guildName_text  \"" + name + "\"", host.Show());
+            }
+            finally
+            {
+                Environment.SetEnvironmentVariable("GAME_PLATFORM_ID", null);
+            }
+        }
+
         [Fact]
         public void TheFounderSetsTheJoinRuleAndUnlocksDonatesToAndUpgradesAMythEquipment()
         {
