@@ -133,7 +133,7 @@ namespace GameServer
             Player player = request.NeedPlayer();
             JObject status = (JObject)player.State["player/vip_status"]["vip_status"];
             int bought = (int)status["buy_sp_count"];
-            if ((int)Master("vip_data")[player.UserData["vip_level"].ToString()]["sp_buy_count"] < bought)
+            if ((int)Master("vip_data")[player.UserData["vip_level"].ToString()]["sp_buy_count"] <= bought)
                 throw new ApiError(Server.STATUS_SERVER_ERROR, "no more skill point buys today");
             Wallet.SpendQuartz(player, SKILL_POINT_QUARTZ * (bought + 1));
             player.UserData["skill_point"] = SKILL_POINT_FULL;
