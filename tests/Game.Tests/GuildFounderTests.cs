@@ -38,6 +38,35 @@ namespace Game.Tests
             return GameServer.Players.Find("S1", platformId);
         }
 
+        // The found view, locked below the level rule, opens unlocked once the mail's exp reaches it.
+        [Fact]
+        public void TheFoundViewIsUnlockedOnceTheLevelRuleIsReached()
+        {
+            Environment.SetEnvironmentVariable("GAME_PLATFORM_ID", "guildlock-test-" + Guid.NewGuid().ToString("N"));
+            try
+            {
+                PlayerHost host = GameBoot.Start();
+                GameBoot.EnterLobby(host);
+                Assert.True(host.Click("MainCamera/Canvas/GameLobby_Bottom/guild_btn"), host.Show());
+                Assert.True(host.Click("MainCamera/Canvas/Popup_ALLGuildList/createGuild_tabBtn"), host.Show());
+                Assert.Contains("Popup_ALLGuildList/createGuildView_obj/createLockTip_obj/Text", host.Show());
+                Assert.True(host.Click("MainCamera/Canvas/Popup_ALLGuildList/close_btn"), host.Show());
+                Assert.True(host.Click("MainCamera/Canvas/GameLobby_Bottom/email_btn"), host.Show());
+                Assert.True(host.Click("MainCamera/Canvas/Mail_Main/bottomObj/Mail/ReceiveAll_Btn"), host.Show());
+                Assert.True(host.Click("MainCamera/Canvas/Popup_CommonMessage/middle_Button"), host.Show());
+                Assert.True(host.Click("MainCamera/Canvas/Member_Top/Back_Btn"), host.Show());
+                Assert.True(host.Click("MainCamera/Canvas/GameLobby_Bottom/guild_btn"), host.Show());
+                Assert.True(host.Click("MainCamera/Canvas/Popup_ALLGuildList/createGuild_tabBtn"), host.Show());
+
+                Assert.DoesNotContain("createLockTip_obj", host.Show());
+                Assert.True(host.Find("MainCamera/Canvas/Popup_ALLGuildList/createGuildView_obj/create_input").GetComponent<UnityEngine.UI.InputField>().enabled);
+            }
+            finally
+            {
+                Environment.SetEnvironmentVariable("GAME_PLATFORM_ID", null);
+            }
+        }
+
         [Fact]
         public void AGuildFoundedAtTheLevelRuleKeepsItsIconAndJoinRule()
         {
@@ -51,6 +80,34 @@ namespace Game.Tests
                 Assert.Equal(name, corps.Name);
                 Assert.Equal("3", corps.Icon);
                 Assert.Same(player, corps.Master);
+            }
+            finally
+            {
+                Environment.SetEnvironmentVariable("GAME_PLATFORM_ID", null);
+            }
+        }
+
+        // The founder renames the guild to a name another guild holds: the server refuses it and the name stays.
+        [Fact]
+        public void ARenameTheServerRefusesKeepsTheGuildsName()
+        {
+            string platformId = "guildrename-test-" + Guid.NewGuid().ToString("N");
+            Environment.SetEnvironmentVariable("GAME_PLATFORM_ID", platformId);
+            try
+            {
+                string name = "Star" + platformId.Substring(platformId.Length - 4);
+                PlayerHost host = GameBoot.Start();
+                GameServer.Player player = Found(host, platformId, name);
+                Assert.True(host.Click("MainCamera/Canvas/GuildIsland_Main/castle"), host.Show());
+                host.Wait(3f);
+                Assert.True(host.Click("MainCamera/Canvas/Popup_GuildLobby/guild_view/changeGuildName_btn"), host.Show());
+                Assert.True(host.Type("MainCamera/Canvas/Popup_ChangeName/m_view/name_inputField", "Sunrise"), host.Show());
+                Assert.True(host.Click("MainCamera/Canvas/Popup_ChangeName/m_view/confrim_btn"), host.Show());
+                Assert.True(host.Click("MainCamera/Canvas/Popup_CommonMessage/right_Button"), host.Show());
+
+                Assert.Equal(name, GameServer.Guild.Of(player).Name);
+                Assert.DoesNotContain(ElneRo.Localization.GetString("024000070"), host.Show());
+                Assert.Contains("Popup_GuildLobby/guildName_text  \"" + name + "\"", host.Show());
             }
             finally
             {
