@@ -1,5 +1,5 @@
 // Stand-in of the game's API server (not rebuilt): speaks the protocol that the client's GameAPI core
-// (src/Assets/Scripts/GameAPICore.cs) sets out, on 127.0.0.1 only.
+// (src/Assets/Scripts/GameAPI.Core.cs) sets out, on 127.0.0.1 only.
 //
 // Protocol:
 //   GET|POST {base}[{server}/]api/{action}      e.g. http://127.0.0.1:5000/S1/api/player/me
