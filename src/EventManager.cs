@@ -1340,8 +1340,8 @@ public class EventManager : MonoBehaviourSingleton<EventManager>
             textsub.color = new Color(1, 1, 1, 0);
             textMain.color = new Color(1, 1, 1, 0);
 
-            GameObject CanVas = GameObject.Find("MainCamera/Canvas");
-            tempObject.transform.SetParent(CanVas.transform);
+            GameObject canvas = GameObject.Find("MainCamera/Canvas");
+            tempObject.transform.SetParent(canvas.transform);
             Renderer[] tempRen = tempObject.GetComponentsInChildren<Renderer>();
             foreach (Renderer item in tempRen)
             {

@@ -571,12 +571,12 @@ public class Forging_Main : GamePanel
     /// </summary>
     public bool[] checkNormalRedPoint(string unit_ID)
     {
-        int nowLVC = GameAPI.Instance.GetPlayer_Unit().unit_data[unit_ID].lv;
+        int nowLV = GameAPI.Instance.GetPlayer_Unit().unit_data[unit_ID].lv;
         int nowQualityLV = GameAPI.Instance.GetPlayer_Unit().unit_data[unit_ID].quality_lv;
         int nowStarLV = GameAPI.Instance.GetPlayer_Unit().unit_data[unit_ID].star_lv;
         bool[] redCheck = new bool[] { false, false, false, false };
 
-        if (nowLVC < master_GameSettingTable.char_level_max && nowLVC < GameAPI.Instance.GetPlayer_Me().user_data.level)
+        if (nowLV < master_GameSettingTable.char_level_max && nowLV < GameAPI.Instance.GetPlayer_Me().user_data.level)
         {
             if (DataManager.Instance.GetPlayerItem("exp_water_01") > 0 ||
                 DataManager.Instance.GetPlayerItem("exp_water_02") > 0 ||
@@ -597,7 +597,7 @@ public class Forging_Main : GamePanel
             mode_id[count] = id;
             count++;
         }
-        if (nowQualityLV < master_GameSettingTable.char_quality_max && nowLVC >= quality_Data.lv_limit &&
+        if (nowQualityLV < master_GameSettingTable.char_quality_max && nowLV >= quality_Data.lv_limit &&
             GameAPI.Instance.GetPlayer_Me().user_data.gold >= quality_Data.gold_cost &&
             DataManager.Instance.GetPlayerItem("breath") >= quality_Data.breath_cost &&
             DataManager.Instance.GetPlayerItem(mode_id[0]) >= quality_Data.material[mode_id[0]] &&

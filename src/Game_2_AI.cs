@@ -35,7 +35,7 @@ public class Game_2_AI : MonoBehaviour
         {
             m_Skeleton = GetComponent<SkeletonGraphic>();
         }
-        Game_2_Main gmae = new Game_2_Main();
+        Game_2_Main game = new Game_2_Main();
     }
 
     public void NewAI(string name, float delay, HoleType type, Transform parent)

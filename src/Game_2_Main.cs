@@ -234,18 +234,18 @@ public class Game_2_Main : GamePanel, IMiniGame {
 	}
 
 	private void AIGenerator(float aiDelay) {
-		List<Transform> assableTransList = new List<Transform> ();
+		List<Transform> availableTransList = new List<Transform> ();
 		foreach (Transform trans in m_HoleTransList) {
 			if (trans.childCount == 0) {
-				assableTransList.Add (trans);
+				availableTransList.Add (trans);
 			}
 		}
 
-		if (assableTransList.Count == 0) {
+		if (availableTransList.Count == 0) {
 			return;
 		}
 
-		Transform rootTrans = assableTransList [UnityEngine.Random.Range (0, assableTransList.Count)];
+		Transform rootTrans = availableTransList [UnityEngine.Random.Range (0, availableTransList.Count)];
 
 		MiniGame.Difficulty difficulty = MiniGameManager.Instance.CurrentDifficulty;
 		int minValue = difficulty == MiniGame.Difficulty.Easy ? 80 : (difficulty == MiniGame.Difficulty.Normal ? 70 : 60);

@@ -297,7 +297,7 @@ public class Popup_StarUp : GamePanel
     {
         float value = 1.0f;
         float effectAlpha = 1f;
-        float fargAlpha = 1f;
+        float fragAlpha = 1f;
         float lineAlpha = 1f;
         float boardAlpha = 0f;
         fiveStarBoardObj.SetActive(true);
@@ -348,13 +348,13 @@ public class Popup_StarUp : GamePanel
         .Append(star_image.transform.DOLocalMove(new Vector3(-29, -8, 0), starMoveSpeed)) //星星移動...
         .Join(star_image.transform.DORotate(new Vector3(0, 0, 1080), starRotSpeed, RotateMode.FastBeyond360))   //星星旋轉...
         .Join(star_image.transform.DOScale(new Vector3(2.1f, 2.1f, 1f), starScaleSpeed)) //星星放大...
-        .Join(DOTween.To(() => fargAlpha,
+        .Join(DOTween.To(() => fragAlpha,
                           (x) =>
                           {
-                              fargAlpha = x;
+                              fragAlpha = x;
                           }, 0f, fragBoardAlphaSpeed).OnUpdate(() =>
                           {
-                              Utility.SetAlpha(fragBoard_obj.transform, fargAlpha);
+                              Utility.SetAlpha(fragBoard_obj.transform, fragAlpha);
                           }))
         .InsertCallback(particleSpeed, () =>
         {

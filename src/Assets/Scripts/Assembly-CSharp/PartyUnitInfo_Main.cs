@@ -87,7 +87,7 @@ public class PartyUnitInfo_Main : GamePanel
 
 	private Dictionary<string, Effect_Data> master_Effect;
 
-	private readonly List<string> ICOM_IMAGE = new List<string>
+	private readonly List<string> ICON_IMAGE = new List<string>
 	{
 		"member_button_feeling1",
 		"member_button_feeling2",
@@ -238,7 +238,7 @@ public class PartyUnitInfo_Main : GamePanel
 		intimateEXP_image.fillAmount = (float)MonoBehaviourSingleton<DataManager>.Instance.GetUnitData(unitID).favorite_exp / (float)MonoBehaviourSingleton<DataManager>.Instance.CharNextFavoriteExp(unitID);
 		intimateLv_text.text = Localization.GetString("033000004") + GetFavoriteLv();
 		Utility.GetComponent<Text>(intimate_btn, "Title_Text").text = Localization.GetString(intimacyLv_data.grade_name);
-		Utility.GetComponent<Image>(intimate_btn, "Image").sprite = MonoBehaviourSingleton<SpriteManager>.Instance.LoadSprite(ICOM_IMAGE[intimacyLv_data.grade - 1]);
+		Utility.GetComponent<Image>(intimate_btn, "Image").sprite = MonoBehaviourSingleton<SpriteManager>.Instance.LoadSprite(ICON_IMAGE[intimacyLv_data.grade - 1]);
 	}
 
 	private void SetUnit()

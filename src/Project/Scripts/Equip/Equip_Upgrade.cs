@@ -290,11 +290,11 @@ public class Equip_Upgrade : MonoBehaviourExtend
             }
 
             PoolManager.Instance.DespawnList(LEVELBREAK, levelbreakitemlist);
-            foreach (string kev in mEquip_Main.master_EquipQuality[(m_EquipInfo.quality_level + 1).ToString()].materials.Keys)
+            foreach (string key in mEquip_Main.master_EquipQuality[(m_EquipInfo.quality_level + 1).ToString()].materials.Keys)
             {
                 GameObject go = PoolManager.Instance.SpawnInList(LEVELBREAK, enhanceLevelBreakItem, levelbreakitemlist);
-                go.name = kev;
-                go.GetComponent<Item_OneSlot>().SetInfo(kev, DataManager.Instance.GetPlayerItem(kev), mEquip_Main.master_EquipQuality[(m_EquipInfo.quality_level + 1).ToString()].materials[kev], null);
+                go.name = key;
+                go.GetComponent<Item_OneSlot>().SetInfo(key, DataManager.Instance.GetPlayerItem(key), mEquip_Main.master_EquipQuality[(m_EquipInfo.quality_level + 1).ToString()].materials[key], null);
                 EventListener.Get(go).onClick = OnClickMaterial;
                 go.SetActive(true);
             }
@@ -474,10 +474,10 @@ public class Equip_Upgrade : MonoBehaviourExtend
         //模擬目前升星裝備
         CLASS.EquipInfo currentEquipInfo = new CLASS.EquipInfo(m_EquipInfo.charID, m_EquipInfo.type, m_EquipInfo.name, m_EquipInfo.level, m_EquipInfo.quality_level, m_EquipInfo.star_level, m_EquipInfo.exp, m_EquipInfo.pic_name);
         //模擬升星後裝備
-        CLASS.EquipInfo upStardEquipInfo = new CLASS.EquipInfo(m_EquipInfo.charID, m_EquipInfo.type, m_EquipInfo.name, m_EquipInfo.level, m_EquipInfo.quality_level, GetRarityUpLevel(m_EquipInfo.star_level), m_EquipInfo.exp, m_EquipInfo.pic_name);
+        CLASS.EquipInfo upStarEquipInfo = new CLASS.EquipInfo(m_EquipInfo.charID, m_EquipInfo.type, m_EquipInfo.name, m_EquipInfo.level, m_EquipInfo.quality_level, GetRarityUpLevel(m_EquipInfo.star_level), m_EquipInfo.exp, m_EquipInfo.pic_name);
 
         starUpBeforeEquipControl.SetEquip(currentEquipInfo);
-        starUpAfterEquipControl.SetEquip(upStardEquipInfo);
+        starUpAfterEquipControl.SetEquip(upStarEquipInfo);
 
         // EquipStat
         string tempID = GetEquipId();
@@ -508,7 +508,7 @@ public class Equip_Upgrade : MonoBehaviourExtend
         }
 
         starUpbeforeName.text = Localization.GetString(mEquip_Main.master_Equip[currentEquipInfo.name].name);
-        starUpafterName.text = Localization.GetString(mEquip_Main.master_Equip[upStardEquipInfo.name].name);
+        starUpafterName.text = Localization.GetString(mEquip_Main.master_Equip[upStarEquipInfo.name].name);
         starUpItem2.GetComponent<Item_OneSlot>().SetInfo(RARITY_STONE, DataManager.Instance.GetPlayerItem(RARITY_STONE), GetRarityUpCost(EquipType.Count, GetRarityUpLevel(m_EquipInfo.star_level)));
         EventListener.Get(starUpItem2).onClick = OnClickMaterial;
     }
@@ -802,9 +802,9 @@ public class Equip_Upgrade : MonoBehaviourExtend
         int quartzCost = mEquip_Main.master_EquipRarity[m_EquipInfo.star_level.ToString()].quartz_cost;
         Player_Query_Quartz query_Quartz = GameAPI.Instance.GetPlayer_Query_Quartz();
         int playerQuartz = 0;
-        foreach (string kev in query_Quartz.quartz_data.Keys)
+        foreach (string key in query_Quartz.quartz_data.Keys)
         {
-            playerQuartz += query_Quartz.quartz_data[kev];
+            playerQuartz += query_Quartz.quartz_data[key];
         }
 
         if (playerQuartz > quartzCost)
@@ -958,10 +958,10 @@ public class Equip_Upgrade : MonoBehaviourExtend
                 // 檢查材料是否足夠
                 bool canBreak = false;
                 Dictionary<string, int> materials = new Dictionary<string, int>();
-                foreach (string kev in mEquip_Main.master_EquipQuality[qualityLv.ToString()].materials.Keys)
+                foreach (string key in mEquip_Main.master_EquipQuality[qualityLv.ToString()].materials.Keys)
                 {
-                    canBreak = DataManager.Instance.GetPlayerItem(kev) >= GetQualityUpCost(qualityLv, kev);
-                    materials.Add(kev, GetQualityUpCost(qualityLv, kev));
+                    canBreak = DataManager.Instance.GetPlayerItem(key) >= GetQualityUpCost(qualityLv, key);
+                    materials.Add(key, GetQualityUpCost(qualityLv, key));
                     if (!canBreak) { break; }
                 }
 
@@ -1006,13 +1006,13 @@ public class Equip_Upgrade : MonoBehaviourExtend
             else
             {
                 // 顯示素材不足道具途徑
-                foreach (string kev in mEquip_Main.master_EquipQuality[qualityLv.ToString()].materials.Keys)
+                foreach (string key in mEquip_Main.master_EquipQuality[qualityLv.ToString()].materials.Keys)
                 {
-                    if (DataManager.Instance.GetPlayerItem(kev) < GetQualityUpCost(qualityLv, kev))
+                    if (DataManager.Instance.GetPlayerItem(key) < GetQualityUpCost(qualityLv, key))
                     {
-                        if (mEquip_Main.master_Item.ContainsKey(kev))
+                        if (mEquip_Main.master_Item.ContainsKey(key))
                         {
-                            PanelManager.Instance.SetPopPanelInfo(PopPanelType.ItemGetWay, new object[] { kev });
+                            PanelManager.Instance.SetPopPanelInfo(PopPanelType.ItemGetWay, new object[] { key });
                             PanelManager.Instance.ShowPopPanel(PopPanelType.ItemGetWay);
                         }
                         break;
@@ -1189,9 +1189,9 @@ public class Equip_Upgrade : MonoBehaviourExtend
         if (isSuccess)
         {
             Dictionary<string, int> materialObj = (Dictionary<string, int>)mobj;
-            foreach (string kev in materialObj.Keys)
+            foreach (string key in materialObj.Keys)
             {
-                DataManager.Instance.DeductPlayerItem(kev, materialObj[kev]);
+                DataManager.Instance.DeductPlayerItem(key, materialObj[key]);
             }
             m_EquipInfo.quality_level++;
             var tempOriPower = CharacterStatManager.Instance.GetPower(m_EquipInfo.charID);
@@ -1262,8 +1262,8 @@ public class Equip_Upgrade : MonoBehaviourExtend
             MasterClass.Equip_Quality_Data tempQualityData = mEquip_Main.master_EquipQuality[(tempCharEquipInfo[i][1] + 1).ToString()];
             string[] mobjString = new string[2];
             int j = 0;
-            foreach (string kev in tempQualityData.materials.Keys) {
-                mobjString[j] = kev;
+            foreach (string key in tempQualityData.materials.Keys) {
+                mobjString[j] = key;
                 j++;
             }
             if (tempCharEquipInfo[i][1] < mEquip_Main.master_GameSettingTable.equip_quality_max && unitLevel >= mEquip_Main.master_EquipQuality[tempCharEquipInfo[i][1].ToString()].max_lv && DataManager.Instance.GetPlayerItem(mobjString[0]) >= tempQualityData.materials[mobjString[0]] && DataManager.Instance.GetPlayerItem(mobjString[1]) >= tempQualityData.materials[mobjString[1]]) {

@@ -290,8 +290,8 @@ public class GameLobby_Bottom : GamePanel
             {
                 foreach (string key in GameAPI.Instance.GetMail_List().mail_list_data.Keys)
                 {
-                    var one_masil = GameAPI.Instance.GetMail_List().mail_list_data[key];
-                    if (one_masil.state == 0)
+                    var one_mail = GameAPI.Instance.GetMail_List().mail_list_data[key];
+                    if (one_mail.state == 0)
                     {
                         email_bird_animation.Play("GameLobbyBird_Fly");
                         return;

@@ -33,8 +33,8 @@ public class Game_3_CharacterControl : MonoBehaviour
 		Vector2 targetWorldPos = Camera.main.ScreenToWorldPoint(mousePosition);
 
 		// Change the bone position
-		float xccc = Mathf.Clamp(targetWorldPos.x, xMin, xMax);
-		Vector2 skeletonSpacePos = m_Skeleton.transform.InverseTransformPoint(new Vector3(xccc, targetWorldPos.y, 0f)) / m_Skeleton.canvas.referencePixelsPerUnit;
+		float clampedX = Mathf.Clamp(targetWorldPos.x, xMin, xMax);
+		Vector2 skeletonSpacePos = m_Skeleton.transform.InverseTransformPoint(new Vector3(clampedX, targetWorldPos.y, 0f)) / m_Skeleton.canvas.referencePixelsPerUnit;
 		bone.SetPositionSkeletonSpace(skeletonSpacePos);
 	}
 }

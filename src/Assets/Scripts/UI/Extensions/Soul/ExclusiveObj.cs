@@ -146,8 +146,8 @@ public class ExclusiveObj : MonoBehaviour, IReset
     {
         if (isSuccess)
         {
-            int aa = Utility.LoadInt(mobj,0);
-            MonoBehaviourSingleton<DataManager>.Instance.SetUnitSoulData(aa, null, Soul_Data.space);
+            int unitID = Utility.LoadInt(mobj,0);
+            MonoBehaviourSingleton<DataManager>.Instance.SetUnitSoulData(unitID, null, Soul_Data.space);
             MonoBehaviourSingleton<GameAPI>.Instance.GetPlayer_Get_Soul_List().soul_data[Soul_Data.id].unit_id = 0;
 
             MonoBehaviourSingleton<PanelManager>.Instance.GetPanelScript<Soul_Main>(ENUM.GamePanelType.Soul, ENUM.PanelType.Main).SetMainCharacterInfo(nowUnit);
@@ -170,8 +170,8 @@ public class ExclusiveObj : MonoBehaviour, IReset
     {
         if (isSuccess)
         {
-            int aa = Utility.LoadInt(mobj, 0);
-            MonoBehaviourSingleton<DataManager>.Instance.SetUnitSoulData(aa, null, Soul_Data.space);
+            int unitID = Utility.LoadInt(mobj, 0);
+            MonoBehaviourSingleton<DataManager>.Instance.SetUnitSoulData(unitID, null, Soul_Data.space);
             MonoBehaviourSingleton<GameAPI>.Instance.GetPlayer_Get_Soul_List().soul_data[Soul_Data.id].unit_id = 0;
             MonoBehaviourSingleton<GameAPI>.Instance.Player_Soul_Equipped(nowUnit, Soul_Data.id, 1, MonoBehaviourSingleton<DataManager>.Instance.GetSoulEmptySpace(nowUnit), OnSetEquip);
             MonoBehaviourSingleton<CharacterStatManager>.Instance.ShouldCheckPower(nowUnit.ToString());

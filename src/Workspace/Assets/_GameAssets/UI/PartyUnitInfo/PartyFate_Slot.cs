@@ -143,17 +143,17 @@ public class PartyFate_Slot : MonoBehaviour {
 
             string keyString = string.Empty;
             string equipID = string.Empty;
-            EquipType equipTYpe = EquipType.Weapon;
+            EquipType equipType = EquipType.Weapon;
 
             foreach (string key in data.fate_list.Keys) {
                 keyString = key;
             }
 
             if (data.type == "3") {
-                equipTYpe = keyString == "4" ? EquipType.Acc_1 : EquipType.Acc_2;
+                equipType = keyString == "4" ? EquipType.Acc_1 : EquipType.Acc_2;
             }
 
-            equipID = DataManager.Instance.GetEquipName(unitID, equipTYpe, data.fate_list[keyString]);
+            equipID = DataManager.Instance.GetEquipName(unitID, equipType, data.fate_list[keyString]);
 
             string equipName = mPartyUnitInfo_Main.master_Equip[equipID].name;
 
