@@ -180,7 +180,7 @@ public class GetWay_OneSlot : MonoBehaviour, IReset
 			var type = (EventSubType)Utility.LoadInt(getWayId);
 			if (type == EventSubType.Vip) {
 				action = () => {
-					MonoBehaviourSingleton<PanelManager>.Instance.SetPanelInfo(ENUM.GamePanelType.IAP, ENUM.PanelType.Main, (IAP_Main.Type)IAP_Main.Type.Vip);
+					MonoBehaviourSingleton<PanelManager>.Instance.SetPanelInfo(ENUM.GamePanelType.IAP, ENUM.PanelType.Main, IAP_Main.Type.Vip);
 				};
 				target_panel_type = ENUM.GamePanelType.IAP;
 			} else if (type == EventSubType.FirstPurchase) {

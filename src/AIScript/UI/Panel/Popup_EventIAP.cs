@@ -286,7 +286,7 @@ public class Popup_EventIAP : GamePanel
             var gameObj = PoolManager.Instance.SpawnInList(SLOT_OBJ_NAME, iapOneSlotObj, m_SlotList);
             var iapOneSlotComponent = gameObj.GetComponent<Event_IAP_OneSlot>();
 
-            iapOneSlotComponent.SetInfo(iap, (int)iapRemainTime, m_ProductInfoDict);
+            iapOneSlotComponent.SetInfo(iap, iapRemainTime, m_ProductInfoDict);
             gameObj.SetActive(true);
         }
     }

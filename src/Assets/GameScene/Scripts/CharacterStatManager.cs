@@ -779,7 +779,7 @@ public class CharacterStatManager : MonoBehaviourSingleton<CharacterStatManager>
         float dodgeValue = StatusManager.Instance.StatusRate("216", targetData.ai, true) - StatusManager.Instance.StatusRate("215", targetData.ai, true);
         float dodge = Mathf.Clamp(dodge_base + RateValue(targetData, dodgeValue, ENUM.StatType.dodge_rate), 0, dodge_max);
 
-        int value = (int)Mathf.RoundToInt(hit - dodge) * 100;
+        int value = Mathf.RoundToInt(hit - dodge) * 100;
         int random = UnityEngine.Random.Range(1, 10000);
         return random > 1 && random <= value;
     }
@@ -794,7 +794,7 @@ public class CharacterStatManager : MonoBehaviourSingleton<CharacterStatManager>
         float targetCritValue = StatusManager.Instance.StatusRate("211", targetData.ai, true) - StatusManager.Instance.StatusRate("212", targetData.ai, true);
         float def_crit = Mathf.Clamp(RateValue(targetData, targetCritValue, ENUM.StatType.crit_resist_rate), 0, defcri_max);
 
-        int value = (int)Mathf.RoundToInt(crit - def_crit) * 100;
+        int value = Mathf.RoundToInt(crit - def_crit) * 100;
         int random = UnityEngine.Random.Range(1, 10000);
         return random > 1 && random <= value;
     }

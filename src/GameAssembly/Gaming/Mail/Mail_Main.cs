@@ -1087,7 +1087,7 @@ public class Mail_Main : GamePanel
             {
                 if(dataWithReceiveItem.reward_type == (int)ENUM.MailRewardType.Item)
                 {
-                    MonoBehaviourSingleton<DataManager>.Instance.AddPlayerItem(dataWithReceiveItem.reward_id, (int)dataWithReceiveItem.quantity);
+                    MonoBehaviourSingleton<DataManager>.Instance.AddPlayerItem(dataWithReceiveItem.reward_id, dataWithReceiveItem.quantity);
                 }
             }
         }

@@ -101,7 +101,7 @@ public class Game_3_AI : MonoBehaviour
 			{
 				if (index < tempPosList.Count)
 				{					
-					m_Skeleton.Skeleton.FlipX = ((Component)m_Skeleton).transform.localPosition.x > tempPosList[index].x;					
+					m_Skeleton.Skeleton.FlipX = m_Skeleton.transform.localPosition.x > tempPosList[index].x;					
 				}
 			}))
 			.AppendCallback(() =>

@@ -239,9 +239,7 @@ public class SoulWeapon_Main : GamePanel {
             }
 
             plusValue_Obj.SetActive(true);
-            int test1 = m_SoulWeaponData[mdata.item_id].value_type;
-            float test2 = m_SoulWeaponData[mdata.item_id].value_addition[mdata.lv.ToString()];
-            plusValue_Obj.GetComponent<PlusvalueControl>().SetPlusValue(test1, m_SoulWeaponData[mdata.item_id].value_addition[mdata.lv.ToString()], 0f, true, false);
+            plusValue_Obj.GetComponent<PlusvalueControl>().SetPlusValue(m_SoulWeaponData[mdata.item_id].value_type, m_SoulWeaponData[mdata.item_id].value_addition[mdata.lv.ToString()], 0f, true, false);
             CheckStatus();
             if (setScroll) {
                 SetScorll(temp);

@@ -270,7 +270,7 @@ public class Leaderboard_Main : GamePanel
         if (isSuccess)
         {
 
-            MonoBehaviourSingleton<PanelManager>.Instance.SetPopPanelInfo(ENUM.PopPanelType.LeaderboardPlayerInfo, (int)1, MonoBehaviourSingleton<GameAPI>.Instance.GetPlayer_Ranking_List().top_one_rank_data.uid);
+            MonoBehaviourSingleton<PanelManager>.Instance.SetPopPanelInfo(ENUM.PopPanelType.LeaderboardPlayerInfo, 1, MonoBehaviourSingleton<GameAPI>.Instance.GetPlayer_Ranking_List().top_one_rank_data.uid);
             MonoBehaviourSingleton<PanelManager>.Instance.ShowPopPanel(ENUM.PopPanelType.LeaderboardPlayerInfo);
         }
         else

@@ -124,7 +124,7 @@ public class RankingOneSlot : MonoBehaviour, IReset
         if (isSuccess)
         {
 
-            MonoBehaviourSingleton<PanelManager>.Instance.SetPopPanelInfo(ENUM.PopPanelType.LeaderboardPlayerInfo, (int)this.m_rank, this.m_uid);
+            MonoBehaviourSingleton<PanelManager>.Instance.SetPopPanelInfo(ENUM.PopPanelType.LeaderboardPlayerInfo, this.m_rank, this.m_uid);
             MonoBehaviourSingleton<PanelManager>.Instance.ShowPopPanel(ENUM.PopPanelType.LeaderboardPlayerInfo);
         }
         else
