@@ -2,7 +2,7 @@ using System.IO;
 using UnityEngine;
 using CodeStage.AntiCheat.ObscuredTypes;
 
-// The master-data part of GameManager (issue 7): the files that the download writes are the ones that
+// The master-data part of GameManager: the files that the download writes are the ones that
 // MasterDataManager.GetMaster_Data reads (persistentDataPath + MasterDataManager.DATA, Base64 AES).
 public partial class GameManager
 {

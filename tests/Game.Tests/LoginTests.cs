@@ -1,4 +1,4 @@
-// From the title to the lobby (issue 6), booted as the Player does against the game server stand-in.
+// From the title to the lobby, booted as the Player does against the game server stand-in.
 using System;
 using System.Linq;
 using System.Net;

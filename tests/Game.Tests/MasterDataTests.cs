@@ -1,4 +1,4 @@
-// Master data (issue 7): after a login against the stand-in server, the tables load through
+// Master data: after a login against the stand-in server, the tables load through
 // MasterDataManager.GetMaster_Data as the screens call it, and a changed master version makes the client fetch them again.
 using System;
 using System.Collections.Generic;

@@ -1,4 +1,4 @@
-// Panels and pop-ups through the game's PanelManager (issue 5), booted as the Player does.
+// Panels and pop-ups through the game's PanelManager, booted as the Player does.
 using System.Linq;
 using ElneRo;
 using Player;
