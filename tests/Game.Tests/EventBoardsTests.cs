@@ -231,6 +231,7 @@ namespace Game.Tests
             Assert.Equal(2, (int)rows["2"]["receiving_status"]);
             NoErrors();
         }
+
         // A power row already claimed on another device is refused by the server: the row stays, nothing is shown as obtained.
         [Fact]
         public void APowerRowClaimedElsewhereIsNotShownAsObtained()
