@@ -320,7 +320,7 @@ namespace ElneRo
                 byte[] pngBytes = screenShot.EncodeToPNG();
                 WWWForm wwwForm = new WWWForm();
                 wwwForm.AddBinaryData("image", pngBytes, "PNN.png");
-                wwwForm.AddField("message", "Write description here");
+                wwwForm.AddField("message", Localization.GetString("805020323"));
                 FB.API("me/photos", HttpMethod.POST, OnShareScreenShot, wwwForm);
             }
             else
