@@ -1,5 +1,6 @@
 // The player without a guild joins one from the lobby: guild button -> guild list -> the guild -> join -> the guild island.
 // A member of a guild that holds a castle receives its treasure from the island once a day.
+// A member opens the leaderboard from the rank button of the guild lobby's own guild view.
 using System;
 using System.Linq;
 using Player;
@@ -83,6 +84,28 @@ namespace Game.Tests
                 UnityEngine.EngineHost.RunFor(0.5f);
                 Assert.Contains("Popup_ToastMessage/message_Text  \"" + ElneRo.Localization.GetString("024000141") + "\"", host.Show());
                 Assert.Equal(coins + 50, (int)player.UserData["guild_gold"]);
+            }
+            finally
+            {
+                Environment.SetEnvironmentVariable("GAME_PLATFORM_ID", null);
+            }
+        }
+
+        [Fact]
+        public void TheRankButtonOfTheOwnGuildViewOpensTheLeaderboard()
+        {
+            Environment.SetEnvironmentVariable("GAME_PLATFORM_ID", "guildrank-test-" + Guid.NewGuid().ToString("N"));
+            try
+            {
+                PlayerHost host = GameBoot.Start();
+                GameBoot.EnterLobby(host);
+                Join(host, "Sunrise");
+
+                Assert.True(host.Click("MainCamera/Canvas/GuildIsland_Main/castle"), host.Show());
+                Assert.True(host.Click("MainCamera/Canvas/Popup_GuildLobby/guild_view/rank_btn"), host.Show());
+                host.Wait(3f);
+                Assert.Contains("MainCamera/Canvas/Leaderboard_Main/", host.Show());
+                Assert.DoesNotContain("Popup_GuildLobby", host.Show());
             }
             finally
             {

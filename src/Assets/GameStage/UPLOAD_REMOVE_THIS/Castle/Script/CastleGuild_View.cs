@@ -202,7 +202,7 @@ public class CastleGuild_View : MonoBehaviour
     {
         leave_btn.SetActive(false);
         registerBattle_btn.SetActive(false);
-        rank_btn.SetActive(false);
+        rank_btn.SetActive(true);
     }
 
     //訊息顯示
