@@ -1,6 +1,8 @@
 // A new player's elite line: locked (its tap names Chapter 1) until stages 1-1 to 1-3 are won, then the elite chapter
 // opens; Elite 1-1 is won (paid, Elite 1-2 opened) and swept twice, the day's three fights used up; entering is refused,
 // the reset takes 30 quartz and gives the fights back, and once the VIP's one reset is used the reset is refused.
+// A VIP 1 player (normal stages' ten-times sweep open) is refused an elite stage's multi-sweep until VIP 3, the first
+// level with elite_sweep_3.
 using System;
 using ElneRo;
 using Player;
@@ -78,6 +80,37 @@ namespace Game.Tests
                 Assert.Equal(3, (int)eliteStages["elite_0101"]["sweep_count"]);
                 Assert.Contains(Localization.GetString("015000066"), Toast(host, Confirm + "sweepNode/refreshSweepTimesBtnObj"));
                 Assert.Equal(270, (int)player.State["player/query_quartz"]["quartz_data"]["free"]);
+                Assert.True(EngineHost.Errors.Count == 0, string.Join("\n", EngineHost.Errors));
+            }
+            finally
+            {
+                Environment.SetEnvironmentVariable("GAME_PLATFORM_ID", null);
+            }
+        }
+
+        [Fact]
+        public void TheEliteMultiSweepWaitsForTheFirstVipLevelWithEliteSweepThree()
+        {
+            Environment.SetEnvironmentVariable("GAME_PLATFORM_ID", "elite-vip-test-" + Guid.NewGuid().ToString("N"));
+            try
+            {
+                PlayerHost host = GameBoot.Start();
+                GameBoot.EnterLobby(host);
+                GameServer.Player player = GameServer.Players.Find("S1", Environment.GetEnvironmentVariable("GAME_PLATFORM_ID"));
+                player.UserData["vip_level"] = 1;
+                Newtonsoft.Json.Linq.JObject stages = (Newtonsoft.Json.Linq.JObject)player.State["player/stage"]["stage_data"];
+                string cleared = "{\"is_finished\": true, \"evaluate\": [1, 1, 1], \"max_score\": 0, \"sss_reward\": false, \"sweep_count\": 0, \"charge_sweep_count\": 0}";
+                foreach (string stage in new[] { "main_0101", "main_0102", "main_0103" })
+                    stages["1"]["stage"][stage] = Newtonsoft.Json.Linq.JObject.Parse(cleared);
+                stages["2"] = Newtonsoft.Json.Linq.JObject.Parse("{\"stage\": {\"elite_0101\": " + cleared + "}}");
+
+                Assert.True(host.Click("MainCamera/Canvas/GameLobby_Main/stage_btn"), host.Show());
+                Assert.True(host.Click("MainCamera/Canvas/Popup_ChapterTip/closeBtnObj"), host.Show());
+                Assert.True(host.Click("MainCamera/Canvas/Stage_Bottom/rightBtnNodeObj/heavenAreaBtnObj"), host.Show());
+                Assert.True(host.Click("MainCamera/Canvas/Stage_Main/elite_0101"), host.Show());
+                Assert.Equal(Color.gray, GameBoot.Find<Popup_EnterStageConfirm>().sweepMultipleBtnObj.GetComponent<UnityEngine.UI.Image>("Image").color);
+                Assert.Contains(Localization.GetString("010000044", 3, 3), Toast(host, Confirm + "sweepNode/sweepBtnNodeObj/sweepMultipleBtnObj"));
+                Assert.Equal(0, (int)stages["2"]["stage"]["elite_0101"]["sweep_count"]);
                 Assert.True(EngineHost.Errors.Count == 0, string.Join("\n", EngineHost.Errors));
             }
             finally

@@ -415,7 +415,7 @@ public class Popup_EnterStageConfirm : GamePanel
             {
                 openSweepTenTimesVipLimit = Utility.LoadInt(key);
             }
-            if (vip_data[key].stage_sweep_10 && openSweepThreeTimesVipLimit == -1)
+            if (vip_data[key].elite_sweep_3 && openSweepThreeTimesVipLimit == -1)
             {
                 openSweepThreeTimesVipLimit = Utility.LoadInt(key);
             }
