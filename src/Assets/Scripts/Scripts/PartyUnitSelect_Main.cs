@@ -593,7 +593,7 @@ public class PartyUnitSelect_Main : GamePanel
                 }
             }
 
-            MasterClass.Equip_Quality_Data equipQualityData = master_EquipQuality[(equipdata[i3][1] + 1).ToString()];
+            MasterClass.Equip_Quality_Data equipQualityData = master_EquipQuality[Mathf.Min(equipdata[i3][1] + 1, master_GameSettingTable.equip_quality_max).ToString()];
             string[] equipMaterialKeys = new string[2];
             int ii = 0;
             foreach (string rKey in equipQualityData.materials.Keys)

@@ -1259,7 +1259,7 @@ public class Equip_Upgrade : MonoBehaviourExtend
                 }
             }
             // 突破
-            MasterClass.Equip_Quality_Data tempQualityData = mEquip_Main.master_EquipQuality[(tempCharEquipInfo[i][1] + 1).ToString()];
+            MasterClass.Equip_Quality_Data tempQualityData = mEquip_Main.master_EquipQuality[Mathf.Min(tempCharEquipInfo[i][1] + 1, mEquip_Main.master_GameSettingTable.equip_quality_max).ToString()];
             string[] mobjString = new string[2];
             int j = 0;
             foreach (string key in tempQualityData.materials.Keys) {

@@ -501,7 +501,7 @@ public class GameLobby_Bottom : GamePanel
             }
 
             // quality up
-            var master_equip_quality_data = master_equip_quality[(equipInfo[i][1] + 1).ToString()];
+            var master_equip_quality_data = master_equip_quality[Mathf.Min(equipInfo[i][1] + 1, master_GameSettingTable.equip_quality_max).ToString()];
             var collect_quality_items = new string[2];
             var temp_i = 0;
 
