@@ -5,6 +5,7 @@
 // level with elite_sweep_3.
 using System;
 using ElneRo;
+using Newtonsoft.Json.Linq;
 using Player;
 using UnityEngine;
 using Xunit;
@@ -98,11 +99,11 @@ namespace Game.Tests
                 GameBoot.EnterLobby(host);
                 GameServer.Player player = GameServer.Players.Find("S1", Environment.GetEnvironmentVariable("GAME_PLATFORM_ID"));
                 player.UserData["vip_level"] = 1;
-                Newtonsoft.Json.Linq.JObject stages = (Newtonsoft.Json.Linq.JObject)player.State["player/stage"]["stage_data"];
+                JObject stages = (JObject)player.State["player/stage"]["stage_data"];
                 string cleared = "{\"is_finished\": true, \"evaluate\": [1, 1, 1], \"max_score\": 0, \"sss_reward\": false, \"sweep_count\": 0, \"charge_sweep_count\": 0}";
                 foreach (string stage in new[] { "main_0101", "main_0102", "main_0103" })
-                    stages["1"]["stage"][stage] = Newtonsoft.Json.Linq.JObject.Parse(cleared);
-                stages["2"] = Newtonsoft.Json.Linq.JObject.Parse("{\"stage\": {\"elite_0101\": " + cleared + "}}");
+                    stages["1"]["stage"][stage] = JObject.Parse(cleared);
+                stages["2"] = JObject.Parse("{\"stage\": {\"elite_0101\": " + cleared + "}}");
 
                 Assert.True(host.Click("MainCamera/Canvas/GameLobby_Main/stage_btn"), host.Show());
                 Assert.True(host.Click("MainCamera/Canvas/Popup_ChapterTip/closeBtnObj"), host.Show());
